@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Forms;
+
+namespace DBU
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            // Must run before any window is created; GDI+ text rendering stays the default for
+            // controls that check it.
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new MainForm());
+        }
+    }
+}

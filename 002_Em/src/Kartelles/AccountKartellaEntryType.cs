@@ -1,0 +1,14 @@
+namespace Em.Kartelles {
+	using EvriRio;
+
+	/// <summary>
+	/// Implicit values start with Income at zero.
+	/// </summary>
+	public enum AccountKartellaEntryType
+	{
+		Income,
+		Payment,
+		EconomicTxn,
+		AxiogrTxn
+	}
+}

@@ -1,0 +1,9 @@
+namespace EvriRio.Api.BusinessLayer.Validation
+{
+	/// <summary>
+	/// Has no members.
+	/// </summary>
+	class ExistsRule
+    {
+	}
+}

@@ -1,0 +1,10 @@
+namespace EvriRio
+{
+	public class ImportExportColumnFactory : IObjectFactory
+	{
+		public object Create()
+		{
+			return new ImportExportColumn();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+using Retail.AppModel;
+using Retail.UiLib;
+
+
+namespace Retail.Ui {
+}

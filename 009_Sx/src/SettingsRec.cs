@@ -1,0 +1,172 @@
+using System;
+using EvriRio;
+
+namespace Sx
+{
+    /// <summary>
+    /// Single settings record behind the company settings form; field names here must match the
+    /// names bound on that form.
+    /// </summary>
+    public class SettingsRec : Record
+    {
+        public SettingsRec(Table table) : base(table) 
+        {
+            Clear();
+        }
+
+        //-----
+
+        public string CompanyName
+        {
+            get { return strField("COMPANY_NAME"); }
+            set { setField("COMPANY_NAME", value); }
+        }
+        public string CompanyCommercialTitle
+        {
+            get { return strField("COMPANY_TITLE"); }
+            set { setField("COMPANY_TITLE", value); }
+        }
+        public string CompanyIndustry
+        {
+            get { return strField("COMPANY_INDUSTRY"); }
+            set { setField("COMPANY_INDUSTRY", value); }
+        }
+        public string CompanyAfm
+        {
+            get { return strField("COMPANY_AFM"); }
+            set { setField("COMPANY_AFM", value); }
+        }
+        public string CompanyDoy
+        {
+            get { return strField("COMPANY_DOY"); }
+            set { setField("COMPANY_DOY", value); }
+        }
+        public string CompanyAddress1
+        {
+            get { return strField("COMPANY_ADDRESS1"); }
+            set { setField("COMPANY_ADDRESS1", value); }
+        }
+        public string CompanyAddress2
+        {
+            get { return strField("COMPANY_ADDRESS2"); }
+            set { setField("COMPANY_ADDRESS2", value); }
+        }
+        public string CompanyCity
+        {
+            get { return strField("COMPANY_CITY"); }
+            set { setField("COMPANY_CITY", value); }
+        }
+        public string CompanyZip
+        {
+            get { return strField("COMPANY_ZIP"); }
+            set { setField("COMPANY_ZIP", value); }
+        }
+        public string CompanyPhone
+        {
+            get { return strField("COMPANY_PHONE"); }
+            set { setField("COMPANY_PHONE", value); }
+        }
+        public string CompanyFax
+        {
+            get { return strField("COMPANY_FAX"); }
+            set { setField("COMPANY_FAX", value); }
+        }
+        public string CompanyEmail
+        {
+            get { return strField("COMPANY_EMAIL"); }
+            set { setField("COMPANY_EMAIL", value); }
+        }
+        public string CompanyWebsite
+        {
+            get { return strField("COMPANY_WEBSITE"); }
+            set { setField("COMPANY_WEBSITE", value); }
+        }
+
+
+        public string ReportsHeader1
+        {
+            get { return strField("REPORTS_HEADER_1"); }
+            set { setField("REPORTS_HEADER_1", value); }
+        }
+        public string ReportsHeader2
+        {
+            get { return strField("REPORTS_HEADER_2"); }
+            set { setField("REPORTS_HEADER_2", value); }
+        }
+        public string ReportsHeader3
+        {
+            get { return strField("REPORTS_HEADER_3"); }
+            set { setField("REPORTS_HEADER_3", value); }
+        }
+        public string ReportsHeader4
+        {
+            get { return strField("REPORTS_HEADER_4"); }
+            set { setField("REPORTS_HEADER_4", value); }
+        }
+
+        /// <summary>
+        /// Builds a new array on each read, always four entries in order; changing the array does
+        /// not change the record.
+        /// </summary>
+        public string[] ReportsHeaders
+        {
+            get
+            {
+                return new string[] {
+                    ReportsHeader1, ReportsHeader2, ReportsHeader3, ReportsHeader4 };
+            }
+        }
+
+        /// <summary>
+        /// Stored as decimal although the form edits it as a whole number up to six characters.
+        /// </summary>
+        public decimal KepyoLimit
+        {
+            get { return decField("KEPYO_LIMIT"); }
+            set { setField("KEPYO_LIMIT", value); }
+        }
+
+        public string MyfUserName
+        {
+            get { return strField("MYFUSERNAME"); }
+            set { setField("MYFUSERNAME", value); }
+        }
+
+        /// <summary>
+        /// Stored as plain field text like every other setting; the form shows it in an ordinary
+        /// text field.
+        /// </summary>
+        public string MyfPassword
+        {
+            get { return strField("MYFPASSWORD"); }
+            set { setField("MYFPASSWORD", value); }
+        }
+
+        public string CheckVatUserName
+        {
+            get { return strField("CHECKVATUSERNAME"); }
+            set { setField("CHECKVATUSERNAME", value); }
+        }
+
+        public string CheckVatPassword
+        {
+            get { return strField("CHECKVATPASSWORD"); }
+            set { setField("CHECKVATPASSWORD", value); }
+        }
+
+        public int BlankLinesOnTheorimenes
+        {
+            get { return intField("THEOR_BLANK_LINES"); }
+            set { setField("THEOR_BLANK_LINES", value); }
+        }
+
+        /// <summary>
+        /// Read-only on the settings form; it is set elsewhere.
+        /// </summary>
+        public DateTime LastMyfTxnDate
+        {
+            get { return dateField("LAST_MYF_TXN_DATE"); }
+            set { setField("LAST_MYF_TXN_DATE", value); }
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Windows.Forms;
+using EvriRio;
+
+namespace Sx
+{
+	//=============================================================================================
+	public class ExpensesBookRec : BookBaseRec
+	{
+		//-----------------------------------------------------------------------------
+		public ExpensesBookRec(Table table) : base(table)
+		{
+			Clear();
+		}
+	}
+
+	//=============================================================================================
+	public class ExpensesBookTable : Table
+	{
+		//-----------------------------------------------------------------------------
+		public ExpensesBookTable(DatabaseWithTables database)
+			:
+			base(database)
+		{
+			name = "ejbook";
+			caption = "Βιβλίο Εξόδων";
+
+			// COUNT is the only key and is limited to two digits, so a book holds at most 99
+			// lines.
+			fields.Add("COUNT",  "Α/Α", FieldType.Numeric, 2);
+			fields.Add("TITLE",  "", FieldType.Char, 100);
+			fields.Add("PIC",    "", FieldType.Char, 35);
+			fields.Add("COND",   "", FieldType.Char, 100);
+			fields.Add("PSEUDOFD", "", FieldType.Char, 160);
+			fields.Add("TAXCODES", "", FieldType.Char, 100);
+			fields.Add("CATEGORIES", "", FieldType.Char, 100);
+			fields.Add("AUXILIARY", "", FieldType.Char, 1);
+			
+			// There are twelve monthly amount fields, MON1 to MON12, one per calendar month.
+			for (int i = 1; i <= 12; i++)
+			{ 
+				fields.Add("MON" + i, "", FieldType.Numeric, 16, 2); 
+			}
+
+			indexes.Add("pk", new string[] { "COUNT" }, true);
+			captionFieldNames = new string[] { "TITLE" };
+			lookupColumns.Add(new QuarofenGridColumn("COUNT", "A/A", 5, -1, HorizontalAlignment.Left, null));
+			lookupColumns.Add(new QuarofenGridColumn("TITLE", "Τίτλος", 60, -1, HorizontalAlignment.Left, null));
+			lookupOrder = "COUNT";
+		}
+
+		//-----------------------------------------------------------------------------
+		public override object Create()
+		{
+			return new ExpensesBookRec(this);
+		}
+	}
+}
