@@ -208,7 +208,7 @@ namespace DBU
 
 		void mnuHelpAbout_Click(object sender, EventArgs e)
 		{
-			Version.Show(QuarofenProgram.DBU, this);
+			EvriRio.Version.Show(QuarofenProgram.None, this);
 		}
 
 		void mnuFocusTree_Click(object sender, System.EventArgs e)
@@ -260,7 +260,7 @@ namespace DBU
 			}
 			catch (Exception exc)
 			{
-				Quest.Inform("Σφάλμα στην συγκέντρωση δεδομένων:\r\n" + exc.Message);
+				Quest.Inform("Σφάλμα στην συγκέντρωση δεδομένων:\r\n" + exc.Message, this);
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace Em
         // -------------------------------------------------------------------------------
         private bool acntNoHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
         {
-            if (state == ModelFormState.ADD)
+            if (state == ModelFormState.Inserting)
             {
                 // An empty code is rejected while adding; in other states the field is read-only
                 // and always accepted.
@@ -66,7 +66,7 @@ namespace Em
 
         private bool afmHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
         {
-            if (state == ModelFormState.ADD || state == ModelFormState.EDIT)
+            if (state == ModelFormState.Inserting || state == ModelFormState.Editing)
             {
                 // The country is read from the record rather than the text box, so the country
                 // field must already be bound before the tax number is checked.
@@ -114,9 +114,9 @@ namespace Em
             // These three flags hold the same states twice; each flag gates which shortcuts are
             // active, so Alt+P and Alt+T (balances, ledger) are never available while adding a
             // record that has no saved data yet.
-            bool toAddOrEdit = ((state == ModelFormState.ADD) || (state == ModelFormState.EDIT) || (state == ModelFormState.LEGACY_DELETE));
-            bool toShowRecordOrEdit = ((state == ModelFormState.ADD) || (state == ModelFormState.EDIT) || (state == ModelFormState.LEGACY_DELETE));
-            bool toEditOrShowRecord = ((state == ModelFormState.EDIT) || (state == ModelFormState.LEGACY_DELETE));
+            bool toAddOrEdit = ((state == ModelFormState.Inserting) || (state == ModelFormState.Editing) || (state == ModelFormState.Showing));
+            bool toShowRecordOrEdit = ((state == ModelFormState.Inserting) || (state == ModelFormState.Editing) || (state == ModelFormState.Showing));
+            bool toEditOrShowRecord = ((state == ModelFormState.Editing) || (state == ModelFormState.Showing));
 
             // Shift+F2 is accepted in every state; changeCode itself returns unless the form is in
             // SHOW or LEGACY_DELETE.
@@ -200,7 +200,7 @@ namespace Em
             frm.SetSize(10, 100);
             frm.Text = "Επιπλέον Στοιχεία - " + acntRec.GetCaption();
 
-            bool toEdit = (state == ModelFormState.ADD || state == ModelFormState.EDIT);
+            bool toEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
             // Custom fields are read-only unless the form is adding or editing.
             Strategies.CustomFieldsStrategy.AddCustomFieldsToForm(database, CustomFieldDomain.Accounts, frm, !toEdit, 1, 1, 15, 60, 75, 4, 2, 2);
 
@@ -218,12 +218,12 @@ namespace Em
             frm.Say(3, 15, "Χρέωση");
             frm.Say(3, 30, "Πίστωση");
 
-            if (state == ModelFormState.ADD || state == ModelFormState.EDIT)
+            if (state == ModelFormState.Inserting || state == ModelFormState.Editing)
             {
                 frm.Get(4, 10, 14, "APXREVSH");
                 frm.Get(4, 25, 14, "APPISTVSH");
             }
-            else if (state == ModelFormState.SHOW || state == ModelFormState.LEGACY_DELETE)
+            else if (state == ModelFormState.DeleteViewing || state == ModelFormState.Showing)
             {
                 frm.Show(4, 10, 14, "APXREVSH", 2, HorizontalAlignment.Right);
                 frm.Show(4, 25, 14, "APPISTVSH", 2, HorizontalAlignment.Right);
@@ -240,7 +240,7 @@ namespace Em
 
             // The memo is read-only outside ADD and EDIT; the notes and icon change only when the
             // editor reports acceptance.
-            if (Quest.MemoEdit(title, ref text, this, (state != ModelFormState.ADD && state != ModelFormState.EDIT)))
+            if (Quest.MemoEdit(title, ref text, this, (state != ModelFormState.Inserting && state != ModelFormState.Editing)))
             {
                 acntRec.Notes = text;
                 // The button exists only after the record gets or shows have been drawn, so every
@@ -248,7 +248,7 @@ namespace Em
                 if (commentsButton != null)
                 {
                     // The icon marks whether notes exist: PICK when there is text, ADD when empty.
-                    commentsButton.SetIcon(acntRec.Notes.Length > 0 ? ButtonIcon.PICK : ButtonIcon.ADD);
+                    commentsButton.SetIcon(acntRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
                 }
             }
         }
@@ -333,7 +333,7 @@ namespace Em
         {
             // Code changes are only allowed while browsing a saved record, never during add or
             // edit, so no unsaved edits are mixed with the rename.
-            if (state != ModelFormState.SHOW && state != ModelFormState.LEGACY_DELETE) return;
+            if (state != ModelFormState.DeleteViewing && state != ModelFormState.Showing) return;
 
             string errorMessage = String.Empty;
             if (!acntRec.CanChangeCode(ref errorMessage))
@@ -392,7 +392,7 @@ namespace Em
             acntRec["BANKCODE-DESCR"] = String.Empty;
             if (commentsButton != null)
             {
-                commentsButton.SetIcon(ButtonIcon.ADD);
+                commentsButton.SetIcon(ButtonIcon.Pencil);
             }
         }
 
@@ -404,7 +404,7 @@ namespace Em
             acntRec["BANKCODE-DESCR"] = database.Artabl.Banks.GetDescription(acntRec.BankCode);
             if (commentsButton != null)
             {
-                commentsButton.SetIcon(acntRec.Notes.Length > 0 ? ButtonIcon.PICK : ButtonIcon.ADD);
+                commentsButton.SetIcon(acntRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
             }
         }
 
@@ -501,12 +501,12 @@ namespace Em
         {
             // The account code is editable only while adding; in EDIT it is shown but locked,
             // since renaming goes through changeCode.
-            Get(1, 13, 10, "ACNTNO", acntNoHandler).AllowEdit = (state == ModelFormState.ADD);
+            Get(1, 13, 10, "ACNTNO", acntNoHandler).AllowEdit = (state == ModelFormState.Inserting);
             // The comments button is recreated each time the gets or shows are drawn, so the field
             // reference always points at the current control.
             commentsButton = Button(1, 25, 3, String.Empty, false, commentsButtonHandler);
             commentsButton.TabStop = false;
-            commentsButton.SetIcon(acntRec.Notes.Length > 0 ? ButtonIcon.PICK : ButtonIcon.ADD);
+            commentsButton.SetIcon(acntRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
             PopupMenuButton(1, 29, 12, "Επιλογές");
 
             Get(2, 13, 35, "COMPANY");
@@ -544,7 +544,7 @@ namespace Em
             Show(1, 13, 10, "ACNTNO");
             commentsButton = Button(1, 25, 3, String.Empty, false, commentsButtonHandler);
             commentsButton.TabStop = false;
-            commentsButton.SetIcon(acntRec.Notes.Length > 0 ? ButtonIcon.PICK : ButtonIcon.ADD);
+            commentsButton.SetIcon(acntRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
             PopupMenuButton(1, 29, 12, "Επιλογές");
 
             Show(2, 13, 35, "COMPANY");

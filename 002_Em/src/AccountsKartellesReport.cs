@@ -114,12 +114,12 @@ namespace Em
 			/// </summary>
 			public void SetForSpecificAccount(string acntNo, string companyId, Year year)
 			{
-				this[this.codeCrit.VariableName + "Operator"] = LookupRangeOperator.Equal.ToString();
+				this[this.codeCrit.VariableName + "Operator"] = LookupRangeOperator.IsEqual.ToString();
 				this[this.codeCrit.VariableName + "Value1"] = acntNo;
 
 				companiesList.SetSelectedIdsString(companyId);
 
-				this[this.dateCrit.VariableName + "Operator"] = DateRangeOperator.Range;
+				this[this.dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				this[this.dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
 				this[this.dateCrit.VariableName + "Value2"] = year.GetEndOfYear();
 				this[this.dateCrit.VariableName + "From"] = year.GetStartOfYear();

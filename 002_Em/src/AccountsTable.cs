@@ -18,35 +18,35 @@ namespace Em
 			relations.Add(new Relation("axmast","axm","Κινήσεις αξιογράφων","","ACNTNO"));
 
 			// fields
-			fields.Add("ACNTNO",		"Κωδικός",			FieldType.varChar,			10,		0);
-			fields.Add("COMPANY",		"Επωνυμία",			FieldType.varChar,			100,	0);
-			fields.Add("AFMCNT",		"Χώρα Α.Φ.Μ.",		FieldType.varChar,			3,		0);
-			fields.Add("AFM",			"Α.Φ.Μ.",			FieldType.varChar,			20,		0);
-			fields.Add("GLLINK",		"Δ.Ο.Υ.",			FieldType.varChar,			30,		0);
-			fields.Add("COMMON_CODE",	"Κωδ. Ομαδοποίησης",FieldType.varChar,			10,		0);
-			fields.Add("STATCODE",		"Προθ.Λογιστικής",	FieldType.varChar,			15,		0);
-			fields.Add("BRIDGECODE",	"Κωδ.Γέφυρας",		FieldType.varChar,			15,		0);
-			fields.Add("ADDRESS1",		"Διεύθυνση 1",		FieldType.varChar,			100,	0);
-			fields.Add("ADDRESS2",		"Διεύθυνση 2",		FieldType.varChar,			100,	0);
-			fields.Add("CITY",			"Πόλη",				FieldType.varChar,			30,		0);
-			fields.Add("ZIP",			"T.K.",				FieldType.varChar,			10,		0);
-			fields.Add("CONTACT1",		"Επικοινωνία",		FieldType.varChar,			100,	0);
-			fields.Add("CONTACT2",		"Επικοινωνία",		FieldType.varChar,			100,	0);
-			fields.Add("TITLE",			"Υπεύθυνος",		FieldType.varChar,			100,	0);
-			fields.Add("PHONE1",		"Τηλέφωνο 1",		FieldType.varChar,			15,		0);
-			fields.Add("PHONE2",		"Τηλέφωνο 2",		FieldType.varChar,			15,		0);
-			fields.Add("FAX",			"Fax",				FieldType.varChar,			15,		0);
+			fields.Add("ACNTNO",		"Κωδικός",			FieldType.String,			10,		0);
+			fields.Add("COMPANY",		"Επωνυμία",			FieldType.String,			100,	0);
+			fields.Add("AFMCNT",		"Χώρα Α.Φ.Μ.",		FieldType.String,			3,		0);
+			fields.Add("AFM",			"Α.Φ.Μ.",			FieldType.String,			20,		0);
+			fields.Add("GLLINK",		"Δ.Ο.Υ.",			FieldType.String,			30,		0);
+			fields.Add("COMMON_CODE",	"Κωδ. Ομαδοποίησης",FieldType.String,			10,		0);
+			fields.Add("STATCODE",		"Προθ.Λογιστικής",	FieldType.String,			15,		0);
+			fields.Add("BRIDGECODE",	"Κωδ.Γέφυρας",		FieldType.String,			15,		0);
+			fields.Add("ADDRESS1",		"Διεύθυνση 1",		FieldType.String,			100,	0);
+			fields.Add("ADDRESS2",		"Διεύθυνση 2",		FieldType.String,			100,	0);
+			fields.Add("CITY",			"Πόλη",				FieldType.String,			30,		0);
+			fields.Add("ZIP",			"T.K.",				FieldType.String,			10,		0);
+			fields.Add("CONTACT1",		"Επικοινωνία",		FieldType.String,			100,	0);
+			fields.Add("CONTACT2",		"Επικοινωνία",		FieldType.String,			100,	0);
+			fields.Add("TITLE",			"Υπεύθυνος",		FieldType.String,			100,	0);
+			fields.Add("PHONE1",		"Τηλέφωνο 1",		FieldType.String,			15,		0);
+			fields.Add("PHONE2",		"Τηλέφωνο 2",		FieldType.String,			15,		0);
+			fields.Add("FAX",			"Fax",				FieldType.String,			15,		0);
 			// NOTES is sized 65536 to hold long free-form text.
-			fields.Add("NOTES",			"",					FieldType.varChar,			65536,	0);
-			fields.Add("BLOCKED",		"Μπλοκαρισμένος",	FieldType.varChar,			1,		0);
-			fields.Add("BANKCODE",		"Κωδ. Τράπεζας",	FieldType.varChar,			4,		0);
-			fields.Add("IBAN",			"IBAN",				FieldType.varChar,			100,	0);
-			fields.Add("APXREVSH",		"Χρέωση απογραφής",	FieldType.monetary,			15,		2);
-			fields.Add("APPISTVSH",		"Πίστωση απογραφής",FieldType.monetary,			15,		2);
-			fields.Add("YTDXR",			"Χρέωση χρήσης",	FieldType.monetary,			15,		2);
-			fields.Add("YTDPI",			"Πίστωση χρήσης",	FieldType.monetary,			15,		2);
-			fields.Add("YPOLOIPO",		"Υπόλοιπο",			FieldType.monetary,			15,		2);
-			fields.Add("YPOLOIPA",		"",					FieldType.varChar,			360,	0);
+			fields.Add("NOTES",			"",					FieldType.String,			65536,	0);
+			fields.Add("BLOCKED",		"Μπλοκαρισμένος",	FieldType.String,			1,		0);
+			fields.Add("BANKCODE",		"Κωδ. Τράπεζας",	FieldType.String,			4,		0);
+			fields.Add("IBAN",			"IBAN",				FieldType.String,			100,	0);
+			fields.Add("APXREVSH",		"Χρέωση απογραφής",	FieldType.Numeric,			15,		2);
+			fields.Add("APPISTVSH",		"Πίστωση απογραφής",FieldType.Numeric,			15,		2);
+			fields.Add("YTDXR",			"Χρέωση χρήσης",	FieldType.Numeric,			15,		2);
+			fields.Add("YTDPI",			"Πίστωση χρήσης",	FieldType.Numeric,			15,		2);
+			fields.Add("YPOLOIPO",		"Υπόλοιπο",			FieldType.Numeric,			15,		2);
+			fields.Add("YPOLOIPA",		"",					FieldType.String,			360,	0);
 			CustomFieldsStrategy.AddCustomFieldsToTable(this,4,2,2);
 
 			// ACNTNO is the unique key that RecExists and LoadRec look up.

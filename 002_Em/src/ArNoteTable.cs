@@ -10,11 +10,11 @@ namespace Em
 			caption = "Σχόλια παραστατικών";
 
 			// fields
-			fields.Add("FILEFLAG",     "Αρχείο",        FieldType.monetary, 1,   0);
-			fields.Add("INVCODE",      "Παρ/κό",        FieldType.varChar,  4,   0);
-			fields.Add("SEIRA",        "Σειρά",         FieldType.monetary,  2,   0);
-			fields.Add("INVNO",        "Αριθμός",       FieldType.monetary,  8,   0);
-			fields.Add("NOTES",        "Σχόλιο",        FieldType.varChar, 272,   0);
+			fields.Add("FILEFLAG",     "Αρχείο",        FieldType.Numeric, 1,   0);
+			fields.Add("INVCODE",      "Παρ/κό",        FieldType.String,  4,   0);
+			fields.Add("SEIRA",        "Σειρά",         FieldType.Numeric,  2,   0);
+			fields.Add("INVNO",        "Αριθμός",       FieldType.Numeric,  8,   0);
+			fields.Add("NOTES",        "Σχόλιο",        FieldType.String, 272,   0);
 
 			// The composite key is FILEFLAG, INVCODE, SEIRA and INVNO, so each document can have
 			// only one note. LoadRec must get all four parts.

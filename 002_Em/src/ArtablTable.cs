@@ -111,16 +111,16 @@ namespace Em
         {
             name = "artabl";
             caption = "Πίνακες παραμέτρων";
-            fields.Add("PIN_CODE", "Πίνακας", FieldType.Char, 3);
-            fields.Add("PA_CODE", "Κωδικός παραμέτρου", FieldType.Char, 4);
-            fields.Add("PA_DESCR", "Περιγραφή", FieldType.Char, 100);
+            fields.Add("PIN_CODE", "Πίνακας", FieldType.String, 3);
+            fields.Add("PA_CODE", "Κωδικός παραμέτρου", FieldType.String, 4);
+            fields.Add("PA_DESCR", "Περιγραφή", FieldType.String, 100);
             // Builds PA_PAR01 to PA_PAR30, two-digit zero-padded. The migration loops and
             // InsertTwoBlankSpaces build the same names, so the range and padding must stay in
             // step with them.
             for (int x = 1; x <= 30; x++)
             {
                 string param_suffix = x.ToString().PadLeft(2, '0');
-                fields.Add("PA_PAR" + param_suffix, "Παράμετρος " + param_suffix, FieldType.Char, 100);
+                fields.Add("PA_PAR" + param_suffix, "Παράμετρος " + param_suffix, FieldType.String, 100);
             }
             // PIN_CODE plus PA_CODE is the unique key, so the same PA_CODE may repeat across
             // subtables but only once within one subtable.

@@ -116,25 +116,25 @@ namespace Em {
 			name = "axline";
 			caption = "Γραμμές κίνησης αξιογράφων";
 			relations.Add(new Relation("axiogr", "ax", "Αξιόγραφο", string.Empty, "AX_ID"));
-			fields.Add("MASTER_TABLE", "Πίνακας, arcasr, apcass, axmast", FieldType.Char, 6);
-			fields.Add("INVCODE", "Παρ/κό", FieldType.Char, 4);
-			fields.Add("INVCODE_DESCR", "Τίτλος", FieldType.Char, 100);
-			fields.Add("SEIRA", "Σειρά", FieldType.Integer, 2);
-			fields.Add("INVNO", "Αριθμός", FieldType.Integer, 8);
-			fields.Add("LINENO", "Αρ.γραμμής", FieldType.Integer, 3);
+			fields.Add("MASTER_TABLE", "Πίνακας, arcasr, apcass, axmast", FieldType.String, 6);
+			fields.Add("INVCODE", "Παρ/κό", FieldType.String, 4);
+			fields.Add("INVCODE_DESCR", "Τίτλος", FieldType.String, 100);
+			fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2);
+			fields.Add("INVNO", "Αριθμός", FieldType.Numeric, 8);
+			fields.Add("LINENO", "Αρ.γραμμής", FieldType.Numeric, 3);
 			fields.Add("INVDTE", "Ημ/νία", FieldType.Date, 10);
-			fields.Add("PERS_CODE", "Κωδ.Λογαρ.", FieldType.Char, 20);
-			fields.Add("PERS_COMPANY", "Επωνυμία", FieldType.Char, 100);
-			fields.Add("REFERENCE", "Αιτιολογία", FieldType.Char, 100);
-			fields.Add("AX_ID", "Ax ID", FieldType.Integer, 12);
-			fields.Add("TXN_ID", "Txn ID", FieldType.Integer, 12);
-			fields.Add("TYPE_CODE", "Τύπος", FieldType.Char, 4);
-			fields.Add("TYPE_DESCR", "Τύπος", FieldType.Char, 100);
-			fields.Add("BANK_CODE", "Τράπεζα", FieldType.Char, 4);
-			fields.Add("BANK_DESCR", "Τράπεζα", FieldType.Char, 100);
-			fields.Add("NUMBER", "Αριθμός", FieldType.Char, 100);
+			fields.Add("PERS_CODE", "Κωδ.Λογαρ.", FieldType.String, 20);
+			fields.Add("PERS_COMPANY", "Επωνυμία", FieldType.String, 100);
+			fields.Add("REFERENCE", "Αιτιολογία", FieldType.String, 100);
+			fields.Add("AX_ID", "Ax ID", FieldType.Numeric, 12);
+			fields.Add("TXN_ID", "Txn ID", FieldType.Numeric, 12);
+			fields.Add("TYPE_CODE", "Τύπος", FieldType.String, 4);
+			fields.Add("TYPE_DESCR", "Τύπος", FieldType.String, 100);
+			fields.Add("BANK_CODE", "Τράπεζα", FieldType.String, 4);
+			fields.Add("BANK_DESCR", "Τράπεζα", FieldType.String, 100);
+			fields.Add("NUMBER", "Αριθμός", FieldType.String, 100);
 			fields.Add("EXPIRATION", "Λήξη", FieldType.Date, 10);
-			fields.Add("AMOUNT", "Ποσό", FieldType.Integer, 15, 2);
+			fields.Add("AMOUNT", "Ποσό", FieldType.Numeric, 15, 2);
 			indexes.Add("pk", new string[] { "MASTER_TABLE", "INVCODE", "SEIRA", "INVNO", "LINENO" }, true);
 			indexes.Add("k1", "PERS_CODE");
 			indexes.Add("k2", "BANK_CODE");
@@ -254,7 +254,7 @@ namespace Em {
 				sender.GoUp(1);
 			} else if (exitMode == QuarofenControlExitMode.Down) {
 				sender.GoDown(1);
-			} else if (exitMode == QuarofenControlExitMode.Normal) {
+			} else if (exitMode == QuarofenControlExitMode.Default) {
 				// After the number column the cursor jumps to the start of the next row, because
 				// the columns to its right are read-only.
 				if (sender.CurrentColNo == 2) { // αριθμός

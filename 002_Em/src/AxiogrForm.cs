@@ -39,7 +39,7 @@ namespace Em
 		{
 			// On insert the type is required and an empty value is rejected. In other states the
 			// flag passed on says the value is already the current one.
-			bool isCurrValue = (state != ModelFormState.Insert);
+			bool isCurrValue = (state != ModelFormState.Inserting);
 
 			if (!isCurrValue && text.Length == 0) return false;
 
@@ -53,7 +53,7 @@ namespace Em
 		{
 			// The number is part of the key, so it may not be empty on insert. In other states the
 			// field cannot be edited at all.
-			if (state == ModelFormState.Insert && text.Length == 0) return false;
+			if (state == ModelFormState.Inserting && text.Length == 0) return false;
 			return true;
 		}
 		bool amountHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
@@ -91,8 +91,8 @@ namespace Em
 		{
             // Comments can also open in Query, but only as read-only, because showSxolia allows
             // editing only in Insert and Update.
-            bool shouldFocus = state == ModelFormState.Insert || state == ModelFormState.Update || state == ModelFormState.Query;
-            bool editingNow  = state == ModelFormState.Update || state == ModelFormState.Query;
+            bool shouldFocus = state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.Showing;
+            bool editingNow  = state == ModelFormState.Editing || state == ModelFormState.Showing;
 
 			if (shouldFocus && (keyData == (Keys.Alt | Keys.S)))
 			{
@@ -149,7 +149,7 @@ namespace Em
 
 			// Custom fields can be edited only in Insert and Update; in every other state they are
 			// shown read-only.
-			bool allowEdit = (state == ModelFormState.Insert || state == ModelFormState.Update);
+			bool allowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
 
 			Strategies.CustomFieldsStrategy.AddCustomFieldsToForm(database, CustomFieldDomain.Axiogrs, popup, !allowEdit, 1, 1, 15, 60, 75, 4, 2, 2);
 			popup.Bind(axiogrRec);
@@ -241,7 +241,7 @@ namespace Em
 		{
 			string caption = "Σχόλια";
 			string comments = axiogrRec.Notes;
-			bool readOnly = (state != ModelFormState.Insert && state != ModelFormState.Update);
+			bool readOnly = (state != ModelFormState.Inserting && state != ModelFormState.Editing);
 
 			bool ok = Quest.MemoEdit(caption, ref comments, this, readOnly);
 
@@ -253,7 +253,7 @@ namespace Em
 
 			// The button exists only after one of the record layouts has been drawn.
 			if (commentsButton != null)
-				commentsButton.SetIcon(axiogrRec.Notes.Length > 0 ? ButtonIcon.TopicAdd : ButtonIcon.TopicNew);
+				commentsButton.SetIcon(axiogrRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 		}
 		decimal sumPaymentRecs(ModelList paymentRecs)
 		{
@@ -279,7 +279,7 @@ namespace Em
 			QuarofenGrid grid = popup.Grid(1, 1, 8, 80, "Lines", cols, database.AxiogrPayments);
 			// In Query the popup is only for viewing, but pressing OK still rewrites the stored
 			// payments from the loaded list.
-			grid.ReadOnly = !(state == ModelFormState.Update);
+			grid.ReadOnly = !(state == ModelFormState.Editing);
 
 			popup.Line(9, 1, 80);
 
@@ -354,7 +354,7 @@ namespace Em
 			axiogrRec.RelatedModelList("history").Clear();
 
 			if (commentsButton != null)
-				commentsButton.SetIcon(ButtonIcon.TopicNew);
+				commentsButton.SetIcon(ButtonIcon.Pencil);
 		}
 		protected override void onLoadRec(PrimaryKey idValues)
 		{
@@ -367,12 +367,12 @@ namespace Em
 			loadHistory();
 
 			// Πριν διαγράψει το αξιόγραφο, επισημαίνει αν έχει κινήσεις
-			if (state == ModelFormState.Delete && axiogrHasTransactions(axiogrRec.AxId))
+			if (state == ModelFormState.DeleteViewing && axiogrHasTransactions(axiogrRec.AxId))
 			{
 				Quest.Inform("Ειδοποίηση: Το αξιόγραφο έχει κινήσεις και δεν διαγράφεται", this);
 			}
 			if (commentsButton != null)
-			commentsButton.SetIcon(axiogrRec.Notes.Length > 0 ? ButtonIcon.TopicAdd : ButtonIcon.TopicNew);
+			commentsButton.SetIcon(axiogrRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 		}
 		bool axiogrHasTransactions(int ax_id)
 		{
@@ -529,7 +529,7 @@ namespace Em
 			Show(1, 62, 12, "AX_ID", 0, HorizontalAlignment.Right);
 			commentsButton = Button(1, 77, 3, string.Empty, false, commentsButtonHandler);
 			commentsButton.TabStop = false;
-			commentsButton.SetIcon(axiogrRec.Notes.Length > 0 ? ButtonIcon.TopicAdd : ButtonIcon.TopicNew);
+			commentsButton.SetIcon(axiogrRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
 			PopupMenuButton(1, 81, 12, "Επιλογές");
 
@@ -539,9 +539,9 @@ namespace Em
 			QuarofenTextBox getNumber = Get(4, 12, 20, "NUMBER", numberHandler);
 
 			// Τύπος+Τράπεζα+Αριθμός = PrimaryKey. Αλλάζουν μόνο κατά την καταχώρηση
-			getTypeCode.AllowEdit = (state == ModelFormState.Insert);
-			getBankCode.AllowEdit = (state == ModelFormState.Insert);
-			getNumber.AllowEdit = (state == ModelFormState.Insert);
+			getTypeCode.AllowEdit = (state == ModelFormState.Inserting);
+			getBankCode.AllowEdit = (state == ModelFormState.Inserting);
+			getNumber.AllowEdit = (state == ModelFormState.Inserting);
 
 			Get(5, 12, 15, 2, "AMOUNT", amountHandler);
 			Get(6, 12, 10, "EXPIRATION", -1, HorizontalAlignment.Left, null);
@@ -578,7 +578,7 @@ namespace Em
 			Show(1, 62, 12, "AX_ID", 0, HorizontalAlignment.Right);
 			commentsButton = Button(1, 77, 3, string.Empty, false, commentsButtonHandler);
 			commentsButton.TabStop = false;
-			commentsButton.SetIcon(axiogrRec.Notes.Length > 0 ? ButtonIcon.TopicAdd : ButtonIcon.TopicNew);
+			commentsButton.SetIcon(axiogrRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
 			PopupMenuButton(1, 81, 12, "Επιλογές");
 

@@ -64,14 +64,14 @@ namespace Em {
 			relations.Add(new Relation("axiogr", "ax", "Αξιόγραφο", string.Empty, "AX_ID"));
 			subTableRelations.Add(new SubTableRelation("TYPE_CODE", Artabl.Pin.AxiogrTypes));
 			subTableRelations.Add(new SubTableRelation("BANK_CODE", Artabl.Pin.Banks));
-			fields.Add("AX_ID", "Ax ID", FieldType.Integer, 12);
-			fields.Add("TXN_ID", "Txn ID", FieldType.Integer, 20);
-			fields.Add("TYPE_CODE", "Κωδ. Τύπου", FieldType.Char, 4);
-			fields.Add("BANK_CODE", "Κωδ. Τράπεζας", FieldType.Char, 4);
-			fields.Add("NUMBER", "Αριθμός", FieldType.Char, 100);
+			fields.Add("AX_ID", "Ax ID", FieldType.Numeric, 12);
+			fields.Add("TXN_ID", "Txn ID", FieldType.Numeric, 20);
+			fields.Add("TYPE_CODE", "Κωδ. Τύπου", FieldType.String, 4);
+			fields.Add("BANK_CODE", "Κωδ. Τράπεζας", FieldType.String, 4);
+			fields.Add("NUMBER", "Αριθμός", FieldType.String, 100);
 			fields.Add("DATE", "Ημ/νία", FieldType.Date, 10);
-			fields.Add("AMOUNT", "Ποσό", FieldType.Integer, 15, 2);
-			fields.Add("COMMENT", "Σχόλιο", FieldType.Char, 100);
+			fields.Add("AMOUNT", "Ποσό", FieldType.Numeric, 15, 2);
+			fields.Add("COMMENT", "Σχόλιο", FieldType.String, 100);
 			indexes.Add("pk", new string[] { "AX_ID", "TXN_ID" }, true);
 			indexes.Add("k1", "DATE");
 			lookupColumns.Add(new QuarofenGridColumn("TYPE_CODE", "Τύπος", 4));
@@ -91,7 +91,7 @@ namespace Em {
 			// (AX_ID, TXN_ID) can be built without duplicates.
 			if (existingVersion < 35 && database.Driver.TableExists(name)) {
 				if (!database.Driver.GetTableStructure(name).ContainsField("TXN_ID")) {
-					FieldStructure txnId = new FieldStructure("TXN_ID", FieldType.Integer, 8);
+					FieldStructure txnId = new FieldStructure("TXN_ID", FieldType.Numeric, 8);
 					database.Driver.AddColumn(name, txnId, "AX_ID");
 					migrateTxnId();
 				}

@@ -26,32 +26,32 @@ namespace Em
 
             // AX_ID is a 12-digit decimal column, while AxiogrRec reads and writes it as int. The
             // id generator wraps at Int32.MaxValue to stay within that.
-            this.fields.Add("AX_ID",     "ID",     FieldType.Decimal,   12, 0);
-            this.fields.Add("TYPE_CODE", "Κωδ. Τύπου", FieldType.Char, 4, 0);
-            this.fields.Add("TYPE_DESCR","Τύπος",     FieldType.Char, 100, 0);
-            this.fields.Add("BANK_CODE", "Κωδ. Τράπεζας", FieldType.Char, 4, 0);
-            this.fields.Add("BANK_DESCR","Τράπεζα",     FieldType.Char, 100, 0);
-            this.fields.Add("NUMBER",  "Αριθμός",   FieldType.Char,  100, 0);
-            this.fields.Add("AMOUNT",  "Ποσό",      FieldType.Decimal,  15, 2);
-            this.fields.Add("PAID_SO_FAR", "Μερική κάλυψη", FieldType.Decimal, 15, 2);
+            this.fields.Add("AX_ID",     "ID",     FieldType.Numeric,   12, 0);
+            this.fields.Add("TYPE_CODE", "Κωδ. Τύπου", FieldType.String, 4, 0);
+            this.fields.Add("TYPE_DESCR","Τύπος",     FieldType.String, 100, 0);
+            this.fields.Add("BANK_CODE", "Κωδ. Τράπεζας", FieldType.String, 4, 0);
+            this.fields.Add("BANK_DESCR","Τράπεζα",     FieldType.String, 100, 0);
+            this.fields.Add("NUMBER",  "Αριθμός",   FieldType.String,  100, 0);
+            this.fields.Add("AMOUNT",  "Ποσό",      FieldType.Numeric,  15, 2);
+            this.fields.Add("PAID_SO_FAR", "Μερική κάλυψη", FieldType.Numeric, 15, 2);
             this.fields.Add("EXPIRATION", "Λήξη",   FieldType.Date,  10, 0);
 			// PAYABLE is a single character.
-			this.fields.Add("PAYABLE",  "Πληρωτέο",  FieldType.Char,   1, 0);
+			this.fields.Add("PAYABLE",  "Πληρωτέο",  FieldType.String,   1, 0);
 			this.fields.Add("DATE_ISSUED", "Ημ/νία έκδοσης", FieldType.Date, 10, 0);
-			this.fields.Add("ISSUER_NAME", "Εκδότης", FieldType.Char, 100, 0);
-			this.fields.Add("ISSUER_AFM", "ΑΦΜ Εκδότη", FieldType.Char, 100, 0);
-			this.fields.Add("ISSUER_PHONE", "Τηλ. εκδότη", FieldType.Char, 100, 0);
-			this.fields.Add("ISSUER_BRANCH", "Κατάστημα έκδοσης", FieldType.Char, 100, 0);
-			this.fields.Add("ISSUER_ACCOUNT", "Αριθμός λογαριασμού", FieldType.Char, 100, 0);
-			this.fields.Add("CUSTNO",  "Πάροχος",  FieldType.Char,  20, 0);
-			this.fields.Add("CUST_COMPANY", "Επωνυμία", FieldType.Char, 100, 0);
-			this.fields.Add("VENDNO",  "Λήπτης",  FieldType.Char,  20, 0);
-			this.fields.Add("VEND_COMPANY", "Επωνυμία", FieldType.Char, 100, 0);
-			this.fields.Add("STATUS",  "Κατάσταση", FieldType.Char,   4, 0);
-			this.fields.Add("STATUS_DESCR","Κατάσταση",FieldType.Char,100, 0);
+			this.fields.Add("ISSUER_NAME", "Εκδότης", FieldType.String, 100, 0);
+			this.fields.Add("ISSUER_AFM", "ΑΦΜ Εκδότη", FieldType.String, 100, 0);
+			this.fields.Add("ISSUER_PHONE", "Τηλ. εκδότη", FieldType.String, 100, 0);
+			this.fields.Add("ISSUER_BRANCH", "Κατάστημα έκδοσης", FieldType.String, 100, 0);
+			this.fields.Add("ISSUER_ACCOUNT", "Αριθμός λογαριασμού", FieldType.String, 100, 0);
+			this.fields.Add("CUSTNO",  "Πάροχος",  FieldType.String,  20, 0);
+			this.fields.Add("CUST_COMPANY", "Επωνυμία", FieldType.String, 100, 0);
+			this.fields.Add("VENDNO",  "Λήπτης",  FieldType.String,  20, 0);
+			this.fields.Add("VEND_COMPANY", "Επωνυμία", FieldType.String, 100, 0);
+			this.fields.Add("STATUS",  "Κατάσταση", FieldType.String,   4, 0);
+			this.fields.Add("STATUS_DESCR","Κατάσταση",FieldType.String,100, 0);
 			// PENDING stores 1 or 0, as written by UpdateYourStatus.
-			this.fields.Add("PENDING", "Εκκρεμεί",  FieldType.Decimal,  1, 0);
-            this.fields.Add("NOTES",   "Σχόλια",    FieldType.Char, 65536, 0);
+			this.fields.Add("PENDING", "Εκκρεμεί",  FieldType.Numeric,  1, 0);
+            this.fields.Add("NOTES",   "Σχόλια",    FieldType.String, 65536, 0);
             
 			// Custom user-defined fields are appended after the fixed ones, so they must stay last
 			// in the field list.

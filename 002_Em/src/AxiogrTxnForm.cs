@@ -87,8 +87,8 @@ namespace Em
         {
             // ApproveCopy counts as both modifying and viewing, so F8 and Ctrl+P both work in that
             // state.
-            bool modifying = state == ModelFormState.Append || state == ModelFormState.Modify || state == ModelFormState.ApproveCopy;
-            bool viewing = state == ModelFormState.ApproveCopy || state == ModelFormState.ViewOrPrint;
+            bool modifying = state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing || state == ModelFormState.Editing;
+            bool viewing = state == ModelFormState.Editing || state == ModelFormState.Showing;
 
             if (keyData == Keys.F7)
             {
@@ -191,7 +191,7 @@ namespace Em
             int val = Cv.ToInteger(text);
             if (val < 1 || val > 15) return false;
 
-            if (state == ModelFormState.Append || state == ModelFormState.Modify)
+            if (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing)
             {
                 axiogrTxnRec.InvNo = EmLogic.GetNextInvoiceNum(database, Pin.AxiogrTxnTypes, invCodeRec, val);
             }
@@ -207,7 +207,7 @@ namespace Em
         /// </summary>
         private bool invNoHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
         {
-            if (state != ModelFormState.Append) return false;
+            if (state != ModelFormState.Inserting) return false;
 
             if (axiogrTxnRec.InvCode.Length != 2 || invCodeRec == null)
             {
@@ -401,9 +401,9 @@ namespace Em
 
             // Add-instrument also needs the Special_Axiogr licence option. The F8 key path checks
             // only the state, not the licence.
-            bool modifying = state == ModelFormState.Append || state == ModelFormState.ApproveCopy || state == ModelFormState.Modify;
+            bool modifying = state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing;
             miAddAxiogr.Enabled = database.Environment.License.Special_Axiogr && modifying;
-            miPrint.Enabled = state == ModelFormState.ApproveCopy || state == ModelFormState.ViewOrPrint;
+            miPrint.Enabled = state == ModelFormState.Editing || state == ModelFormState.Showing;
 
             items.Add("Επιπλέον στοιχεία\tF5", delegate(object o, EventArgs a)
             {
@@ -423,7 +423,7 @@ namespace Em
             ef.SetSize(10, 100);
             ef.Text = "Επιπλέον Στοιχεία - " + axiogrTxnRec.GetCaption();
 
-            bool modifying = state == ModelFormState.Append || state == ModelFormState.ApproveCopy || state == ModelFormState.Modify;
+            bool modifying = state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing;
             // In states that cannot edit, the extra fields are shown read-only.
             CustomFieldsStrategy.AddCustomFieldsToForm(database, CustomFieldDomain.AxTxns, ef, !modifying, 1, 1, 15, 60, 75, 4, 2, 2);
             ef.Bind(axiogrTxnRec);
@@ -466,7 +466,7 @@ namespace Em
             string s = axiogrTxnRec.Notes;
 
             // Notes can only be edited in Append, ApproveCopy or Modify.
-            bool readOnly = !(state == ModelFormState.Append || state == ModelFormState.ApproveCopy || state == ModelFormState.Modify);
+            bool readOnly = !(state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
 
             if (!Quest.MemoEdit(caption, ref s, this, readOnly)) return;
 
@@ -474,7 +474,7 @@ namespace Em
             // The button exists only after the gets or shows have been built.
             if (commentsButton != null)
             {
-                commentsButton.SetIcon(axiogrTxnRec.Notes.Length > 0 ? ButtonIcon.Notes : ButtonIcon.Empty);
+                commentsButton.SetIcon(axiogrTxnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
             }
         }
 
@@ -529,7 +529,7 @@ namespace Em
 
             if (commentsButton != null)
             {
-                commentsButton.SetIcon(ButtonIcon.Empty);
+                commentsButton.SetIcon(ButtonIcon.Pencil);
             }
         }
 
@@ -562,7 +562,7 @@ namespace Em
 
             if (commentsButton != null)
             {
-                commentsButton.SetIcon(axiogrTxnRec.Notes.Length > 0 ? ButtonIcon.Notes : ButtonIcon.Empty);
+                commentsButton.SetIcon(axiogrTxnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
             }
         }
 
@@ -589,7 +589,7 @@ namespace Em
                 axiogrTxnRec.InsertLines();
 
                 axiogrTxnRec.Post(true);
-                axiogrTxnRec.PostToBridge(BridgeChangeType.Insert);
+                axiogrTxnRec.PostToBridge(BridgeChangeType.Inserted);
 
                 database.Driver.CommitTransaction();
             }
@@ -640,7 +640,7 @@ namespace Em
                 axiogrTxnRec.InsertLines();
 
                 axiogrTxnRec.Post(true);
-                axiogrTxnRec.PostToBridge(BridgeChangeType.Update);
+                axiogrTxnRec.PostToBridge(BridgeChangeType.Updated);
 
                 EmLogic.DeletePossibleOrphanAxiografa(originalAxiogrTxnRec);
 
@@ -668,7 +668,7 @@ namespace Em
                 originalAxiogrTxnRec.DeleteLines();
 
                 originalAxiogrTxnRec.Post(false);
-                originalAxiogrTxnRec.PostToBridge(BridgeChangeType.Delete);
+                originalAxiogrTxnRec.PostToBridge(BridgeChangeType.Deleted);
 
                 // Runs after the lines are deleted, so instruments referenced only by this
                 // transaction count as orphans.
@@ -712,14 +712,14 @@ namespace Em
 
             commentsButton = Button(1, 75, 3, string.Empty, false, commentsButtonHandler);
             commentsButton.TabStop = false;
-            commentsButton.SetIcon(axiogrTxnRec.Notes.Length > 0 ? ButtonIcon.Notes : ButtonIcon.Empty);
+            commentsButton.SetIcon(axiogrTxnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
             PopupMenuButton(1, 79, 12, "Επιλογές");
 
             // The type, series and number form the key, so they can only be edited in Append.
-            tbInvoiceCode.AllowEdit = state == ModelFormState.Append;
-            tbInvoiceSeira.AllowEdit = state == ModelFormState.Append;
-            tbInvoiceNo.AllowEdit = state == ModelFormState.Append;
+            tbInvoiceCode.AllowEdit = state == ModelFormState.Inserting;
+            tbInvoiceSeira.AllowEdit = state == ModelFormState.Inserting;
+            tbInvoiceNo.AllowEdit = state == ModelFormState.Inserting;
 
             Get(3, 12, 10, "ACNTNO", acntNoHandler);
             Get(4, 12, 35, "COMPANY", companyHandler);
@@ -729,7 +729,7 @@ namespace Em
             grid = Grid(8, 1, 16, 100, "Lines", gridColumns, database.AxiogrLines);
             // Lines can only be edited in Append and ApproveCopy. In Modify the grid stays
             // read-only while header fields stay editable.
-            grid.ReadWrite = (state == ModelFormState.Append || state == ModelFormState.ApproveCopy);
+            grid.ReadWrite = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
             grid.BeforeEdit += this.grid_BeforeEdit;
             grid.AfterEdit += this.grid_AfterEdit;
             grid.AfterDelete += this.grid_AfterDelete;
@@ -746,7 +746,7 @@ namespace Em
 
             commentsButton = Button(1, 75, 3, string.Empty, false, commentsButtonHandler);
             commentsButton.TabStop = false;
-            commentsButton.SetIcon(axiogrTxnRec.Notes.Length > 0 ? ButtonIcon.Notes : ButtonIcon.Empty);
+            commentsButton.SetIcon(axiogrTxnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
             PopupMenuButton(1, 79, 12, "Επιλογές");
 

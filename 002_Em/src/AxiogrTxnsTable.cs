@@ -47,21 +47,21 @@ namespace Em
             // Fields      
             fields.Add("INVCODE", "Παρ/κό", FieldType.String, 4);
             fields.Add("INVCODE_DESCR", "Τίτλος", FieldType.String, 100);
-            fields.Add("SEIRA", "Σειρά", FieldType.Int, 2);
-            fields.Add("INVNO", "Αριθμός", FieldType.Int, 8);
-            fields.Add("INVDTE", "Ημ/νία", FieldType.DateTime, 10);
+            fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2);
+            fields.Add("INVNO", "Αριθμός", FieldType.Numeric, 8);
+            fields.Add("INVDTE", "Ημ/νία", FieldType.Date, 10);
             fields.Add("INVTIME", "Ώρα", FieldType.String, 5);
             fields.Add("ACNTNO", "Κωδ.Λογαριασμού", FieldType.String, 10);
             fields.Add("COMPANY", "Επωνυμία", FieldType.String, 100);
             fields.Add("REFERENCE", "Αιτιολογία", FieldType.String, 100);
             // The amount is stored with 15 digits, 2 of them decimals.
-            fields.Add("INVAMT", "", FieldType.Int, 15, 2);
-            fields.Add("PRNFLAG", "Εκτυπώθηκε", FieldType.Int, 1);
+            fields.Add("INVAMT", "", FieldType.Numeric, 15, 2);
+            fields.Add("PRNFLAG", "Εκτυπώθηκε", FieldType.Numeric, 1);
             fields.Add("NOTES", "Σχόλια", FieldType.String, 65536);
             fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.String, 30);
-            fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.DateTime, 10);
+            fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.Date, 10);
             fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.String, 30);
-            fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.DateTime, 10);
+            fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.Date, 10);
             
             // Indexes
             indexes.Add("pk", new string[] { "INVCODE", "SEIRA", "INVNO" }, true);

@@ -81,15 +81,15 @@ namespace Em
     {
       // After a cancelled edit the cursor moves up a row; after escape or normal exit it moves
       // down, so typing through quantities walks down the list.
-      if (exitMode == QuarofenControlExitMode.Cancelled)
+      if (exitMode == QuarofenControlExitMode.Up)
       {
         sender.GoUp(1);
       }
-      else if (exitMode == QuarofenControlExitMode.Escaped)
+      else if (exitMode == QuarofenControlExitMode.Down)
       {
         sender.GoDown(1);
       }
-      else if (exitMode == QuarofenControlExitMode.Normal)
+      else if (exitMode == QuarofenControlExitMode.Default)
       {
         sender.GoDown(1);
       }

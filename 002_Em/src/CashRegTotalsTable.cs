@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using EvriRio;
-using Fins;
 
 namespace Em
 {
@@ -18,11 +17,11 @@ namespace Em
 		{
 			name = "cashRegTotals";
 			caption = "Σύνολα ταμειακών";
-			fields.Add("CASHREG_CODE", "Κδ", FieldType.ftText, 4, 0);
-			fields.Add("CASHREG_DESCR", "Ταμειακή", FieldType.ftText, 100, 0);
-			fields.Add("MONTH", "Μήνας", FieldType.ftFloat, 2, 0);
-			fields.Add("SUB", "Καθαρή αξία", FieldType.ftFloat, 15, 2);
-			fields.Add("TAX", "Αξία ΦΠΑ", FieldType.ftFloat, 15, 2);
+			fields.Add("CASHREG_CODE", "Κδ", FieldType.String, 4, 0);
+			fields.Add("CASHREG_DESCR", "Ταμειακή", FieldType.String, 100, 0);
+			fields.Add("MONTH", "Μήνας", FieldType.Numeric, 2, 0);
+			fields.Add("SUB", "Καθαρή αξία", FieldType.Numeric, 15, 2);
+			fields.Add("TAX", "Αξία ΦΠΑ", FieldType.Numeric, 15, 2);
 			indexes.Add("pk", new string[] { "CASHREG_CODE", "MONTH" }, true);
 			lookupColumns.Add(new QuarofenGridColumn("CASHREG_CODE", "Ταμειακή", 4, -1, HorizontalAlignment.Left, null));
 			lookupColumns.Add(new QuarofenGridColumn("MONTH", "Μήνας", 2, -1, HorizontalAlignment.Left, null));

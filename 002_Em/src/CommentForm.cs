@@ -144,7 +144,7 @@ namespace Em
         protected override void onDoRecordGets(ModelFormState state)
         {
             // The code is the key, so it is editable only while inserting a new comment.
-            Get(1, 11, 5,  "NCODE", commentCodeHandler).AllowEdit = state == ModelFormState.Insert;
+            Get(1, 11, 5,  "NCODE", commentCodeHandler).AllowEdit = state == ModelFormState.Inserting;
             Get(2, 11, 30, "NTITLE");
             Get(4, 11, 68, "NOTE1");
             Get(5, 11, 68, "NOTE2");

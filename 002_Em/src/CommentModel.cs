@@ -39,10 +39,10 @@ namespace Em
             this.name = "syscom";
             this.caption = "Σχόλια παραστατικών";
 
-            fields.Add("NCODE",  "Κωδικός", FieldType.Char,  5, 0);
-            fields.Add("NTITLE", "Τίτλος",  FieldType.Char, 30, 0);
+            fields.Add("NCODE",  "Κωδικός", FieldType.String,  5, 0);
+            fields.Add("NTITLE", "Τίτλος",  FieldType.String, 30, 0);
             // Comment text is limited to 272 characters.
-            fields.Add("NOTES",  "Σχόλιο",  FieldType.Char,272, 0);
+            fields.Add("NOTES",  "Σχόλιο",  FieldType.String,272, 0);
 
             // NCODE is unique, so each code maps to exactly one template.
             indexes.Add("pk", new string[] { "NCODE" }, true);

@@ -94,9 +94,9 @@ namespace Em
 
     protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
     {
-      bool hostingTransactionInState_NewChanged = (state == ModelFormState.New || state == ModelFormState.Changing || state == ModelFormState.GridAppend);
-      bool hostingTransactionInState_Show = (state == ModelFormState.Viewing);
-      bool hostingTransactionInState_Modify_Show = (state == ModelFormState.Changing || state == ModelFormState.Viewing);
+      bool hostingTransactionInState_NewChanged = (state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
+      bool hostingTransactionInState_Show = (state == ModelFormState.Showing);
+      bool hostingTransactionInState_Modify_Show = (state == ModelFormState.Editing || state == ModelFormState.Showing);
 
       // F7, F8 and Shift+F8 act only while a document is being entered or changed; Shift+F8 also
       // works when viewing, with the serial numbers shown read-only.
@@ -173,7 +173,7 @@ namespace Em
         return false;
 
       // update Invoice No when changing series
-      if (state == ModelFormState.New || state == ModelFormState.GridAppend)
+      if (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing)
         corrRec.InvNo = EmLogic.GetNextInvoiceNum(database, Pin.CorrectionTypes, corrRec.RelatedInvCode, num);
 
       return true;
@@ -183,7 +183,7 @@ namespace Em
 
     private bool invNoHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
     {
-      if (state == ModelFormState.New)
+      if (state == ModelFormState.Inserting)
       {
         // A number can be checked only once a two-character document code is chosen; returning
         // true lets the cursor move on so the code can be filled in first.
@@ -470,11 +470,11 @@ namespace Em
       // cell.
       recalculateTotals();
 
-      if (exitMode == QuarofenControlExitMode.AtUpKey)
+      if (exitMode == QuarofenControlExitMode.Up)
         sender.GoUp();
-      else if (exitMode == QuarofenControlExitMode.AtDownKey)
+      else if (exitMode == QuarofenControlExitMode.Down)
         sender.GoDown();
-      else if (exitMode == QuarofenControlExitMode.AtEnterKey)
+      else if (exitMode == QuarofenControlExitMode.Default)
         advanceCell(sender, (IModel)rowModel);
 
       return true;
@@ -548,7 +548,7 @@ namespace Em
       }
 
       // Serial numbers open read-only when viewing; they are copied back only on OK.
-      ItemLineSerialNumbersForm form = new ItemLineSerialNumbersForm(database, (string)lineRec.Item, this.state == ModelFormState.Viewing);
+      ItemLineSerialNumbersForm form = new ItemLineSerialNumbersForm(database, (string)lineRec.Item, this.state == ModelFormState.Showing);
       form.SerialNumbersList = lineRec.SerialNumsList;
       if (form.ShowDialog(this) != DialogResult.OK)
         return;
@@ -674,7 +674,7 @@ namespace Em
       string text = corrRec.Notes;
       // Notes can be edited only while the document is being entered or changed; in viewing mode
       // the memo opens read-only.
-      bool readOnly = !(state == ModelFormState.New || state == ModelFormState.Changing || state == ModelFormState.GridAppend);
+      bool readOnly = !(state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
 
       if (!Quest.MemoEdit(windowTitle, ref text, this, readOnly))
         return;
@@ -684,7 +684,7 @@ namespace Em
       // The button icon shows whether the document has notes; the button is null until the screen
       // fields are drawn.
       if (commentsButton != null)
-        commentsButton.SetIcon(corrRec.Notes.Length > 0 ? ButtonIcon.Booked : ButtonIcon.Empty);
+        commentsButton.SetIcon(corrRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
     }
 
     ///////////////////////////////////////////////////////////////////////////////////////
@@ -699,7 +699,7 @@ namespace Em
 
       string windowTitle = "Σχόλια Γραμμής - " + lineRec.GetCaption();
       string text = lineRec.Notes;
-      bool readOnly = !(state == ModelFormState.New || state == ModelFormState.Changing || state == ModelFormState.GridAppend);
+      bool readOnly = !(state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
 
       if (!Quest.MemoEdit(windowTitle, ref text, this, readOnly))
         return;
@@ -759,8 +759,8 @@ namespace Em
         printLineLabels(ItemLinesToLabelsStrategy.LabelsType.Dimensions);
       }));
 
-      bool hostingTransactionInState_New_Change_Add = (state == ModelFormState.New || state == ModelFormState.Changing || state == ModelFormState.GridAppend);
-      bool hostingTransactionInState_Modify_Show = (state == ModelFormState.Changing || state == ModelFormState.Viewing);
+      bool hostingTransactionInState_New_Change_Add = (state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
+      bool hostingTransactionInState_Modify_Show = (state == ModelFormState.Editing || state == ModelFormState.Showing);
 
       // A new lot can be added only with the lots license and while the document is being edited;
       // printing only when a stored document is shown.
@@ -821,7 +821,7 @@ namespace Em
       corrRec["SUB-TOTAL"] = 0;
 
       if (commentsButton != null)
-        commentsButton.SetIcon(ButtonIcon.Empty);
+        commentsButton.SetIcon(ButtonIcon.Pencil);
     }
 
     //////////////////////////////////////////////////////////////////////////////////////
@@ -845,7 +845,7 @@ namespace Em
       recalculateTotals();
 
       if (commentsButton != null)
-        commentsButton.SetIcon(corrRec.Notes.Length > 0 ? ButtonIcon.Booked : ButtonIcon.Empty);
+        commentsButton.SetIcon(corrRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
     }
 
     //////////////////////////////////////////////////////////////////////////////////////
@@ -991,14 +991,14 @@ namespace Em
       QuarofenTextBox invNoBox = Get(1, 61, 8, "INVNO", this.invNoHandler);
       commentsButton = Button(1, 73, 3, string.Empty, false, this.commentsButtonHandler);
       commentsButton.TabStop = false;
-      commentsButton.SetIcon(corrRec.Notes.Length > 0 ? ButtonIcon.Booked : ButtonIcon.Empty);
+      commentsButton.SetIcon(corrRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
       PopupMenuButton(1, 77, 12, "Επιλογές");
 
       // Code and number can be typed only for a new document, since together with the series they
       // are the document's key; the series can also be changed in GridAppend.
-      invCodeBox.AllowEdit = (state == ModelFormState.New);
-      invSeiraBox.AllowEdit = (state == ModelFormState.New || state == ModelFormState.GridAppend);
-      invNoBox.AllowEdit = (state == ModelFormState.New);
+      invCodeBox.AllowEdit = (state == ModelFormState.Inserting);
+      invSeiraBox.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing);
+      invNoBox.AllowEdit = (state == ModelFormState.Inserting);
 
       Get(3, 10, 10, "INVDTE", this.invDateHandler);
       Get(3, 65, 30, "REFERENCE", -1, HorizontalAlignment.Left, null);
@@ -1007,10 +1007,10 @@ namespace Em
       grid.ReadWrite = true;
       // Adding, deleting and moving lines is allowed only in New and Changing; editing cells is
       // also allowed in GridAppend.
-      grid.AllowAppend = (this.state == ModelFormState.New || this.state == ModelFormState.Changing);
-      grid.AllowDelete = (this.state == ModelFormState.New || this.state == ModelFormState.Changing);
-      grid.AllowMoveRow = (this.state == ModelFormState.New || this.state == ModelFormState.Changing);
-      grid.AllowEdit = (this.state == ModelFormState.New || this.state == ModelFormState.GridAppend || this.state == ModelFormState.Changing);
+      grid.AllowAppend = (this.state == ModelFormState.Inserting || this.state == ModelFormState.Editing);
+      grid.AllowDelete = (this.state == ModelFormState.Inserting || this.state == ModelFormState.Editing);
+      grid.AllowMoveRow = (this.state == ModelFormState.Inserting || this.state == ModelFormState.Editing);
+      grid.AllowEdit = (this.state == ModelFormState.Inserting || this.state == ModelFormState.ConvertEditing || this.state == ModelFormState.Editing);
 
       grid.BeforeEdit += this.grid_BeforeEdit;
       grid.AfterEdit += this.grid_AfterEdit;
@@ -1032,7 +1032,7 @@ namespace Em
       Show(1, 61, 8, "INVNO", 0, HorizontalAlignment.Right);
       commentsButton = Button(1, 73, 3, string.Empty, false, this.commentsButtonHandler);
       commentsButton.TabStop = false;
-      commentsButton.SetIcon(corrRec.Notes.Length > 0 ? ButtonIcon.Booked : ButtonIcon.Empty);
+      commentsButton.SetIcon(corrRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
       PopupMenuButton(1, 77, 12, "Επιλογές");
 
       Show(3, 10, 10, "INVDTE", -1, HorizontalAlignment.Left);

@@ -1,6 +1,5 @@
 using System;
 using EvriRio;
-using EvriRio.Db;
 
 namespace Em
 {

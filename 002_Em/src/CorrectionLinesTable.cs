@@ -44,29 +44,29 @@ namespace Em
             subTableRelations.Add(new EvriRio.SubTableRelation("DIM_SIZE", Pin.ItemSizes));
             subTableRelations.Add(new EvriRio.SubTableRelation("DIM_3D", Pin.Item3dDim));
             
-            fields.Add("INVCODE", "Παρ/κό", EvriRio.FieldType.Character, 4);        
-            fields.Add("SEIRA", "Σειρά", EvriRio.FieldType.Number, 2);        
-            fields.Add("INVNO", "Αριθμός", EvriRio.FieldType.Number, 8);       
-            fields.Add("LINENO", "Αρ.γραμμής", EvriRio.FieldType.Number, 3);      
+            fields.Add("INVCODE", "Παρ/κό", EvriRio.FieldType.String, 4);        
+            fields.Add("SEIRA", "Σειρά", EvriRio.FieldType.Numeric, 2);        
+            fields.Add("INVNO", "Αριθμός", EvriRio.FieldType.Numeric, 8);       
+            fields.Add("LINENO", "Αρ.γραμμής", EvriRio.FieldType.Numeric, 3);      
             fields.Add("INVDTE", "Ημ/νία", EvriRio.FieldType.Date, 10);       
-            fields.Add("APXVROS", "Αποθηκευτικός χώρος", EvriRio.FieldType.Character, 4);      
-            fields.Add("ITEM", "Κωδ.Είδους", EvriRio.FieldType.Character, 32);
-            fields.Add("ITEM2", "Κωδ.Είδους 2", EvriRio.FieldType.Character, 18);
-            fields.Add("DESCRIP", "Περιγραφή", EvriRio.FieldType.Character, 250);
-            fields.Add("DESCRIP2", "Περιγραφή 2 (Αγγλ)", EvriRio.FieldType.Character, 250);
+            fields.Add("APXVROS", "Αποθηκευτικός χώρος", EvriRio.FieldType.String, 4);      
+            fields.Add("ITEM", "Κωδ.Είδους", EvriRio.FieldType.String, 32);
+            fields.Add("ITEM2", "Κωδ.Είδους 2", EvriRio.FieldType.String, 18);
+            fields.Add("DESCRIP", "Περιγραφή", EvriRio.FieldType.String, 250);
+            fields.Add("DESCRIP2", "Περιγραφή 2 (Αγγλ)", EvriRio.FieldType.String, 250);
             // Price and total keep 4 decimals, while quantities keep 3.
-            fields.Add("PRICE", "", EvriRio.FieldType.Number, 15, 4);
-            fields.Add("QTY", "", EvriRio.FieldType.Number, 15, 3);
-            fields.Add("QTY1", "", EvriRio.FieldType.Number, 15, 3);
-            fields.Add("EXTPRICE", "", EvriRio.FieldType.Number, 15, 4);
-            fields.Add("REFERENCE", "Αναφορά", EvriRio.FieldType.Character, 100);
-            fields.Add("LOT_ID", "Αρ. Παρτίδας", EvriRio.FieldType.Character, 18);
-            fields.Add("SERIALNUMS_LIST", "Σειριακοί αριθμοί (με κόμμα)", EvriRio.FieldType.Character, 4096);
-            fields.Add("SHELF", "Ράφι", EvriRio.FieldType.Character, 12);
-            fields.Add("DIM_COLOR", "Χρώμα", EvriRio.FieldType.Character, 4);
-            fields.Add("DIM_SIZE", "Μέγεθος", EvriRio.FieldType.Character, 4);
-            fields.Add("DIM_3D", "Διαστ.3", EvriRio.FieldType.Character, 4);
-            fields.Add("NOTES", "Σχόλια γραμμής", EvriRio.FieldType.Character, 4096);
+            fields.Add("PRICE", "", EvriRio.FieldType.Numeric, 15, 4);
+            fields.Add("QTY", "", EvriRio.FieldType.Numeric, 15, 3);
+            fields.Add("QTY1", "", EvriRio.FieldType.Numeric, 15, 3);
+            fields.Add("EXTPRICE", "", EvriRio.FieldType.Numeric, 15, 4);
+            fields.Add("REFERENCE", "Αναφορά", EvriRio.FieldType.String, 100);
+            fields.Add("LOT_ID", "Αρ. Παρτίδας", EvriRio.FieldType.String, 18);
+            fields.Add("SERIALNUMS_LIST", "Σειριακοί αριθμοί (με κόμμα)", EvriRio.FieldType.String, 4096);
+            fields.Add("SHELF", "Ράφι", EvriRio.FieldType.String, 12);
+            fields.Add("DIM_COLOR", "Χρώμα", EvriRio.FieldType.String, 4);
+            fields.Add("DIM_SIZE", "Μέγεθος", EvriRio.FieldType.String, 4);
+            fields.Add("DIM_3D", "Διαστ.3", EvriRio.FieldType.String, 4);
+            fields.Add("NOTES", "Σχόλια γραμμής", EvriRio.FieldType.String, 4096);
             
             // The key is the header key plus LINENO. Line numbers restart for each document.
             indexes.Add("pk", new string[] { "INVCODE", "SEIRA", "INVNO", "LINENO" }, true );

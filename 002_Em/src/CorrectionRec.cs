@@ -1,6 +1,5 @@
 using System;
 using EvriRio;
-using EvriRio.Db;
 using EvriRio.Gsis;
 using Em.Artabl.Records;
 using Em.Artabl;

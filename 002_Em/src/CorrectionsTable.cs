@@ -27,18 +27,18 @@ namespace Em
 
             foreignReferences.Add(new ForeignReference(this, typeof(CorrectionTypeArtablRec), "INVCODE", false, false, null));
 
-            fields.Add("INVCODE", "Παρ/κό", FieldType.Chars, 4, 0);
-            fields.Add("SEIRA", "Σειρά", FieldType.Integer, 2, 0);
-            fields.Add("INVNO", "Αριθμός", FieldType.Integer, 8, 0);
+            fields.Add("INVCODE", "Παρ/κό", FieldType.String, 4, 0);
+            fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2, 0);
+            fields.Add("INVNO", "Αριθμός", FieldType.Numeric, 8, 0);
             fields.Add("INVDTE", "Ημ/νία", FieldType.Date, 10, 0);
-            fields.Add("INVTIME", "Ώρα", FieldType.Chars, 5, 0);
-            fields.Add("INVAMT", "", FieldType.Integer, 15, 2);
-            fields.Add("PRNFLAG", "", FieldType.Integer, 1, 0);
-            fields.Add("REFERENCE", "Αναφορά", FieldType.Chars, 30, 0);
-            fields.Add("NOTES", "Σχόλια", FieldType.Chars, 65536, 0);
-            fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.Chars, 30, 0);
+            fields.Add("INVTIME", "Ώρα", FieldType.String, 5, 0);
+            fields.Add("INVAMT", "", FieldType.Numeric, 15, 2);
+            fields.Add("PRNFLAG", "", FieldType.Numeric, 1, 0);
+            fields.Add("REFERENCE", "Αναφορά", FieldType.String, 30, 0);
+            fields.Add("NOTES", "Σχόλια", FieldType.String, 65536, 0);
+            fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.String, 30, 0);
             fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.Date, 10, 0);
-            fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.Chars, 30, 0);
+            fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.String, 30, 0);
             fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.Date, 10, 0);
 
             CustomFieldsStrategy.AddCustomFieldsToTable(this, 4, 2, 2);

@@ -257,10 +257,10 @@ public class DiakinisiForm : StatefulModelForm {
     protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
 
         // States..
-        bool editing = state == ModelFormState.Reading || state == ModelFormState.Inserting
-            || state == ModelFormState.Updating;
-        bool presentation = state == ModelFormState.Presentation;
-        bool usableState = state == ModelFormState.Updating || state == ModelFormState.Presentation;
+        bool editing = state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing
+            || state == ModelFormState.Editing;
+        bool presentation = state == ModelFormState.Showing;
+        bool usableState = state == ModelFormState.Editing || state == ModelFormState.Showing;
 
         // /-----------------------------\
         // |  F5 - Extra data            |  editing
@@ -371,7 +371,7 @@ public class DiakinisiForm : StatefulModelForm {
         if (seira < 1 || seira > 15) return false;
 
         // Reset the invoice number
-        if (state == ModelFormState.Reading || state == ModelFormState.Inserting) {
+        if (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing) {
             diakRec.InvNo = EmLogic.GetNextInvoiceNum(
                 database, Artabl.Pin.DiakinisiTypes, diakRec.RelatedInvCode, seira
             );
@@ -388,7 +388,7 @@ public class DiakinisiForm : StatefulModelForm {
         ref string text, Form ownerForm) {
 
         // Editing a new record
-        if (state == ModelFormState.Reading) {
+        if (state == ModelFormState.Inserting) {
 
             // Doc Type Code and Series is mandatory
             if (diakRec.InvCode.Length != 2 || diakRec.RelatedInvCode == null) {
@@ -787,11 +787,11 @@ public class DiakinisiForm : StatefulModelForm {
         recalculateTotals();
 
         // Navigate
-        if (exitMode == QuarofenControlExitMode.KeyControlUp) {
+        if (exitMode == QuarofenControlExitMode.Up) {
             sender.GoUp(1);
-        } else if (exitMode == QuarofenControlExitMode.KeyControlDown) {
+        } else if (exitMode == QuarofenControlExitMode.Down) {
             sender.GoDown(1);
-        } else if (exitMode == QuarofenControlExitMode.Normal) {
+        } else if (exitMode == QuarofenControlExitMode.Default) {
             advanceCell(sender, (IModel)rowModel);
         }
 
@@ -889,7 +889,7 @@ public class DiakinisiForm : StatefulModelForm {
         popupForm.Line(14, 1, 100);
 
         // CustomFields
-        Strategies.CustomFieldsStrategy.AddCustomFieldsToForm(database, CustomFieldDomain.Diakinish, popupForm, state == ModelFormState.Presentation,
+        Strategies.CustomFieldsStrategy.AddCustomFieldsToForm(database, CustomFieldDomain.Diakinish, popupForm, state == ModelFormState.Showing,
             15, 1, 15, 60, 75, 4, 2, 2);
 
         popupForm.Bind(diakRec);
@@ -1018,7 +1018,7 @@ public class DiakinisiForm : StatefulModelForm {
         }
 
         ItemLineSerialNumbersForm sform = new ItemLineSerialNumbersForm(
-             database, lineRec.Item, state == ModelFormState.Presentation);
+             database, lineRec.Item, state == ModelFormState.Showing);
 
         sform.SerialNumbersList = lineRec.SerialNumsList;
 
@@ -1200,9 +1200,9 @@ public class DiakinisiForm : StatefulModelForm {
         string title = "Σχόλια - " + diakRec.GetCaption();
         string text = diakRec.Notes;
 
-        bool readOnly = (state != ModelFormState.Reading &&
-                         state != ModelFormState.Updating &&
-                         state != ModelFormState.Inserting);
+        bool readOnly = (state != ModelFormState.Inserting &&
+                         state != ModelFormState.Editing &&
+                         state != ModelFormState.ConvertEditing);
 
         if (!Quest.MemoEdit(title, ref text, this, readOnly)) return;
 
@@ -1210,7 +1210,7 @@ public class DiakinisiForm : StatefulModelForm {
 
         if (commentsButton != null) {
             commentsButton.SetIcon(diakRec.Notes.Length > 0 ?
-                ButtonIcon.Exit : ButtonIcon.ExitFromEmpty);
+                ButtonIcon.PencilWithText : ButtonIcon.Pencil);
         }
     }
 
@@ -1225,9 +1225,9 @@ public class DiakinisiForm : StatefulModelForm {
         string title = "Σχόλια Γραμμής - " + lineRec.GetCaption();
         string text = lineRec.Notes;
 
-        bool readOnly = (state != ModelFormState.Reading &&
-                         state != ModelFormState.Updating &&
-                         state != ModelFormState.Inserting);
+        bool readOnly = (state != ModelFormState.Inserting &&
+                         state != ModelFormState.Editing &&
+                         state != ModelFormState.ConvertEditing);
 
         if (!Quest.MemoEdit(title, ref text, this, readOnly)) return;
 
@@ -1294,14 +1294,14 @@ public class DiakinisiForm : StatefulModelForm {
             ));
 
 
-        bool editing = state == ModelFormState.Reading || state == ModelFormState.Updating
-            || state == ModelFormState.Inserting;
+        bool editing = state == ModelFormState.Inserting || state == ModelFormState.Editing
+            || state == ModelFormState.ConvertEditing;
 
         mnuitemNewLot.Enabled = database.Environment.License.Special_ItemLots & editing;
         // Printing is offered only for a document that already exists. This matches the Ctrl+P
         // gate.
-        mnuitemPrint.Enabled = state == ModelFormState.Updating
-            || state == ModelFormState.Presentation;
+        mnuitemPrint.Enabled = state == ModelFormState.Editing
+            || state == ModelFormState.Showing;
 
         items.Add(mnuitemExtraData);
         items.Add(mnuitemNewLot);
@@ -1376,7 +1376,7 @@ public class DiakinisiForm : StatefulModelForm {
         diakRec["SHIPVIA-DESCR"] = database.Artabl.ShippingMeans.GetDescription(diakRec.ShipVia);
 
         if (commentsButton != null) {
-            commentsButton.SetIcon(ButtonIcon.ExitFromEmpty);
+            commentsButton.SetIcon(ButtonIcon.Pencil);
         }
     }
 
@@ -1416,7 +1416,7 @@ public class DiakinisiForm : StatefulModelForm {
 
         if (commentsButton != null) {
             commentsButton.SetIcon(diakRec.Notes.Length > 0 ?
-                ButtonIcon.Exit : ButtonIcon.ExitFromEmpty);
+                ButtonIcon.PencilWithText : ButtonIcon.Pencil);
         }
     }
 
@@ -1771,15 +1771,15 @@ public class DiakinisiForm : StatefulModelForm {
         commentsButton.TabStop = false;
         // The icon signals whether the document has notes. showSxolia and onLoadRec refresh it.
         commentsButton.SetIcon(diakRec.Notes.Length > 0 ?
-                ButtonIcon.Exit : ButtonIcon.ExitFromEmpty);
+                ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
         PopupMenuButton(1, 77, 12, "Επιλογές");
 
         // Refine AllowEdit feature
-        invCodeGet.AllowEdit = (state == ModelFormState.Reading);
-        seiraGet.AllowEdit = (state == ModelFormState.Reading
-            || state == ModelFormState.Inserting);
-        invNoGet.AllowEdit = (state == ModelFormState.Reading);
+        invCodeGet.AllowEdit = (state == ModelFormState.Inserting);
+        seiraGet.AllowEdit = (state == ModelFormState.Inserting
+            || state == ModelFormState.ConvertEditing);
+        invNoGet.AllowEdit = (state == ModelFormState.Inserting);
 
 
         QuarofenTextBox diakApxGet = Get(3, 10, 4, "DIAKAPX",
@@ -1791,8 +1791,8 @@ public class DiakinisiForm : StatefulModelForm {
         );
 
         // Refine AllowEdit feature
-        diakApxGet.AllowEdit = (state == ModelFormState.Reading ||
-            state == ModelFormState.Updating);
+        diakApxGet.AllowEdit = (state == ModelFormState.Inserting ||
+            state == ModelFormState.Editing);
 
 
         Get(3, 70, 30, "DA_APO");
@@ -1802,17 +1802,17 @@ public class DiakinisiForm : StatefulModelForm {
 
         grid = Grid(7, 1, 14, 100, "Lines", gridColumns, database.DiakinisiLines);
 
-        grid.AllowAppend = (state == ModelFormState.Reading
-            || state == ModelFormState.Updating || state == ModelFormState.Inserting);
+        grid.AllowAppend = (state == ModelFormState.Inserting
+            || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
 
-        grid.AllowEdit = (state == ModelFormState.Reading
-            || state == ModelFormState.Updating || state == ModelFormState.Inserting);
+        grid.AllowEdit = (state == ModelFormState.Inserting
+            || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
 
-        grid.AllowMoveRow = (state == ModelFormState.Reading
-            || state == ModelFormState.Updating || state == ModelFormState.Inserting);
+        grid.AllowMoveRow = (state == ModelFormState.Inserting
+            || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
 
-        grid.AllowDelete = (state == ModelFormState.Reading
-            || state == ModelFormState.Updating || state == ModelFormState.Inserting);
+        grid.AllowDelete = (state == ModelFormState.Inserting
+            || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
 
         grid.BeforeEdit += new QuarofenGridBeforeEditHandler(grid_BeforeEdit);
         grid.AfterEdit += new QuarofenGridAfterEditHandler(grid_AfterEdit);
@@ -1835,7 +1835,7 @@ public class DiakinisiForm : StatefulModelForm {
             new QuarofenButtonClickHandler(commentsButtonHandler));
         commentsButton.TabStop = false;
         commentsButton.SetIcon(diakRec.Notes.Length > 0 ?
-                ButtonIcon.Exit : ButtonIcon.ExitFromEmpty);
+                ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
         PopupMenuButton(1, 77, 12, "Επιλογές");
 

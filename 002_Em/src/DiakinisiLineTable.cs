@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 using EvriRio;
 
-using Em.Posting;
 
 using Em.Artabl;
 using Em.Artabl.Records;
@@ -45,38 +44,38 @@ namespace Em {
             subTableRelations.Add(new SubTableRelation("DIM_SIZE", Pin.ItemSizes));
             subTableRelations.Add(new SubTableRelation("DIM_3D", Pin.Item3dDim));
 
-            fields.Add("INVCODE", "Παρ/κό", FieldType.CHAR, 4);
-            fields.Add("SEIRA", "Σειρά", FieldType.NUMERIC, 2);
-            fields.Add("INVNO", "Αριθμός", FieldType.NUMERIC, 8);
+            fields.Add("INVCODE", "Παρ/κό", FieldType.String, 4);
+            fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2);
+            fields.Add("INVNO", "Αριθμός", FieldType.Numeric, 8);
             // LINENO is NUMERIC(3), so a document can number at most 999 lines before the value no
             // longer fits.
-            fields.Add("LINENO", "Αρ.γραμμής", FieldType.NUMERIC, 3);
-            fields.Add("INVDTE", "Ημ/νία", FieldType.DATE, 10);
-            fields.Add("APXVROS", "Αποθηκευτικός χώρος", FieldType.CHAR, 4);
-            fields.Add("DIAKAPX", "Αποθηκευτικός χώρος - συμβαλλόμενος", FieldType.CHAR, 4);
-            fields.Add("PONUM", "", FieldType.CHAR, 20);
-            fields.Add("TERR", "Περιοχή", FieldType.CHAR, 4);
-            fields.Add("DROM", "Δρομολόγιο", FieldType.CHAR, 4);
-            fields.Add("CLASS", "", FieldType.CHAR, 4);
-            fields.Add("ITEM", "Κωδ.Είδους", FieldType.CHAR, 32);
-            fields.Add("ITEM2", "Κωδ.Είδους 2", FieldType.CHAR, 18);
-            fields.Add("DESCRIP", "Περιγραφή", FieldType.CHAR, 250);
-            fields.Add("DESCRIP2", "Περιγραφή 2 (Αγγλ)", FieldType.CHAR, 250);
-            fields.Add("PRICE", "", FieldType.NUMERIC, 15, 4);
-            fields.Add("QTY", "", FieldType.NUMERIC, 15, 3);
-            fields.Add("QTY1", "", FieldType.NUMERIC, 15, 3);
-            fields.Add("EXTPRICE", "", FieldType.NUMERIC, 15, 4);
-            fields.Add("REFERENCE", "Αναφορά", FieldType.CHAR, 100);
-            fields.Add("LOT_ID", "Αρ. Παρτίδας", FieldType.CHAR, 18);
-            fields.Add("SERIALNUMS_LIST", "Σειριακοί αριθμοί (με κόμμα)", FieldType.CHAR, 4096);
-            fields.Add("SHELF", "Ράφι", FieldType.CHAR, 12);
-            fields.Add("WEIGHT", "Βάρος", FieldType.NUMERIC, 15, 4);
-            fields.Add("VOLUME", "Ογκος", FieldType.NUMERIC, 15, 4);
+            fields.Add("LINENO", "Αρ.γραμμής", FieldType.Numeric, 3);
+            fields.Add("INVDTE", "Ημ/νία", FieldType.Date, 10);
+            fields.Add("APXVROS", "Αποθηκευτικός χώρος", FieldType.String, 4);
+            fields.Add("DIAKAPX", "Αποθηκευτικός χώρος - συμβαλλόμενος", FieldType.String, 4);
+            fields.Add("PONUM", "", FieldType.String, 20);
+            fields.Add("TERR", "Περιοχή", FieldType.String, 4);
+            fields.Add("DROM", "Δρομολόγιο", FieldType.String, 4);
+            fields.Add("CLASS", "", FieldType.String, 4);
+            fields.Add("ITEM", "Κωδ.Είδους", FieldType.String, 32);
+            fields.Add("ITEM2", "Κωδ.Είδους 2", FieldType.String, 18);
+            fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 250);
+            fields.Add("DESCRIP2", "Περιγραφή 2 (Αγγλ)", FieldType.String, 250);
+            fields.Add("PRICE", "", FieldType.Numeric, 15, 4);
+            fields.Add("QTY", "", FieldType.Numeric, 15, 3);
+            fields.Add("QTY1", "", FieldType.Numeric, 15, 3);
+            fields.Add("EXTPRICE", "", FieldType.Numeric, 15, 4);
+            fields.Add("REFERENCE", "Αναφορά", FieldType.String, 100);
+            fields.Add("LOT_ID", "Αρ. Παρτίδας", FieldType.String, 18);
+            fields.Add("SERIALNUMS_LIST", "Σειριακοί αριθμοί (με κόμμα)", FieldType.String, 4096);
+            fields.Add("SHELF", "Ράφι", FieldType.String, 12);
+            fields.Add("WEIGHT", "Βάρος", FieldType.Numeric, 15, 4);
+            fields.Add("VOLUME", "Ογκος", FieldType.Numeric, 15, 4);
 
-            fields.Add("DIM_COLOR", "Χρώμα", FieldType.CHAR, 4);
-            fields.Add("DIM_SIZE", "Μέγεθος", FieldType.CHAR, 4);
-            fields.Add("DIM_3D", "Διαστ.3", FieldType.CHAR, 4);
-            fields.Add("NOTES", "Σχόλια γραμμής", FieldType.CHAR, 4096);
+            fields.Add("DIM_COLOR", "Χρώμα", FieldType.String, 4);
+            fields.Add("DIM_SIZE", "Μέγεθος", FieldType.String, 4);
+            fields.Add("DIM_3D", "Διαστ.3", FieldType.String, 4);
+            fields.Add("NOTES", "Σχόλια γραμμής", FieldType.String, 4096);
 
             // The unique key includes LINENO, so two lines of one document must never share a line
             // number; migrateLineNo relies on this when it renumbers.

@@ -4,7 +4,6 @@ using EvriRio;
 using EvriRio.Gsis;
 
 using Em.Artabl;
-using Em.Posting;
 using Em.Artabl.Records;
 
 namespace Em {

@@ -82,7 +82,7 @@ namespace Em
 
       // Changing the series while editing fetches a fresh suggested number for that series; the
       // series range is 1 to 15 and an empty entry becomes 1.
-      if (this.state == ModelFormState.Insert || this.state == ModelFormState.Update)
+      if (this.state == ModelFormState.Inserting || this.state == ModelFormState.ConvertEditing)
       {
         this.ecoTxnRec.InvNo = EmLogic.GetNextInvoiceNum(this.database, Pin.EcoTxnTypes, this.cashCodeRec, value);
       }
@@ -93,7 +93,7 @@ namespace Em
     bool numberHandler(QuarofenTextBox sender, object boundObj, ref string text, System.Windows.Forms.Form ownerForm)
     {
       // Insert only
-      if (this.state != ModelFormState.Insert)
+      if (this.state != ModelFormState.Inserting)
         return false;
 
       // Needs a two-character document code and its type record, since the duplicate check and
@@ -285,7 +285,7 @@ namespace Em
     {
       // Print is only offered for a record already saved and shown, that is in view or delete
       // state.
-      bool isSaved = (this.state == ModelFormState.Delete || this.state == ModelFormState.View);
+      bool isSaved = (this.state == ModelFormState.Editing || this.state == ModelFormState.Showing);
 
       if (keyData == Keys.F7)
       {
@@ -323,7 +323,7 @@ namespace Em
       string content = this.ecoTxnRec.Notes;
       // Notes can be edited only in insert, update or delete state; otherwise the memo opens
       // read-only.
-      bool readOnly = (this.state != ModelFormState.Insert && this.state != ModelFormState.Delete && this.state != ModelFormState.Update);
+      bool readOnly = (this.state != ModelFormState.Inserting && this.state != ModelFormState.Editing && this.state != ModelFormState.ConvertEditing);
       bool ok = Quest.MemoEdit(caption, ref content, this, readOnly);
       // Update rec
       if (!ok)
@@ -331,7 +331,7 @@ namespace Em
 
       this.ecoTxnRec.Notes = content;
       if (this.commentsButton != null)
-        this.commentsButton.SetIcon(this.ecoTxnRec.Notes.Length > 0 ? ButtonIcon.InfoMore : ButtonIcon.Info);
+        this.commentsButton.SetIcon(this.ecoTxnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
     }
 
     protected override void getPopupMenuItems(System.Windows.Forms.Menu.MenuItemCollection items)
@@ -340,7 +340,7 @@ namespace Em
       MenuItem mnuSxolia  = new MenuItem("Σχόλια\tAlt+S", delegate(object o, EventArgs e){ this.showSxolia();});
       MenuItem mnuPrint   = new MenuItem("Εκτύπωση\tCtrl+P", delegate(object o, EventArgs e){ this.print();});
 
-      bool isSaved = (this.state == ModelFormState.Delete || this.state == ModelFormState.View);
+      bool isSaved = (this.state == ModelFormState.Editing || this.state == ModelFormState.Showing);
 
       mnuPrint.Enabled = isSaved;
 
@@ -370,7 +370,7 @@ namespace Em
 
       // Extra fields follow the same rule as notes: editable in insert, update and delete,
       // read-only otherwise.
-      bool isEditMode = this.state == ModelFormState.Insert || this.state == ModelFormState.Update || this.state == ModelFormState.Delete;
+      bool isEditMode = this.state == ModelFormState.Inserting || this.state == ModelFormState.ConvertEditing || this.state == ModelFormState.Editing;
       CustomFieldsStrategy.AddCustomFieldsToForm(this.database, CustomFieldDomain.EcoTxns, form, !isEditMode);
 
       form.Bind(this.ecoTxnRec);
@@ -415,7 +415,7 @@ namespace Em
       this.acntRecToEcoTxnRec();
 
       if (this.commentsButton != null)
-        this.commentsButton.SetIcon(ButtonIcon.Info);
+        this.commentsButton.SetIcon(ButtonIcon.Pencil);
     }
 
     protected override void onLoadRec(PrimaryKey idValues)
@@ -437,7 +437,7 @@ namespace Em
       this.acntRecToEcoTxnRec();
 
       if (this.commentsButton != null)
-        this.commentsButton.SetIcon(this.ecoTxnRec.Notes.Length > 0 ? ButtonIcon.InfoMore : ButtonIcon.Info);
+        this.commentsButton.SetIcon(this.ecoTxnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
     }
 
     protected override void onInsertRec()
@@ -460,7 +460,7 @@ namespace Em
 
         this.ecoTxnRec.Insert();
         this.ecoTxnRec.Post(true);
-        this.ecoTxnRec.PostToBridge(BridgeChangeType.Insert);
+        this.ecoTxnRec.PostToBridge(BridgeChangeType.Inserted);
 
         this.database.Driver.CommitTransaction();
       }
@@ -504,7 +504,7 @@ namespace Em
         // Insert new version
         this.ecoTxnRec.Insert();
         this.ecoTxnRec.Post(true);
-        this.ecoTxnRec.PostToBridge(BridgeChangeType.Update);
+        this.ecoTxnRec.PostToBridge(BridgeChangeType.Updated);
 
         this.database.Driver.CommitTransaction();
       }
@@ -530,7 +530,7 @@ namespace Em
 
         this.originalEcoTxnRec.Delete();
         this.originalEcoTxnRec.Post(false);
-        this.originalEcoTxnRec.PostToBridge(BridgeChangeType.Delete);
+        this.originalEcoTxnRec.PostToBridge(BridgeChangeType.Deleted);
 
         this.database.Driver.CommitTransaction();
       }
@@ -571,13 +571,13 @@ namespace Em
       QuarofenTextBox ctbSeira = this.Get(1, 64, 8, "NUMBER", new QuarofenTextBoxValidateHandler(numberHandler));
       commentsButton = this.Button(1, 76, 3, String.Empty, false, new QuarofenButtonClickHandler(this.commentsButtonHandler));
       commentsButton.TabStop = false;
-      commentsButton.SetIcon(this.ecoTxnRec.Notes.Length > 0 ? ButtonIcon.InfoMore : ButtonIcon.Info);
+      commentsButton.SetIcon(this.ecoTxnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
       this.PopupMenuButton(1, 80, 12, "Επιλογές");
 
-      ctbCashCode.AllowEdit = (state == ModelFormState.Insert);
-      ctbNumber.AllowEdit = (state == ModelFormState.Insert);
-      ctbSeira.AllowEdit = (state == ModelFormState.Insert);
+      ctbCashCode.AllowEdit = (state == ModelFormState.Inserting);
+      ctbNumber.AllowEdit = (state == ModelFormState.Inserting);
+      ctbSeira.AllowEdit = (state == ModelFormState.Inserting);
 
       this.Get (3, 13, 10, 	"ACNTNO", 		   new QuarofenTextBoxValidateHandler(acntNoHandler));
       this.Get (4, 13, 35, 	"COMPANY", 		   new QuarofenTextBoxValidateHandler(acntCompanyHandler));
@@ -595,7 +595,7 @@ namespace Em
       this.Show(1, 64, 8, 	"NUMBER", 0);
       commentsButton = this.Button(1, 76, 3, String.Empty, false, new QuarofenButtonClickHandler(this.commentsButtonHandler));
       commentsButton.TabStop = false;
-      commentsButton.SetIcon(this.ecoTxnRec.Notes.Length > 0 ? ButtonIcon.InfoMore : ButtonIcon.Info);
+      commentsButton.SetIcon(this.ecoTxnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
       this.PopupMenuButton(1, 80, 12, "Επιλογές");
 

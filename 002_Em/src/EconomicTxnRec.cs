@@ -148,8 +148,8 @@ namespace Em {
 			// Fields
 			fields.Add("CASHCODE",			"Παρ/κό",			FieldType.String, 4, 0);
 			fields.Add("CASHDESC",			"Περιγραφή",		FieldType.String, 100, 0);
-			fields.Add("SEIRA",				"Σειρά",			FieldType.Integer, 2, 0);
-			fields.Add("NUMBER",			"Αριθμός",			FieldType.Integer, 8, 0);
+			fields.Add("SEIRA",				"Σειρά",			FieldType.Numeric, 2, 0);
+			fields.Add("NUMBER",			"Αριθμός",			FieldType.Numeric, 8, 0);
 			fields.Add("CASHDATE",			"Ημ/νία",			FieldType.Date, 10, 0);
 			fields.Add("CASHTIME",			"Ωρα",				FieldType.String, 5, 0);
 			fields.Add("ACNTNO",			"Λογαριασμός",		FieldType.String, 10, 0);
@@ -157,8 +157,8 @@ namespace Em {
 			fields.Add("REFERENCE",			"Αιτιολογία",		FieldType.String, 100, 0);
 			// AMOUNT is declared as an Integer type with 2 decimals and is read through decField,
 			// so it holds a money value with two decimal places.
-			fields.Add("AMOUNT",			"Ποσό",				FieldType.Integer, 15, 2);
-			fields.Add("PRNFLAG",			"Εκτυπώθηκε",		FieldType.Integer, 1, 0);
+			fields.Add("AMOUNT",			"Ποσό",				FieldType.Numeric, 15, 2);
+			fields.Add("PRNFLAG",			"Εκτυπώθηκε",		FieldType.Numeric, 1, 0);
 			fields.Add("NOTES",				"Σχόλια",			FieldType.String, 65536, 0);
 
 			fields.Add("CREATED_BY",		"Χρήστης δημιουργίας",			FieldType.String, 30, 0);

@@ -27,14 +27,14 @@ namespace Em
 			string tableName = relatedRecord.Table.Name;
 
 			StatefulModelForm form = null;
-			UserRight right = UserRight.NoSuchRight;
+			UserRight right = UserRight.None;
 			PrimaryKey prKey = null;
 
 			EmDatabase db = (EmDatabase)relatedRecord.Table.Database;
 
 			if (relatedRecord is ItemRec)
 			{
-				right = UserRight.ItemMng;
+				right = UserRight.Em_File_Items;
 				form = new ItemForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 
@@ -42,7 +42,7 @@ namespace Em
 			else
 			if (relatedRecord is CustomerRec)
 			{
-				right = UserRight.CustomerMng;
+				right = UserRight.Em_File_Customers;
 				form = new PersonForm(true, db);
 				prKey = relatedRecord.GetPrimaryKey();
 
@@ -50,7 +50,7 @@ namespace Em
 			else
 			if (relatedRecord is VendorRec)
 			{
-				right = UserRight.VendorMng;
+				right = UserRight.Em_File_Vendors;
 				form = new PersonForm(false, db);
 				prKey = relatedRecord.GetPrimaryKey();
 
@@ -58,7 +58,7 @@ namespace Em
 			else
 			if (relatedRecord is AccountRec)
 			{
-				right = UserRight.AccountingMng;
+				right = UserRight.Em_File_Accounts;
 				form = new AccountsForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 
@@ -66,7 +66,7 @@ namespace Em
 			else
 			if (relatedRecord is IncomeRec)
 			{
-				right = UserRight.IncomingMng;
+				right = UserRight.Em_Txns_Incomes;
 				form = new IncomePaymentForm(db, true);
 				prKey = relatedRecord.GetPrimaryKey();
 
@@ -74,7 +74,7 @@ namespace Em
 			else
 			if (relatedRecord is PaymentRec)
 			{
-				right = UserRight.PaymentMng;
+				right = UserRight.Em_Txns_Payments;
 				form = new IncomePaymentForm(db, false);
 				prKey = relatedRecord.GetPrimaryKey();
 
@@ -82,7 +82,7 @@ namespace Em
 			else
 			if (relatedRecord is SaleRec)
 			{
-				right = UserRight.SalesMng;
+				right = UserRight.Em_Txns_Sales;
 				form = new SaleForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 
@@ -90,7 +90,7 @@ namespace Em
 			else
 			if (relatedRecord is PurchRec)
 			{
-				right = UserRight.PurchasesMng;
+				right = UserRight.Em_Txns_Purchases;
 				form = new PurchForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 
@@ -105,13 +105,13 @@ namespace Em
 
 				if (String.CompareOrdinal(invcode, "Ω") >= 0)
 				{
-					right = UserRight.ExportMng;
+					right = UserRight.Em_Txns_Exports;
 					form = new ImportExportForm(db, true);
 					prKey = relatedRecord.GetPrimaryKey();
 				}
 				else
 				{
-					right = UserRight.SalesMng;
+					right = UserRight.Em_Txns_Sales;
 					form = new SaleForm(db);
 					prKey = new PrimaryKey();
 					prKey["INVCODE"] = relatedRecord["INVCODE"];
@@ -126,13 +126,13 @@ namespace Em
 
 				if (String.CompareOrdinal(invcode, "Ω") >= 0)
 				{
-					right = UserRight.ImportMng;
+					right = UserRight.Em_Txns_Imports;
 					form = new ImportExportForm(db, false);
 					prKey = relatedRecord.GetPrimaryKey();
 				}
 				else
 				{
-					right = UserRight.PurchasesMng;
+					right = UserRight.Em_Txns_Purchases;
 					form = new PurchForm(db);
 					prKey = new PrimaryKey();
 					prKey["INVCODE"] = relatedRecord["INVCODE"];
@@ -143,7 +143,7 @@ namespace Em
 			else
 			if (relatedRecord is CorrectionRec || relatedRecord is CorrectionLineRec)
 			{
-				right = UserRight.CorrectionsMng;
+				right = UserRight.Em_Txns_Corrections;
 				form = new CorrectionForm(db);
 				prKey = new PrimaryKey();
 				prKey["INVCODE"] = relatedRecord["INVCODE"];
@@ -153,21 +153,21 @@ namespace Em
 			else
 			if (relatedRecord is AxiogrTxnRec)
 			{
-				right = UserRight.AxiogrTxn;
+				right = UserRight.Em_Txns_AxiogrTxns;
 				form = new AxiogrTxnForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 			}
 			else
 			if (relatedRecord is AxiogrRec)
 			{
-				right = UserRight.AxiogrRecords;
+				right = UserRight.Em_File_Receivables;
 				form = new AxiogrForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 			}
 			else
 			if (relatedRecord is ParagogiRec || relatedRecord is ParagogiLineRec)
 			{
-				right = UserRight.ParagogiMng;
+				right = UserRight.Em_Txns_Production;
 				form = new ParagogiForm(db);
 				prKey = new PrimaryKey();
 				prKey["INVCODE"] = relatedRecord["INVCODE"];
@@ -177,7 +177,7 @@ namespace Em
 			else
 			if (relatedRecord is DiakinisiRec || relatedRecord is DiakinisiLineRec)
 			{
-				right = UserRight.DiakinisiMng;
+				right = UserRight.Em_Txns_Transfers;
 				form = new DiakinisiForm(db);
 				prKey = new PrimaryKey();
 				prKey["INVCODE"] = relatedRecord["INVCODE"];
@@ -187,49 +187,49 @@ namespace Em
 			else
 			if (relatedRecord is RecipeRec)
 			{
-				right = UserRight.RecipesMng;
+				right = UserRight.Em_File_Recipes;
 				form = new RecipesForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 			}
 			else
 			if (relatedRecord is EcoTransactionRec)
 			{
-				right = UserRight.EcoTransactionMng;
+				right = UserRight.Em_Txns_Economic;
 				form = new EcoTransactionForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 			}
 			else
 			if (relatedRecord is WarrantyRec)
 			{
-				right = UserRight.WarrantyMng;
+				right = UserRight.Em_File_Warranties;
 				form = new WarrantiesForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 			}
 			else
 			if (relatedRecord is InstallationRec)
 			{
-				right = UserRight.InstallationMng;
+				right = UserRight.Em_File_Installations;
 				form = new InstallationForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 			}
 			else
 			if (relatedRecord is WorkNoteRec)
 			{
-				right = UserRight.WorkNoteMng;
+				right = UserRight.Em_Txns_WorkNotes;
 				form = new WorkNoteForm(db);
 				prKey = relatedRecord.GetPrimaryKey();
 			}
 			else
 			if (relatedRecord is ItemLotRec)
 			{
-				right = UserRight.ItemMng;
+				right = UserRight.Em_File_Items;
 				form = new ItemForm(db);
 				prKey = new PrimaryKey("ITEM", Cv.ToString(relatedRecord["ITEM"]));
 			}
 			else
 			if (relatedRecord is ItemSerialNumRec)
 			{
-				right = UserRight.ItemMng;
+				right = UserRight.Em_File_Items;
 				form = new ItemForm(db);
 				prKey = new PrimaryKey("ITEM", Cv.ToString(relatedRecord["ITEM"]));
 			}
@@ -898,12 +898,12 @@ namespace Em
 				if (isSales)
 				{
 					IncomeRec incomeRec = cashRec as IncomeRec;
-					incomeRec.PostToBridge(BridgeChangeType.Addition);
+					incomeRec.PostToBridge(BridgeChangeType.Inserted);
 				}
 				else
 				{
 					PaymentRec paymentRec = cashRec as PaymentRec;
-					paymentRec.PostToBridge(BridgeChangeType.Addition);
+					paymentRec.PostToBridge(BridgeChangeType.Inserted);
 				}
 			}
 			else
@@ -981,12 +981,12 @@ namespace Em
 				if (isSales)
 				{
 					IncomeRec incomeRec = cashRec as IncomeRec;
-					incomeRec.PostToBridge(BridgeChangeType.Deletion);
+					incomeRec.PostToBridge(BridgeChangeType.Deleted);
 				}
 				else
 				{
 					PaymentRec paymentRec = cashRec as PaymentRec;
-					paymentRec.PostToBridge(BridgeChangeType.Deletion);
+					paymentRec.PostToBridge(BridgeChangeType.Deleted);
 				}
 
 				cashRec.Delete();

@@ -1,10 +1,8 @@
 using System;
 using EvriRio;
-using Gui = EvriRio.Gui;
+using Gsis = EvriRio.Gsis;
 using Strats = Em.Strategies;
-using Em.Controllers;
 using Em.Artabl.Records;
-using Em.TriMonades;
 
 namespace Em
 {

@@ -124,7 +124,7 @@ namespace Em
 				this[itemCodeCrit.VariableName + "Value1"] = itemCode;
 				this ["Companies"] = companyId;
 				WarehouseCode = "?";
-				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.Between;
+				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				this[dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
 				this[dateCrit.VariableName + "Value2"] = year.GetEndOfYear();
 				this[dateCrit.VariableName + "From"] = year.GetStartOfYear();
@@ -137,7 +137,7 @@ namespace Em
 				this[itemCodeCrit.VariableName + "Operator"] = default(LookupRangeOperator);
 				this ["Companies"] = companyId;
 				WarehouseCode = warehouseCode;
-				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.Between;
+				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				this[dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
 				this[dateCrit.VariableName + "Value2"] = year.GetEndOfYear();
 				this[dateCrit.VariableName + "From"] = year.GetStartOfYear();

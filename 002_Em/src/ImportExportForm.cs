@@ -84,7 +84,7 @@ namespace Em
 			
 			// A number is proposed only while inserting; in other states INVNO is not editable, so
 			// an existing document keeps its number.
-			if (state == ModelFormState.Insertion)
+			if (state == ModelFormState.Inserting)
 			{
 				lineRec.InvNo = EmLogic.GetNextImportExportNum(database, isExports, invType);
 			}
@@ -95,7 +95,7 @@ namespace Em
 		private bool invNoHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
 		{
 			// Outside insertion the number is rejected, though the field is read-only then anyway.
-			if (state == ModelFormState.Insertion)
+			if (state == ModelFormState.Inserting)
 			{
 				if (lineRec.InvCode.Length == 0)
 				{
@@ -576,8 +576,8 @@ namespace Em
 			
 			// Document code and number can be typed only while inserting, so they stay fixed after
 			// saving.
-			invCodeTb.AllowEdit = (state == ModelFormState.Insertion);
-			tb.AllowEdit = (state == ModelFormState.Insertion);
+			invCodeTb.AllowEdit = (state == ModelFormState.Inserting);
+			tb.AllowEdit = (state == ModelFormState.Inserting);
 			
 			PopupMenuButton(1, 70, 12, "Επιλογές");
 

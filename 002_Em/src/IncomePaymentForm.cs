@@ -56,7 +56,7 @@ namespace Em
             if (buttonIndex == 2 || buttonIndex == 3)
             {
                 if (!database.Environment.User.Administrator
-                    && !UserRightsMapper.HasRight(database.Environment.User.Rights, UserRight.EditBackdated))
+                    && !UserRightsMapper.HasRight(database.Environment.User.Rights, (isIncome ? UserRight.Em_Txns_Incomes_Update : UserRight.Em_Txns_Payments_Update)))
                 {
                     Quest.Inform("Δεν έχετε διακαιώματα Μεταβολής", this);
                     return;
@@ -112,7 +112,7 @@ namespace Em
                 return false;
 
             // calculate next number
-            if (state == ModelFormState.Appending || state == ModelFormState.EditingCopy)
+            if (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing)
             {
                 ArtablRec artablRec = (ArtablRec)invCodeSubTable.LoadRec(txnRec.InvCode);
                 if (artablRec != null)
@@ -124,7 +124,7 @@ namespace Em
         private bool numberHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
         {
             // only when entering new one
-            if (state == ModelFormState.Appending)
+            if (state == ModelFormState.Inserting)
             {
                 // The document code must be exactly two characters before a number can be checked.
                 if (txnRec.InvCode.Length != 2)
@@ -373,7 +373,7 @@ namespace Em
             decimal currPersonOpening = Cv.ToDecimal(txnRec["PERSON-CURR-YPOL"]);
 
             // It is important to make the calculations with currently loaded lines.
-            if (state == ModelFormState.Appending)
+            if (state == ModelFormState.Inserting)
             {
                 txnRec["PERSON-OLD-YPOL"] = currPersonOpening;
                 // Appending: the current balance is the old one, and this document's total is
@@ -404,21 +404,21 @@ namespace Em
             string text = txnRec.Notes;
             // Notes can be edited only while appending, editing a copy or updating. Otherwise the
             // memo is read-only.
-            bool readOnly = !(state == ModelFormState.Appending || state == ModelFormState.EditingCopy
-                || state == ModelFormState.Updating);
+            bool readOnly = !(state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing
+                || state == ModelFormState.Editing);
             if (!Quest.MemoEdit(caption, ref text, this, readOnly))
                 return;
 
             txnRec.Notes = text;
             if (commentsButton != null)
-                commentsButton.SetIcon(txnRec.Notes.Length > 0 ? ButtonIcon.Lightbulb : ButtonIcon.LightbulbOff);
+                commentsButton.SetIcon(txnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
         }
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            bool viewing = (state == ModelFormState.Appending || state == ModelFormState.Updating);
-            bool viewingOrEditing = (state == ModelFormState.Updating || state == ModelFormState.Viewing);
-            bool editing = (state == ModelFormState.Updating || state == ModelFormState.Viewing);
+            bool viewing = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
+            bool viewingOrEditing = (state == ModelFormState.Editing || state == ModelFormState.Showing);
+            bool editing = (state == ModelFormState.Editing || state == ModelFormState.Showing);
 
             if (viewing && keyData == Keys.F8)
             {
@@ -520,10 +520,10 @@ namespace Em
             dialog.Text = "Επιπλέον Στοιχεία - " + txnRec.GetCaption();
 
             // Extra fields are read-only unless appending or updating.
-            bool editable = state == ModelFormState.Appending || state == ModelFormState.Updating;
+            bool editable = state == ModelFormState.Inserting || state == ModelFormState.Editing;
 
             // add custom checkboxes and texboxes
-            CustomFieldDomain domain = (isIncome ? CustomFieldDomain.Income : CustomFieldDomain.Payment);
+            CustomFieldDomain domain = (isIncome ? CustomFieldDomain.Incomes : CustomFieldDomain.Payments);
             CustomFieldsStrategy.AddCustomFieldsToForm(database,
                 domain,
                 dialog,
@@ -583,10 +583,10 @@ namespace Em
 
             // New cheque entry needs the cheque licence option and an editable state. Printing is
             // offered only for stored documents.
-            bool editing = state == ModelFormState.Appending || state == ModelFormState.Updating || state == ModelFormState.EditingCopy;
+            bool editing = state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing;
             menuNewAxiogr.Enabled = database.Environment.License.Special_Axiogr & editing;
             menuAxiogr.Enabled = database.Environment.License.Special_Axiogr;
-            menuPrint.Enabled = state == ModelFormState.Updating || state == ModelFormState.Viewing;
+            menuPrint.Enabled = state == ModelFormState.Editing || state == ModelFormState.Showing;
 
             items.Add("Επιπλέον " + "στοιχεία" + "\tF5",
                 new EventHandler(delegate(object o, EventArgs a)
@@ -647,7 +647,7 @@ namespace Em
             // document.
             recalculateTotals();
             if (commentsButton != null)
-                commentsButton.SetIcon(ButtonIcon.LightbulbOff);
+                commentsButton.SetIcon(ButtonIcon.Pencil);
         }
 
         protected override void onLoadRec(PrimaryKey idValues)
@@ -672,7 +672,7 @@ namespace Em
 
             // finally adjust sxolia icon
             if (commentsButton != null)
-                commentsButton.SetIcon(txnRec.Notes.Length > 0 ? ButtonIcon.Lightbulb : ButtonIcon.LightbulbOff);
+                commentsButton.SetIcon(txnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
         }
 
         protected override void onInsertRec()
@@ -700,7 +700,7 @@ namespace Em
                 txnRec.Insert();
                 txnRec.InsertLines();
                 txnRec.Post(increaseMode: true);
-                txnRec.PostToBridge(BridgeChangeType.Insert);
+                txnRec.PostToBridge(BridgeChangeType.Inserted);
 
                 database.Driver.CommitTransaction();
             }
@@ -747,7 +747,7 @@ namespace Em
                 txnRec.Insert();
                 txnRec.InsertLines();
                 txnRec.Post(increaseMode: true);
-                txnRec.PostToBridge(BridgeChangeType.Update);
+                txnRec.PostToBridge(BridgeChangeType.Updated);
                 // Runs after the new lines are inserted, so cheques still used by the edited
                 // document are still referenced when orphans are looked for.
                 EmLogic.DeletePossibleOrphanAxiografa(originalTxnRec);
@@ -773,7 +773,7 @@ namespace Em
                 originalTxnRec.Delete();
                 originalTxnRec.DeleteLines();
                 originalTxnRec.Post(increaseMode: false);
-                originalTxnRec.PostToBridge(BridgeChangeType.Delete);
+                originalTxnRec.PostToBridge(BridgeChangeType.Deleted);
                 EmLogic.DeletePossibleOrphanAxiografa(originalTxnRec);
 
                 database.Driver.CommitTransaction();
@@ -821,14 +821,14 @@ namespace Em
             QuarofenTextBox tbNumber = Get(1, 63, 8, "NUMBER", numberHandler);
             commentsButton = Button(1, 75, 3, string.Empty, false, commentsButtonHandler);
             commentsButton.TabStop = false;
-            commentsButton.SetIcon(txnRec.Notes.Length > 0 ? ButtonIcon.Lightbulb : ButtonIcon.LightbulbOff);
+            commentsButton.SetIcon(txnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
             PopupMenuButton(1, 79, 12, "Επιλογές");
 
             // Code, series and number can be typed only for new documents. In every other state
             // they are fixed.
-            tbCashCode.AllowEdit = (state == ModelFormState.Appending);
-            tbSeira.AllowEdit = (state == ModelFormState.Appending);
-            tbNumber.AllowEdit = (state == ModelFormState.Appending);
+            tbCashCode.AllowEdit = (state == ModelFormState.Inserting);
+            tbSeira.AllowEdit = (state == ModelFormState.Inserting);
+            tbNumber.AllowEdit = (state == ModelFormState.Inserting);
 
             Get(3, 13, 10, personsCodeFieldName, personNoHandler);
             Get(4, 13, 35, "COMPANY", custCompanyHandler);
@@ -843,7 +843,7 @@ namespace Em
 
             grid = Grid(10, 1, 8, 100, "Lines", gridColumns, database.AxiogrLines);
             // Cheque lines are editable only while appending or updating.
-            grid.ReadWrite = (state == ModelFormState.Appending || state == ModelFormState.Updating);
+            grid.ReadWrite = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
             grid.BeforeEdit += grid_BeforeEdit;
             grid.AfterEdit += grid_AfterEdit;
             grid.AfterDelete += grid_AfterDelete;
@@ -889,7 +889,7 @@ namespace Em
             Show(1, 63, 8, "NUMBER", 0, HorizontalAlignment.Right);
             commentsButton = Button(1, 75, 3, string.Empty, false, commentsButtonHandler);
             commentsButton.TabStop = false;
-            commentsButton.SetIcon(txnRec.Notes.Length > 0 ? ButtonIcon.Lightbulb : ButtonIcon.LightbulbOff);
+            commentsButton.SetIcon(txnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
             PopupMenuButton(1, 79, 12, "Επιλογές");
 
             Show(3, 13, 10, personsCodeFieldName);

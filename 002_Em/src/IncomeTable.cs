@@ -39,40 +39,40 @@ namespace Em
 			foreignReferences.Add(new ForeignReference(this, typeof(AccountRec), "ACNTNO",	false, true, "PRNFLAG = 0"));
 			foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.IncomeTypeArtablRec), "CASHCODE",	false, false, null));
 			// Fields
-			fields.Add("CASHCODE", "Παρ/κό", FieldType.Str, 4);
-			fields.Add("CASHDESC", "Περιγραφή", FieldType.Str, 100);
-			fields.Add("SEIRA", "Σειρά", FieldType.Int, 2);
-			fields.Add("NUMBER", "Αριθμός", FieldType.Int, 8);
+			fields.Add("CASHCODE", "Παρ/κό", FieldType.String, 4);
+			fields.Add("CASHDESC", "Περιγραφή", FieldType.String, 100);
+			fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2);
+			fields.Add("NUMBER", "Αριθμός", FieldType.Numeric, 8);
 			fields.Add("CASHDATE", "Ημ/νία", FieldType.Date, 10);
-			fields.Add("CASHTIME", "Ωρα", FieldType.Str, 5);
+			fields.Add("CASHTIME", "Ωρα", FieldType.String, 5);
 			
-			fields.Add("CUSTNO", "Πελάτης", FieldType.Str, 20);
-			fields.Add("COMPANY", "Επωνυμία", FieldType.Str, 100);
+			fields.Add("CUSTNO", "Πελάτης", FieldType.String, 20);
+			fields.Add("COMPANY", "Επωνυμία", FieldType.String, 100);
 			
-			fields.Add("KB_NEUTRAL_SEARCH", "Keyboard neutral δεδομένα αναζήτησης", FieldType.Str, 250);
+			fields.Add("KB_NEUTRAL_SEARCH", "Keyboard neutral δεδομένα αναζήτησης", FieldType.String, 250);
 			
-			fields.Add("ACNTNO", "Λογαριασμός", FieldType.Str, 10);
-			fields.Add("REFERENCE", "Αιτιολογία", FieldType.Str, 100);
+			fields.Add("ACNTNO", "Λογαριασμός", FieldType.String, 10);
+			fields.Add("REFERENCE", "Αιτιολογία", FieldType.String, 100);
 			
 			fields.Add("ENDDATE", "Λήξη", FieldType.Date, 10);
 			
 			// Amounts are Int fields with 2 decimals; keep CASH_AMOUNT plus AXIOGR_AMOUNT
 			// consistent with TOTAL_AMOUNT as Post relies on both.
-			fields.Add("CASH_AMOUNT", "Μετρητά", FieldType.Int, 15, 2);
-			fields.Add("AXIOGR_AMOUNT", "Αξιόγραφα", FieldType.Int, 15, 2);
-			fields.Add("TOTAL_AMOUNT", "Ποσό", FieldType.Int, 15, 2);
+			fields.Add("CASH_AMOUNT", "Μετρητά", FieldType.Numeric, 15, 2);
+			fields.Add("AXIOGR_AMOUNT", "Αξιόγραφα", FieldType.Numeric, 15, 2);
+			fields.Add("TOTAL_AMOUNT", "Ποσό", FieldType.Numeric, 15, 2);
 			
-			fields.Add("LOGFLAG", "Γεφυρώθηκε", FieldType.Int, 1);
-			fields.Add("PRNFLAG", "Εκτυπώθηκε", FieldType.Int, 1);
-			fields.Add("REFERENCE2", "Αιτιολογία 2", FieldType.Str, 100);
+			fields.Add("LOGFLAG", "Γεφυρώθηκε", FieldType.Numeric, 1);
+			fields.Add("PRNFLAG", "Εκτυπώθηκε", FieldType.Numeric, 1);
+			fields.Add("REFERENCE2", "Αιτιολογία 2", FieldType.String, 100);
 			
-			fields.Add("LOGACNT", "Λογ/σμός", FieldType.Str, 15);
+			fields.Add("LOGACNT", "Λογ/σμός", FieldType.String, 15);
 			
-			fields.Add("NOTES", "Σχόλια", FieldType.Str, 65536);
+			fields.Add("NOTES", "Σχόλια", FieldType.String, 65536);
 			
-			fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.Str, 30);
+			fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.String, 30);
 			fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.Date, 10);
-			fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.Str, 30);
+			fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.String, 30);
 			fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.Date, 10);
 
 			Em.Strategies.CustomFieldsStrategy.AddCustomFieldsToTable(this, 4, 2, 2);

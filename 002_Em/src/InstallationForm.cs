@@ -131,8 +131,8 @@ namespace Em
         {
             // Duplicate counts as an edit state here, so F8 works while duplicating, even though
             // the grid is writable only in Insert and Select.
-            bool editState = (state == ModelFormState.Select || state == ModelFormState.Insert || state == ModelFormState.Duplicate);
-            bool showState = (state == ModelFormState.Show);
+            bool editState = (state == ModelFormState.Editing || state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing);
+            bool showState = (state == ModelFormState.Showing);
 
             // Code change, notes and extra fields are handled in every state; the enabled checks
             // live inside those methods.
@@ -194,7 +194,7 @@ namespace Em
 
         private bool instNoHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
         {
-            if (this.state == ModelFormState.Insert)
+            if (this.state == ModelFormState.Inserting)
             {
                 if (text.Length == 0)
                 {
@@ -450,7 +450,7 @@ namespace Em
             {
                 sender.GoUp(1);
             }
-            else if (exitMode == QuarofenControlExitMode.Normal)
+            else if (exitMode == QuarofenControlExitMode.Default)
             {
                 this.advanceCell(sender, (IModel)rowModel);
             }
@@ -578,7 +578,7 @@ namespace Em
 
             // Serial numbers open read-only in Show state. The line's list is replaced only on OK,
             // so cancelling keeps the old numbers.
-            bool readOnly = this.state == ModelFormState.Show;
+            bool readOnly = this.state == ModelFormState.Showing;
             ItemLineSerialNumbersForm form = new ItemLineSerialNumbersForm(this.database, instItemRec.Item, readOnly);
             form.SerialNumbersList = instItemRec.SerialNumsList;
 
@@ -689,7 +689,7 @@ namespace Em
 
             // Extra fields are editable only in Select and Insert; any other state opens them
             // read-only.
-            bool editState = (this.state == ModelFormState.Select || this.state == ModelFormState.Insert);
+            bool editState = (this.state == ModelFormState.Editing || this.state == ModelFormState.Inserting);
             CustomFieldsStrategy.AddCustomFieldsToForm(this.database, CustomFieldDomain.Installations, form,
                 !editState, 1, 1, 15, 60, 75, 4, 2, 2);
 
@@ -704,7 +704,7 @@ namespace Em
 
             // Installation notes are editable only in Select and Insert. The OK result is written
             // to the record even in read-only mode.
-            bool readOnly = (this.state != ModelFormState.Select && this.state != ModelFormState.Insert);
+            bool readOnly = (this.state != ModelFormState.Editing && this.state != ModelFormState.Inserting);
 
             if (!Quest.MemoEdit(caption, ref text, this, readOnly))
             {
@@ -717,7 +717,7 @@ namespace Em
             // has built it.
             if (this.commentsButton != null)
             {
-                this.commentsButton.SetIcon(this.instRec.Notes.Length > 0 ? ButtonIcon.Note : ButtonIcon.NoNote);
+                this.commentsButton.SetIcon(this.instRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
             }
         }
 
@@ -734,7 +734,7 @@ namespace Em
             string text = instItemRec.Notes;
 
             // Line notes also allow Duplicate, unlike the header notes.
-            bool readOnly = this.state != ModelFormState.Select && this.state != ModelFormState.Insert && this.state != ModelFormState.Duplicate;
+            bool readOnly = this.state != ModelFormState.Editing && this.state != ModelFormState.Inserting && this.state != ModelFormState.ConvertEditing;
 
             if (!Quest.MemoEdit(caption, ref text, this, readOnly))
             {
@@ -859,7 +859,7 @@ namespace Em
 
             if (this.commentsButton != null)
             {
-                this.commentsButton.SetIcon(ButtonIcon.NoNote);
+                this.commentsButton.SetIcon(ButtonIcon.Pencil);
             }
         }
 
@@ -883,7 +883,7 @@ namespace Em
 
             if (this.commentsButton != null)
             {
-                this.commentsButton.SetIcon(this.instRec.Notes.Length > 0 ? ButtonIcon.Note : ButtonIcon.NoNote);
+                this.commentsButton.SetIcon(this.instRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
             }
         }
 
@@ -946,12 +946,12 @@ namespace Em
         {
             // The installation number can be typed only while inserting; changing it later goes
             // through changeCode.
-            this.Get(1, 13, 10, "INSTNO", new QuarofenTextBoxValidateHandler(this.instNoHandler)).AllowEdit = (state == ModelFormState.Insert);
+            this.Get(1, 13, 10, "INSTNO", new QuarofenTextBoxValidateHandler(this.instNoHandler)).AllowEdit = (state == ModelFormState.Inserting);
             this.Get(1, 36, 30, "DESCRIP");
             
             this.commentsButton = this.Button(1, 70, 3, string.Empty, false, new QuarofenButtonClickHandler(this.commentsButtonHandler));
             this.commentsButton.TabStop = false;
-            this.commentsButton.SetIcon(this.instRec.Notes.Length > 0 ? ButtonIcon.Note : ButtonIcon.NoNote);
+            this.commentsButton.SetIcon(this.instRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
             this.PopupMenuButton(1, 74, 12, "Επιλογές");
 
@@ -982,7 +982,7 @@ namespace Em
 
             this.grid = this.Grid(15, 1, 11, 100, "Lines", this.gridColumns, this.database.InstallationItems);
             // Only Insert and Select allow line edits, so lines stay read-only while duplicating.
-            this.grid.ReadWrite = (state == ModelFormState.Insert || state == ModelFormState.Select);
+            this.grid.ReadWrite = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
         }
 
         protected override void onDoRecordShows()
@@ -992,7 +992,7 @@ namespace Em
 
             this.commentsButton = this.Button(1, 70, 3, string.Empty, false, new QuarofenButtonClickHandler(this.commentsButtonHandler));
             this.commentsButton.TabStop = false;
-            this.commentsButton.SetIcon(this.instRec.Notes.Length > 0 ? ButtonIcon.Note : ButtonIcon.NoNote);
+            this.commentsButton.SetIcon(this.instRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
             
             this.PopupMenuButton(1, 74, 12, "Επιλογές");
 

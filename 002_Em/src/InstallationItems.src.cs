@@ -23,24 +23,24 @@ namespace Em
             foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM", false, true));
             foreignReferences.Add(new ForeignReference(this, typeof(CustomerRec), "CUSTNO", false, true));
 
-            fields.Add("INSTNO", "Κωδικός", FieldType.Character, 10);
-            fields.Add("DESCRIP", "Περιγραφή", FieldType.Character, 100);
-            fields.Add("LINENO", "Α/Α", FieldType.Decimal, 4);
-            fields.Add("CUSTNO", "Κωδ. Πελάτη", FieldType.Character, 20);
-            fields.Add("ITEM", "Κωδικός Είδους", FieldType.Character, 32);
-            fields.Add("ITEM_DESCRIP", "Περιγραφή", FieldType.Character, 250);
-            fields.Add("PRICE", "Τιμή", FieldType.Decimal, 15, 4);
-            fields.Add("QTY", "Ποσότητα", FieldType.Decimal, 15, 3);
-            fields.Add("DISC", "Εκπτωση", FieldType.Decimal, 11, 8);
-            fields.Add("EXTPRICE", "Αξία", FieldType.Decimal, 15, 4);
+            fields.Add("INSTNO", "Κωδικός", FieldType.String, 10);
+            fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 100);
+            fields.Add("LINENO", "Α/Α", FieldType.Numeric, 4);
+            fields.Add("CUSTNO", "Κωδ. Πελάτη", FieldType.String, 20);
+            fields.Add("ITEM", "Κωδικός Είδους", FieldType.String, 32);
+            fields.Add("ITEM_DESCRIP", "Περιγραφή", FieldType.String, 250);
+            fields.Add("PRICE", "Τιμή", FieldType.Numeric, 15, 4);
+            fields.Add("QTY", "Ποσότητα", FieldType.Numeric, 15, 3);
+            fields.Add("DISC", "Εκπτωση", FieldType.Numeric, 11, 8);
+            fields.Add("EXTPRICE", "Αξία", FieldType.Numeric, 15, 4);
             fields.Add("START", "Εναρξη", FieldType.Date, 10);
             fields.Add("END", "Λήξη", FieldType.Date, 10);
-            fields.Add("REFERENCE", "Αναφορά", FieldType.Character, 30);
-			fields.Add("LOT_ID", "Αρ. Παρτίδας", FieldType.Character, 18);
+            fields.Add("REFERENCE", "Αναφορά", FieldType.String, 30);
+			fields.Add("LOT_ID", "Αρ. Παρτίδας", FieldType.String, 18);
             // Serial numbers sit here as one comma-separated string, up to 4096 characters, not as
             // rows of the serial-number table.
-            fields.Add("SERIALNUMS_LIST", "Σειριακοί αριθμοί (με κόμμα)", FieldType.Character, 4096);
-            fields.Add("NOTES", "Σχόλια γραμμής", FieldType.Character, 4096);
+            fields.Add("SERIALNUMS_LIST", "Σειριακοί αριθμοί (με κόμμα)", FieldType.String, 4096);
+            fields.Add("NOTES", "Σχόλια γραμμής", FieldType.String, 4096);
 
             // The primary key is INSTNO plus LINENO, so line numbers only need to be unique within
             // one installation.

@@ -26,26 +26,26 @@ namespace Em
 
             foreignReferences.Add(new ForeignReference(this, typeof(CustomerRec), "CUSTNO", true /* allow links */, true /* cascade changes */));
 
-            fields.Add("INSTNO", "Κωδικός", FieldType.Character, 10);
-            fields.Add("DESCRIP", "Περιγραφή", FieldType.Character, 100);
-            fields.Add("CUSTNO", "Πελάτης", FieldType.Character, 20);
-            fields.Add("CUST_COMPANY", "Επωνυμία", FieldType.Character, 100);
-            fields.Add("CUST_ADDRESS1", "Διεύθυνση 1", FieldType.Character, 100);
-            fields.Add("CUST_ADDRESS2", "Διεύθυνση 2", FieldType.Character, 100);
-            fields.Add("CUST_CITY", "Πόλη", FieldType.Character, 20);
-            fields.Add("CUST_ZIP", "Τ.Κ.", FieldType.Character, 5);
-            fields.Add("CUST_PHONE1", "Τηλ. 1", FieldType.Character, 15);
-            fields.Add("CUST_PHONE2", "Τηλ. 2", FieldType.Character, 15);
-            fields.Add("KB_NEUTRAL_SEARCH", "Keyboard neutral δεδομένα αναζήτησης", FieldType.Character, 250);
-            fields.Add("CATEGORY", "Κατηγορία", FieldType.Character, 4);
+            fields.Add("INSTNO", "Κωδικός", FieldType.String, 10);
+            fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 100);
+            fields.Add("CUSTNO", "Πελάτης", FieldType.String, 20);
+            fields.Add("CUST_COMPANY", "Επωνυμία", FieldType.String, 100);
+            fields.Add("CUST_ADDRESS1", "Διεύθυνση 1", FieldType.String, 100);
+            fields.Add("CUST_ADDRESS2", "Διεύθυνση 2", FieldType.String, 100);
+            fields.Add("CUST_CITY", "Πόλη", FieldType.String, 20);
+            fields.Add("CUST_ZIP", "Τ.Κ.", FieldType.String, 5);
+            fields.Add("CUST_PHONE1", "Τηλ. 1", FieldType.String, 15);
+            fields.Add("CUST_PHONE2", "Τηλ. 2", FieldType.String, 15);
+            fields.Add("KB_NEUTRAL_SEARCH", "Keyboard neutral δεδομένα αναζήτησης", FieldType.String, 250);
+            fields.Add("CATEGORY", "Κατηγορία", FieldType.String, 4);
             fields.Add("ACTIVATION", "Ενεργοποίηση", FieldType.Date, 10);
             fields.Add("TERMINATION", "Διακοπή", FieldType.Date, 10);
             fields.Add("WARRANTY_START", "Εναρξη εγγύησης", FieldType.Date, 10);
             fields.Add("WARRANTY_END", "Λήξη εγγύησης", FieldType.Date, 10);
-            fields.Add("TECHNICIAN", "Τεχνικός", FieldType.Character, 4);
-            fields.Add("DROM", "Δρομολόγιο", FieldType.Character, 4);
-            fields.Add("SHIPVIA", "Μεταφορικό μέσο", FieldType.Character, 4);
-            fields.Add("NOTES", "Σχόλια", FieldType.Character, 65536);
+            fields.Add("TECHNICIAN", "Τεχνικός", FieldType.String, 4);
+            fields.Add("DROM", "Δρομολόγιο", FieldType.String, 4);
+            fields.Add("SHIPVIA", "Μεταφορικό μέσο", FieldType.String, 4);
+            fields.Add("NOTES", "Σχόλια", FieldType.String, 65536);
 
             // Adds the shared custom fields with the counts 4, 2 and 2.
             CustomFieldsStrategy.AddCustomFieldsToTable(this, 4, 2, 2);

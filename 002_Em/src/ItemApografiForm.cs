@@ -474,20 +474,20 @@ namespace Em
 		private bool grid_AfterEdit(QuarofenGrid sender, object rowModel, QuarofenControlExitMode exitMode, System.Windows.Forms.Form ownerForm)
 		{
 			// Vertical exit moves up and Manual exit moves down, both staying in the same column.
-			if (exitMode == QuarofenControlExitMode.Vertical)
+			if (exitMode == QuarofenControlExitMode.Up)
 			{
 				sender.GoUp();
 
 				return true;
 			}
-			else if (exitMode == QuarofenControlExitMode.Manual)
+			else if (exitMode == QuarofenControlExitMode.Down)
 			{
 				sender.GoDown();
 
 				return true;
 			}
 
-			if (exitMode == QuarofenControlExitMode.Normal)
+			if (exitMode == QuarofenControlExitMode.Default)
 			{
 				// Normal exit from the code or description column moves right past the intervening
 				// columns to a value column.

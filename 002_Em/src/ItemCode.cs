@@ -56,10 +56,10 @@ namespace Em
 			foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM", true, true, null));
 
 			// Fields
-			fields.Add("ITEM", "Κωδικός είδους", FieldType.Str, 32);
-			fields.Add("CODE", "Εναλλακτικός κωδικός", FieldType.Str, 32);
-			fields.Add("DESCRIP", "Περιγραφή", FieldType.Str, 250);
-			fields.Add("F", "Εφ", FieldType.Str, 1);
+			fields.Add("ITEM", "Κωδικός είδους", FieldType.String, 32);
+			fields.Add("CODE", "Εναλλακτικός κωδικός", FieldType.String, 32);
+			fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 250);
+			fields.Add("F", "Εφ", FieldType.String, 1);
 			
 			// Indexes
 			indexes.Add("pk", new string[] { "ITEM", "CODE" }, true );

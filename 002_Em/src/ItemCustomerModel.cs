@@ -88,17 +88,17 @@ namespace Em
             foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM", true, true, null));
             foreignReferences.Add(new ForeignReference(this, typeof(CustomerRec), "CUSTNO", true, true, null));
 
-			this.fields.Add("ITEM",      "Είδος",   FieldType.Char, 32, 0);
-			this.fields.Add("DESCRIP",   "Περιγραφή", FieldType.Char, 250, 0);
-			this.fields.Add("CUSTNO",    "Πελάτης", FieldType.Char, 20, 0);
-			this.fields.Add("COMPANY",   "Επωνυμία", FieldType.Char, 100, 0);
-            this.fields.Add("SPEC_CODE", "Κωδ. είδους πελάτη", FieldType.Char, 32, 0);
-            this.fields.Add("SPEC_DESCRIP","Περιγραφή πελάτη",  FieldType.Char, 250, 0);
-            this.fields.Add("PRICE",     "Τιμή μονάδος",   FieldType.Decimal, 15, 4);
+			this.fields.Add("ITEM",      "Είδος",   FieldType.String, 32, 0);
+			this.fields.Add("DESCRIP",   "Περιγραφή", FieldType.String, 250, 0);
+			this.fields.Add("CUSTNO",    "Πελάτης", FieldType.String, 20, 0);
+			this.fields.Add("COMPANY",   "Επωνυμία", FieldType.String, 100, 0);
+            this.fields.Add("SPEC_CODE", "Κωδ. είδους πελάτη", FieldType.String, 32, 0);
+            this.fields.Add("SPEC_DESCRIP","Περιγραφή πελάτη",  FieldType.String, 250, 0);
+            this.fields.Add("PRICE",     "Τιμή μονάδος",   FieldType.Numeric, 15, 4);
             // Both discounts allow 5 digits with 2 decimals, so the largest value is 999.99.
-            this.fields.Add("DISC",      "Εκπτ",   FieldType.Decimal, 5, 2);
-            this.fields.Add("DISC2",     "Εκπτ 2", FieldType.Decimal, 5, 2);
-			this.fields.Add("REFERENCE", "Αιτιολογία", FieldType.Char, 100, 0);
+            this.fields.Add("DISC",      "Εκπτ",   FieldType.Numeric, 5, 2);
+            this.fields.Add("DISC2",     "Εκπτ 2", FieldType.Numeric, 5, 2);
+			this.fields.Add("REFERENCE", "Αιτιολογία", FieldType.String, 100, 0);
 
             // There is at most one row per item and customer pair.
             indexes.Add("pk", new string[] { "ITEM", "CUSTNO" }, true);

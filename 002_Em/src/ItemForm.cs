@@ -39,7 +39,7 @@ namespace Em
     /// </summary>
     private bool codeHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
     {
-      if (this.state == ModelFormState.AboutToInsert)
+      if (this.state == ModelFormState.Inserting)
       {
         if (text.Length == 0)
           return true;
@@ -73,8 +73,8 @@ namespace Em
       if (text.Length == 0)
         return true;
 
-      if (this.state == ModelFormState.AboutToInsert ||
-          this.state == ModelFormState.AboutToUpdate)
+      if (this.state == ModelFormState.Inserting ||
+          this.state == ModelFormState.Editing)
       {
         if (text.Length > 0)
         {
@@ -239,15 +239,15 @@ namespace Em
     // Requirements for base class Form
     protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
     {
-      bool operational_mode = this.state == ModelFormState.AboutToInsert ||
-                              this.state == ModelFormState.BrowseOnly ||
-                              this.state == ModelFormState.AboutToUpdate;
+      bool operational_mode = this.state == ModelFormState.Inserting ||
+                              this.state == ModelFormState.Showing ||
+                              this.state == ModelFormState.Editing;
 
-      bool during_update_mode = this.state == ModelFormState.BrowseOnly ||
-                                this.state == ModelFormState.AboutToUpdate;
+      bool during_update_mode = this.state == ModelFormState.Showing ||
+                                this.state == ModelFormState.Editing;
 
       // Changing the code is allowed only while updating an existing record.
-      if (this.state == ModelFormState.AboutToUpdate &&
+      if (this.state == ModelFormState.Editing &&
           keyData == (Keys.F2 | Keys.Shift))
       {
         this.changeCode();
@@ -261,8 +261,8 @@ namespace Em
         return true;
       }
 
-      if (this.state == ModelFormState.BrowseOnly ||
-          this.state == ModelFormState.AboutToUpdate)
+      if (this.state == ModelFormState.Showing ||
+          this.state == ModelFormState.Editing)
       {
         if (keyData == (Keys.E | Keys.Alt))
         {
@@ -274,8 +274,8 @@ namespace Em
         }
       }
 
-      if (this.state == ModelFormState.BrowseOnly ||
-          this.state == ModelFormState.AboutToUpdate)
+      if (this.state == ModelFormState.Showing ||
+          this.state == ModelFormState.Editing)
       {
         if (keyData == (Keys.M | Keys.Alt))
         {
@@ -285,8 +285,8 @@ namespace Em
         }
       }
 
-      if (this.state == ModelFormState.BrowseOnly ||
-          this.state == ModelFormState.AboutToUpdate)
+      if (this.state == ModelFormState.Showing ||
+          this.state == ModelFormState.Editing)
       {
         if (keyData == (Keys.L | Keys.Alt))
         {
@@ -296,8 +296,8 @@ namespace Em
         }
       }
 
-      if (this.state == ModelFormState.BrowseOnly ||
-          this.state == ModelFormState.AboutToUpdate)
+      if (this.state == ModelFormState.Showing ||
+          this.state == ModelFormState.Editing)
       {
         if (keyData == (Keys.N | Keys.Alt))
         {
@@ -408,7 +408,7 @@ namespace Em
       form.Say(10, 1, "Αναλ. περιγραφή");
       form.Say(20, 1, "Κωδικός καυσίμου");
 
-      bool screen_buffer_active = this.state == ModelFormState.AboutToInsert || this.state == ModelFormState.AboutToUpdate;
+      bool screen_buffer_active = this.state == ModelFormState.Inserting || this.state == ModelFormState.Editing;
 
       if (screen_buffer_active) {
         #region Editing form
@@ -620,8 +620,8 @@ namespace Em
       string title = "Σχόλια - " + this.itemRec.Descrip;
       string txt = this.itemRec.Notes;
 
-      bool readOnly = this.state != ModelFormState.AboutToInsert &&
-                      this.state != ModelFormState.AboutToUpdate;
+      bool readOnly = this.state != ModelFormState.Inserting &&
+                      this.state != ModelFormState.Editing;
 
       if (!Quest.MemoEdit(title, ref txt, this, readOnly))
         return;
@@ -630,7 +630,7 @@ namespace Em
 
       // The button exists only after the record fields have been drawn, so it may still be null.
       if (this.commentsButton != null)
-        this.commentsButton.SetIcon(this.itemRec.Notes.Length > 0 ? ButtonIcon.CommentsOn : ButtonIcon.CommentsOff);
+        this.commentsButton.SetIcon(this.itemRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
     }
 
     private void showDeiktes()
@@ -1303,19 +1303,19 @@ namespace Em
     private void showAltCodes()
     {
       // The sub-forms receive a read-only flag when the main form is only browsing.
-      ItemCodesForm form = new ItemCodesForm(this.database, this.itemRec.Item, this.state == ModelFormState.BrowseOnly);
+      ItemCodesForm form = new ItemCodesForm(this.database, this.itemRec.Item, this.state == ModelFormState.Showing);
       form.ShowDialog(this);
     }
 
     private void showLots()
     {
-      ItemLotsForm form = new ItemLotsForm(this.database, this.itemRec.Item, this.state == ModelFormState.BrowseOnly);
+      ItemLotsForm form = new ItemLotsForm(this.database, this.itemRec.Item, this.state == ModelFormState.Showing);
       form.ShowDialog(this);
     }
 
     private void showSNs()
     {
-      ItemSerialNumsForm form = new ItemSerialNumsForm(this.database, this.itemRec.Item, this.state == ModelFormState.BrowseOnly);
+      ItemSerialNumsForm form = new ItemSerialNumsForm(this.database, this.itemRec.Item, this.state == ModelFormState.Showing);
       form.ShowDialog(this);
     }
 
@@ -1356,7 +1356,7 @@ namespace Em
       if (itemRec == null || itemRec.Item.Trim().Length == 0)
         return;
 
-      ItemPersonForm form = new ItemPersonForm(true, for_customers, this.itemRec.Item, this.database, this.state == ModelFormState.BrowseOnly);
+      ItemPersonForm form = new ItemPersonForm(true, for_customers, this.itemRec.Item, this.database, this.state == ModelFormState.Showing);
       form.ShowDialog(this);
     }
 
@@ -1542,8 +1542,8 @@ namespace Em
     /// </summary>
     private void pasteRec()
     {
-      if (this.state != ModelFormState.AboutToInsert &&
-          this.state != ModelFormState.AboutToUpdate)
+      if (this.state != ModelFormState.Inserting &&
+          this.state != ModelFormState.Editing)
         return;
 
       IDataObject o = Clipboard.GetDataObject();
@@ -1568,7 +1568,7 @@ namespace Em
 
         // The code is taken from the clipboard only for a new record whose code field is still
         // empty. An existing code is never overwritten.
-        if (state == ModelFormState.AboutToInsert &&
+        if (state == ModelFormState.Inserting &&
             itemRec.Item.Length == 0)
           this.itemRec["ITEM"] = m["ITEM"];
 
@@ -1635,7 +1635,7 @@ namespace Em
       this.itemRec["BLANK_DESCR"] = string.Empty;
 
       if (this.commentsButton != null)
-        this.commentsButton.SetIcon(ButtonIcon.CommentsOff);
+        this.commentsButton.SetIcon(ButtonIcon.Pencil);
     }
 
     /// <summary>
@@ -1678,7 +1678,7 @@ namespace Em
       }
 
       if (this.commentsButton != null)
-        this.commentsButton.SetIcon(this.itemRec.Notes.Length > 0 ? ButtonIcon.CommentsOn : ButtonIcon.CommentsOff);
+        this.commentsButton.SetIcon(this.itemRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
     }
 
     /// <summary>
@@ -1803,12 +1803,12 @@ namespace Em
     /// </summary>
     protected override void onDoRecordGets(ModelFormState state)
     {
-      this.Get(1, 18, 18, "ITEM", this.codeHandler).AllowEdit = state == ModelFormState.AboutToInsert;
+      this.Get(1, 18, 18, "ITEM", this.codeHandler).AllowEdit = state == ModelFormState.Inserting;
       // The comments and web buttons are created again on every redraw. The icon shows whether the
       // record has notes.
       commentsButton = this.Button(1, 38, 3, string.Empty, false, this.commentsButtonHandler);
       commentsButton.TabStop = false;
-      commentsButton.SetIcon(itemRec.Notes.Length > 0 ? ButtonIcon.CommentsOn : ButtonIcon.CommentsOff);
+      commentsButton.SetIcon(itemRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
       this.PopupMenuButton(1, 42, 12, "Επιλογές");
 
@@ -1850,7 +1850,7 @@ namespace Em
 
       this.Get(16, 18, 37, "WEB_URL");
       webSiteButton = this.Button(16, 57, 3, string.Empty, false, urlButtonHandler);
-      webSiteButton.SetIcon(ButtonIcon.WebSite);
+      webSiteButton.SetIcon(ButtonIcon.Popup);
 
       this.Get(10, 80, 15, "INITQTY", -1, HorizontalAlignment.Right);
       this.Get(11, 80, 15, "SUGG_COST", -1, HorizontalAlignment.Right);
@@ -1887,7 +1887,7 @@ namespace Em
       this.Show(1, 18, 18, "ITEM");
       commentsButton = this.Button(1, 38, 3, string.Empty, false, this.commentsButtonHandler);
       commentsButton.TabStop = false;
-      commentsButton.SetIcon(itemRec.Notes.Length > 0 ? ButtonIcon.CommentsOn : ButtonIcon.CommentsOff);
+      commentsButton.SetIcon(itemRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
       this.PopupMenuButton(1, 42, 12, "Επιλογές");
 
@@ -1926,7 +1926,7 @@ namespace Em
       this.Show(15, 24, 25, "SKK_LIAN-DESCR");
       this.Show(16, 18, 37, "WEB_URL");
       webSiteButton = this.Button(16, 57, 3, string.Empty, false, urlButtonHandler);
-      webSiteButton.SetIcon(ButtonIcon.WebSite);
+      webSiteButton.SetIcon(ButtonIcon.Popup);
 
       this.Show(10, 80, 15, "INITQTY", -1, HorizontalAlignment.Right);
       this.Show(11, 80, 15, "SUGG_COST", -1, HorizontalAlignment.Right);
@@ -1968,11 +1968,11 @@ namespace Em
 
       form.Say(1, 3, "Συνολικό κόστος Fifo");
 
-      if (this.state == ModelFormState.AboutToInsert || this.state == ModelFormState.AboutToUpdate)
+      if (this.state == ModelFormState.Inserting || this.state == ModelFormState.Editing)
       {
         form.Get(1, 26, 10, "TOTALCOSTFIFO");
       }
-      else if (this.state == ModelFormState.BrowseOnly || this.state == ModelFormState.AboutToDelete)
+      else if (this.state == ModelFormState.Showing || this.state == ModelFormState.DeleteViewing)
       {
         form.Say(1, 26, itemRec.TotalCostFifo.ToString());
       }

@@ -37,7 +37,7 @@ namespace Em
 		{
 			decimal result = 0.0M;
 
-			if (method == ItemCostingMethod.LastPurchasingPrice)
+			if (method == ItemCostingMethod.Last)
 			{
 				result = itemUnitCost;
 			}

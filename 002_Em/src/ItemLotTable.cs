@@ -16,39 +16,39 @@ namespace Em
       relations.Add(new Relation("arinvt", "item", "Είδος", "", "ITEM"));
       foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM"));
 
-      fields.Add("ITEM", "Κωδικός", FieldType.Text, 32, 0);
-      fields.Add("DESCRIP", "Περιγραφή", FieldType.Text, 250, 0);
-      fields.Add("LOT_ID", "Κωδικός παρτίδας", FieldType.Text, 18, 0);
-      fields.Add("CREATION", "Δημιουργία", FieldType.DateTime, 10, 0);
-      fields.Add("EXPIRATION", "Λήξη", FieldType.DateTime, 10, 0);
-      fields.Add("REFERENCE", "Αιτιολογία", FieldType.Text, 40, 0);
+      fields.Add("ITEM", "Κωδικός", FieldType.String, 32, 0);
+      fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 250, 0);
+      fields.Add("LOT_ID", "Κωδικός παρτίδας", FieldType.String, 18, 0);
+      fields.Add("CREATION", "Δημιουργία", FieldType.Date, 10, 0);
+      fields.Add("EXPIRATION", "Λήξη", FieldType.Date, 10, 0);
+      fields.Add("REFERENCE", "Αιτιολογία", FieldType.String, 40, 0);
 
-      fields.Add("CLIANAJ", "Αξ.λιαν πωλ.", FieldType.Cy2, 15, 3);
-      fields.Add("CLIANQTY", "Ποσ.λιαν.πωλ", FieldType.Cy2, 15, 3);
-      fields.Add("CXONDRAJ", "Αξ.χονδρ.πωλ", FieldType.Cy2, 15, 3);
-      fields.Add("CXONDRQTY", "Ποσ.χονδρ.πωλ", FieldType.Cy2, 15, 3);
-      fields.Add("VLIANAJ", "Αξ.λιαν.αγορ.", FieldType.Cy2, 15, 3);
-      fields.Add("VLIANQTY", "Ποσ.λιαν.αγορ.", FieldType.Cy2, 15, 3);
-      fields.Add("VXONDRAJ", "Αξ.χονδρ.αγορ.", FieldType.Cy2, 15, 3);
-      fields.Add("VXONDRQTY", "Ποσ.χονδρ.αγορ.", FieldType.Cy2, 15, 3);
-      fields.Add("YTDEISQTY", "Ποσότ. εισαγ. έτους", FieldType.Cy2, 15, 3);
-      fields.Add("YTDEISAJ", "Αξία εισαγ. έτους", FieldType.Cy2, 15, 2);
-      fields.Add("YTDEXQTY", "Ποσότ. εξαγ. έτους", FieldType.Cy2, 15, 3);
-      fields.Add("YTDEXAJ", "Αξία εξαγ. έτους", FieldType.Cy2, 15, 2);
-      fields.Add("APAUTOQTY", "Ποσότητες μεταφερμένης απογραφής", FieldType.Cy2, 15, 3);
-      fields.Add("APAUTOAJ", "Αξίες μεταφερμένης απογραφής", FieldType.Cy2, 15, 2);
-      fields.Add("APEISQTY", "Ποσότ. εισαγ. απογρ.", FieldType.Cy2, 15, 3);
-      fields.Add("APEISAJ", "Αξία εισαγ. απογρ.", FieldType.Cy2, 15, 2);
-      fields.Add("APEXQTY", "Ποσότ. εξαγ. απογρ.", FieldType.Cy2, 15, 3);
-      fields.Add("APEXAJ", "Αξία εξαγ. απογρ.", FieldType.Cy2, 15, 2);
-      fields.Add("YPOL_QTY", "Υπόλοιπο ποσότητας", FieldType.Cy2, 15, 3);
-      fields.Add("YPOL_MEAN_VALUE", "Μέση αξία υπολοίπου", FieldType.Cy2, 15, 2);
+      fields.Add("CLIANAJ", "Αξ.λιαν πωλ.", FieldType.Numeric, 15, 3);
+      fields.Add("CLIANQTY", "Ποσ.λιαν.πωλ", FieldType.Numeric, 15, 3);
+      fields.Add("CXONDRAJ", "Αξ.χονδρ.πωλ", FieldType.Numeric, 15, 3);
+      fields.Add("CXONDRQTY", "Ποσ.χονδρ.πωλ", FieldType.Numeric, 15, 3);
+      fields.Add("VLIANAJ", "Αξ.λιαν.αγορ.", FieldType.Numeric, 15, 3);
+      fields.Add("VLIANQTY", "Ποσ.λιαν.αγορ.", FieldType.Numeric, 15, 3);
+      fields.Add("VXONDRAJ", "Αξ.χονδρ.αγορ.", FieldType.Numeric, 15, 3);
+      fields.Add("VXONDRQTY", "Ποσ.χονδρ.αγορ.", FieldType.Numeric, 15, 3);
+      fields.Add("YTDEISQTY", "Ποσότ. εισαγ. έτους", FieldType.Numeric, 15, 3);
+      fields.Add("YTDEISAJ", "Αξία εισαγ. έτους", FieldType.Numeric, 15, 2);
+      fields.Add("YTDEXQTY", "Ποσότ. εξαγ. έτους", FieldType.Numeric, 15, 3);
+      fields.Add("YTDEXAJ", "Αξία εξαγ. έτους", FieldType.Numeric, 15, 2);
+      fields.Add("APAUTOQTY", "Ποσότητες μεταφερμένης απογραφής", FieldType.Numeric, 15, 3);
+      fields.Add("APAUTOAJ", "Αξίες μεταφερμένης απογραφής", FieldType.Numeric, 15, 2);
+      fields.Add("APEISQTY", "Ποσότ. εισαγ. απογρ.", FieldType.Numeric, 15, 3);
+      fields.Add("APEISAJ", "Αξία εισαγ. απογρ.", FieldType.Numeric, 15, 2);
+      fields.Add("APEXQTY", "Ποσότ. εξαγ. απογρ.", FieldType.Numeric, 15, 3);
+      fields.Add("APEXAJ", "Αξία εξαγ. απογρ.", FieldType.Numeric, 15, 2);
+      fields.Add("YPOL_QTY", "Υπόλοιπο ποσότητας", FieldType.Numeric, 15, 3);
+      fields.Add("YPOL_MEAN_VALUE", "Μέση αξία υπολοίπου", FieldType.Numeric, 15, 2);
 
       // These four are wide text columns, unlike the numeric totals above.
-      fields.Add("YPOLQTY", "Υπόλοιπα (ποσ)", FieldType.Text, 360, 0);
-      fields.Add("YPOLAJ", "Υπόλοιπα (αξ)", FieldType.Text, 360, 0);
-      fields.Add("ISTQTY", "Ιστορικό (ποσ)", FieldType.Text, 360, 0);
-      fields.Add("ISTAJ", "Ιστορικό (αξ)", FieldType.Text, 360, 0);
+      fields.Add("YPOLQTY", "Υπόλοιπα (ποσ)", FieldType.String, 360, 0);
+      fields.Add("YPOLAJ", "Υπόλοιπα (αξ)", FieldType.String, 360, 0);
+      fields.Add("ISTQTY", "Ιστορικό (ποσ)", FieldType.String, 360, 0);
+      fields.Add("ISTAJ", "Ιστορικό (αξ)", FieldType.String, 360, 0);
 
       // Unique key on item plus lot number: lot numbers repeat across items, and the duplicate
       // check in the lot handler matches this pair.

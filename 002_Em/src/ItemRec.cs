@@ -821,7 +821,7 @@ namespace Em
         public decimal GetUnitCost(ItemCostingMethod method)
         {
             decimal unit_cost = 0;
-            if (method == ItemCostingMethod.Default)
+            if (method == ItemCostingMethod.Last)
             {
                 unit_cost = Cost;
             }

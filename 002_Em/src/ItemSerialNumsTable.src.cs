@@ -23,22 +23,22 @@ namespace Em
 
             foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM", true /* allow links */, true /* cascade changes */));
 
-            fields.Add("ITEM", "Κωδικός", FieldType.Character, 32);
-            fields.Add("DESCRIP", "Περιγραφή", FieldType.Character, 250);
-            fields.Add("SN", "Serial Number", FieldType.Character, 30);
-			fields.Add("REFERENCE", "Αιτιολογία", FieldType.Character, 100);
-            fields.Add("YTDEISQTY", "Ποσότ. εισαγ. έτους", FieldType.Decimal, 15, 3);
-            fields.Add("YTDEISAJ", "Αξία εισαγ. έτους", FieldType.Decimal, 15, 2);
-            fields.Add("YTDEXQTY", "Ποσότ. εξαγ. έτους", FieldType.Decimal, 15, 3);
-            fields.Add("YTDEXAJ", "Αξία εξαγ. έτους", FieldType.Decimal, 15, 2);
-            fields.Add("APAUTOQTY", "Ποσότητες μεταφερμένης απογραφής", FieldType.Decimal, 15, 3);
-            fields.Add("APAUTOAJ", "Αξίες μεταφερμένης απογραφής", FieldType.Decimal, 15, 2);
-            fields.Add("APEISQTY", "Ποσότ. εισαγ. απογρ.", FieldType.Decimal, 15, 3);
-            fields.Add("APEISAJ", "Αξία εισαγ. απογρ.", FieldType.Decimal, 15, 2);
-            fields.Add("APEXQTY", "Ποσότ. εξαγ. απογρ.", FieldType.Decimal, 15, 3);
-            fields.Add("APEXAJ", "Αξία εξαγ. απογρ.", FieldType.Decimal, 15, 2);
-            fields.Add("YPOL_QTY", "Υπόλοιπο ποσότητας", FieldType.Decimal, 15, 3);
-			fields.Add("YPOL_MEAN_VALUE", "Μέση αξία υπολοίπου", FieldType.Decimal, 15, 2);
+            fields.Add("ITEM", "Κωδικός", FieldType.String, 32);
+            fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 250);
+            fields.Add("SN", "Serial Number", FieldType.String, 30);
+			fields.Add("REFERENCE", "Αιτιολογία", FieldType.String, 100);
+            fields.Add("YTDEISQTY", "Ποσότ. εισαγ. έτους", FieldType.Numeric, 15, 3);
+            fields.Add("YTDEISAJ", "Αξία εισαγ. έτους", FieldType.Numeric, 15, 2);
+            fields.Add("YTDEXQTY", "Ποσότ. εξαγ. έτους", FieldType.Numeric, 15, 3);
+            fields.Add("YTDEXAJ", "Αξία εξαγ. έτους", FieldType.Numeric, 15, 2);
+            fields.Add("APAUTOQTY", "Ποσότητες μεταφερμένης απογραφής", FieldType.Numeric, 15, 3);
+            fields.Add("APAUTOAJ", "Αξίες μεταφερμένης απογραφής", FieldType.Numeric, 15, 2);
+            fields.Add("APEISQTY", "Ποσότ. εισαγ. απογρ.", FieldType.Numeric, 15, 3);
+            fields.Add("APEISAJ", "Αξία εισαγ. απογρ.", FieldType.Numeric, 15, 2);
+            fields.Add("APEXQTY", "Ποσότ. εξαγ. απογρ.", FieldType.Numeric, 15, 3);
+            fields.Add("APEXAJ", "Αξία εξαγ. απογρ.", FieldType.Numeric, 15, 2);
+            fields.Add("YPOL_QTY", "Υπόλοιπο ποσότητας", FieldType.Numeric, 15, 3);
+			fields.Add("YPOL_MEAN_VALUE", "Μέση αξία υπολοίπου", FieldType.Numeric, 15, 2);
 
             indexes.Add("pk", new string[] { "ITEM", "SN" }, true);
 

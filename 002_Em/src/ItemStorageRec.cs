@@ -42,7 +42,7 @@ namespace Em
         public decimal GetUnitCost(ItemCostingMethod method, decimal itemUnitCost, decimal itemPrice)
         {
             decimal unit_cost = 0;
-            if (method == ItemCostingMethod.Default)
+            if (method == ItemCostingMethod.Last)
             {
                 unit_cost = itemUnitCost;
             }

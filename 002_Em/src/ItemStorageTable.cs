@@ -25,35 +25,35 @@ namespace Em
 			foreignReferences.Add( new ForeignReference( this, typeof( WarehouseArtablRec ), "APXCODE", true, true ) );
 			foreignReferences.Add( new ForeignReference( this, typeof( ItemRec ), "ITEM", true, true ) );
 
-			fields.Add( "APXCODE", "Χώρος", FieldType.Char, 4, 0 );
-			fields.Add( "ITEM", "Κωδικός", FieldType.Char, 32, 0 );
+			fields.Add( "APXCODE", "Χώρος", FieldType.String, 4, 0 );
+			fields.Add( "ITEM", "Κωδικός", FieldType.String, 32, 0 );
 
-			fields.Add( "CLIANAJ", "Αξ.λιαν πωλ.", FieldType.Decimal, 15, 3 );
-			fields.Add( "CLIANQTY", "Ποσ.λιαν.πωλ", FieldType.Decimal, 15, 3 );
-			fields.Add( "CXONDRAJ", "Αξ.χονδρ.πωλ", FieldType.Decimal, 15, 3 );
-			fields.Add( "CXONDRQTY", "Ποσ.χονδρ.πωλ", FieldType.Decimal, 15, 3 );
-			fields.Add( "VLIANAJ", "Αξ.λιαν.αγορ.", FieldType.Decimal, 15, 3 );
-			fields.Add( "VLIANQTY", "Ποσ.λιαν.αγορ.", FieldType.Decimal, 15, 3 );
-			fields.Add( "VXONDRAJ", "Αξ.χονδρ.αγορ.", FieldType.Decimal, 15, 3 );
-			fields.Add( "VXONDRQTY", "Ποσ.χονδρ.αγορ.", FieldType.Decimal, 15, 3 );
-			fields.Add( "YTDEISQTY", "Ποσότ. εισαγ. έτους", FieldType.Decimal, 15, 3 );
-			fields.Add( "YTDEISAJ", "Αξία εισαγ. έτους", FieldType.Decimal, 15, 2 );
-			fields.Add( "YTDEXQTY", "Ποσότ. εξαγ. έτους", FieldType.Decimal, 15, 3 );
-			fields.Add( "YTDEXAJ", "Αξία εξαγ. έτους", FieldType.Decimal, 15, 2 );
-			fields.Add( "APAUTOQTY", "Ποσότητες μεταφερμένης απογραφής", FieldType.Decimal, 15, 3 );
-			fields.Add( "APAUTOAJ", "Αξίες μεταφερμένης απογραφής", FieldType.Decimal, 15, 2 );
-			fields.Add( "APEISQTY", "Ποσότ. εισαγ. απογρ.", FieldType.Decimal, 15, 3 );
-			fields.Add( "APEISAJ", "Αξία εισαγ. απογρ.", FieldType.Decimal, 15, 2 );
-			fields.Add( "APEXQTY", "Ποσότ. εξαγ. απογρ.", FieldType.Decimal, 15, 3 );
-			fields.Add( "APEXAJ", "Αξία εξαγ. απογρ.", FieldType.Decimal, 15, 2 );
-			fields.Add( "YPOL_QTY", "Υπόλοιπο ποσότητας", FieldType.Decimal, 15, 3 );
-			fields.Add( "YPOL_MEAN_VALUE", "Μέση αξία υπολοίπου", FieldType.Decimal, 15, 2 );
+			fields.Add( "CLIANAJ", "Αξ.λιαν πωλ.", FieldType.Numeric, 15, 3 );
+			fields.Add( "CLIANQTY", "Ποσ.λιαν.πωλ", FieldType.Numeric, 15, 3 );
+			fields.Add( "CXONDRAJ", "Αξ.χονδρ.πωλ", FieldType.Numeric, 15, 3 );
+			fields.Add( "CXONDRQTY", "Ποσ.χονδρ.πωλ", FieldType.Numeric, 15, 3 );
+			fields.Add( "VLIANAJ", "Αξ.λιαν.αγορ.", FieldType.Numeric, 15, 3 );
+			fields.Add( "VLIANQTY", "Ποσ.λιαν.αγορ.", FieldType.Numeric, 15, 3 );
+			fields.Add( "VXONDRAJ", "Αξ.χονδρ.αγορ.", FieldType.Numeric, 15, 3 );
+			fields.Add( "VXONDRQTY", "Ποσ.χονδρ.αγορ.", FieldType.Numeric, 15, 3 );
+			fields.Add( "YTDEISQTY", "Ποσότ. εισαγ. έτους", FieldType.Numeric, 15, 3 );
+			fields.Add( "YTDEISAJ", "Αξία εισαγ. έτους", FieldType.Numeric, 15, 2 );
+			fields.Add( "YTDEXQTY", "Ποσότ. εξαγ. έτους", FieldType.Numeric, 15, 3 );
+			fields.Add( "YTDEXAJ", "Αξία εξαγ. έτους", FieldType.Numeric, 15, 2 );
+			fields.Add( "APAUTOQTY", "Ποσότητες μεταφερμένης απογραφής", FieldType.Numeric, 15, 3 );
+			fields.Add( "APAUTOAJ", "Αξίες μεταφερμένης απογραφής", FieldType.Numeric, 15, 2 );
+			fields.Add( "APEISQTY", "Ποσότ. εισαγ. απογρ.", FieldType.Numeric, 15, 3 );
+			fields.Add( "APEISAJ", "Αξία εισαγ. απογρ.", FieldType.Numeric, 15, 2 );
+			fields.Add( "APEXQTY", "Ποσότ. εξαγ. απογρ.", FieldType.Numeric, 15, 3 );
+			fields.Add( "APEXAJ", "Αξία εξαγ. απογρ.", FieldType.Numeric, 15, 2 );
+			fields.Add( "YPOL_QTY", "Υπόλοιπο ποσότητας", FieldType.Numeric, 15, 3 );
+			fields.Add( "YPOL_MEAN_VALUE", "Μέση αξία υπολοίπου", FieldType.Numeric, 15, 2 );
 			// Length 12 * (1 + 30) = 372 characters: twelve slots of 31 characters each, stored as
 			// text rather than as decimal columns.
-			fields.Add( "YPOLQTY", "Υπόλοιπα (ποσ)", FieldType.Char, 12 * (1 + 30), 0 );
-			fields.Add( "YPOLAJ", "Υπόλοιπα (αξ)", FieldType.Char, 12 * (1 + 30), 0 );
-			fields.Add( "ISTQTY", "Ιστορικό (ποσ)", FieldType.Char, 12 * (1 + 30), 0 );
-			fields.Add( "ISTAJ", "Ιστορικό (αξ)", FieldType.Char, 12 * (1 + 30), 0 );
+			fields.Add( "YPOLQTY", "Υπόλοιπα (ποσ)", FieldType.String, 12 * (1 + 30), 0 );
+			fields.Add( "YPOLAJ", "Υπόλοιπα (αξ)", FieldType.String, 12 * (1 + 30), 0 );
+			fields.Add( "ISTQTY", "Ιστορικό (ποσ)", FieldType.String, 12 * (1 + 30), 0 );
+			fields.Add( "ISTAJ", "Ιστορικό (αξ)", FieldType.String, 12 * (1 + 30), 0 );
 
 			// Field order here matches the LoadRec(apxCode, itemCode) key, so lookups by both
 			// codes hit this unique index.

@@ -47,16 +47,16 @@ namespace Em
             this.foreignReferences.Add(new ForeignReference(this, typeof(VendorRec), "VENDNO"));
             this.foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM"));
 
-            this.fields.Add("ITEM", "Είδος", Em.Defs.FT_STR, 32);
-            this.fields.Add("DESCRIP", "Περιγραφή", Em.Defs.FT_STR, 250);
-            this.fields.Add("VENDNO", "Προμηθευτής", Em.Defs.FT_STR, 20);
-            this.fields.Add("COMPANY", "Επωνυμία", Em.Defs.FT_STR, 100);
-            this.fields.Add("SPEC_CODE", "Κωδ. είδους προμηθευτή", Em.Defs.FT_STR, 32);
-            this.fields.Add("SPEC_DESCRIP", "Περιγραφή προμηθευτή", Em.Defs.FT_STR, 250);
-            this.fields.Add("PRICE", "Τιμή μονάδος", Em.Defs.FT_NUM, 15, 4);
-            this.fields.Add("DISC", "Εκπτ", Em.Defs.FT_NUM, 5, 2);
-            this.fields.Add("DISC2", "Εκπτ 2", Em.Defs.FT_NUM, 5, 2);
-            this.fields.Add("REFERENCE", "Αιτιολογία", Em.Defs.FT_STR, 100);
+            this.fields.Add("ITEM", "Είδος", FieldType.String, 32);
+            this.fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 250);
+            this.fields.Add("VENDNO", "Προμηθευτής", FieldType.String, 20);
+            this.fields.Add("COMPANY", "Επωνυμία", FieldType.String, 100);
+            this.fields.Add("SPEC_CODE", "Κωδ. είδους προμηθευτή", FieldType.String, 32);
+            this.fields.Add("SPEC_DESCRIP", "Περιγραφή προμηθευτή", FieldType.String, 250);
+            this.fields.Add("PRICE", "Τιμή μονάδος", FieldType.Numeric, 15, 4);
+            this.fields.Add("DISC", "Εκπτ", FieldType.Numeric, 5, 2);
+            this.fields.Add("DISC2", "Εκπτ 2", FieldType.Numeric, 5, 2);
+            this.fields.Add("REFERENCE", "Αιτιολογία", FieldType.String, 100);
             
             this.indexes.Add("pk", new string[] { "ITEM", "VENDNO" }, true);
 

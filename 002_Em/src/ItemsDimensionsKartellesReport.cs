@@ -67,21 +67,21 @@ namespace Em
 			/// <param name="year"></param>
 			public void SetForSpecificDimensions(string itemCode, string colorCode, string sizeCode, string thirdCode, string companyId, Year year)
 			{
-				base[itemCodeCrit.VariableName + "Operator"]	= LookupRangeOperator.EqTo.ToString();
+				base[itemCodeCrit.VariableName + "Operator"]	= LookupRangeOperator.IsEqual.ToString();
 				base[itemCodeCrit.VariableName + "Value1"]		= itemCode;
 				
-				base[colorCrit.VariableName + "Operator"]		= LookupRangeOperator.EqTo.ToString();
+				base[colorCrit.VariableName + "Operator"]		= LookupRangeOperator.IsEqual.ToString();
 				base[colorCrit.VariableName + "Value1"]			= colorCode;
 
-				base[sizeCrit.VariableName + "Operator"]		= LookupRangeOperator.EqTo.ToString();
+				base[sizeCrit.VariableName + "Operator"]		= LookupRangeOperator.IsEqual.ToString();
 				base[sizeCrit.VariableName + "Value1"]			= sizeCode;
 
-				base[thirdCrit.VariableName + "Operator"]		= LookupRangeOperator.EqTo.ToString();
+				base[thirdCrit.VariableName + "Operator"]		= LookupRangeOperator.IsEqual.ToString();
 				base[thirdCrit.VariableName + "Value1"]			= thirdCode;
 
 				// A date range is stored under several keys (Operator, Value1/Value2 and From/To),
 				// and all of them are set so that every reader sees the year's bounds.
-				base[dateCrit.VariableName + "Operator"]		= DateRangeOperator.Range;
+				base[dateCrit.VariableName + "Operator"]		= DateRangeOperator.FromTo;
 				base[dateCrit.VariableName + "Value1"]			= year.GetStartOfYear();
 				base[dateCrit.VariableName + "Value2"]			= year.GetEndOfYear();
 				base[dateCrit.VariableName + "From"]			= year.GetStartOfYear();

@@ -80,11 +80,11 @@ namespace Em {
 			/// either way of reading the date range sees the same year.
 			/// </summary>
 			public void SetForSpecificItem(string itemCode, string companyId, Year year) {
-				this[this.itemCodeCrit.VariableName + "Operator"] = LookupRangeOperator.Eq.ToString();
+				this[this.itemCodeCrit.VariableName + "Operator"] = LookupRangeOperator.IsEqual.ToString();
 				this[this.itemCodeCrit.VariableName + "Value1"] = itemCode;
 				this["Companies"] = companyId;
 				this.WarehouseCode = "?";
-				this[this.dateCrit.VariableName + "Operator"] = DateRangeOperator.Dates;
+				this[this.dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				this[this.dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
 				this[this.dateCrit.VariableName + "Value2"] = year.GetEndOfYear();
 				this[this.dateCrit.VariableName + "From"] = year.GetStartOfYear();
@@ -98,7 +98,7 @@ namespace Em {
 				this[this.itemCodeCrit.VariableName + "Operator"] = LookupRangeOperator.All;
 				this["Companies"] = companyId;
 				this.WarehouseCode = warehouseCode;
-				this[this.dateCrit.VariableName + "Operator"] = DateRangeOperator.Dates;
+				this[this.dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				this[this.dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
 				this[this.dateCrit.VariableName + "Value2"] = year.GetEndOfYear();
 				this[this.dateCrit.VariableName + "From"] = year.GetStartOfYear();

@@ -57,13 +57,13 @@ namespace Em
 			/// </summary>
 			public void SetForSpecificLot(string itemCode, string lotId, string companyId, Year year)
 			{
-				this[itemCodeCrit.VariableName + "Operator"] = LookupRangeOperator.OnlyThis.ToString();
+				this[itemCodeCrit.VariableName + "Operator"] = LookupRangeOperator.IsEqual.ToString();
 				this[itemCodeCrit.VariableName + "Value1"] = itemCode;
-				this[lotCrit.VariableName + "Operator"] = LookupRangeOperator.OnlyThis.ToString();
+				this[lotCrit.VariableName + "Operator"] = LookupRangeOperator.IsEqual.ToString();
 				this[lotCrit.VariableName + "Value1"] = lotId;
 				// Both the Value1/Value2 pair and the From/To pair are set to the year bounds, so
 				// the range is the same whichever pair is read.
-				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.Between;
+				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				this[dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
 				this[dateCrit.VariableName + "Value2"] = year.GetEndOfYear();
 				this[dateCrit.VariableName + "From"] = year.GetStartOfYear();

@@ -2,7 +2,6 @@ namespace Em
 {
     using Em.Artabl.Records;
     using EvriRio;
-    using EvriRio.DatabaseModelingSupport;
     using EvriRio.Reports;
     using EvriRio.Reports.Criteria;
     using System;

@@ -163,10 +163,10 @@ namespace Em
                 paginator.AddString(totalsCaption, 
                     15+8+10+35+35 /*all preceeding columns*/, 
                     HorizontalAlignment.Left);
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
                 paginator.AddDecimal(cash, 15, 2);
                 paginator.LineFinished();
             }

@@ -1,5 +1,4 @@
 using EvriRio;
-using Em.Accounts.Records;
 
 namespace Em
 {

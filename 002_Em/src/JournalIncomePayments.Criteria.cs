@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using EvriRio;
-using Em.Reports;
 using EvriRio.Reports.Criteria;
-using Em.Persons.Records;
 using System.Windows.Forms;
-using Em.Accounts.Records;
-using Em.Admin;
 using Em.Artabl.Records;
 
 namespace Em
@@ -181,7 +177,7 @@ namespace Em
 
                 // Sets the date operator and both values directly, leaving FromDate and ToDate
                 // unused for this call.
-                this[dateCriterio.VariableName + "Operator"] = DateRangeOperator.WithinRange;
+                this[dateCriterio.VariableName + "Operator"] = DateRangeOperator.FromTo;
                 this[dateCriterio.VariableName + "Value1"] = targetDate;
                 this[dateCriterio.VariableName + "Value2"] = targetDate;
    

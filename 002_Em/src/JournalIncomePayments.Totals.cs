@@ -42,10 +42,10 @@ namespace Em
                 paginator.AddString(rowHeader, 93, HorizontalAlignment.Left);
                 // Four empty cells take the place of the remaining text columns so the amounts
                 // line up under Cash, Cheques and Total.
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
                 paginator.AddDecimal(cash, 12, 2);
                 paginator.AddDecimal(axiogr, 12, 2);
                 paginator.AddDecimal(cash + axiogr, 12, 2);

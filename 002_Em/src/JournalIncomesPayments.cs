@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using EvriRio;
 using EvriRio.Reports.Criteria;
-using Em.Admin;
 using Em.Artabl.Records;
 
 namespace Em

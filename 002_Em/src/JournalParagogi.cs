@@ -416,10 +416,10 @@ namespace Em
                 // The 106 width spans the first five header columns: 15 + 8 + 18 + 35 + 30. The
                 // four empty cells after it then keep the total under the "Σύνολο" column.
                 paginator.AddString(printCaption, 106, HorizontalAlignment.Left);
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
                 paginator.AddDecimal(this.total, 12, 2);
                 paginator.LineFinished();
             }

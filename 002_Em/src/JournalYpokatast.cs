@@ -3,10 +3,6 @@ using EvriRio;
 using EvriRio.Reports;
 using EvriRio.Reports.Criteria;
 using System.Windows.Forms;
-using EvriRio.Data;
-using EvriRio.Reports.Formatting;
-using EvriRio.SubTables.Pars.Templates;
-using EvriRio.Standards;
 using EvriRio.SubTables;
 using EvriRio.SubTables.Pars;
 

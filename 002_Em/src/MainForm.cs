@@ -270,224 +270,224 @@ namespace Em
 		private void prepareMenuEntries()
 		{
 			MenuEntry m1 = new MenuEntry("Αρχεία");
-			m1.Entries.Add(new MenuEntry("Αποθήκη", UserRight.Item_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new ItemForm(this.environment.EmDatabase)); }));
-			m1.Entries.Add(new MenuEntry("Πελάτες", UserRight.Customer_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new PersonForm(true, this.environment.EmDatabase)); }));
-			m1.Entries.Add(new MenuEntry("Προμηθευτές", UserRight.Vendor_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new PersonForm(false, this.environment.EmDatabase)); }));
+			m1.Entries.Add(new MenuEntry("Αποθήκη", UserRight.Em_File_Items, delegate(MenuEntry entry) { this.openQuarofenForm(new ItemForm(this.environment.EmDatabase)); }));
+			m1.Entries.Add(new MenuEntry("Πελάτες", UserRight.Em_File_Customers, delegate(MenuEntry entry) { this.openQuarofenForm(new PersonForm(true, this.environment.EmDatabase)); }));
+			m1.Entries.Add(new MenuEntry("Προμηθευτές", UserRight.Em_File_Vendors, delegate(MenuEntry entry) { this.openQuarofenForm(new PersonForm(false, this.environment.EmDatabase)); }));
 			m1.Entries.Add(new MenuEntry("-"));
-			m1.Entries.Add(new MenuEntry("Αξιόγραφα", UserRight.Axiogr_Edit, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.openQuarofenForm(new AxiogrForm(this.environment.EmDatabase)); }));
-			m1.Entries.Add(new MenuEntry("Λογαριασμοί", UserRight.Account_Edit, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.openQuarofenForm(new AccountsForm(this.environment.EmDatabase)); }));
+			m1.Entries.Add(new MenuEntry("Αξιόγραφα", UserRight.Em_File_Receivables, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.openQuarofenForm(new AxiogrForm(this.environment.EmDatabase)); }));
+			m1.Entries.Add(new MenuEntry("Λογαριασμοί", UserRight.Em_File_Accounts, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.openQuarofenForm(new AccountsForm(this.environment.EmDatabase)); }));
 			m1.Entries.Add(new MenuEntry("-"));
-			m1.Entries.Add(new MenuEntry("Συνταγές", UserRight.Recipe_Edit, EvriRio.License.LicenseSpecials.EmRecipes, delegate(MenuEntry entry) { this.openQuarofenForm(new RecipesForm(this.environment.EmDatabase)); }));
-			m1.Entries.Add(new MenuEntry("Εγγυήσεις", UserRight.Warranty_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new WarrantiesForm(this.environment.EmDatabase)); }));
-			m1.Entries.Add(new MenuEntry("Εγκαταστάσεις", UserRight.Installation_Edit, EvriRio.License.LicenseSpecials.EmInstallations, delegate(MenuEntry entry) { this.openQuarofenForm(new InstallationForm(this.environment.EmDatabase)); }));
+			m1.Entries.Add(new MenuEntry("Συνταγές", UserRight.Em_File_Recipes, EvriRio.License.LicenseSpecials.ItemRecipes, delegate(MenuEntry entry) { this.openQuarofenForm(new RecipesForm(this.environment.EmDatabase)); }));
+			m1.Entries.Add(new MenuEntry("Εγγυήσεις", UserRight.Em_File_Warranties, delegate(MenuEntry entry) { this.openQuarofenForm(new WarrantiesForm(this.environment.EmDatabase)); }));
+			m1.Entries.Add(new MenuEntry("Εγκαταστάσεις", UserRight.Em_File_Installations, EvriRio.License.LicenseSpecials.Installations, delegate(MenuEntry entry) { this.openQuarofenForm(new InstallationForm(this.environment.EmDatabase)); }));
 			m1.Entries.Add(new MenuEntry("-"));
-			m1.Entries.Add(new MenuEntry("Σχόλια παραστατικών", UserRight.Comment_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new CommentForm(this.environment.EmDatabase)); }));
+			m1.Entries.Add(new MenuEntry("Σχόλια παραστατικών", UserRight.Em_File_Notes, delegate(MenuEntry entry) { this.openQuarofenForm(new CommentForm(this.environment.EmDatabase)); }));
 			m1.Entries.Add(new MenuEntry("-"));
 			m1.Entries.Add(new MenuEntry("Εξοδος", delegate(MenuEntry entry) { this.Close(); }));
 
 			MenuEntry m2 = new MenuEntry("Κινήσεις");
-			m2.Entries.Add(new MenuEntry("Πωλήσεις", UserRight.SaleForm_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new SaleForm(this.environment.EmDatabase)); }));
-			m2.Entries.Add(new MenuEntry("Αγορές", UserRight.PurchForm_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new PurchForm(this.environment.EmDatabase)); }));
+			m2.Entries.Add(new MenuEntry("Πωλήσεις", UserRight.Em_Txns_Sales, delegate(MenuEntry entry) { this.openQuarofenForm(new SaleForm(this.environment.EmDatabase)); }));
+			m2.Entries.Add(new MenuEntry("Αγορές", UserRight.Em_Txns_Purchases, delegate(MenuEntry entry) { this.openQuarofenForm(new PurchForm(this.environment.EmDatabase)); }));
 			m2.Entries.Add(new MenuEntry("-"));
-			m2.Entries.Add(new MenuEntry("Εισπράξεις", UserRight.IncomePayment_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new IncomePaymentForm(this.environment.EmDatabase, true)); }));
-			m2.Entries.Add(new MenuEntry("Πληρωμές", UserRight.Payment_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new IncomePaymentForm(this.environment.EmDatabase, false)); }));
+			m2.Entries.Add(new MenuEntry("Εισπράξεις", UserRight.Em_Txns_Incomes, delegate(MenuEntry entry) { this.openQuarofenForm(new IncomePaymentForm(this.environment.EmDatabase, true)); }));
+			m2.Entries.Add(new MenuEntry("Πληρωμές", UserRight.Em_Txns_Payments, delegate(MenuEntry entry) { this.openQuarofenForm(new IncomePaymentForm(this.environment.EmDatabase, false)); }));
 			m2.Entries.Add(new MenuEntry("-"));
-			m2.Entries.Add(new MenuEntry("Διορθώσεις αποθήκης", UserRight.Correction_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new CorrectionForm(this.environment.EmDatabase)); }));
-			m2.Entries.Add(new MenuEntry("Εισαγωγές", UserRight.Import_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new ImportExportForm(this.environment.EmDatabase, false)); }));
-			m2.Entries.Add(new MenuEntry("Εξαγωγές", UserRight.Export_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new ImportExportForm(this.environment.EmDatabase, true)); }));
+			m2.Entries.Add(new MenuEntry("Διορθώσεις αποθήκης", UserRight.Em_Txns_Corrections, delegate(MenuEntry entry) { this.openQuarofenForm(new CorrectionForm(this.environment.EmDatabase)); }));
+			m2.Entries.Add(new MenuEntry("Εισαγωγές", UserRight.Em_Txns_Imports, delegate(MenuEntry entry) { this.openQuarofenForm(new ImportExportForm(this.environment.EmDatabase, false)); }));
+			m2.Entries.Add(new MenuEntry("Εξαγωγές", UserRight.Em_Txns_Exports, delegate(MenuEntry entry) { this.openQuarofenForm(new ImportExportForm(this.environment.EmDatabase, true)); }));
 			m2.Entries.Add(new MenuEntry("-"));
-			m2.Entries.Add(new MenuEntry("Διακίνηση", UserRight.Diakinisi_Edit, EvriRio.License.LicenseSpecials.EmManySotwarehouses, delegate(MenuEntry entry) { this.openQuarofenForm(new DiakinisiForm(this.environment.EmDatabase)); }));
-			m2.Entries.Add(new MenuEntry("Παραγωγή", UserRight.Paragogi_Edit, EvriRio.License.LicenseSpecials.EmManufactoring, delegate(MenuEntry entry) { this.openQuarofenForm(new ParagogiForm(this.environment.EmDatabase)); }));
+			m2.Entries.Add(new MenuEntry("Διακίνηση", UserRight.Em_Txns_Transfers, EvriRio.License.LicenseSpecials.Warehouses, delegate(MenuEntry entry) { this.openQuarofenForm(new DiakinisiForm(this.environment.EmDatabase)); }));
+			m2.Entries.Add(new MenuEntry("Παραγωγή", UserRight.Em_Txns_Production, EvriRio.License.LicenseSpecials.Paragogi, delegate(MenuEntry entry) { this.openQuarofenForm(new ParagogiForm(this.environment.EmDatabase)); }));
 			m2.Entries.Add(new MenuEntry("-"));
-			m2.Entries.Add(new MenuEntry("Κινήσεις αξιογράφων", UserRight.AxiogrTxn_Edit, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.openQuarofenForm(new AxiogrTxnForm(this.environment.EmDatabase)); }));
-			m2.Entries.Add(new MenuEntry("Οικονομικές κινήσεις", UserRight.EcoTransaction_Edit, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.openQuarofenForm(new EcoTransactionForm(this.environment.EmDatabase)); }));
+			m2.Entries.Add(new MenuEntry("Κινήσεις αξιογράφων", UserRight.Em_Txns_AxiogrTxns, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.openQuarofenForm(new AxiogrTxnForm(this.environment.EmDatabase)); }));
+			m2.Entries.Add(new MenuEntry("Οικονομικές κινήσεις", UserRight.Em_Txns_Economic, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.openQuarofenForm(new EcoTransactionForm(this.environment.EmDatabase)); }));
 			m2.Entries.Add(new MenuEntry("-"));
-			m2.Entries.Add(new MenuEntry("Δελτία εργασίας", UserRight.WorkNote_Edit, EvriRio.License.LicenseSpecials.EmWorkNotes, delegate(MenuEntry entry) { this.openQuarofenForm(new WorkNoteForm(this.environment.EmDatabase)); }));
+			m2.Entries.Add(new MenuEntry("Δελτία εργασίας", UserRight.Em_Txns_WorkNotes, EvriRio.License.LicenseSpecials.WorkNotes, delegate(MenuEntry entry) { this.openQuarofenForm(new WorkNoteForm(this.environment.EmDatabase)); }));
 			m2.Entries.Add(new MenuEntry("-"));
-			m2.Entries.Add(new MenuEntry("Markup", UserRight.Markup_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new MarkupForm(this.environment.EmDatabase)); }));
-			m2.Entries.Add(new MenuEntry("Εκτύπωση παραστατικών", UserRight.PrintInvoices_Launch, delegate(MenuEntry entry) { this.printTransactions(); }));
-			m2.Entries.Add(new MenuEntry("Εκτύπωση pick-list", UserRight.PrintPickList_Launch, delegate(MenuEntry entry) { this.pickList(); }));
-			m2.Entries.Add(new MenuEntry("Κλείσιμο εκκρεμών", UserRight.ClosePendings_Launch, delegate(MenuEntry entry) { this.openQuarofenForm(new ClosePendingsForm(this.environment.EmDatabase)); }));
+			m2.Entries.Add(new MenuEntry("Markup", UserRight.Em_Txns_Markup, delegate(MenuEntry entry) { this.openQuarofenForm(new MarkupForm(this.environment.EmDatabase)); }));
+			m2.Entries.Add(new MenuEntry("Εκτύπωση παραστατικών", UserRight.Em_Txns_PrintInvoices, delegate(MenuEntry entry) { this.printTransactions(); }));
+			m2.Entries.Add(new MenuEntry("Εκτύπωση pick-list", UserRight.Em_Txns_PrintPickList, delegate(MenuEntry entry) { this.pickList(); }));
+			m2.Entries.Add(new MenuEntry("Κλείσιμο εκκρεμών", UserRight.Em_Txns_ClosePendings, delegate(MenuEntry entry) { this.openQuarofenForm(new ClosePendingsForm(this.environment.EmDatabase)); }));
 
 			MenuEntry m3 = new MenuEntry("Ημερολόγια");
-			m3.Entries.Add(new MenuEntry("Πωλήσεων", UserRight.Journal_SalesPurchases, delegate(MenuEntry entry) { this.RunReport(new JournalSalesPurchases(true, this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Αγορών", UserRight.Journal_Purchases, delegate(MenuEntry entry) { this.RunReport(new JournalSalesPurchases(false, this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Πωλήσεων", UserRight.Em_Journals_Sales, delegate(MenuEntry entry) { this.RunReport(new JournalSalesPurchases(true, this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Αγορών", UserRight.Em_Journals_Purchases, delegate(MenuEntry entry) { this.RunReport(new JournalSalesPurchases(false, this.environment.EmDatabase)); }));
 			m3.Entries.Add(new MenuEntry("-"));
-			m3.Entries.Add(new MenuEntry("Εισπράξεων", UserRight.Journal_IncomesPayments, delegate(MenuEntry entry) { this.RunReport(new JournalIncomesPayments(true, this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Πληρωμών", UserRight.Journal_Payments, delegate(MenuEntry entry) { this.RunReport(new JournalIncomesPayments(false, this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Εισπράξεων", UserRight.Em_Journals_Incomes, delegate(MenuEntry entry) { this.RunReport(new JournalIncomesPayments(true, this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Πληρωμών", UserRight.Em_Journals_Payments, delegate(MenuEntry entry) { this.RunReport(new JournalIncomesPayments(false, this.environment.EmDatabase)); }));
 			m3.Entries.Add(new MenuEntry("-"));
-			m3.Entries.Add(new MenuEntry("Διορθώσεων αποθήκης", UserRight.Journal_Corrections, delegate(MenuEntry entry) { this.RunReport(new JournalCorrections(this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Εισαγωγών", UserRight.Journal_ImportsExports, delegate(MenuEntry entry) { this.RunReport(new JournalImportsExports(true, this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Εξαγωγών", UserRight.Journal_Exports, delegate(MenuEntry entry) { this.RunReport(new JournalImportsExports(false, this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Διορθώσεων αποθήκης", UserRight.Em_Journals_Corrections, delegate(MenuEntry entry) { this.RunReport(new JournalCorrections(this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Εισαγωγών", UserRight.Em_Journals_Imports, delegate(MenuEntry entry) { this.RunReport(new JournalImportsExports(true, this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Εξαγωγών", UserRight.Em_Journals_Exports, delegate(MenuEntry entry) { this.RunReport(new JournalImportsExports(false, this.environment.EmDatabase)); }));
 			m3.Entries.Add(new MenuEntry("-"));
-			m3.Entries.Add(new MenuEntry("Διακίνησης", UserRight.Journal_Diakinisi, EvriRio.License.LicenseSpecials.EmManySotwarehouses, delegate(MenuEntry entry) { this.RunReport(new JournalDiakinisi(this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Παραγωγής", UserRight.Journal_Paragogi, EvriRio.License.LicenseSpecials.EmManufactoring, delegate(MenuEntry entry) { this.RunReport(new JournalParagogi(this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Διακίνησης", UserRight.Em_Journals_Diakinisi, EvriRio.License.LicenseSpecials.Warehouses, delegate(MenuEntry entry) { this.RunReport(new JournalDiakinisi(this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Παραγωγής", UserRight.Em_Journals_Paragogi, EvriRio.License.LicenseSpecials.Paragogi, delegate(MenuEntry entry) { this.RunReport(new JournalParagogi(this.environment.EmDatabase)); }));
 			m3.Entries.Add(new MenuEntry("-"));
-			m3.Entries.Add(new MenuEntry("Κινήσεων αξιογράφων", UserRight.Journal_AxiogrTxn, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.RunReport(new JournalAxiogrTxns(this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Οικονομικών κινήσεων", UserRight.Journal_EconomicTxns, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.RunReport(new JournalEconomicTxns(this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Αξιόγραφα", UserRight.Axiogr_ListReport, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.RunReport(new AxiogrListReport(this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Ληξιάριο", UserRight.Axiogr_LixiarioReport, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.RunReport(new AxiogrLixiarioReport(this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Cashflow", UserRight.Axiogr_CashflowReport, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.RunReport(new AxiogrCashflowReport(this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Κινήσεων αξιογράφων", UserRight.Em_Journals_AxiogrTxns, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.RunReport(new JournalAxiogrTxns(this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Οικονομικών κινήσεων", UserRight.Em_Journals_Economic, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.RunReport(new JournalEconomicTxns(this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Αξιόγραφα", UserRight.Em_Journals_Axiografa, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.RunReport(new AxiogrListReport(this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Ληξιάριο", UserRight.Em_Journals_Lixiario, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.RunReport(new AxiogrLixiarioReport(this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Cashflow", UserRight.Em_Journals_Cashflow, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.RunReport(new AxiogrCashflowReport(this.environment.EmDatabase)); }));
 			m3.Entries.Add(new MenuEntry("-"));
-			m3.Entries.Add(new MenuEntry("Δελτίων εργασίας", UserRight.Journal_WorkNotes, EvriRio.License.LicenseSpecials.EmWorkNotes, delegate(MenuEntry entry) { this.RunReport(new JournalWorkNotes(this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Υποκαταστήματος", UserRight.Journal_Ypokatast, delegate(MenuEntry entry) { this.RunReport(new JournalYpokatast(this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Δελτίων εργασίας", UserRight.Em_Journals_WorkNotes, EvriRio.License.LicenseSpecials.WorkNotes, delegate(MenuEntry entry) { this.RunReport(new JournalWorkNotes(this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Υποκαταστήματος", UserRight.Em_Journals_Branch, delegate(MenuEntry entry) { this.RunReport(new JournalYpokatast(this.environment.EmDatabase)); }));
 			m3.Entries.Add(new MenuEntry("-"));
 
 			MenuEntry m31 = new MenuEntry("Intrastat");
-			m31.Entries.Add(new MenuEntry("Εμφάνιση δεδομένων", UserRight.Intrastat_ShowCurrentData, delegate(MenuEntry entry) { this.intrastatShowCurrentData(); }));
-			m31.Entries.Add(new MenuEntry("Δημιουργία αρχείου", UserRight.Intrastat_CreateFile, delegate(MenuEntry entry) { this.intrastatExportData(); }));
-			m31.Entries.Add(new MenuEntry("Εμφάνιση αρχείου", UserRight.Intrastat_ShowSavedData, delegate(MenuEntry entry) { this.intrastatShowSavedData(); }));
+			m31.Entries.Add(new MenuEntry("Εμφάνιση δεδομένων", UserRight.Em_Journals_Intrastat_Show_Data, delegate(MenuEntry entry) { this.intrastatShowCurrentData(); }));
+			m31.Entries.Add(new MenuEntry("Δημιουργία αρχείου", UserRight.Em_Journals_Intrastat_Export_Data, delegate(MenuEntry entry) { this.intrastatExportData(); }));
+			m31.Entries.Add(new MenuEntry("Εμφάνιση αρχείου", UserRight.Em_Journals_Intrastat_Show_Exported, delegate(MenuEntry entry) { this.intrastatShowSavedData(); }));
 			m3.Entries.Add(m31);
 			m3.Entries.Add(new MenuEntry("-"));
-			m3.Entries.Add(new MenuEntry("Ελέγχου γέφυρας πωλήσεων", UserRight.JournalForBridgeVerification_Launch, delegate(MenuEntry entry) { this.RunReport(new JournalForBridgeVerification(true, this.environment.EmDatabase)); }));
-			m3.Entries.Add(new MenuEntry("Ελέγχου γέφυρας αγορών", UserRight.JournalForBridgeVerificationPurchases_Launch, delegate(MenuEntry entry) { this.RunReport(new JournalForBridgeVerification(false, this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Ελέγχου γέφυρας πωλήσεων", UserRight.Em_Journals_Bridge_Check_Sales, delegate(MenuEntry entry) { this.RunReport(new JournalForBridgeVerification(true, this.environment.EmDatabase)); }));
+			m3.Entries.Add(new MenuEntry("Ελέγχου γέφυρας αγορών", UserRight.Em_Journals_Bridge_Check_Purchases, delegate(MenuEntry entry) { this.RunReport(new JournalForBridgeVerification(false, this.environment.EmDatabase)); }));
 
 			MenuEntry m41 = new MenuEntry("Γέφυρα πωλήσεων CSV");
-			m41.Entries.Add(new MenuEntry("Εμφάνιση δεδομένων", UserRight.JournalForBridgeVerification_Launch, delegate(MenuEntry entry) { this.CSVShowCurrentData(true); }));
-			m41.Entries.Add(new MenuEntry("Δημιουργία αρχείου", UserRight.JournalForBridgeVerification_Launch, delegate(MenuEntry entry) { this.CSVExportData(true); }));
-			m41.Entries.Add(new MenuEntry("Εμφάνιση αρχείου", UserRight.JournalForBridgeVerification_Launch, delegate(MenuEntry entry) { this.CSVShowSavedData(true); }));
+			m41.Entries.Add(new MenuEntry("Εμφάνιση δεδομένων", UserRight.Em_Journals_Bridge_Check_Sales, delegate(MenuEntry entry) { this.CSVShowCurrentData(true); }));
+			m41.Entries.Add(new MenuEntry("Δημιουργία αρχείου", UserRight.Em_Journals_Bridge_Check_Sales, delegate(MenuEntry entry) { this.CSVExportData(true); }));
+			m41.Entries.Add(new MenuEntry("Εμφάνιση αρχείου", UserRight.Em_Journals_Bridge_Check_Sales, delegate(MenuEntry entry) { this.CSVShowSavedData(true); }));
 			m3.Entries.Add(m41);
 
 			MenuEntry m42 = new MenuEntry("Γέφυρα αγορών CSV");
-			m42.Entries.Add(new MenuEntry("Εμφάνιση δεδομένων", UserRight.JournalForBridgeVerificationPurchases_Launch, delegate(MenuEntry entry) { this.CSVShowCurrentData(false); }));
-			m42.Entries.Add(new MenuEntry("Δημιουργία αρχείου", UserRight.JournalForBridgeVerificationPurchases_Launch, delegate(MenuEntry entry) { this.CSVExportData(false); }));
-			m42.Entries.Add(new MenuEntry("Εμφάνιση αρχείου", UserRight.JournalForBridgeVerificationPurchases_Launch, delegate(MenuEntry entry) { this.CSVShowSavedData(false); }));
+			m42.Entries.Add(new MenuEntry("Εμφάνιση δεδομένων", UserRight.Em_Journals_Bridge_Check_Purchases, delegate(MenuEntry entry) { this.CSVShowCurrentData(false); }));
+			m42.Entries.Add(new MenuEntry("Δημιουργία αρχείου", UserRight.Em_Journals_Bridge_Check_Purchases, delegate(MenuEntry entry) { this.CSVExportData(false); }));
+			m42.Entries.Add(new MenuEntry("Εμφάνιση αρχείου", UserRight.Em_Journals_Bridge_Check_Purchases, delegate(MenuEntry entry) { this.CSVShowSavedData(false); }));
 			m3.Entries.Add(m42);
 
 			this.optionsSubMenu = new MenuEntry("Επιλογές");
 			this.environment.Flags.GenerateMenuEntries(this.optionsSubMenu);
 
 			MenuEntry m4 = new MenuEntry("Αποθήκη");
-			m4.Entries.Add(new MenuEntry("Ευρετήρια", UserRight.ItemEvretiriaReport_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsEvretiriaReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Τιμοκατάλογοι", UserRight.ItemTimokatalogoiReport_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsTimokatalogoiReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Ευρετήρια", UserRight.Em_Items_Evretiria, delegate(MenuEntry entry) { this.RunReport(new ItemsEvretiriaReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Τιμοκατάλογοι", UserRight.Em_Items_Timokatalogoi, delegate(MenuEntry entry) { this.RunReport(new ItemsTimokatalogoiReport(this.environment.EmDatabase)); }));
 			m4.Entries.Add(new MenuEntry("-"));
-			m4.Entries.Add(new MenuEntry("Απογραφή", UserRight.ItemApografiReport_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsApografiReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Υπόλοιπα", UserRight.ItemYpoloipaReport_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsYpoloipaReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Ισοζύγιο περιόδου", UserRight.ItemIsozygioPeriod_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsIsozygioReport(true, this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Ισοζύγιο χρήσης", UserRight.ItemIsozygioYear_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsIsozygioReport(false, this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Καρτέλλες", UserRight.ItemKartelles_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsKartellesReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Υπολογισμός FIFO", UserRight.FifoReport_Launch, delegate(MenuEntry entry) { this.RunReport(new FifoReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Απογραφή", UserRight.Em_Items_Apografi, delegate(MenuEntry entry) { this.RunReport(new ItemsApografiReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Υπόλοιπα", UserRight.Em_Items_Ypoloipa, delegate(MenuEntry entry) { this.RunReport(new ItemsYpoloipaReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Ισοζύγιο περιόδου", UserRight.Em_Items_IsozygioPeriodou, delegate(MenuEntry entry) { this.RunReport(new ItemsIsozygioReport(true, this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Ισοζύγιο χρήσης", UserRight.Em_Items_IsozygioXrhshs, delegate(MenuEntry entry) { this.RunReport(new ItemsIsozygioReport(false, this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Καρτέλλες", UserRight.Em_Items_Kartelles, delegate(MenuEntry entry) { this.RunReport(new ItemsKartellesReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Υπολογισμός FIFO", UserRight.Em_Items_Fifo, delegate(MenuEntry entry) { this.RunReport(new FifoReport(this.environment.EmDatabase)); }));
 			m4.Entries.Add(new MenuEntry("-"));
-			m4.Entries.Add(new MenuEntry("Προτεινόμενες αγορές", UserRight.ItemProteinomenesagores_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsProteinomenesReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Μεικτό κέρδος", UserRight.ItemMikroKerdos_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsMikroKerdosReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Πορεία πωλήσεων", UserRight.ItemPoreiaPolisewn_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsPoreiaReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Μη ενεργά είδη", UserRight.ItemInactive_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsInactivatedReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Συντελεστές", UserRight.ItemSyntelestes_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsSyntelestesReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Συντελεστές καθ. κέρδους", UserRight.ItemSKK_Launch, delegate(MenuEntry entry) { this.RunReport(new ItemsSKKReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Ετικεττογράφος", UserRight.PrintLabels_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.Items)); }));
+			m4.Entries.Add(new MenuEntry("Προτεινόμενες αγορές", UserRight.Em_Items_ProteinomenesAgores, delegate(MenuEntry entry) { this.RunReport(new ItemsProteinomenesReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Μεικτό κέρδος", UserRight.Em_Items_MiktoKerdos, delegate(MenuEntry entry) { this.RunReport(new ItemsMikroKerdosReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Πορεία πωλήσεων", UserRight.Em_Items_PoreiaPoliseon, delegate(MenuEntry entry) { this.RunReport(new ItemsPoreiaReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Μη ενεργά είδη", UserRight.Em_Items_MhEnergaEidh, delegate(MenuEntry entry) { this.RunReport(new ItemsInactivatedReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Συντελεστές", UserRight.Em_Items_Syntelestes, delegate(MenuEntry entry) { this.RunReport(new ItemsSyntelestesReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Συντελεστές καθ. κέρδους", UserRight.Em_Items_SyntelestesKK, delegate(MenuEntry entry) { this.RunReport(new ItemsSKKReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Ετικεττογράφος", UserRight.Em_Items_Labels, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.Items)); }));
 			m4.Entries.Add(new MenuEntry("-"));
-			m4.Entries.Add(new MenuEntry("Συνταγές", UserRight.ItemRecipes, delegate(MenuEntry entry) { this.RunReport(new RecipesReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Συνταγές", UserRight.Em_Items_Recipes, delegate(MenuEntry entry) { this.RunReport(new RecipesReport(this.environment.EmDatabase)); }));
 			m4.Entries.Add(new MenuEntry("-"));
-			m4.Entries.Add(new MenuEntry("Παρτίδες", UserRight.ItemLots, EvriRio.License.LicenseSpecials.EmLots, delegate(MenuEntry entry) { this.RunReport(new ItemsLotsReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Υπόλοιπα παρτίδων", UserRight.ItemLotsYpoloipa, EvriRio.License.LicenseSpecials.EmLots, delegate(MenuEntry entry) { this.RunReport(new ItemsLotsYpoloipaReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Καρτέλλες παρτίδων", UserRight.ItemLotsKartelles, EvriRio.License.LicenseSpecials.EmLots, delegate(MenuEntry entry) { this.RunReport(new ItemsLotsKartellesReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Ετικέττες παρτίδων", UserRight.PrintLotLabels_Edit, EvriRio.License.LicenseSpecials.EmLots, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.ItemLots)); }));
+			m4.Entries.Add(new MenuEntry("Παρτίδες", UserRight.Em_Items_Partides, EvriRio.License.LicenseSpecials.ItemLots, delegate(MenuEntry entry) { this.RunReport(new ItemsLotsReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Υπόλοιπα παρτίδων", UserRight.Em_Items_YpoloipaPartidon, EvriRio.License.LicenseSpecials.ItemLots, delegate(MenuEntry entry) { this.RunReport(new ItemsLotsYpoloipaReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Καρτέλλες παρτίδων", UserRight.Em_Items_KartellesPartidon, EvriRio.License.LicenseSpecials.ItemLots, delegate(MenuEntry entry) { this.RunReport(new ItemsLotsKartellesReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Ετικέττες παρτίδων", UserRight.Em_Items_EtikettesPartidon, EvriRio.License.LicenseSpecials.ItemLots, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.ItemLots)); }));
 			m4.Entries.Add(new MenuEntry("-"));
-			m4.Entries.Add(new MenuEntry("Σειριακοί Αριθμοί", UserRight.ItemSerialNumbersReport, EvriRio.License.LicenseSpecials.EmSerialNumbers, delegate(MenuEntry entry) { this.RunReport(new ItemsSerialNumbersReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Ετικέττες σειριακών", UserRight.PrintSerialLabels_Edit, EvriRio.License.LicenseSpecials.EmSerialNumbers, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.ItemsSerialNumbers)); }));
+			m4.Entries.Add(new MenuEntry("Σειριακοί Αριθμοί", UserRight.Em_Items_SerialNumbersReport, EvriRio.License.LicenseSpecials.ItemSerialNumbers, delegate(MenuEntry entry) { this.RunReport(new ItemsSerialNumbersReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Ετικέττες σειριακών", UserRight.Em_Items_SerialNumbersLabels, EvriRio.License.LicenseSpecials.ItemSerialNumbers, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.ItemsSerialNumbers)); }));
 			m4.Entries.Add(new MenuEntry("-"));
-			m4.Entries.Add(new MenuEntry("Υπόλοιπα διαστάσεων", UserRight.ItemDimensionsYpoloipaReport, EvriRio.License.LicenseSpecials.EmDimensions, delegate(MenuEntry entry) { this.RunReport(new ItemsDimensionsYpoloipaReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Καρτέλλες διαστάσεων", UserRight.ItemDimensionsKartellesReport, EvriRio.License.LicenseSpecials.EmDimensions, delegate(MenuEntry entry) { this.RunReport(new ItemsDimensionsKartellesReport(this.environment.EmDatabase)); }));
-			m4.Entries.Add(new MenuEntry("Ετικέττες διαστάσεων", UserRight.PrintDimensionLabels_Edit, EvriRio.License.LicenseSpecials.EmDimensions, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.ItemsDimensions)); }));
+			m4.Entries.Add(new MenuEntry("Υπόλοιπα διαστάσεων", UserRight.Em_Items_DimensionsYpoloipa, EvriRio.License.LicenseSpecials.ItemDimensions, delegate(MenuEntry entry) { this.RunReport(new ItemsDimensionsYpoloipaReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Καρτέλλες διαστάσεων", UserRight.Em_Items_DimensionsKartelles, EvriRio.License.LicenseSpecials.ItemDimensions, delegate(MenuEntry entry) { this.RunReport(new ItemsDimensionsKartellesReport(this.environment.EmDatabase)); }));
+			m4.Entries.Add(new MenuEntry("Ετικέττες διαστάσεων", UserRight.Em_Items_DimensionsEtikettes, EvriRio.License.LicenseSpecials.ItemDimensions, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.ItemsDimensions)); }));
 
 			MenuEntry m5 = new MenuEntry("Πελάτες");
-			m5.Entries.Add(new MenuEntry("Ευρετήρια", UserRight.PersonEvretiriaReport_Launch, delegate(MenuEntry entry) { this.RunReport(new PersonsEvretiriaReport(true, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Ευρετήρια", UserRight.Em_Customers_Evertiria, delegate(MenuEntry entry) { this.RunReport(new PersonsEvretiriaReport(true, this.environment.EmDatabase)); }));
 			m5.Entries.Add(new MenuEntry("-"));
-			m5.Entries.Add(new MenuEntry("Ισοζύγιο περιόδου", UserRight.PersonIsozygioPeriod_Launch, delegate(MenuEntry entry) { this.RunReport(new PersonsIsozygioReport(true, true, this.environment.EmDatabase)); }));
-			m5.Entries.Add(new MenuEntry("Ισοζύγιο χρήσης", UserRight.PersonIsozygioYear_Launch, delegate(MenuEntry entry) { this.RunReport(new PersonsIsozygioReport(true, false, this.environment.EmDatabase)); }));
-			m5.Entries.Add(new MenuEntry("Καρτέλλες", UserRight.PersonKartelles_Launch, delegate(MenuEntry entry) { this.RunReport(new PersonsKartellesReport(true, false, this.environment.EmDatabase)); }));
-			m5.Entries.Add(new MenuEntry("Καρτέλλες συμψηφισμού", UserRight.PersonKartellesSymfonia_Launch, delegate(MenuEntry entry) { this.RunReport(new PersonsKartellesReport(true, true, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Ισοζύγιο περιόδου", UserRight.Em_Customers_IsozygioPeriodou, delegate(MenuEntry entry) { this.RunReport(new PersonsIsozygioReport(true, true, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Ισοζύγιο χρήσης", UserRight.Em_Customers_IsozygioXrisis, delegate(MenuEntry entry) { this.RunReport(new PersonsIsozygioReport(true, false, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Καρτέλλες", UserRight.Em_Customers_Kartelles, delegate(MenuEntry entry) { this.RunReport(new PersonsKartellesReport(true, false, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Καρτέλλες συμψηφισμού", UserRight.Em_Customers_KartellesSympsifiz, delegate(MenuEntry entry) { this.RunReport(new PersonsKartellesReport(true, true, this.environment.EmDatabase)); }));
 			m5.Entries.Add(new MenuEntry("-"));
-			m5.Entries.Add(new MenuEntry("Καθυστέρηση υπολοίπων", UserRight.Customer_PayDelay, delegate(MenuEntry entry) { this.RunReport(new PersonsPayDelay(true, this.environment.EmDatabase)); }));
-			m5.Entries.Add(new MenuEntry("Μη ενεργοί πελάτες", UserRight.Customer_Inactive, delegate(MenuEntry entry) { this.RunReport(new PersonsInactive(true, this.environment.EmDatabase)); }));
-			m5.Entries.Add(new MenuEntry("Πορεία πωλήσεων", UserRight.Customer_Poreia, delegate(MenuEntry entry) { this.RunReport(new PersonsPoreiaReport(true, this.environment.EmDatabase)); }));
-			m5.Entries.Add(new MenuEntry("Ανάλυση πωλήσεων", UserRight.Customer_Analysis, delegate(MenuEntry entry) { this.RunReport(new PersonsTxnsAnalysis(true, this.environment.EmDatabase)); }));
-			m5.Entries.Add(new MenuEntry("Ανάλυση πωλήσεων 2", UserRight.Customer_Analysis, delegate(MenuEntry entry) { this.RunReport(new PersonsTxnsAnalysis2(true, this.environment.EmDatabase)); }));
-			m5.Entries.Add(new MenuEntry("Ετικεττογράφος", UserRight.PrintCustomerLabels_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.Customers)); }));
-			m5.Entries.Add(new MenuEntry("Ελεγχος ΑΦΜ", UserRight.Person_AfmCheck, delegate(MenuEntry entry) { this.RunReport(new PersonsAfmCheck(true, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Καθυστέρηση υπολοίπων", UserRight.Em_Customers_KathisterisiYpoloipon, delegate(MenuEntry entry) { this.RunReport(new PersonsPayDelay(true, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Μη ενεργοί πελάτες", UserRight.Em_Customers_MhEnergoiPelates, delegate(MenuEntry entry) { this.RunReport(new PersonsInactive(true, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Πορεία πωλήσεων", UserRight.Em_Customers_PoreiaPolhseon, delegate(MenuEntry entry) { this.RunReport(new PersonsPoreiaReport(true, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Ανάλυση πωλήσεων", UserRight.Em_Customers_AnalysiPoliseon, delegate(MenuEntry entry) { this.RunReport(new PersonsTxnsAnalysis(true, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Ανάλυση πωλήσεων 2", UserRight.Em_Customers_AnalysiPoliseon, delegate(MenuEntry entry) { this.RunReport(new PersonsTxnsAnalysis2(true, this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Ετικεττογράφος", UserRight.Em_Customers_Etikettografos, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.Customers)); }));
+			m5.Entries.Add(new MenuEntry("Ελεγχος ΑΦΜ", UserRight.Em_Customers_ElegxosAFM, delegate(MenuEntry entry) { this.RunReport(new PersonsAfmCheck(true, this.environment.EmDatabase)); }));
 			m5.Entries.Add(new MenuEntry("-"));
-			m5.Entries.Add(new MenuEntry("Εγγυήσεις", UserRight.Warranty_Reports, delegate(MenuEntry entry) { this.RunReport(new WarrantiesReport(this.environment.EmDatabase)); }));
-			m5.Entries.Add(new MenuEntry("Εγκαταστάσεις", UserRight.Installation_Reports, EvriRio.License.LicenseSpecials.EmInstallations, delegate(MenuEntry entry) { this.RunReport(new InstallationsReport(this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Εγγυήσεις", UserRight.Em_Customers_Warranties, delegate(MenuEntry entry) { this.RunReport(new WarrantiesReport(this.environment.EmDatabase)); }));
+			m5.Entries.Add(new MenuEntry("Εγκαταστάσεις", UserRight.Em_Customers_Installations, EvriRio.License.LicenseSpecials.Installations, delegate(MenuEntry entry) { this.RunReport(new InstallationsReport(this.environment.EmDatabase)); }));
 
 			MenuEntry m6 = new MenuEntry("Προμηθευτές");
-			m6.Entries.Add(new MenuEntry("Ευρετήρια", UserRight.Vendor_Evretiria, delegate(MenuEntry entry) { this.RunReport(new PersonsEvretiriaReport(false, this.environment.EmDatabase)); }));
+			m6.Entries.Add(new MenuEntry("Ευρετήρια", UserRight.Em_Vendors_Evertiria, delegate(MenuEntry entry) { this.RunReport(new PersonsEvretiriaReport(false, this.environment.EmDatabase)); }));
 			m6.Entries.Add(new MenuEntry("-"));
-			m6.Entries.Add(new MenuEntry("Ισοζύγιο περιόδου", UserRight.Vendor_IsozygioPeriod, delegate(MenuEntry entry) { this.RunReport(new PersonsIsozygioReport(false, true, this.environment.EmDatabase)); }));
-			m6.Entries.Add(new MenuEntry("Ισοζύγιο χρήσης", UserRight.Vendor_IsozygioYear, delegate(MenuEntry entry) { this.RunReport(new PersonsIsozygioReport(false, false, this.environment.EmDatabase)); }));
-			m6.Entries.Add(new MenuEntry("Καρτέλλες", UserRight.Vendor_Kartelles, delegate(MenuEntry entry) { this.RunReport(new PersonsKartellesReport(false, false, this.environment.EmDatabase)); }));
+			m6.Entries.Add(new MenuEntry("Ισοζύγιο περιόδου", UserRight.Em_Vendors_IsozygioPeriodou, delegate(MenuEntry entry) { this.RunReport(new PersonsIsozygioReport(false, true, this.environment.EmDatabase)); }));
+			m6.Entries.Add(new MenuEntry("Ισοζύγιο χρήσης", UserRight.Em_Vendors_IsozygioXrisis, delegate(MenuEntry entry) { this.RunReport(new PersonsIsozygioReport(false, false, this.environment.EmDatabase)); }));
+			m6.Entries.Add(new MenuEntry("Καρτέλλες", UserRight.Em_Vendors_Kartelles, delegate(MenuEntry entry) { this.RunReport(new PersonsKartellesReport(false, false, this.environment.EmDatabase)); }));
 			m6.Entries.Add(new MenuEntry("-"));
-			m6.Entries.Add(new MenuEntry("Καθυστέρηση υπολοίπων", UserRight.Vendor_PayDelay, delegate(MenuEntry entry) { this.RunReport(new PersonsPayDelay(false, this.environment.EmDatabase)); }));
-			m6.Entries.Add(new MenuEntry("Μη ενεργοί προμηθευτές", UserRight.Vendor_Inactive, delegate(MenuEntry entry) { this.RunReport(new PersonsInactive(false, this.environment.EmDatabase)); }));
-			m6.Entries.Add(new MenuEntry("Πορεία αγορών", UserRight.Vendor_Poreia, delegate(MenuEntry entry) { this.RunReport(new PersonsPoreiaReport(false, this.environment.EmDatabase)); }));
-			m6.Entries.Add(new MenuEntry("Ανάλυση αγορών", UserRight.Vendor_Analysis, delegate(MenuEntry entry) { this.RunReport(new PersonsTxnsAnalysis(false, this.environment.EmDatabase)); }));
-			m6.Entries.Add(new MenuEntry("Ετικεττογράφος", UserRight.PrintVendorLabels_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.Vendors)); }));
-			m6.Entries.Add(new MenuEntry("Ελεγχος ΑΦΜ", UserRight.Vendor_AfmCheck, delegate(MenuEntry entry) { this.RunReport(new PersonsAfmCheck(false, this.environment.EmDatabase)); }));
+			m6.Entries.Add(new MenuEntry("Καθυστέρηση υπολοίπων", UserRight.Em_Vendors_KathisterisiYpoloipon, delegate(MenuEntry entry) { this.RunReport(new PersonsPayDelay(false, this.environment.EmDatabase)); }));
+			m6.Entries.Add(new MenuEntry("Μη ενεργοί προμηθευτές", UserRight.Em_Vendors_MhEnergoiPromitheutes, delegate(MenuEntry entry) { this.RunReport(new PersonsInactive(false, this.environment.EmDatabase)); }));
+			m6.Entries.Add(new MenuEntry("Πορεία αγορών", UserRight.Em_Vendors_PoreiaAgoron, delegate(MenuEntry entry) { this.RunReport(new PersonsPoreiaReport(false, this.environment.EmDatabase)); }));
+			m6.Entries.Add(new MenuEntry("Ανάλυση αγορών", UserRight.Em_Vendors_AnalysiAgoron, delegate(MenuEntry entry) { this.RunReport(new PersonsTxnsAnalysis(false, this.environment.EmDatabase)); }));
+			m6.Entries.Add(new MenuEntry("Ετικεττογράφος", UserRight.Em_Vendors_Etikettografos, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintLabelsForm(this.environment.EmDatabase, LabelsDomain.Vendors)); }));
+			m6.Entries.Add(new MenuEntry("Ελεγχος ΑΦΜ", UserRight.Em_Vendors_ElegxosAFM, delegate(MenuEntry entry) { this.RunReport(new PersonsAfmCheck(false, this.environment.EmDatabase)); }));
 
 			MenuEntry m7 = new MenuEntry("Λογαριασμοί");
-			m7.Entries.Add(new MenuEntry("Ευρετήρια", UserRight.Account_Evretiria, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.RunReport(new AccountsEvretiriaReport(this.environment.EmDatabase)); }));
+			m7.Entries.Add(new MenuEntry("Ευρετήρια", UserRight.Em_Accounts_Evertiria, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.RunReport(new AccountsEvretiriaReport(this.environment.EmDatabase)); }));
 			m7.Entries.Add(new MenuEntry("-"));
-			m7.Entries.Add(new MenuEntry("Ισοζύγιο περιόδου", UserRight.Account_IsozygioPeriod, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.RunReport(new AccountsIsozygioReport(true, this.environment.EmDatabase)); }));
-			m7.Entries.Add(new MenuEntry("Ισοζύγιο χρήσης", UserRight.Account_IsozygioYear, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.RunReport(new AccountsIsozygioReport(false, this.environment.EmDatabase)); }));
-			m7.Entries.Add(new MenuEntry("Καρτέλλες", UserRight.Account_Kartelles, EvriRio.License.LicenseSpecials.EmAccounts, delegate(MenuEntry entry) { this.RunReport(new AccountsKartellesReport(this.environment.EmDatabase)); }));
+			m7.Entries.Add(new MenuEntry("Ισοζύγιο περιόδου", UserRight.Em_Accounts_IsozygioPeriodou, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.RunReport(new AccountsIsozygioReport(true, this.environment.EmDatabase)); }));
+			m7.Entries.Add(new MenuEntry("Ισοζύγιο χρήσης", UserRight.Em_Accounts_IsozygioXrisis, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.RunReport(new AccountsIsozygioReport(false, this.environment.EmDatabase)); }));
+			m7.Entries.Add(new MenuEntry("Καρτέλλες", UserRight.Em_Accounts_Kartelles, EvriRio.License.LicenseSpecials.Axiogr, delegate(MenuEntry entry) { this.RunReport(new AccountsKartellesReport(this.environment.EmDatabase)); }));
 
 			this.reportsSubmenu = new MenuEntry("Αναφορές");
-			this.reportsSubmenu.UserRight = UserRight.GenericReport_AccessMenu;
-			this.reportsDesignerMenuEntry = new MenuEntry("Σχεδιασμός", UserRight.GenericReport_Edit, EvriRio.License.LicenseSpecials.EmGenericReports, delegate(MenuEntry entry) { this.openQuarofenForm(new EvriRio.Reports.UserReport.EditorForm(QuarofenProgram.EM, this.environment.EmDatabase, new EvriRio.Reports.Executor.ExecutorZoomHandler(EmLogic.ZoomRecord))); });
+			this.reportsSubmenu.UserRight = UserRight.Em_ReportGenerator_Execute;
+			this.reportsDesignerMenuEntry = new MenuEntry("Σχεδιασμός", UserRight.Em_ReportGenerator_Design, EvriRio.License.LicenseSpecials.ReportGenerator, delegate(MenuEntry entry) { this.openQuarofenForm(new EvriRio.Reports.UserReport.EditorForm(QuarofenProgram.Em, this.environment.EmDatabase, new EvriRio.Reports.Executor.ExecutorZoomHandler(EmLogic.ZoomRecord))); });
 			this.reportsSubmenu.Entries.Add(this.reportsDesignerMenuEntry);
 
 			this.olapSubmenu = new MenuEntry("OLAP");
-			this.olapSubmenu.UserRight = UserRight.Anyone;
-			this.olapDesignerMenuEntry = new MenuEntry("Σχεδιασμός", UserRight.Anyone, EvriRio.License.LicenseSpecials.None, delegate(MenuEntry entry) { this.openQuarofenForm(new OLAP.Form(this.environment.EmDatabase)); });
+			this.olapSubmenu.UserRight = UserRight.None;
+			this.olapDesignerMenuEntry = new MenuEntry("Σχεδιασμός", UserRight.None, EvriRio.License.LicenseSpecials.None, delegate(MenuEntry entry) { this.openQuarofenForm(new OLAP.Form(this.environment.EmDatabase)); });
 			this.olapSubmenu.Entries.Add(this.olapDesignerMenuEntry);
 
 			this.parametersSubmenu = new MenuEntry("Παράμετροι");
-			this.parametersSubmenu.UserRight = UserRight.Params_SubMenu;
+			this.parametersSubmenu.UserRight = UserRight.Em_Helpful_Params;
 			ArtablTable artabl = new ArtablTable(null);
 			artabl.GenerateMenuEntries(this.parametersSubmenu, this.parameterEntryClicked);
 
 			this.impExpSubmenu = new MenuEntry("Εξωτερικά δεδομένα");
-			this.impExpSubmenu.UserRight = UserRight.User_IE;
-			this.impExpDesignerMenuEntry = new MenuEntry("Σχεδιασμός", UserRight.Params_IE, EvriRio.License.LicenseSpecials.EmImportsExports, delegate(MenuEntry entry) { this.openQuarofenForm(new UserImportsExportsForm(QuarofenProgram.EM, this.environment.EmDatabase)); });
+			this.impExpSubmenu.UserRight = UserRight.Em_Helpful_ExternalData_Execute;
+			this.impExpDesignerMenuEntry = new MenuEntry("Σχεδιασμός", UserRight.Em_Helpful_ExternalData_Design, EvriRio.License.LicenseSpecials.ImportsExports, delegate(MenuEntry entry) { this.openQuarofenForm(new UserImportsExportsForm(QuarofenProgram.Em, this.environment.EmDatabase)); });
 			this.impExpSubmenu.Entries.Add(this.impExpDesignerMenuEntry);
 
 			MenuEntry m8 = new MenuEntry("Βοηθητικά");
-			m8.Entries.Add(new MenuEntry("Εταιρία", UserRight.Company_Edit, delegate(MenuEntry entry) { this.editCompany(); }));
-			m8.Entries.Add(new MenuEntry("Αποθηκευτικοί χώροι", UserRight.Warehouse_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new WarehousesForm(this.environment.EmDatabase)); }));
-			m8.Entries.Add(new MenuEntry("Εκτυπωτές", UserRight.Printers_Commands, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintersForm()); }));
-			m8.Entries.Add(new MenuEntry("Θεώρηση χαρτιού", UserRight.Check_Paper, delegate(MenuEntry entry) { this.theorisiXartiou(); }));
+			m8.Entries.Add(new MenuEntry("Εταιρία", UserRight.Em_Helpful_Company, delegate(MenuEntry entry) { this.editCompany(); }));
+			m8.Entries.Add(new MenuEntry("Αποθηκευτικοί χώροι", UserRight.Em_Helpful_Warehouses, delegate(MenuEntry entry) { this.openQuarofenForm(new WarehousesForm(this.environment.EmDatabase)); }));
+			m8.Entries.Add(new MenuEntry("Εκτυπωτές", UserRight.Em_Helpful_Printers, delegate(MenuEntry entry) { this.openQuarofenForm(new PrintersForm()); }));
+			m8.Entries.Add(new MenuEntry("Θεώρηση χαρτιού", UserRight.Em_Helpful_Xarti, delegate(MenuEntry entry) { this.theorisiXartiou(); }));
 			m8.Entries.Add(new MenuEntry("-"));
-			m8.Entries.Add(new MenuEntry("Ελεγχος γέφυρας", UserRight.CheckBridge_Launch, delegate(MenuEntry entry) { this.checkBridge(); }));
+			m8.Entries.Add(new MenuEntry("Ελεγχος γέφυρας", UserRight.Em_Helpful_CheckBridge, delegate(MenuEntry entry) { this.checkBridge(); }));
 			m8.Entries.Add(new MenuEntry("-"));
 			m8.Entries.Add(this.parametersSubmenu);
-			m8.Entries.Add(new MenuEntry("Εκτύπωση παραμέτρων", UserRight.ParametersReport_Launch, delegate(MenuEntry entry) { this.RunReport(new ParametersReport(this.environment.EmDatabase)); }));
+			m8.Entries.Add(new MenuEntry("Εκτύπωση παραμέτρων", UserRight.Em_Helpful_PrintParams, delegate(MenuEntry entry) { this.RunReport(new ParametersReport(this.environment.EmDatabase)); }));
 			m8.Entries.Add(new MenuEntry("-"));
 			m8.Entries.Add(this.impExpSubmenu);
-			m8.Entries.Add(new MenuEntry("Ενημέρωση από Excel", UserRight.ExcelImport_Launch, delegate(MenuEntry entry) { this.importFromExcel(); }));
-			m8.Entries.Add(new MenuEntry("Εισερχόμενες εγγραφές", UserRight.AccessBridge, delegate(MenuEntry entry) { this.openQuarofenForm(new ImportBridge.ImportBridgeForm(this.environment.EmDatabase)); }));
+			m8.Entries.Add(new MenuEntry("Ενημέρωση από Excel", UserRight.Em_Helpful_UpdateFromExcel, delegate(MenuEntry entry) { this.importFromExcel(); }));
+			m8.Entries.Add(new MenuEntry("Εισερχόμενες εγγραφές", UserRight.Em_Helpful_ImportBridge, delegate(MenuEntry entry) { this.openQuarofenForm(new ImportBridge.ImportBridgeForm(this.environment.EmDatabase)); }));
 
 			MenuEntry m9 = new MenuEntry("Κλεισίματα");
-			m9.Entries.Add(new MenuEntry("Αλλαγή χρήσης", UserRight.Year_Select, delegate(MenuEntry entry) { this.changeYear(); }));
-			m9.Entries.Add(new MenuEntry("Αλλαγή εταιρίας", UserRight.Company_Select, delegate(MenuEntry entry) { this.changeCompany(); }));
-			m9.Entries.Add(new MenuEntry("Αλλαγή αποθ. χώρου", UserRight.Warehouse_Select, EvriRio.License.LicenseSpecials.EmManySotwarehouses, delegate(MenuEntry entry) { this.letUserSelectDefaultStorage(true); }));
+			m9.Entries.Add(new MenuEntry("Αλλαγή χρήσης", UserRight.Em_Closings_ChangeYear, delegate(MenuEntry entry) { this.changeYear(); }));
+			m9.Entries.Add(new MenuEntry("Αλλαγή εταιρίας", UserRight.Em_Closings_ChangeCompany, delegate(MenuEntry entry) { this.changeCompany(); }));
+			m9.Entries.Add(new MenuEntry("Αλλαγή αποθ. χώρου", UserRight.Em_Closings_ChangeStorage, EvriRio.License.LicenseSpecials.Warehouses, delegate(MenuEntry entry) { this.letUserSelectDefaultStorage(true); }));
 			m9.Entries.Add(new MenuEntry("-"));
-			m9.Entries.Add(new MenuEntry("Ανοιγμα έτους", UserRight.Year_Open, delegate(MenuEntry entry) { this.openYear(); }));
-			m9.Entries.Add(new MenuEntry("Κλείσιμο έτους", UserRight.Year_Close, delegate(MenuEntry entry) { this.closeYear(); }));
+			m9.Entries.Add(new MenuEntry("Ανοιγμα έτους", UserRight.Em_Closings_OpenYear, delegate(MenuEntry entry) { this.openYear(); }));
+			m9.Entries.Add(new MenuEntry("Κλείσιμο έτους", UserRight.Em_Closings_CloseYear, delegate(MenuEntry entry) { this.closeYear(); }));
 			m9.Entries.Add(new MenuEntry("-"));
-			m9.Entries.Add(new MenuEntry("Απογραφή αποθήκης", UserRight.ItemApografiForm_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new ItemApografiForm(this.environment.EmDatabase)); }));
-			m9.Entries.Add(new MenuEntry("Σύνολα ταμειακών", UserRight.CashRegistersTotalsForm_Edit, delegate(MenuEntry entry) { this.openQuarofenForm(new CashRegistersTotalsForm(this.environment.EmDatabase)); }));
+			m9.Entries.Add(new MenuEntry("Απογραφή αποθήκης", UserRight.Em_Closings_ItemsInventory, delegate(MenuEntry entry) { this.openQuarofenForm(new ItemApografiForm(this.environment.EmDatabase)); }));
+			m9.Entries.Add(new MenuEntry("Σύνολα ταμειακών", UserRight.Em_Closings_CashRegistersTotals, delegate(MenuEntry entry) { this.openQuarofenForm(new CashRegistersTotalsForm(this.environment.EmDatabase)); }));
 
 			MenuEntry m10 = new MenuEntry("Λοιπά");
-			m10.Entries.Add(new MenuEntry("Γενική εικόνα", UserRight.GeneralImage_Launch, delegate(MenuEntry entry) { this.openQuarofenForm(new GeneralImageForm(this.environment.EmDatabase)); }));
-			m10.Entries.Add(new MenuEntry("Εικόνα ΦΠΑ", UserRight.VatImage_Launch, delegate(MenuEntry entry) { this.openQuarofenForm(new VatImageForm(this.environment.EmDatabase)); }));
-			m10.Entries.Add(new MenuEntry("Εικόνα πωλήσεων", UserRight.SalesPurchasesImage_Launch, delegate(MenuEntry entry) { this.openQuarofenForm(new SalesPurchasesImageForm(true, this.environment.EmDatabase)); }));
-			m10.Entries.Add(new MenuEntry("Εικόνα αγορών", UserRight.PurchasesImage_Launch, delegate(MenuEntry entry) { this.openQuarofenForm(new SalesPurchasesImageForm(false, this.environment.EmDatabase)); }));
-			m10.Entries.Add(new MenuEntry("Εικόνα πωλητών", UserRight.SalesMenImage_Launch, delegate(MenuEntry entry) { this.RunReport(new SalesMenImageReport(this.environment.EmDatabase)); }));
+			m10.Entries.Add(new MenuEntry("Γενική εικόνα", UserRight.Em_Rest_GeneralImage, delegate(MenuEntry entry) { this.openQuarofenForm(new GeneralImageForm(this.environment.EmDatabase)); }));
+			m10.Entries.Add(new MenuEntry("Εικόνα ΦΠΑ", UserRight.Em_Rest_VatImage, delegate(MenuEntry entry) { this.openQuarofenForm(new VatImageForm(this.environment.EmDatabase)); }));
+			m10.Entries.Add(new MenuEntry("Εικόνα πωλήσεων", UserRight.Em_Rest_SalesImage, delegate(MenuEntry entry) { this.openQuarofenForm(new SalesPurchasesImageForm(true, this.environment.EmDatabase)); }));
+			m10.Entries.Add(new MenuEntry("Εικόνα αγορών", UserRight.Em_Rest_PurchasesImage, delegate(MenuEntry entry) { this.openQuarofenForm(new SalesPurchasesImageForm(false, this.environment.EmDatabase)); }));
+			m10.Entries.Add(new MenuEntry("Εικόνα πωλητών", UserRight.Em_Rest_SalesmenImage, delegate(MenuEntry entry) { this.RunReport(new SalesMenImageReport(this.environment.EmDatabase)); }));
 			m10.Entries.Add(new MenuEntry("-"));
-			m10.Entries.Add(new MenuEntry("Αριθμομηχανή", Shortcut.F2, UserRight.Anyone, delegate(MenuEntry entry) { this.calculatorForm.ShowDialog(this); }));
-			m10.Entries.Add(new MenuEntry("Ημερολόγιο", Shortcut.F3, UserRight.Anyone, delegate(MenuEntry entry) { this.calendarForm.ShowDialog(this); }));
-			m10.Entries.Add(new MenuEntry("Επιλογή εκτυπωτή", Shortcut.F4, UserRight.Anyone, delegate(MenuEntry entry) { this.selectPrinter(); }));
+			m10.Entries.Add(new MenuEntry("Αριθμομηχανή", Shortcut.F2, UserRight.None, delegate(MenuEntry entry) { this.calculatorForm.ShowDialog(this); }));
+			m10.Entries.Add(new MenuEntry("Ημερολόγιο", Shortcut.F3, UserRight.None, delegate(MenuEntry entry) { this.calendarForm.ShowDialog(this); }));
+			m10.Entries.Add(new MenuEntry("Επιλογή εκτυπωτή", Shortcut.F4, UserRight.None, delegate(MenuEntry entry) { this.selectPrinter(); }));
 			m10.Entries.Add(new MenuEntry("-"));
-			m10.Entries.Add(new MenuEntry("Σχετικά...", delegate(MenuEntry entry) { EvriRio.Version.Show(QuarofenProgram.EM, this); }));
+			m10.Entries.Add(new MenuEntry("Σχετικά...", delegate(MenuEntry entry) { EvriRio.Version.Show(QuarofenProgram.Em, this); }));
 
 			this.mainMenuEntries = new MenuEntriesCollection(this.mainMenu.MenuItems);
 			this.mainMenuEntries.Add(m1);
@@ -499,6 +499,7 @@ namespace Em
 			this.mainMenuEntries.Add(m6);
 			this.mainMenuEntries.Add(m7);
 			this.mainMenuEntries.Add(this.reportsSubmenu);
+			this.mainMenuEntries.Add(this.olapSubmenu);
 			this.mainMenuEntries.Add(m8);
 			this.mainMenuEntries.Add(m9);
 			this.mainMenuEntries.Add(m10);
@@ -537,7 +538,7 @@ namespace Em
 		private void checkBridge()
 		{
 			BridgeForm f = new BridgeForm();
-			f.Setup(this.environment, this.environment.EmDatabase.Company.Id, this.environment.EmDatabase.Year, QuarofenProgram.EM, null);
+			f.Setup(this.environment, this.environment.EmDatabase.Company.Id, this.environment.EmDatabase.Year, QuarofenProgram.Em, null);
 			this.openQuarofenForm(f);
 		}
 
@@ -640,8 +641,8 @@ namespace Em
 				// The code is kept in Tag so the click handler reloads the report fresh, picking
 				// up edits made after the menu was built.
 				entry.Tag = rec.Code;
-				entry.UserRight = UserRight.GenericReport_AccessMenu;
-				entry.LicenseSpecial = EvriRio.License.LicenseSpecials.EmGenericReports;
+				entry.UserRight = UserRight.Em_ReportGenerator_Execute;
+				entry.LicenseSpecial = EvriRio.License.LicenseSpecials.ReportGenerator;
 				this.reportsSubmenu.Entries.Add(entry);
 			}
 
@@ -656,7 +657,7 @@ namespace Em
 		private void reportGeneratorEntry_Click(MenuEntry sender)
 		{
 			string code = (string)sender.Tag;
-			UserReportRec urr = this.environment.RootTables.UserReports.LoadRec(QuarofenProgram.EM, code);
+			UserReportRec urr = this.environment.RootTables.UserReports.LoadRec(QuarofenProgram.Em, code);
 			// The report may have been deleted since the menu was built; in that case the user is
 			// informed and nothing runs.
 			if (urr == null)
@@ -914,7 +915,7 @@ namespace Em
 				LocalStorage.LoadKey("LogLevel", "Error"),
 				true,
 				out level))
-				level = LoggingLevel.DEBUG;
+				level = LoggingLevel.Debug;
 			QuarofenLog.LoggingLevel = level;
 			QuarofenLog.CategoriesFilter = LocalStorage.LoadKey("LogFilter", "");
 
@@ -955,14 +956,14 @@ namespace Em
 				return false;
 			}
 
-			QuarofenLicense licn = QuarofenUi.LoadAndVerifyLicense(this.environment.RootTables, QuarofenProgram.EM, this);
+			QuarofenLicense licn = QuarofenUi.LoadAndVerifyLicense(this.environment.RootTables, QuarofenProgram.Em, this);
 			if (licn == null) return false;
 			this.environment.License = licn;
 
 			this.calendarForm = new CalendarForm(this.environment.RootTables);
 
 			// Επιλογή χρήστη, ελέγχοντας άδεια εφαρμογής από το λογαριασμό.
-			UserRec user = QuarofenUi.UserSelection(this.environment.RootTables, this, UserRight.Em_Access, false);
+			UserRec user = QuarofenUi.UserSelection(this.environment.RootTables, this, UserRight.Em, false);
 			if (user == null) return false;
 			this.environment.User = user;
 			// Applies the license and the user's rights to every entry built so far. Entries added
@@ -976,7 +977,7 @@ namespace Em
 			this.environment.Company = comp;
 
 			// Επιλογή έτους, ελέγχοντας άδεια χρήστη.
-			Year year = QuarofenUi.YearSelection(this.environment.RootTables, this.environment.User, this.environment.Company, "Επιλογή έτους", QuarofenProgram.EM, false, Year.Current, this);
+			Year year = QuarofenUi.YearSelection(this.environment.RootTables, this.environment.User, this.environment.Company, "Επιλογή έτους", QuarofenProgram.Em, false, Year.Current, this);
 			if (year == null) return false;
 			this.environment.Year = year;
 
@@ -1045,7 +1046,7 @@ namespace Em
 
 			// Παράμετροι επεξεργασίας:
 			SubTable table = this.environment.EmDatabase.Artabl.FindSubTableByCode(artablCode);
-			SysParamsEditsRec editedTable = this.environment.RootTables.SysParamsEdits.LoadRec(QuarofenProgram.EM, artablCode);
+			SysParamsEditsRec editedTable = this.environment.RootTables.SysParamsEdits.LoadRec(QuarofenProgram.Em, artablCode);
 
 			EvriRio.SubTables.ListEditingForm f = new EvriRio.SubTables.ListEditingForm(table, editedTable);
 			f.MdiParent = this;
@@ -1102,7 +1103,7 @@ namespace Em
 			// Προεπιλογή εταιρίας...
 			this.environment.User.LastCompany = this.environment.Company.Id;
 			this.environment.User.Update();
-			this.environment.RootTables.UserCmps.SetUserDefaultYear(this.environment.User.UserName, this.environment.Company.Id, QuarofenProgram.EM, this.environment.Year);
+			this.environment.RootTables.UserCmps.SetUserDefaultYear(this.environment.User.UserName, this.environment.Company.Id, QuarofenProgram.Em, this.environment.Year);
 			return true;
 		}
 
@@ -1124,7 +1125,7 @@ namespace Em
 			if (comp == null) return;
 
 			// Επιλογή έτους...
-			Year year = QuarofenUi.YearSelection(this.environment.RootTables, this.environment.User, comp, "Επιλογή χρήσης", QuarofenProgram.EM, false, this.environment.Year, this);
+			Year year = QuarofenUi.YearSelection(this.environment.RootTables, this.environment.User, comp, "Επιλογή χρήσης", QuarofenProgram.Em, false, this.environment.Year, this);
 			if (year == null) return;
 
 			this.openCompanyAndYearDatabase(comp, year);
@@ -1142,7 +1143,7 @@ namespace Em
 			}
 
 			// Επιλογή έτους...
-			Year year = QuarofenUi.YearSelection(this.environment.RootTables, this.environment.User, this.environment.Company, "Επιλογή χρήσης", QuarofenProgram.EM, true, this.environment.Year, this);
+			Year year = QuarofenUi.YearSelection(this.environment.RootTables, this.environment.User, this.environment.Company, "Επιλογή χρήσης", QuarofenProgram.Em, true, this.environment.Year, this);
 			if (year == null) return;
 
 			this.openCompanyAndYearDatabase(this.environment.Company, year);
@@ -1286,8 +1287,8 @@ namespace Em
 			{
 				MenuEntry entry = new MenuEntry("Εισαγωγή: " + rec.Caption);
 				entry.Tag = "I:" + rec.Code;
-				entry.UserRight = UserRight.User_IE;
-				entry.LicenseSpecial = EvriRio.License.LicenseSpecials.EmImportsExports;
+				entry.UserRight = UserRight.Em_Helpful_ExternalData_Execute;
+				entry.LicenseSpecial = EvriRio.License.LicenseSpecials.ImportsExports;
 				entry.ClickHandler += new MenuEntryClickHandler(this.importExportEntry_Click);
 				this.impExpSubmenu.Entries.Add(entry);
 			}
@@ -1300,8 +1301,8 @@ namespace Em
 			{
 				MenuEntry entry = new MenuEntry("Εξαγωγή: " + rec.Caption);
 				entry.Tag = "O:" + rec.Code;
-				entry.UserRight = UserRight.User_IE;
-				entry.LicenseSpecial = EvriRio.License.LicenseSpecials.EmImportsExports;
+				entry.UserRight = UserRight.Em_Helpful_ExternalData_Execute;
+				entry.LicenseSpecial = EvriRio.License.LicenseSpecials.ImportsExports;
 				entry.ClickHandler += new MenuEntryClickHandler(this.importExportEntry_Click);
 				this.impExpSubmenu.Entries.Add(entry);
 			}
@@ -1327,7 +1328,7 @@ namespace Em
 			// least two characters, as built in updateImportsExportsMenuEntries.
 			code = code.Substring(2);
 
-			UserImportsExportsRec ufulex = this.environment.RootTables.UserImportsExports.LoadRec(QuarofenProgram.EM, code);
+			UserImportsExportsRec ufulex = this.environment.RootTables.UserImportsExports.LoadRec(QuarofenProgram.Em, code);
 			if (ufulex == null)
 			{
 				Quest.Inform("Ο σχεδιασμός δεν βρέθηκε", this);

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using EvriRio;
-using Customs;
 using Em;
 using Em.Artabl;
 using Em.Artabl.Records;
@@ -248,7 +247,7 @@ namespace Em
 
 		protected override bool ProcessCmdKey(ref System.Windows.Forms.Message msg, Keys keyData)
 		{
-			bool printingSupported = state == ModelFormState.Edit || state == ModelFormState.View;
+			bool printingSupported = state == ModelFormState.Editing || state == ModelFormState.Showing;
 
 			if (keyData == Keys.F5)
 			{ showExtraData(); return true; }
@@ -310,7 +309,7 @@ namespace Em
 
 			// The number is re-suggested whenever the series changes, but only for new or
 			// converted documents. An existing number is never renumbered.
-			if (state == ModelFormState.Add || state == ModelFormState.Conversion)
+			if (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing)
 				parRec.InvNo = EmLogic.GetNextInvoiceNum(database, Pin.ParagogiTypes, parRec.RelatedInvCode, seira);
 
 			return true;
@@ -324,7 +323,7 @@ namespace Em
 			ref string text,
 			Form ownerForm)
 		{
-			if (state == ModelFormState.Add)
+			if (state == ModelFormState.Inserting)
 			{
 				// A number can be checked only after a two-character type code has been resolved.
 				// Returning true lets the cursor move on so the code can be entered.
@@ -755,9 +754,9 @@ namespace Em
 			recalculateTotals();
 
 			// handle cursor advance
-			if (exitMode == QuarofenControlExitMode.BackTab) sender.GoUp(1);
-			else if (exitMode == QuarofenControlExitMode.Tab) sender.GoDown(1);
-			else if (exitMode == QuarofenControlExitMode.Return) advanceCell(sender, (IModel)rowModel);
+			if (exitMode == QuarofenControlExitMode.Up) sender.GoUp(1);
+			else if (exitMode == QuarofenControlExitMode.Down) sender.GoDown(1);
+			else if (exitMode == QuarofenControlExitMode.Default) advanceCell(sender, (IModel)rowModel);
 
 			return true;
 		}
@@ -868,7 +867,7 @@ namespace Em
 			popup.Line(20, 1, 100);
 			CustomFieldsStrategy.AddCustomFieldsToForm(
 				database, CustomFieldDomain.Paragogi, popup,
-				state == ModelFormState.View /* disableAll */,
+				state == ModelFormState.Showing /* disableAll */,
 				21 /* startingLineNo */, 1 /*startingColNo */, 15 /* captionWidth */, 60 /* valueWidth */,
 				75 /* maxWidth */, 4 /*spaceBetweenColumns*/, 2 /* columns */, 2 /* spaceBetweenRows*/);
 
@@ -1084,7 +1083,7 @@ namespace Em
 				}
 
 				ItemLineSerialNumbersForm itemLineSerialNumbersForm =
-					new ItemLineSerialNumbersForm(database, parRec.ParItem, state == ModelFormState.View);
+					new ItemLineSerialNumbersForm(database, parRec.ParItem, state == ModelFormState.Showing);
 				itemLineSerialNumbersForm.SerialNumbersList = parRec.ParSerialNumsList;
 
 				if (itemLineSerialNumbersForm.ShowDialog(this) != DialogResult.OK)
@@ -1106,7 +1105,7 @@ namespace Em
 				}
 
 				ItemLineSerialNumbersForm itemLineSerialNumbersForm =
-					new ItemLineSerialNumbersForm(database, lineRec.Item, state == ModelFormState.View);
+					new ItemLineSerialNumbersForm(database, lineRec.Item, state == ModelFormState.Showing);
 				itemLineSerialNumbersForm.SerialNumbersList = lineRec.SerialNumsList;
 
 				if (itemLineSerialNumbersForm.ShowDialog(this) != DialogResult.OK)
@@ -1301,7 +1300,7 @@ namespace Em
 		{
 			string caption = "Σχόλια - " + parRec.GetCaption();
 			string sxolia = parRec.Notes;
-			bool readOnly = state != ModelFormState.Add && state != ModelFormState.Edit && state != ModelFormState.Conversion;
+			bool readOnly = state != ModelFormState.Inserting && state != ModelFormState.Editing && state != ModelFormState.ConvertEditing;
 
 			if (!Quest.MemoEdit(caption, ref sxolia, this, readOnly))
 				return;
@@ -1309,7 +1308,7 @@ namespace Em
 			parRec.Notes = sxolia;
 
 			if (commentsButton != null)
-				commentsButton.SetIcon(parRec.Notes.Length > 0 ? ButtonIcon.CommentsFilled : ButtonIcon.CommentsEmpty);
+				commentsButton.SetIcon(parRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 		}
 
 		//--------------------------------------------------------------
@@ -1321,7 +1320,7 @@ namespace Em
 
 			string caption = "Σχόλια Γραμμής - " + lineRec.GetCaption();
 			string sxolia = lineRec.Notes;
-			bool readOnly = state != ModelFormState.Add && state != ModelFormState.Edit && state != ModelFormState.Conversion;
+			bool readOnly = state != ModelFormState.Inserting && state != ModelFormState.Editing && state != ModelFormState.ConvertEditing;
 
 			if (!Quest.MemoEdit(caption, ref sxolia, this, readOnly))
 				return;
@@ -1359,13 +1358,13 @@ namespace Em
 			mnuLabels.MenuItems.Add(new MenuItem("Διαστάσεων", delegate { printLineLabels(ItemLinesToLabelsStrategy.LabelsType.Dimensions); }));
 
 			bool editingPermitted =
-				state == ModelFormState.Add ||
-				state == ModelFormState.Edit ||
-				state == ModelFormState.Conversion;
+				state == ModelFormState.Inserting ||
+				state == ModelFormState.Editing ||
+				state == ModelFormState.ConvertEditing;
 
 			mnuNewLot.Enabled = database.Environment.License.Special_ItemLots && editingPermitted;
 			// Printing is offered only for saved documents, in edit or view mode.
-			mnuPrint.Enabled = state == ModelFormState.Edit || state == ModelFormState.View;
+			mnuPrint.Enabled = state == ModelFormState.Editing || state == ModelFormState.Showing;
 
 			items.Add(mnuExtraData);
 			items.Add(mnuNewLot);
@@ -1443,7 +1442,7 @@ namespace Em
 			parRec["SHIPVIA-DESCR"] = database.Artabl.ShippingMeans.GetDescription(parRec.ShipVia);
 			
 			if (commentsButton != null)
-				commentsButton.SetIcon(ButtonIcon.CommentsEmpty);
+				commentsButton.SetIcon(ButtonIcon.Pencil);
 		}
 
 		//--------------------------------------------------------------
@@ -1478,7 +1477,7 @@ namespace Em
 			recalculateTotals();
 
 			if (commentsButton != null)
-				commentsButton.SetIcon(parRec.Notes.Length > 0 ? ButtonIcon.CommentsFilled : ButtonIcon.CommentsEmpty);
+				commentsButton.SetIcon(parRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 		}
 
 		//--------------------------------------------------------------
@@ -1668,7 +1667,7 @@ namespace Em
 
 			bool with_privilege =
 				database.Environment.User.Administrator ||
-				UserRightsMapper.HasRight(database.Environment.User.Rights, UserRight.ModifyPrintedInvoice);
+				UserRightsMapper.HasRight(database.Environment.User.Rights, UserRight.Em_Txns_Production_Update_Printed);
 
 			if (!with_privilege)
 				throw new Exception("Δεν έχετε δικαίωμα μεταβολής του εκτυπωμένου παραστατικού");
@@ -1788,13 +1787,13 @@ namespace Em
 			QuarofenTextBox invNo = Get(1, 62, 8, "INVNO", invNoHandler);
 			commentsButton = Button(1, 74, 3, string.Empty, false, commentsButtonHandler);
 			commentsButton.TabStop = false;
-			commentsButton.SetIcon(parRec.Notes.Length > 0 ? ButtonIcon.CommentsFilled : ButtonIcon.CommentsEmpty);
+			commentsButton.SetIcon(parRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 			PopupMenuButton(1, 78, 12, "Επιλογές");
 
-			invCode.AllowEdit = state == ModelFormState.Add;
+			invCode.AllowEdit = state == ModelFormState.Inserting;
 			// The series can be changed during conversion, but the type code and number cannot.
-			seira.AllowEdit = state == ModelFormState.Add || state == ModelFormState.Conversion;
-			invNo.AllowEdit = state == ModelFormState.Add;
+			seira.AllowEdit = state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing;
+			invNo.AllowEdit = state == ModelFormState.Inserting;
 
 			QuarofenTextBox cookNo = Get(3, 11, 18, "COOKNO", cookNoHandler);
 			QuarofenTextBox cookDescrip = Get(4, 11, 35, "COOK_DESCRIP", cookDescripHandler);
@@ -1803,10 +1802,10 @@ namespace Em
 			QuarofenTextBox parLotId = Get(7, 11, 18, "PAR_LOT_ID", parItemLotHandler);
 			Get(8, 11, 12, "PAR_QTY", -1, HorizontalAlignment.Right, parItemQtyHandler);
 
-			cookNo.AllowEdit = state == ModelFormState.Add || state == ModelFormState.Edit;
-			cookDescrip.AllowEdit = state == ModelFormState.Add || state == ModelFormState.Edit;
-			parItem.AllowEdit = state == ModelFormState.Add || state == ModelFormState.Edit;
-			parLotId.AllowEdit = (state == ModelFormState.Add || state == ModelFormState.Edit) &&
+			cookNo.AllowEdit = state == ModelFormState.Inserting || state == ModelFormState.Editing;
+			cookDescrip.AllowEdit = state == ModelFormState.Inserting || state == ModelFormState.Editing;
+			parItem.AllowEdit = state == ModelFormState.Inserting || state == ModelFormState.Editing;
+			parLotId.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing) &&
 				database.Environment.License.Special_ItemLots &&
 				database.Environment.Flags.IsOn(EmFlags.ShowLotColumns);
 
@@ -1816,10 +1815,10 @@ namespace Em
 			Get(6, 70, 30, "DA_SKOPOS", -1, HorizontalAlignment.Left, null);
 
 			grid = Grid(10, 1, 12, 100, "Lines", gridColumns, database.ParagogiLines);
-			grid.AllowAppend = state == ModelFormState.Add || state == ModelFormState.Edit || state == ModelFormState.Conversion;
-			grid.AllowEdit = state == ModelFormState.Add || state == ModelFormState.Edit || state == ModelFormState.Conversion;
-			grid.AllowMoveRow = state == ModelFormState.Add || state == ModelFormState.Edit || state == ModelFormState.Conversion;
-			grid.AllowDelete = state == ModelFormState.Add || state == ModelFormState.Edit || state == ModelFormState.Conversion;
+			grid.AllowAppend = state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing;
+			grid.AllowEdit = state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing;
+			grid.AllowMoveRow = state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing;
+			grid.AllowDelete = state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing;
 			grid.BeforeEdit += new QuarofenGridBeforeEditHandler(grid_BeforeEdit);
 			grid.AfterEdit += new QuarofenGridAfterEditHandler(grid_AfterEdit);
 			grid.AfterDelete += new QuarofenGridAfterDeleteHandler(grid_AfterDelete);
@@ -1838,7 +1837,7 @@ namespace Em
 			Show(1, 62, 8, "INVNO", 0, HorizontalAlignment.Right);
 			commentsButton = Button(1, 74, 3, string.Empty, false, commentsButtonHandler);
 			commentsButton.TabStop = false;
-			commentsButton.SetIcon(parRec.Notes.Length > 0 ? ButtonIcon.CommentsFilled : ButtonIcon.CommentsEmpty);
+			commentsButton.SetIcon(parRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 			PopupMenuButton(1, 78, 12, "Επιλογές");
 
 			Show(3, 11, 18, "COOKNO", -1, HorizontalAlignment.Left);

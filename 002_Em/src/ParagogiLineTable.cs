@@ -171,37 +171,37 @@ namespace Em
             this.subTableRelations.Add(new SubTableRelation("DIM_SIZE", Pin.ItemSizes));
             this.subTableRelations.Add(new SubTableRelation("DIM_3D", Pin.Item3dDim)); 
 
-            this.fields.Add("INVCODE", "Παρ/κό", FieldType.Text, 4, 0);
-            this.fields.Add("SEIRA", "Σειρά", FieldType.Number, 2, 0);
-            this.fields.Add("INVNO", "Αριθμός", FieldType.Number, 8, 0);
+            this.fields.Add("INVCODE", "Παρ/κό", FieldType.String, 4, 0);
+            this.fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2, 0);
+            this.fields.Add("INVNO", "Αριθμός", FieldType.Numeric, 8, 0);
             // This column is 3 digits wide, which fits line numbers up to 999 per document.
-            this.fields.Add("LINENO", "Αρ.γραμμής", FieldType.Number, 3, 0);
-            this.fields.Add("INVDTE", "Ημ/νία", FieldType.DateTime, 10, 0);
-            this.fields.Add("APXVROS", "Αποθηκευτικός χώρος", FieldType.Text, 4, 0);
-            this.fields.Add("PONUM", "", FieldType.Text, 20, 0);
-            this.fields.Add("TERR", "Περιοχή", FieldType.Text, 4, 0);
-            this.fields.Add("DROM", "Δρομολόγιο", FieldType.Text, 4, 0);
-            this.fields.Add("CLASS", "", FieldType.Text, 4, 0);
-            this.fields.Add("ITEM", "Κωδ.Είδους", FieldType.Text, 32, 0);
-            this.fields.Add("ITEM2", "Κωδ.Είδους 2", FieldType.Text, 18, 0);
-            this.fields.Add("DESCRIP", "Περιγραφή", FieldType.Text, 250, 0);
-            this.fields.Add("DESCRIP2", "Περιγραφή 2 (Αγγλ)", FieldType.Text, 250, 0);
-            this.fields.Add("PRICE", "", FieldType.Number, 15, 4);
-            this.fields.Add("QTY", "", FieldType.Number, 15, 3);
+            this.fields.Add("LINENO", "Αρ.γραμμής", FieldType.Numeric, 3, 0);
+            this.fields.Add("INVDTE", "Ημ/νία", FieldType.Date, 10, 0);
+            this.fields.Add("APXVROS", "Αποθηκευτικός χώρος", FieldType.String, 4, 0);
+            this.fields.Add("PONUM", "", FieldType.String, 20, 0);
+            this.fields.Add("TERR", "Περιοχή", FieldType.String, 4, 0);
+            this.fields.Add("DROM", "Δρομολόγιο", FieldType.String, 4, 0);
+            this.fields.Add("CLASS", "", FieldType.String, 4, 0);
+            this.fields.Add("ITEM", "Κωδ.Είδους", FieldType.String, 32, 0);
+            this.fields.Add("ITEM2", "Κωδ.Είδους 2", FieldType.String, 18, 0);
+            this.fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 250, 0);
+            this.fields.Add("DESCRIP2", "Περιγραφή 2 (Αγγλ)", FieldType.String, 250, 0);
+            this.fields.Add("PRICE", "", FieldType.Numeric, 15, 4);
+            this.fields.Add("QTY", "", FieldType.Numeric, 15, 3);
             // QTY1 holds the converted quantity (QtyConverted) and has the same scale as QTY. This
             // lets the two be compared directly when checking conversion.
-            this.fields.Add("QTY1", "", FieldType.Number, 15, 3);
-            this.fields.Add("EXTPRICE", "", FieldType.Number, 15, 4);
-            this.fields.Add("REFERENCE", "Αναφορά", FieldType.Text, 100, 0);
-            this.fields.Add("LOT_ID", "Αρ. Παρτίδας", FieldType.Text, 18, 0);
-            this.fields.Add("SERIALNUMS_LIST", "Σειριακοί αριθμοί (με κόμμα)", FieldType.Text, 1024 * 4, 0);
-            this.fields.Add("SHELF", "Ράφι", FieldType.Text, 12, 0);
-            this.fields.Add("WEIGHT", "Βάρος", FieldType.Number, 15, 4);
-            this.fields.Add("VOLUME", "Ογκος", FieldType.Number, 15, 4);
-            this.fields.Add("DIM_COLOR", "Χρώμα", FieldType.Text, 4, 0);
-            this.fields.Add("DIM_SIZE", "Μέγεθος", FieldType.Text, 4, 0);
-            this.fields.Add("DIM_3D", "Διαστ.3", FieldType.Text, 4, 0);
-            this.fields.Add("NOTES", "Σχόλια γραμμής", FieldType.Text, 1024 * 4, 0);
+            this.fields.Add("QTY1", "", FieldType.Numeric, 15, 3);
+            this.fields.Add("EXTPRICE", "", FieldType.Numeric, 15, 4);
+            this.fields.Add("REFERENCE", "Αναφορά", FieldType.String, 100, 0);
+            this.fields.Add("LOT_ID", "Αρ. Παρτίδας", FieldType.String, 18, 0);
+            this.fields.Add("SERIALNUMS_LIST", "Σειριακοί αριθμοί (με κόμμα)", FieldType.String, 1024 * 4, 0);
+            this.fields.Add("SHELF", "Ράφι", FieldType.String, 12, 0);
+            this.fields.Add("WEIGHT", "Βάρος", FieldType.Numeric, 15, 4);
+            this.fields.Add("VOLUME", "Ογκος", FieldType.Numeric, 15, 4);
+            this.fields.Add("DIM_COLOR", "Χρώμα", FieldType.String, 4, 0);
+            this.fields.Add("DIM_SIZE", "Μέγεθος", FieldType.String, 4, 0);
+            this.fields.Add("DIM_3D", "Διαστ.3", FieldType.String, 4, 0);
+            this.fields.Add("NOTES", "Σχόλια γραμμής", FieldType.String, 1024 * 4, 0);
     
             // The pk index is unique on the master key plus LINENO, so two lines of one document
             // must never share a LINENO.

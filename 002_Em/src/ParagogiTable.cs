@@ -70,76 +70,76 @@ namespace Em
 
             // INVCODE, SEIRA and INVNO together form the unique key below; their widths (4, 2, 8)
             // bound the code length and the series and number ranges.
-            fields.Add("INVCODE", "Παρ/κό", FieldType.CHAR, 4, 0);
-            fields.Add("SEIRA", "Σειρά", FieldType.NUMERIC, 2, 0);
-            fields.Add("INVNO", "Αριθμός", FieldType.NUMERIC, 8, 0);
-			fields.Add("INVDTE", "Ημ/νία", FieldType.DATE, 10, 0);
-			fields.Add("INVTIME", "Ώρα", FieldType.CHAR, 5, 0);
+            fields.Add("INVCODE", "Παρ/κό", FieldType.String, 4, 0);
+            fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2, 0);
+            fields.Add("INVNO", "Αριθμός", FieldType.Numeric, 8, 0);
+			fields.Add("INVDTE", "Ημ/νία", FieldType.Date, 10, 0);
+			fields.Add("INVTIME", "Ώρα", FieldType.String, 5, 0);
             // Filled in when a record is updated; the version 46 migration below rewrites this
             // column for every existing row.
-            fields.Add("KB_NEUTRAL_SEARCH", "Keyboard neutral δεδομένα αναζήτησης", FieldType.CHAR, 250, 0);
+            fields.Add("KB_NEUTRAL_SEARCH", "Keyboard neutral δεδομένα αναζήτησης", FieldType.String, 250, 0);
 
-            fields.Add("APXVROS", "Αποθηκευτικός χώρος", FieldType.CHAR, 4, 0);
-            fields.Add("TERR", "Περιοχή", FieldType.CHAR, 4, 0);
-			fields.Add("DROM", "Δρομολόγιο", FieldType.CHAR, 4, 0);
-			fields.Add("ORNUM", "", FieldType.CHAR, 8, 0);
-			fields.Add("ORDES", "", FieldType.CHAR, 20, 0);
-			fields.Add("REFNO", "", FieldType.CHAR, 8, 0);
-			fields.Add("SHIPVIA", "Μεταφορικό μέσο", FieldType.CHAR, 4, 0);
-			fields.Add("ORDATE", "", FieldType.DATE, 10, 0);
-			fields.Add("PO_CODE", "", FieldType.CHAR, 4, 0);
-			fields.Add("PO_NUM", "", FieldType.NUMERIC, 8, 0);
-			fields.Add("PO_SEIRA", "", FieldType.NUMERIC, 2, 0);
-			fields.Add("PO_DATE", "", FieldType.DATE, 10, 0);
+            fields.Add("APXVROS", "Αποθηκευτικός χώρος", FieldType.String, 4, 0);
+            fields.Add("TERR", "Περιοχή", FieldType.String, 4, 0);
+			fields.Add("DROM", "Δρομολόγιο", FieldType.String, 4, 0);
+			fields.Add("ORNUM", "", FieldType.String, 8, 0);
+			fields.Add("ORDES", "", FieldType.String, 20, 0);
+			fields.Add("REFNO", "", FieldType.String, 8, 0);
+			fields.Add("SHIPVIA", "Μεταφορικό μέσο", FieldType.String, 4, 0);
+			fields.Add("ORDATE", "", FieldType.Date, 10, 0);
+			fields.Add("PO_CODE", "", FieldType.String, 4, 0);
+			fields.Add("PO_NUM", "", FieldType.Numeric, 8, 0);
+			fields.Add("PO_SEIRA", "", FieldType.Numeric, 2, 0);
+			fields.Add("PO_DATE", "", FieldType.Date, 10, 0);
 
-			fields.Add("DA_APO", "", FieldType.CHAR, 100, 0);
-			fields.Add("DA_PROS", "", FieldType.CHAR, 100, 0);
-			fields.Add("DA_SKOPOS", "", FieldType.CHAR, 30, 0);
-			fields.Add("SX_PARAST", "", FieldType.CHAR, 160, 0);
-			fields.Add("COOKNO", "Κωδ.Συνταγής", FieldType.CHAR, 32, 0);
-			fields.Add("COOK_DESCRIP", "Περιγραφή συνταγής", FieldType.CHAR, 250, 0);
-			fields.Add("PAR_ITEM", "Κωδ.Είδους", FieldType.CHAR, 32, 0);
-			fields.Add("PAR_LOT_ID", "Αρ. Παρτίδας Σύνθετου", FieldType.CHAR, 18, 0);
+			fields.Add("DA_APO", "", FieldType.String, 100, 0);
+			fields.Add("DA_PROS", "", FieldType.String, 100, 0);
+			fields.Add("DA_SKOPOS", "", FieldType.String, 30, 0);
+			fields.Add("SX_PARAST", "", FieldType.String, 160, 0);
+			fields.Add("COOKNO", "Κωδ.Συνταγής", FieldType.String, 32, 0);
+			fields.Add("COOK_DESCRIP", "Περιγραφή συνταγής", FieldType.String, 250, 0);
+			fields.Add("PAR_ITEM", "Κωδ.Είδους", FieldType.String, 32, 0);
+			fields.Add("PAR_LOT_ID", "Αρ. Παρτίδας Σύνθετου", FieldType.String, 18, 0);
 			// Comma-separated serial numbers of the composite item, capped at 4096 characters.
-			fields.Add("PAR_SERIALNUMS_LIST", "Σειριακοί αριθμοί σύνθετου (με κόμμα)", FieldType.CHAR, 4096, 0);
-			fields.Add("PAR_DESCRIP", "Περιγραφή", FieldType.CHAR, 250, 0);
+			fields.Add("PAR_SERIALNUMS_LIST", "Σειριακοί αριθμοί σύνθετου (με κόμμα)", FieldType.String, 4096, 0);
+			fields.Add("PAR_DESCRIP", "Περιγραφή", FieldType.String, 250, 0);
 			// Unit price keeps 4 decimals and quantities keep 3, while the document totals further
 			// down keep 2.
-			fields.Add("PAR_PRICE", "", FieldType.NUMERIC, 15, 4);
-			fields.Add("PAR_QTY", "", FieldType.NUMERIC, 15, 3);
-			fields.Add("PAR_QTY1", "", FieldType.NUMERIC, 15, 3);
-			fields.Add("PAR_EXTPRICE", "", FieldType.NUMERIC, 15, 4);
-            fields.Add("PAR_DIM_COLOR", "Χρώμα", FieldType.CHAR, 4, 0);
-            fields.Add("PAR_DIM_SIZE", "Μέγεθος", FieldType.CHAR, 4, 0);
-            fields.Add("PAR_DIM_3D", "Διαστ.3", FieldType.CHAR, 4, 0);
-            fields.Add("TOTAL_WEIGHT", "Συνολικό βάρος", FieldType.NUMERIC, 15, 5);
-            fields.Add("TOTAL_VOLUME", "Συνολικός όγκος", FieldType.NUMERIC, 15, 5);
+			fields.Add("PAR_PRICE", "", FieldType.Numeric, 15, 4);
+			fields.Add("PAR_QTY", "", FieldType.Numeric, 15, 3);
+			fields.Add("PAR_QTY1", "", FieldType.Numeric, 15, 3);
+			fields.Add("PAR_EXTPRICE", "", FieldType.Numeric, 15, 4);
+            fields.Add("PAR_DIM_COLOR", "Χρώμα", FieldType.String, 4, 0);
+            fields.Add("PAR_DIM_SIZE", "Μέγεθος", FieldType.String, 4, 0);
+            fields.Add("PAR_DIM_3D", "Διαστ.3", FieldType.String, 4, 0);
+            fields.Add("TOTAL_WEIGHT", "Συνολικό βάρος", FieldType.Numeric, 15, 5);
+            fields.Add("TOTAL_VOLUME", "Συνολικός όγκος", FieldType.Numeric, 15, 5);
 
-            fields.Add("INVAMT", "", FieldType.NUMERIC, 15, 2);
-            fields.Add("DISCSUM", "", FieldType.NUMERIC, 15, 2);
-            fields.Add("DISAMT", "", FieldType.NUMERIC, 15, 2);
-            fields.Add("EPFINAL", "", FieldType.NUMERIC, 15, 2);
+            fields.Add("INVAMT", "", FieldType.Numeric, 15, 2);
+            fields.Add("DISCSUM", "", FieldType.Numeric, 15, 2);
+            fields.Add("DISAMT", "", FieldType.Numeric, 15, 2);
+            fields.Add("EPFINAL", "", FieldType.Numeric, 15, 2);
 
-			fields.Add("PAIDAMT", "", FieldType.NUMERIC, 15, 2);
-			fields.Add("BALANCE", "", FieldType.NUMERIC, 15, 2);
-			fields.Add("DTEPAID", "", FieldType.DATE, 10, 0);
+			fields.Add("PAIDAMT", "", FieldType.Numeric, 15, 2);
+			fields.Add("BALANCE", "", FieldType.Numeric, 15, 2);
+			fields.Add("DTEPAID", "", FieldType.Date, 10, 0);
 
-			fields.Add("COMMID", "", FieldType.CHAR, 6, 0);
-			fields.Add("GLAREC", "", FieldType.CHAR, 15, 0);
-			fields.Add("PRTID", "", FieldType.CHAR, 1, 0);
-			fields.Add("SIGNATURE", "", FieldType.NUMERIC, 2, 0);
-			fields.Add("PRNFLAG", "", FieldType.NUMERIC, 1, 0);
-			fields.Add("CASHKEY", "Εγγραφή είσπραξης", FieldType.CHAR, 10, 0);
-			fields.Add("LOGFLAG", "", FieldType.NUMERIC, 1, 0);
-			fields.Add("EKREMEI", "", FieldType.NUMERIC, 1, 0);
-			fields.Add("LOGACNT", "", FieldType.CHAR, 15, 0);
-            fields.Add("ESEXFLAG", "", FieldType.NUMERIC, 1, 0);
-            fields.Add("REFERENCE", "Αναφορά", FieldType.CHAR, 30, 0);
-            fields.Add("NOTES", "Σχόλια", FieldType.CHAR, 65536, 0);     //CHAR 65536  !!!!
-            fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.CHAR, 30, 0);
-            fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.DATE, 10, 0);
-            fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.CHAR, 30, 0);
-            fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.DATE, 10, 0);
+			fields.Add("COMMID", "", FieldType.String, 6, 0);
+			fields.Add("GLAREC", "", FieldType.String, 15, 0);
+			fields.Add("PRTID", "", FieldType.String, 1, 0);
+			fields.Add("SIGNATURE", "", FieldType.Numeric, 2, 0);
+			fields.Add("PRNFLAG", "", FieldType.Numeric, 1, 0);
+			fields.Add("CASHKEY", "Εγγραφή είσπραξης", FieldType.String, 10, 0);
+			fields.Add("LOGFLAG", "", FieldType.Numeric, 1, 0);
+			fields.Add("EKREMEI", "", FieldType.Numeric, 1, 0);
+			fields.Add("LOGACNT", "", FieldType.String, 15, 0);
+            fields.Add("ESEXFLAG", "", FieldType.Numeric, 1, 0);
+            fields.Add("REFERENCE", "Αναφορά", FieldType.String, 30, 0);
+            fields.Add("NOTES", "Σχόλια", FieldType.String, 65536, 0);     //CHAR 65536  !!!!
+            fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.String, 30, 0);
+            fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.Date, 10, 0);
+            fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.String, 30, 0);
+            fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.Date, 10, 0);
 
             // Appends the shared custom-field columns; the same arguments are used by the payment
             // table.
@@ -152,12 +152,12 @@ namespace Em
 
             captionFieldNames = new string[] { "INVCODE", "SEIRA", "INVNO" };
 
-            lookupColumns.Add("INVCODE", "Παρ", 4);
-			lookupColumns.Add("INVDTE", "Ημ/νία", 10);
-			lookupColumns.Add("PAR_ITEM", "Είδος", 15);
-			lookupColumns.Add("PAR_DESCRIP", "Περιγραφή", 30);
-			lookupColumns.Add("SEIRA", "Σ", 2);
-			lookupColumns.Add("INVNO", "Α/Α", 8, System.Windows.Forms.HorizontalAlignment.Right);
+            lookupColumns.Add(new QuarofenGridColumn("INVCODE", "Παρ", 4));
+			lookupColumns.Add(new QuarofenGridColumn("INVDTE", "Ημ/νία", 10));
+			lookupColumns.Add(new QuarofenGridColumn("PAR_ITEM", "Είδος", 15));
+			lookupColumns.Add(new QuarofenGridColumn("PAR_DESCRIP", "Περιγραφή", 30));
+			lookupColumns.Add(new QuarofenGridColumn("SEIRA", "Σ", 2));
+			lookupColumns.Add(new QuarofenGridColumn("INVNO", "Α/Α", 8, -1, System.Windows.Forms.HorizontalAlignment.Right));
             // Lookup lists show the newest documents first.
             lookupOrder = "INVDTE DESC";
         }

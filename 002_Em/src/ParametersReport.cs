@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvriRio;
-using EvriRio.Data;
 using EvriRio.Reports;
 using EvriRio.Reports.Criteria;
 using System.Windows.Forms;
@@ -63,12 +62,12 @@ namespace Em
                 {
                     IModel boundModel = (IModel)boundObj;
 
-                    boundModel["CodeOperator"] = LookupRangeOperator.Between;
+                    boundModel["CodeOperator"] = LookupRangeOperator.FromTo;
                     boundModel["CodeValue1"] = string.Empty;
                     boundModel["CodeValue2"] = string.Empty;
                     boundModel["CodeValue1Descr"] = string.Empty;
                     boundModel["CodeValue2Descr"] = string.Empty;
-                    boundModel["DescrOperator"] = LookupRangeOperator.Between;
+                    boundModel["DescrOperator"] = LookupRangeOperator.FromTo;
                     boundModel["DescrValue1"] = string.Empty;
                     boundModel["DescrValue2"] = string.Empty;
                     boundModel["DescrValue1Descr"] = string.Empty;
@@ -144,7 +143,7 @@ namespace Em
 
                     // Reads the table code from the bound object by reflection, using the property
                     // name built from "PinCode".
-                    string code = Cv.ToString(boundObj.GetType().GetProperty(CreateVariableName("PinCode")).GetValue(boundObj, null));
+                    string code = Cv.ToString(boundObj.GetType().GetProperty("PinCode").GetValue(boundObj, null));
 
                     if (code.Length == 0)
                     {

@@ -35,32 +35,32 @@ namespace Em
 			foreignReferences.Add(new ForeignReference(this, typeof(AccountRec), "ACNTNO", false, true, "PRNFLAG = 0"));
             foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.PaymentTypeArtablRec), "CASHCODE", false, false, null));
 
-			fields.Add("CASHCODE", "Παρ/κό", FieldType.CHAR, 4, 0);
-			fields.Add("CASHDESC", "Περιγραφή", FieldType.CHAR, 100, 0);
-			fields.Add("SEIRA", "Σειρά", FieldType.NUMERIC, 2, 0);
-			fields.Add("NUMBER", "Αριθμός", FieldType.NUMERIC, 8, 0);
-			fields.Add("CASHDATE", "Ημ/νία", FieldType.DATE, 10, 0);
-			fields.Add("CASHTIME", "Ωρα", FieldType.CHAR, 5, 0);
-			fields.Add("VENDNO", "Προμηθευτής", FieldType.CHAR, 20, 0);
-			fields.Add("COMPANY", "Επωνυμία", FieldType.CHAR, 100, 0);
-            fields.Add("KB_NEUTRAL_SEARCH", "Keyboard neutral δεδομένα αναζήτησης", FieldType.CHAR, 250, 0);
-            fields.Add("ACNTNO", "Λογαριασμός", FieldType.CHAR, 10, 0);
-            fields.Add("REFERENCE", "Αιτιολογία", FieldType.CHAR, 100, 0);
-			fields.Add("ENDDATE", "Λήξη", FieldType.DATE, 10, 0);
+			fields.Add("CASHCODE", "Παρ/κό", FieldType.String, 4, 0);
+			fields.Add("CASHDESC", "Περιγραφή", FieldType.String, 100, 0);
+			fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2, 0);
+			fields.Add("NUMBER", "Αριθμός", FieldType.Numeric, 8, 0);
+			fields.Add("CASHDATE", "Ημ/νία", FieldType.Date, 10, 0);
+			fields.Add("CASHTIME", "Ωρα", FieldType.String, 5, 0);
+			fields.Add("VENDNO", "Προμηθευτής", FieldType.String, 20, 0);
+			fields.Add("COMPANY", "Επωνυμία", FieldType.String, 100, 0);
+            fields.Add("KB_NEUTRAL_SEARCH", "Keyboard neutral δεδομένα αναζήτησης", FieldType.String, 250, 0);
+            fields.Add("ACNTNO", "Λογαριασμός", FieldType.String, 10, 0);
+            fields.Add("REFERENCE", "Αιτιολογία", FieldType.String, 100, 0);
+			fields.Add("ENDDATE", "Λήξη", FieldType.Date, 10, 0);
 			// TOTAL_AMOUNT sits beside separate cash and instrument amounts; the ledger posting
 			// uses only the cash amount.
-			fields.Add("CASH_AMOUNT", "Μετρητά", FieldType.NUMERIC, 15, 2);
-			fields.Add("AXIOGR_AMOUNT", "Αξιόγραφα", FieldType.NUMERIC, 15, 2);
-			fields.Add("TOTAL_AMOUNT", "Ποσό", FieldType.NUMERIC, 15, 2);
-         	fields.Add("LOGFLAG", "Γεφυρώθηκε", FieldType.NUMERIC, 1, 0);
-			fields.Add("PRNFLAG", "Εκτυπώθηκε", FieldType.NUMERIC, 1, 0);
-			fields.Add("REFERENCE2", "Αιτιολογία 2", FieldType.CHAR, 100, 0);
-			fields.Add("LOGACNT", "Λογ/σμός", FieldType.CHAR, 15, 0);
-            fields.Add("NOTES", "Σχόλια", FieldType.CHAR, 65536, 0);
-            fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.CHAR, 30, 0);
-            fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.DATE, 10, 0);
-            fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.CHAR, 30, 0);
-            fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.DATE, 10, 0);
+			fields.Add("CASH_AMOUNT", "Μετρητά", FieldType.Numeric, 15, 2);
+			fields.Add("AXIOGR_AMOUNT", "Αξιόγραφα", FieldType.Numeric, 15, 2);
+			fields.Add("TOTAL_AMOUNT", "Ποσό", FieldType.Numeric, 15, 2);
+         	fields.Add("LOGFLAG", "Γεφυρώθηκε", FieldType.Numeric, 1, 0);
+			fields.Add("PRNFLAG", "Εκτυπώθηκε", FieldType.Numeric, 1, 0);
+			fields.Add("REFERENCE2", "Αιτιολογία 2", FieldType.String, 100, 0);
+			fields.Add("LOGACNT", "Λογ/σμός", FieldType.String, 15, 0);
+            fields.Add("NOTES", "Σχόλια", FieldType.String, 65536, 0);
+            fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.String, 30, 0);
+            fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.Date, 10, 0);
+            fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.String, 30, 0);
+            fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.Date, 10, 0);
 
             Em.Strategies.CustomFieldsStrategy.AddCustomFieldsToTable(this, 4, 2, 2);
 
@@ -71,12 +71,12 @@ namespace Em
 
             captionFieldNames = new string[] { "CASHCODE", "SEIRA", "NUMBER" };
 
-            lookupColumns.Add("CASHCODE", "Παρ", 4);
-            lookupColumns.Add("CASHDATE", "Ημ/νία", 10);
-            lookupColumns.Add("VENDNO", "Προμηθευτής", 10);
-            lookupColumns.Add("COMPANY", "Επωνυμία", 35);
-            lookupColumns.Add("SEIRA", "Σ", 2);
-            lookupColumns.Add("NUMBER", "Α/Α", 8, System.Windows.Forms.HorizontalAlignment.Right);
+            lookupColumns.Add(new QuarofenGridColumn("CASHCODE", "Παρ", 4));
+            lookupColumns.Add(new QuarofenGridColumn("CASHDATE", "Ημ/νία", 10));
+            lookupColumns.Add(new QuarofenGridColumn("VENDNO", "Προμηθευτής", 10));
+            lookupColumns.Add(new QuarofenGridColumn("COMPANY", "Επωνυμία", 35));
+            lookupColumns.Add(new QuarofenGridColumn("SEIRA", "Σ", 2));
+            lookupColumns.Add(new QuarofenGridColumn("NUMBER", "Α/Α", 8, -1, System.Windows.Forms.HorizontalAlignment.Right));
             // The amount column is shown with 2 decimals and right-aligned, matching the field's
             // scale.
             lookupColumns.Add(new QuarofenGridColumn("TOTAL_AMOUNT", "Ποσό", 12, 2, System.Windows.Forms.HorizontalAlignment.Right, null));

@@ -4,15 +4,9 @@ using System.Windows.Forms;
 using EvriRio;
 using Em.Strategies;
 using EvriRio.Strategies;
-using Em.Reports;
-using EvriRio.Loaders;
 using EvriRio.Reports;
 using EvriRio.Reports.Criteria;
-using EvriRio.Reports.Core;
-using EvriRio.Reports.Labels;
 using EvriRio.Reports.Executor;
-using EvriRio.Mail;
-using EvriRio.Exporters;
 using EvriRio.AADE;
 
 
@@ -88,7 +82,7 @@ namespace Em
 		{
 			// Outside Insert the code field is not editable (AllowEdit is set only for Insert), so
 			// every other state accepts the text unchanged.
-			if (state == ModelFormState.Insert)
+			if (state == ModelFormState.Inserting)
 			{
 				// An empty code is refused during insert, so a new record cannot be saved without
 				// a code.
@@ -124,7 +118,7 @@ namespace Em
 		{
 			// The validity and duplicate checks only warn; the handler returns true in every
 			// branch, so a questionable or duplicate tax number never blocks saving.
-			if (state == ModelFormState.Insert || state == ModelFormState.Update)  // No warning unless inserting or updating
+			if (state == ModelFormState.Inserting || state == ModelFormState.Editing)  // No warning unless inserting or updating
 			{
 				// AFMCNT is passed along because the validity rule depends on the country prefix
 				// entered next to the tax number.
@@ -138,7 +132,7 @@ namespace Em
 					string filterExpr = "afm = " + database.Driver.FormatString(text);
 					// On update the record's own code is excluded from the count, otherwise every
 					// saved record would report its own tax number as a duplicate.
-					if (state == ModelFormState.Update)
+					if (state == ModelFormState.Editing)
 					{
 						filterExpr += " AND " + codeFieldName + " <> " + database.Driver.FormatString(Cv.ToString(personRec[codeFieldName]));
 					}
@@ -265,14 +259,14 @@ namespace Em
 
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
 		{
-			bool viewing = state == ModelFormState.View;
+			bool viewing = state == ModelFormState.Showing;
 			// browsingInView also covers Locked, so the Alt shortcuts that test it still work on a
 			// locked record; viewing alone would exclude Locked.
-			bool browsingInView = (state == ModelFormState.View || state == ModelFormState.Locked);  // Also check for "Locked" as well!
+			bool browsingInView = (state == ModelFormState.Showing || state == ModelFormState.DeleteViewing);  // Also check for "Locked" as well!
 
 			// Code change is only reachable from Update; in other states Shift+F2 falls through to
 			// the base handling.
-			if (state == ModelFormState.Update && keyData == (Keys.F2 | Keys.Shift))
+			if (state == ModelFormState.Editing && keyData == (Keys.F2 | Keys.Shift))
 			{
 				changeCode();
 
@@ -366,7 +360,7 @@ namespace Em
 
 			// Insert and Update make the opening and year-to-date totals editable; View and Locked
 			// show them read-only. In any other state only the labels appear.
-			if (state == ModelFormState.Insert || state == ModelFormState.Update)
+			if (state == ModelFormState.Inserting || state == ModelFormState.Editing)
 			{
 				aForm.Get(4, 10, 14, "APXREVSH");
 				aForm.Get(4, 25, 14, "APPISTVSH");
@@ -379,7 +373,7 @@ namespace Em
 				aForm.Get(10, 25, 14, "YTDARPIS");
 
 			}
-			else if (state == ModelFormState.View || state == ModelFormState.Locked)
+			else if (state == ModelFormState.Showing || state == ModelFormState.DeleteViewing)
 			{
 				aForm.Show(4, 10, 14, "APXREVSH", 2, HorizontalAlignment.Right);
 				aForm.Show(4, 25, 14, "APPISTVSH", 2, HorizontalAlignment.Right);
@@ -403,7 +397,7 @@ namespace Em
 			string notes = personRec.Notes;
 
 			// Notes can only be changed in Insert or Update; otherwise the memo opens read-only.
-			bool viewOnly = state != ModelFormState.Insert && state != ModelFormState.Update;
+			bool viewOnly = state != ModelFormState.Inserting && state != ModelFormState.Editing;
 
 			// The record and the icon change only when the memo editor reports a change; a cancel
 			// leaves the notes untouched.
@@ -414,7 +408,7 @@ namespace Em
 				// commentsButton is null until the record fields have been drawn, so the icon
 				// refresh is skipped before that.
 				if (commentsButton != null)
-					commentsButton.SetIcon(personRec.Notes.Length > 0 ? ButtonIcon.Document : ButtonIcon.DocumentEmpty);
+					commentsButton.SetIcon(personRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 			}
 		}
 
@@ -610,7 +604,7 @@ namespace Em
 
 			// Code changes are refused with the record's own message whenever CanChangeCode
 			// reports that the record is already in use.
-			if (!personRec.CanChangeCode(out errorMessage))
+			if (!personRec.CanChangeCode(ref errorMessage))
 			{
 				Quest.Inform(errorMessage, this);
 				return;
@@ -696,7 +690,7 @@ namespace Em
 
 			// The contact and bank slots are editable only in Insert or Update; both branches use
 			// the same grid positions so the layout matches across modes.
-			if (state == ModelFormState.Insert || state == ModelFormState.Update)
+			if (state == ModelFormState.Inserting || state == ModelFormState.Editing)
 			{
 				// Αποτύπωση πεδίων επικοινωνίας.
 				for (int j = 1; j <= 5; j++)
@@ -758,7 +752,7 @@ namespace Em
 			CustomFieldDomain domain = isCustomers ? CustomFieldDomain.Customers : CustomFieldDomain.Vendors;
 			// Custom fields are read-only in the same states in which the fixed fields are
 			// read-only.
-			CustomFieldsStrategy.AddCustomFieldsToForm(database, domain, aForm, (state != ModelFormState.Insert && state != ModelFormState.Update), 14, 1, 15, 60, 75, 4, 2, 2);
+			CustomFieldsStrategy.AddCustomFieldsToForm(database, domain, aForm, (state != ModelFormState.Inserting && state != ModelFormState.Editing), 14, 1, 15, 60, 75, 4, 2, 2);
 
 			aForm.Bind(personRec);
 			aForm.ShowDialog(this);
@@ -784,7 +778,7 @@ namespace Em
 
 			// The price list opens read-only only in View; in Locked and other states it is
 			// editable.
-			ItemPersonForm formTime = new ItemPersonForm(false, isCustomers, personCode, database, state == ModelFormState.View);
+			ItemPersonForm formTime = new ItemPersonForm(false, isCustomers, personCode, database, state == ModelFormState.Showing);
 			formTime.ShowDialog(this);
 		}
 
@@ -1140,7 +1134,7 @@ namespace Em
 			personRec["BANKACNT2_BANK-DESCR"] = database.Artabl.Banks.GetDescription(Cv.ToString(personRec["BANKACNT2_BANK"]));
 
 			if (commentsButton != null)
-				commentsButton.SetIcon(ButtonIcon.DocumentEmpty);
+				commentsButton.SetIcon(ButtonIcon.Pencil);
 
 		}
 
@@ -1162,7 +1156,7 @@ namespace Em
 			personRec["BANKACNT2_BANK-DESCR"] = database.Artabl.Banks.GetDescription(Cv.ToString(personRec["BANKACNT2_BANK"]));
 
 			if (commentsButton != null)
-				commentsButton.SetIcon(personRec.Notes.Length > 0 ? ButtonIcon.Document : ButtonIcon.DocumentEmpty);
+				commentsButton.SetIcon(personRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 
 		}
 
@@ -1192,7 +1186,7 @@ namespace Em
 			// reported and does not undo the saved record.
 			try
 			{
-				personRec.PostToBridge(BridgeChangeType.Insert);
+				personRec.PostToBridge(BridgeChangeType.Inserted);
 			}
 			catch (Exception E)
 			{
@@ -1216,7 +1210,7 @@ namespace Em
 
 			try
 			{
-				personRec.PostToBridge(BridgeChangeType.Update);
+				personRec.PostToBridge(BridgeChangeType.Updated);
 			}
 			catch (Exception E)
 			{
@@ -1242,7 +1236,7 @@ namespace Em
 
 			try
 			{
-				personRec.PostToBridge(BridgeChangeType.Delete);
+				personRec.PostToBridge(BridgeChangeType.Deleted);
 			}
 			catch (Exception E)
 			{
@@ -1315,12 +1309,12 @@ namespace Em
 		protected override void onDoRecordGets(ModelFormState state)
 		{
 			// Custom Get/Show Statements.
-			Get(1, 13, 10, codeFieldName, personNoHandler).AllowEdit = (state == ModelFormState.Insert);
+			Get(1, 13, 10, codeFieldName, personNoHandler).AllowEdit = (state == ModelFormState.Inserting);
 			// Recreated on every redraw; the field is reassigned so later icon updates reach the
 			// current button.
 			commentsButton = Button(1, 25, 3, string.Empty, false, commentsButtonHandler);
 			commentsButton.TabStop = false;
-			commentsButton.SetIcon(personRec.Notes.Length > 0 ? ButtonIcon.Document : ButtonIcon.DocumentEmpty);
+			commentsButton.SetIcon(personRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 			PopupMenuButton(1, 29, 12, "Επιλογές");
 
 			Get(2, 13, 35, "COMPANY");
@@ -1345,13 +1339,13 @@ namespace Em
 			Get(10, 13, 20, "CONTACT2");
 			Get(11, 13, 35, "WEB_URL");
 			webSiteButton = Button(11, 50, 3, string.Empty, false, urlButtonHandler);
-			webSiteButton.SetIcon(ButtonIcon.ButtonChars);
+			webSiteButton.SetIcon(ButtonIcon.Popup);
 			Get(8, 77, 15, "PHONE1");
 			Get(9, 77, 15, "PHONE2");
 			Get(10, 77, 15, "FAX");
 			Get(11, 77, 19, "EMAIL");
 			emailButton = Button(11, 98, 3, string.Empty, false, emailButtonHandler);
-			emailButton.SetIcon(ButtonIcon.ButtonChars);
+			emailButton.SetIcon(ButtonIcon.Popup);
 			Get(12, 77, 1, "CORRESPONDENCE", correspondenceHandler);
 
 			Get(14, 13, 4, "JOB", jobHandler);
@@ -1400,7 +1394,7 @@ namespace Em
 			// buttons, so the notes, web and email actions still work in View.
 			commentsButton = Button(1, 25, 3, string.Empty, false, commentsButtonHandler);
 			commentsButton.TabStop = false;
-			commentsButton.SetIcon(personRec.Notes.Length > 0 ? ButtonIcon.Document : ButtonIcon.DocumentEmpty);
+			commentsButton.SetIcon(personRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 			PopupMenuButton(1, 29, 12, "Επιλογές");
 
 			Show(2, 13, 35, "COMPANY");
@@ -1422,13 +1416,13 @@ namespace Em
 			Show(10, 13, 20, "CONTACT2");
 			Show(11, 13, 35, "WEB_URL");
 			webSiteButton = Button(11, 50, 3, string.Empty, false, urlButtonHandler);
-			webSiteButton.SetIcon(ButtonIcon.ButtonChars);
+			webSiteButton.SetIcon(ButtonIcon.Popup);
 			Show(8, 77, 15, "PHONE1");
 			Show(9, 77, 15, "PHONE2");
 			Show(10, 77, 15, "FAX");
 			Show(11, 77, 19, "EMAIL");
 			emailButton = Button(11, 98, 3, string.Empty, false, emailButtonHandler);
-			emailButton.SetIcon(ButtonIcon.ButtonChars);
+			emailButton.SetIcon(ButtonIcon.Popup);
 			Show(12, 77, 1, "CORRESPONDENCE");
 
 			Show(14, 13, 4, "JOB");

@@ -2,7 +2,6 @@ using EvriRio;
 using System;
 using Em.Artabl;
 using Em.Artabl.Records;
-using Em.Documents;
 
 namespace Em {
 

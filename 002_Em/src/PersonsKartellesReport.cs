@@ -356,18 +356,18 @@ namespace Em
 			paginator.AddString( invTitle, 35 );
 			// colType is always 'x' or 'p' here, so exactly one of the two period cells is filled.
 			if( colType == 'x' ) {
-				paginator.AddDecimal( debit );
+				paginator.AddDecimal( debit, 14, 2 );
 				paginator.AddEmptyCell( 14 );
 			}
 			else if( colType == 'p' ) {
 				paginator.AddEmptyCell( 14 );
-				paginator.AddDecimal( credit );
+				paginator.AddDecimal( credit, 14, 2 );
 			}
-			paginator.AddDecimal( personTotals.ProgressiveDebit );
-			paginator.AddDecimal( personTotals.ProgressiveCredit );
+			paginator.AddDecimal( personTotals.ProgressiveDebit, 14, 2 );
+			paginator.AddDecimal( personTotals.ProgressiveCredit, 14, 2 );
 			// The running balance is debit minus credit. For example, progressive debit 1,500 and
 			// credit 400 gives 1,100.
-			paginator.AddDecimal( personTotals.ProgressiveDebit - personTotals.ProgressiveCredit );
+			paginator.AddDecimal( personTotals.ProgressiveDebit - personTotals.ProgressiveCredit, 14, 2 );
 			paginator.LineFinished( entry.Record );
 		}
 
@@ -380,9 +380,9 @@ namespace Em
 			paginator.AddEmptyCell( 14 );
 			// The transfer row fills only the progressive columns with the opening amounts. The
 			// period columns stay empty.
-			paginator.AddDecimal( totals.BeforePeriodDebit );
-			paginator.AddDecimal( totals.BeforePeriodCredit );
-			paginator.AddDecimal( totals.BeforePeriodBalance );
+			paginator.AddDecimal( totals.BeforePeriodDebit, 14, 2 );
+			paginator.AddDecimal( totals.BeforePeriodCredit, 14, 2 );
+			paginator.AddDecimal( totals.BeforePeriodBalance, 14, 2 );
 			paginator.LineFinished();
 		}
 
@@ -391,11 +391,11 @@ namespace Em
 			paginator.AddEmptyCell( 8 );
 			paginator.AddEmptyCell( 15 );
 			paginator.AddString( caption, 35 );
-			paginator.AddDecimal( totals.PeriodDebit );
-			paginator.AddDecimal( totals.PeriodCredit );
-			paginator.AddDecimal( totals.ProgressiveDebit );
-			paginator.AddDecimal( totals.ProgressiveCredit );
-			paginator.AddDecimal( totals.ProgressiveBalance );
+			paginator.AddDecimal( totals.PeriodDebit, 14, 2 );
+			paginator.AddDecimal( totals.PeriodCredit, 14, 2 );
+			paginator.AddDecimal( totals.ProgressiveDebit, 14, 2 );
+			paginator.AddDecimal( totals.ProgressiveCredit, 14, 2 );
+			paginator.AddDecimal( totals.ProgressiveBalance, 14, 2 );
 			paginator.LineFinished();
 		}
 
@@ -488,12 +488,12 @@ namespace Em
 			/// </summary>
 			public void SetForSpecificPerson( string personNo, string companyId, Year year )
 			{
-				this[codeCrit.VariableName + "Operator"] = LookupRangeOperator.SingleValue.ToString();
+				this[codeCrit.VariableName + "Operator"] = LookupRangeOperator.IsEqual.ToString();
 				this[codeCrit.VariableName + "Value1"] = personNo;
 				this["Companies"] = companyId;
 				// Operator, both values and From/To are all set. This keeps the date criterion and
 				// the DateFrom/DateTo reads giving the same range.
-				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.DateRange;
+				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				this[dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
 				this[dateCrit.VariableName + "Value2"] = year.GetEndOfYear();
 				this[dateCrit.VariableName + "From"] = year.GetStartOfYear();

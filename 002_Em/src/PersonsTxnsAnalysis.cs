@@ -60,6 +60,14 @@ namespace Em
 				initialize();
 			}
 
+			/// <summary>
+			/// The base keeps the database as DatabaseWithTables; the lookups below need Em's tables.
+			/// </summary>
+			public new EmDatabase Database
+			{
+				get { return (EmDatabase)base.Database; }
+			}
+
 			#region Private Methods
 			private void initialize()
 			{
@@ -165,9 +173,9 @@ namespace Em
 				OrderIndex = 0;
 				// The keys are the criterion variable name plus a suffix, so they must match what
 				// the criteria classes read.
-				this[personCrit.VariableName + "Operator"] = LookupRangeOperator.IsValue.ToString();
+				this[personCrit.VariableName + "Operator"] = LookupRangeOperator.IsEqual.ToString();
 				this[personCrit.VariableName + "Value1"] = personNo;
-				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.IsRange;
+				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				this[dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
 				this[dateCrit.VariableName + "Value2"] = year.GetEndOfYear();
 				// Both the range values and the From/To keys are written; FromDate/ToDate read the
@@ -180,9 +188,9 @@ namespace Em
 			{
 				// Index 3 is the item and customer/vendor order.
 				OrderIndex = 3;
-				this[itemCrit.VariableName + "Operator"] = LookupRangeOperator.IsValue.ToString();
+				this[itemCrit.VariableName + "Operator"] = LookupRangeOperator.IsEqual.ToString();
 				this[itemCrit.VariableName + "Value1"] = itemNo;
-				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.IsRange;
+				this[dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				this[dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
 				this[dateCrit.VariableName + "Value2"] = year.GetEndOfYear();
 				this[dateCrit.VariableName + "From"] = year.GetStartOfYear();

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using EvriRio;
 using EvriRio.Reports;
 using EvriRio.Reports.Criteria;
+using Em.Artabl.Records;
 
 namespace Em
 {
@@ -574,13 +575,13 @@ namespace Em
 				this.OrderIndex = 0;
 
 				// Set person no
-				this[this.personCrit.VariableName + "Operator"] = LookupRangeOperator.Equal.ToString();
+				this[this.personCrit.VariableName + "Operator"] = LookupRangeOperator.IsEqual.ToString();
 				// The value is stored under the criterion's VariableName with "Operator" and
 				// "Value1" suffixes. OrderIndex 0 is the person and item sort.
 				this[this.personCrit.VariableName + "Value1"] = personNo;
 
 				// Set date range
-				this[this.dateCrit.VariableName + "Operator"] = DateRangeOperator.Between;
+				this[this.dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				// The year's range is written both as Value1/Value2 and as From/To, so either set
 				// of keys reads the same dates.
 				this[this.dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
@@ -595,12 +596,12 @@ namespace Em
 				this.OrderIndex = 3;
 
 				// Set item no
-				this[this.itemCrit.VariableName + "Operator"] = LookupRangeOperator.Equal.ToString();
+				this[this.itemCrit.VariableName + "Operator"] = LookupRangeOperator.IsEqual.ToString();
 				// OrderIndex 3 is the item and person sort, so one item is broken down by person.
 				this[this.itemCrit.VariableName + "Value1"] = itemNo;
 
 				// Set date range
-				this[this.dateCrit.VariableName + "Operator"] = DateRangeOperator.Between;
+				this[this.dateCrit.VariableName + "Operator"] = DateRangeOperator.FromTo;
 				this[this.dateCrit.VariableName + "Value1"] = year.GetStartOfYear();
 				this[this.dateCrit.VariableName + "Value2"] = year.GetEndOfYear();
 				this[this.dateCrit.VariableName + "From"] = year.GetStartOfYear();

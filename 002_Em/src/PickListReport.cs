@@ -205,7 +205,7 @@ namespace Em
                 paginator.AddString(Cv.ToString(record["DESCRIP"]), 35, HorizontalAlignment.Left);
                 if (database.Environment.License.Special_ItemLots && database.Environment.Flags.IsOn(EmFlags.ShowLotColumns))
                     paginator.AddString(Cv.ToString(record["LOT_ID"]), 18, HorizontalAlignment.Left);
-                paginator.AddDecimal(Cv.ToDecimal(record["QTY"]), 12);
+                paginator.AddDecimal(Cv.ToDecimal(record["QTY"]), 12, 3);
                 paginator.LineFinished(record);
             }
 

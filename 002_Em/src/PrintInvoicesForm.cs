@@ -329,7 +329,7 @@ namespace Em
       {
         // The criteria name includes the domain, so each domain keeps its own saved criteria.
         string theTransactionName = "printTransactions" + this.domain.ToString();
-        if ( this.domain == TransactionDomain.Sale )
+        if ( this.domain == TransactionDomain.Sales )
         {
           this.caption = "Παραστατικά Πωλήσεων";
           this.criteria = new BaseCriteriaTransactions(this.database, this.domain, this.caption, theTransactionName);

@@ -184,9 +184,9 @@ namespace Em
         {
             // Editing keys work only in Screening, Converting and Updating. Viewing keys also work
             // in Reading. Printing works only in Updating or Reading.
-            bool state1or4or5 = (state == ModelFormState.Screening || state == ModelFormState.Converting || state == ModelFormState.Updating);
-            bool state2 =  (state == ModelFormState.Reading);
-            bool state5or2 = (state == ModelFormState.Updating || state == ModelFormState.Reading);
+            bool state1or4or5 = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing || state == ModelFormState.Editing);
+            bool state2 =  (state == ModelFormState.Showing);
+            bool state5or2 = (state == ModelFormState.Editing || state == ModelFormState.Showing);
             if( keyData == (Keys.S | Keys.Alt) ) { showSxolia(); return true; }
             if( keyData == (Keys.S | Keys.Control | Keys.Alt) ) { showLineSxolia(); return true; }
             if( state1or4or5 && keyData == (Keys.E | Keys.Control) ) { recalculateBlanks(); return true; }
@@ -235,7 +235,7 @@ namespace Em
             if( seiraNumeric < 1 || seiraNumeric > 15 ) return false;
 
             //### if we are at New mode, invalidate the suggested number - it may not be valid for the selected combination
-            if( state == ModelFormState.Screening || state == ModelFormState.Converting ) purchRec.InvNo = EmLogic.GetNextInvoiceNum( database, Pin.PurchTypes, purchRec.RelatedInvCode, seiraNumeric );
+            if( state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing ) purchRec.InvNo = EmLogic.GetNextInvoiceNum( database, Pin.PurchTypes, purchRec.RelatedInvCode, seiraNumeric );
 
             return true;
         }
@@ -243,7 +243,7 @@ namespace Em
         private bool invNoHandler( QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm )
         {
             // The number can be typed only when entering a new document.
-            if( state != ModelFormState.Screening ) return false;
+            if( state != ModelFormState.Inserting ) return false;
 
             // Without a valid two-character document code there is nothing to check against, so
             // the value is accepted after a notice.
@@ -708,7 +708,7 @@ namespace Em
             // Enter advances by the column rules in advanceCell. The arrow keys move one row.
             if( exitMode == QuarofenControlExitMode.Down) sender.GoDown( 1 );
             else if( exitMode == QuarofenControlExitMode.Up ) sender.GoUp( 1 );
-            else if( exitMode == QuarofenControlExitMode.Enter ) advanceCell( sender, (IModel) rowModel );
+            else if( exitMode == QuarofenControlExitMode.Default ) advanceCell( sender, (IModel) rowModel );
             return true;
         }
 
@@ -723,7 +723,7 @@ namespace Em
         {
             // Intrastat fields are locked in Reading, Deleting and Printing. The other popup
             // fields are locked only in Reading.
-            bool readTime = state == ModelFormState.Reading || state == ModelFormState.Deleting || state == ModelFormState.Printing;
+            bool readTime = state == ModelFormState.Showing || state == ModelFormState.DeleteViewing || state == ModelFormState.ConvertViewing;
             QuarofenForm form = new QuarofenForm();
             form.SetSize( 27, 130 );
             form.Text = "Επιπλέον Στοιχεία";
@@ -783,7 +783,7 @@ namespace Em
 
             form.Say( 1, col2, 20, "Αποστολή", true );
             //### the following means "users may change the shipping vendor unless the record is being read"
-            if( state == ModelFormState.Reading ) {
+            if( state == ModelFormState.Showing ) {
                 form.Show( 2, col2, 10, "FOB" );
                 form.Show( 3, col2, 30, "FOB-COMPANY" );
                 form.Show( 7, col2, 15, "FOB-AFM" );
@@ -798,7 +798,7 @@ namespace Em
             form.Show( 6, col2 + 22, 5, "FOB-ZIP" );
 
             //### THIS IS THE IMPORTANT ONE
-            form.CheckBox( 1, 85, "MANUAL_TOTALS", "Υπολογισμός συνόλων από χρήστη", true ).Enabled = (state == ModelFormState.Screening || state == ModelFormState.Updating || state == ModelFormState.Converting);
+            form.CheckBox( 1, 85, "MANUAL_TOTALS", "Υπολογισμός συνόλων από χρήστη", true ).Enabled = (state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
 
             form.Line( 8, 1, 130 );
             form.Say( 9, 1, "Ζώνη τιμών" );
@@ -808,7 +808,7 @@ namespace Em
             form.Say( 13, 1, "Αντιπρόσωπος" );
             form.Say( 14, 1, "Ημ/νία εκτέλ." );
             form.Say( 15, 1, "Απαλλαγή ΦΠΑ" );
-            if( state == ModelFormState.Reading ) {
+            if( state == ModelFormState.Showing ) {
                 form.Show( 9, 15, 1, "PRICECODE" );
                 form.Show( 10, 15, 4, "DROM" );
                 form.Show( 11, 15, 4, "SHIPVIA" );
@@ -839,7 +839,7 @@ namespace Em
             form.Say( 9, 73, "Σρ" );
             form.Say( 9, 77, "Αριθμός" );
             form.Say( 9, 87, "Ημ/νία" );
-            if( state == ModelFormState.Reading ) {
+            if( state == ModelFormState.Showing ) {
                 form.Show( 10, 48, 4, "PO_CODE" );
                 form.Show( 10, 54, 17, "PO_CODE-DESCR" );
                 form.Show( 10, 73, 2, "PO_SEIRA" );
@@ -859,7 +859,7 @@ namespace Em
             purchRec["SX_PAR_2"] = QuarofenStr.SubStr( purchRec.SxetikaParastatika, 40, 40 );
             purchRec["SX_PAR_3"] = QuarofenStr.SubStr( purchRec.SxetikaParastatika, 80, 40 );
             purchRec["SX_PAR_4"] = QuarofenStr.SubStr( purchRec.SxetikaParastatika, 120, 40 );
-            if( state == ModelFormState.Reading ) {
+            if( state == ModelFormState.Showing ) {
                 form.Show( 12, 48, 40, "SX_PAR_1" );
                 form.Show( 13, 48, 40, "SX_PAR_2" );
                 form.Show( 14, 48, 40, "SX_PAR_3" );
@@ -880,8 +880,8 @@ namespace Em
             QuarofenTextBox intrastatTxnType = form.Get( 10, 115, 2, "INTRASTAT_TXN_TYPE" );
             QuarofenTextBox intrastatTransferType = form.Get( 11, 115, 1, "INTRASTAT_TRANSFER_TYPE" ); //ο κωδικός στο αρχείο διαφέρει
             QuarofenTextBox intrastatDate = form.Get( 12, 115, 10, "INTRASTAT_DATE" );
-            QuarofenTextBox intrastatExpenses = form.Get( 13, 115, 12, 2, "INTRASTAT_EXPENSES" ); //τα τροχαία
-            QuarofenTextBox intrastatStatisticValue = form.Get( 14, 115, 12, 2, "INTRASTAT_STATISTIC_VALUE" );
+            QuarofenTextBox intrastatExpenses = form.Get( 13, 115, 12, 2, "INTRASTAT_EXPENSES", null ); //τα τροχαία
+            QuarofenTextBox intrastatStatisticValue = form.Get( 14, 115, 12, 2, "INTRASTAT_STATISTIC_VALUE", null );
             intrastatTxnType.ReadOnly = readTime;
             intrastatTransferType.ReadOnly = readTime;
             intrastatDate.ReadOnly = readTime;
@@ -894,7 +894,7 @@ namespace Em
             form.Say( 19, 1, "Γραμμή 2" );
             form.Say( 20, 1, "Γραμμή 3" );
             form.Say( 21, 1, "Γραμμή 4" );
-            if( state == ModelFormState.Reading ) {
+            if( state == ModelFormState.Showing ) {
                 form.Show( 17, 15, 10, "COMMENT-CODE" );
                 form.Show( 18, 15, 68, "COMMENT1" );
                 form.Show( 19, 15, 68, "COMMENT2" );
@@ -911,7 +911,7 @@ namespace Em
             form.Line( 22, 1, 130 );
 
             //### the user custom fields for invoices
-            Strategies.CustomFieldsStrategy.AddCustomFieldsToForm( database, CustomFieldDomain.Purchases, form, state == ModelFormState.Reading, 23, 1, 15, 58, 73, 4, 2, 2 );
+            Strategies.CustomFieldsStrategy.AddCustomFieldsToForm( database, CustomFieldDomain.Purchases, form, state == ModelFormState.Showing, 23, 1, 15, 58, 73, 4, 2, 2 );
 
             form.Bind( purchRec );
             // On Cancel the four related-document parts are not joined back into
@@ -1148,7 +1148,7 @@ namespace Em
                 Quest.Inform( "Πρέπει πρώτα να επιλέξετε είδος", this );
                 return;
             }
-            var form = new ItemLineSerialNumbersForm( database, lineRec.Item, state == ModelFormState.Reading );
+            var form = new ItemLineSerialNumbersForm( database, lineRec.Item, state == ModelFormState.Showing );
             form.SerialNumbersList = lineRec.SerialNumsList;
             // Serial numbers are kept only on OK. In Reading the form opens read-only.
             if( form.ShowDialog( this ) != DialogResult.OK ) return;
@@ -1682,10 +1682,10 @@ namespace Em
             string text = purchRec.Notes;
             // Notes are read-only outside the editing states. The edited text is kept only when
             // MemoEdit returns true.
-            bool readTime = state != ModelFormState.Screening && state != ModelFormState.Updating && state != ModelFormState.Converting;
+            bool readTime = state != ModelFormState.Inserting && state != ModelFormState.Editing && state != ModelFormState.ConvertEditing;
             if( !Quest.MemoEdit( windowCaption, ref text, this, readTime ) ) return;
             purchRec.Notes = text;
-            if( commentsButton != null ) commentsButton.SetIcon( purchRec.Notes.Length > 0 ? ButtonIcon.Edit : ButtonIcon.Add );
+            if( commentsButton != null ) commentsButton.SetIcon( purchRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil );
         }
 
         private void showLineSxolia()
@@ -1694,7 +1694,7 @@ namespace Em
             PurchLineRec lineRec = (PurchLineRec) purchRec.RelatedModelList( "Lines" )[grid.CurrentRowNo];
             string windowCaption = "Σχόλια Γραμμής - " + lineRec.GetCaption();
             string text = lineRec.Notes;
-            bool readTime = state != ModelFormState.Screening && state != ModelFormState.Updating && state != ModelFormState.Converting;
+            bool readTime = state != ModelFormState.Inserting && state != ModelFormState.Editing && state != ModelFormState.ConvertEditing;
             if( !Quest.MemoEdit( windowCaption, ref text, this, readTime ) ) return;
             lineRec.Notes = text;
         }
@@ -1728,7 +1728,7 @@ namespace Em
             printLineLabels.MenuItems.Add( new MenuItem( "Παρτίδων", (o, a) => { this.printLineLabels( Strategies.ItemLinesToLabelsStrategy.LabelsType.Lots ); } ) );
             printLineLabels.MenuItems.Add( new MenuItem( "Διαστάσεων", (o, a) => { this.printLineLabels( Strategies.ItemLinesToLabelsStrategy.LabelsType.Dimensions ); } ) );
 
-            bool editTime = state == ModelFormState.Screening || state == ModelFormState.Updating || state == ModelFormState.Converting;
+            bool editTime = state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing;
             newLot.Enabled = database.Environment.License.Special_ItemLots && editTime;
             kavaBlanksCheck.Enabled = database.Environment.License.Special_ItemKavaBlanks && editTime;
 
@@ -1804,7 +1804,7 @@ namespace Em
             purchRec.ShipVia = database.CompanySettings.PurchasesDefaultShipVia;
             purchRec["SHIPVIA-DESCR"] = database.Artabl.ShippingMeans.GetDescription( purchRec.ShipVia );
 
-            if( commentsButton != null ) commentsButton.SetIcon( ButtonIcon.Add );
+            if( commentsButton != null ) commentsButton.SetIcon( ButtonIcon.Pencil );
         }
 
         /// <summary>
@@ -1852,7 +1852,7 @@ namespace Em
             purchRec.ConvertPricesForScreen();
             recalculateTotals();
             
-            if( commentsButton != null ) commentsButton.SetIcon( purchRec.Notes.Length > 0 ? ButtonIcon.Edit : ButtonIcon.Add );
+            if( commentsButton != null ) commentsButton.SetIcon( purchRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil );
         }
 
         protected override void onInsertRec()
@@ -2008,7 +2008,7 @@ namespace Em
 
             worker.ReportProgress( step++ * 100 / stepCount, "Ενημέρωση γέφυρας" );
             // The bridge is notified only when the document type enables it in PaPar08.
-            if( QuarofenStr.Yes( purchRec.RelatedInvCode.PaPar08, 2 ) ) purchRec.PostToBridge( BridgeChangeType.New );
+            if( QuarofenStr.Yes( purchRec.RelatedInvCode.PaPar08, 2 ) ) purchRec.PostToBridge( BridgeChangeType.Inserted );
 
             worker.ReportProgress( step++ * 100 / stepCount, "Δημιουργία εξόφλησης" );
             EmLogic.PerformPossibleCashTransaction( database, purchRec, true );
@@ -2040,7 +2040,7 @@ namespace Em
             purchRec.Post( true );
 
             worker.ReportProgress( step++ * 100 / stepCount, "Ενημέρωση γέφυρας" );
-            if( QuarofenStr.Yes( purchRec.RelatedInvCode.PaPar08, 2 ) ) purchRec.PostToBridge( BridgeChangeType.New );
+            if( QuarofenStr.Yes( purchRec.RelatedInvCode.PaPar08, 2 ) ) purchRec.PostToBridge( BridgeChangeType.Inserted );
 
             worker.ReportProgress( step++ * 100 / stepCount, "Δημιουργία εξόφλησης" );
             EmLogic.PerformPossibleCashTransaction( database, purchRec, true );
@@ -2102,7 +2102,7 @@ namespace Em
             purchRec.Post( true );
 
             worker.ReportProgress( step++ * 100 / stepCount, "Ενημέρωση γέφυρας" );
-            if( QuarofenStr.Yes( purchRec.RelatedInvCode.PaPar08, 2 ) ) purchRec.PostToBridge( BridgeChangeType.Update );
+            if( QuarofenStr.Yes( purchRec.RelatedInvCode.PaPar08, 2 ) ) purchRec.PostToBridge( BridgeChangeType.Updated );
 
             worker.ReportProgress( step++ * 100 / stepCount, "Δημιουργία εξόφλησης" );
             EmLogic.PerformPossibleCashTransaction( database, purchRec, true );
@@ -2133,7 +2133,7 @@ namespace Em
             worker.ReportProgress( step++ * 100 / stepCount, "Ενημέρωση γέφυρας" );
             // The bridge is notified of the delete on every delete, without checking PaPar08 as
             // insert and update do.
-            originalPurchRec.PostToBridge( BridgeChangeType.Delete );
+            originalPurchRec.PostToBridge( BridgeChangeType.Deleted );
         }
         #endregion
 
@@ -2153,7 +2153,7 @@ namespace Em
             if( pinakas == null ) throw new Exception( "Δεν βρέθηκε ο κωδικός παραστατικού " + originalPurchRec.InvCode );
             if( pinakas.ModificationAllowed_Never ) throw new Exception( "Απαγορεύεται η μεταβολή του εκτυπωμένου παραστατικού" );
             if( pinakas.ModificationAllowed_Always ) return;
-            if( !database.Environment.User.Administrator && !UserRightsMapper.HasRight( database.Environment.User.Rights, EvriRio.UserRight.ModifyPrintedDocuments ) ) throw new Exception( "Δεν έχετε δικαίωμα μεταβολής του εκτυπωμένου παραστατικού" );
+            if( !database.Environment.User.Administrator && !UserRightsMapper.HasRight( database.Environment.User.Rights, EvriRio.UserRight.Em_Txns_Purchases_Update_Printed ) ) throw new Exception( "Δεν έχετε δικαίωμα μεταβολής του εκτυπωμένου παραστατικού" );
         }
 
         /// <summary>
@@ -2193,7 +2193,7 @@ namespace Em
                 originalPurchRec.Delete();
                 originalPurchRec.DeleteLines();
                 originalPurchRec.DeleteComment();
-                originalPurchRec.PostToBridge( BridgeChangeType.Delete );
+                originalPurchRec.PostToBridge( BridgeChangeType.Deleted );
                 EmLogic.PerformPossibleCashTransaction( database, originalPurchRec, false );
             }
         }
@@ -2236,22 +2236,22 @@ namespace Em
             QuarofenTextBox invNoTextBox = this.Get( 1, 85, 8, "INVNO", invNoHandler );
             commentsButton = this.Button( 1, 95, 3, String.Empty, false, commentsButtonHandler );
             commentsButton.TabStop = false;
-            commentsButton.SetIcon( purchRec.Notes.Length > 0 ? ButtonIcon.Edit : ButtonIcon.Add );
+            commentsButton.SetIcon( purchRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil );
             PopupMenuButton( 1, 99, 12, "Επιλογές" );
 
             //### applying editing limitations
-            invCodeTextBox.AllowEdit = state == ModelFormState.Screening;
+            invCodeTextBox.AllowEdit = state == ModelFormState.Inserting;
             // The series stays editable during conversion so the new document can use another
             // series. Type and number are fixed there.
-            invSeiraTextBox.AllowEdit = (state == ModelFormState.Screening || state == ModelFormState.Converting);
-            invNoTextBox.AllowEdit = state == ModelFormState.Screening;
+            invSeiraTextBox.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing);
+            invNoTextBox.AllowEdit = state == ModelFormState.Inserting;
 
             QuarofenTextBox vendNoTextBox = Get( 3, 10, 10, "VENDNO", vendNoHandler );
             QuarofenTextBox companyTextBox = Get( 4, 10, 35, "COMPANY", companyHandler );
             QuarofenTextBox afmTextBox = Get( 3, 33, 12, "VEND-AFM", afmHandler );
-            vendNoTextBox.AllowEdit = (state == ModelFormState.Screening || state == ModelFormState.Updating);
-            companyTextBox.AllowEdit = (state == ModelFormState.Screening || state == ModelFormState.Updating);
-            afmTextBox.AllowEdit = (state == ModelFormState.Screening || state == ModelFormState.Updating);
+            vendNoTextBox.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
+            companyTextBox.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
+            afmTextBox.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
 
             this.Get( 5, 10, 10, "INVDTE", invDateHandler );
             this.Get( 6, 10, 2, "PTERMS", payTermsHandler );
@@ -2267,10 +2267,10 @@ namespace Em
             this.grid = Grid( 9, 1, 14, 130, "Lines", gridColumns, database.PurchaseLines );
             // Line editing is allowed only in the editing states. The Shows variant makes the grid
             // read-only.
-            grid.AllowAppend = (state == ModelFormState.Screening || state == ModelFormState.Updating || state == ModelFormState.Converting);
-            grid.AllowEdit = (state == ModelFormState.Screening || state == ModelFormState.Updating || state == ModelFormState.Converting);
-            grid.AllowMoveRow = (state == ModelFormState.Screening || state == ModelFormState.Updating || state == ModelFormState.Converting);
-            grid.AllowDelete = (state == ModelFormState.Screening || state == ModelFormState.Updating || state == ModelFormState.Converting);
+            grid.AllowAppend = (state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
+            grid.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
+            grid.AllowMoveRow = (state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
+            grid.AllowDelete = (state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
             grid.BeforeEdit += grid_BeforeEdit;
             grid.AfterEdit += grid_AfterEdit;
             grid.AfterDelete += grid_AfterDelete;
@@ -2294,7 +2294,7 @@ namespace Em
             Show( 1, 85, 8, "INVNO" , 0, HorizontalAlignment.Right );
             commentsButton = this.Button( 1, 95, 3, String.Empty, false, commentsButtonHandler );
             commentsButton.TabStop = false;
-            commentsButton.SetIcon( purchRec.Notes.Length > 0 ? ButtonIcon.Edit : ButtonIcon.Add );
+            commentsButton.SetIcon( purchRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil );
             PopupMenuButton( 1, 99, 12, "Επιλογές" );
 
             Show( 4, 80, 15, "VEND-PHONE" );

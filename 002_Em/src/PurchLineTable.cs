@@ -150,20 +150,20 @@ namespace Em
             subTableRelations.Add(new SubTableRelation("DIM_3D", Pin.Item3dDim));
 
             // Foreign references
-            foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM"));
-            foreignReferences.Add(new ForeignReference(this, typeof(WarehouseArtablRec), "APXVROS"));
+            foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM", false, false));
+            foreignReferences.Add(new ForeignReference(this, typeof(WarehouseArtablRec), "APXVROS", false, false));
             foreignReferences.Add(new ForeignReference(this, typeof(VendorRec), "VENDNO", false, true));
-            foreignReferences.Add(new ForeignReference(this, typeof(PurchTypeArtablRec), "INVCODE"));
-            foreignReferences.Add(new ForeignReference(this, typeof(ItemDimensionColorArtablRec), "DIM_COLOR"));
-            foreignReferences.Add(new ForeignReference(this, typeof(ItemDimensionSizeArtablRec), "DIM_SIZE"));
-            foreignReferences.Add(new ForeignReference(this, typeof(ItemDimension3dArtablRec), "DIM_3D"));
+            foreignReferences.Add(new ForeignReference(this, typeof(PurchTypeArtablRec), "INVCODE", false, false));
+            foreignReferences.Add(new ForeignReference(this, typeof(ItemDimensionColorArtablRec), "DIM_COLOR", false, false));
+            foreignReferences.Add(new ForeignReference(this, typeof(ItemDimensionSizeArtablRec), "DIM_SIZE", false, false));
+            foreignReferences.Add(new ForeignReference(this, typeof(ItemDimension3dArtablRec), "DIM_3D", false, false));
 
             // Fields
             fields.Add("INVCODE", "Παρ/κό", FieldType.String, 4);
-            fields.Add("SEIRA", "Σειρά", FieldType.Int, 2);
-            fields.Add("INVNO", "Αριθμός", FieldType.Int, 8);
-            fields.Add("LINENO", "Αρ.γραμμής", FieldType.Int, 3);
-            fields.Add("INVDTE", "Ημ/νία", FieldType.DateTime, 10);
+            fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2);
+            fields.Add("INVNO", "Αριθμός", FieldType.Numeric, 8);
+            fields.Add("LINENO", "Αρ.γραμμής", FieldType.Numeric, 3);
+            fields.Add("INVDTE", "Ημ/νία", FieldType.Date, 10);
             fields.Add("PONUM", "", FieldType.String, 20);
             fields.Add("SALESMN", "Πωλητής", FieldType.String, 4);
             fields.Add("TERR", "Περιοχή", FieldType.String, 4);
@@ -175,29 +175,29 @@ namespace Em
             fields.Add("BARCODE", "BARCODE", FieldType.String, 30);
             fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 250);
             fields.Add("DESCRIP2", "Περιγραφή 2 (Αγγλ)", FieldType.String, 250);
-            fields.Add("DISC", "Εκπτωση", FieldType.Int, 11, 8);
-            fields.Add("DISC2", "Εκπτωση 2", FieldType.Int, 11, 8);
+            fields.Add("DISC", "Εκπτωση", FieldType.Numeric, 11, 8);
+            fields.Add("DISC2", "Εκπτωση 2", FieldType.Numeric, 11, 8);
             fields.Add("TAXCODE", "ΦΠΑ", FieldType.String, 1);
-            fields.Add("COST", "", FieldType.Int, 15, 4);
-            fields.Add("PRICE", "", FieldType.Int, 15, 4);
-            fields.Add("QTY", "", FieldType.Int, 15, 3);
-            fields.Add("QTY1", "", FieldType.Int, 15, 3);
-            fields.Add("EXTPRICE", "", FieldType.Int, 15, 4);
-            fields.Add("PROM", "", FieldType.Int, 5, 2);
-            fields.Add("FPITEM", "Αξία ΦΠΑ γραμμής", FieldType.Int, 13, 4);
+            fields.Add("COST", "", FieldType.Numeric, 15, 4);
+            fields.Add("PRICE", "", FieldType.Numeric, 15, 4);
+            fields.Add("QTY", "", FieldType.Numeric, 15, 3);
+            fields.Add("QTY1", "", FieldType.Numeric, 15, 3);
+            fields.Add("EXTPRICE", "", FieldType.Numeric, 15, 4);
+            fields.Add("PROM", "", FieldType.Numeric, 5, 2);
+            fields.Add("FPITEM", "Αξία ΦΠΑ γραμμής", FieldType.Numeric, 13, 4);
             fields.Add("APXVROS", "Αποθηκευτικός χώρος", FieldType.String, 4);
             fields.Add("CATEGORY", "Κατηγορία είδους", FieldType.String, 4);
-            fields.Add("DISCAMT", "Ποσό έκπτωσης", FieldType.Int, 15, 4);
+            fields.Add("DISCAMT", "Ποσό έκπτωσης", FieldType.Numeric, 15, 4);
             fields.Add("REFERENCE", "Αναφορά", FieldType.String, 30);
             fields.Add("LOT_ID", "Αρ. Παρτίδας", FieldType.String, 18);
             fields.Add("SERIALNUMS_LIST", "Σειριακοί αριθμοί (με κόμμα)", FieldType.String, 4096);
             fields.Add("SHELF", "Ράφι", FieldType.String, 12);
-            fields.Add("WEIGHT", "Βάρος", FieldType.Int, 15, 4);
-            fields.Add("VOLUME", "Ογκος", FieldType.Int, 15, 4);
+            fields.Add("WEIGHT", "Βάρος", FieldType.Numeric, 15, 4);
+            fields.Add("VOLUME", "Ογκος", FieldType.Numeric, 15, 4);
             fields.Add("DIM_COLOR", "Χρώμα", FieldType.String, 4);
             fields.Add("DIM_SIZE", "Μέγεθος", FieldType.String, 4);
             fields.Add("DIM_3D", "Διαστ.3", FieldType.String, 4);
-            fields.Add("IS_KENO", "Είναι κενό Κάβας", FieldType.Int, 1);
+            fields.Add("IS_KENO", "Είναι κενό Κάβας", FieldType.Numeric, 1);
             fields.Add("NOTES", "Σχόλια γραμμής", FieldType.String, 4096);
 
             // Indexes

@@ -1,5 +1,4 @@
 using EvriRio;
-using EvriRio.Db;
 using Em.Artabl;
 
 namespace Em

@@ -69,7 +69,7 @@ namespace Em
 			this.foreignReferences.Add(new ForeignReference(this, typeof(VendorRec), "VENDNO", false, true, "PRNFLAG = 0"));
 			this.foreignReferences.Add(new ForeignReference(this, typeof(VendorRec), "FOB", false, false, "PRNFLAG <> 0"));
 			this.foreignReferences.Add(new ForeignReference(this, typeof(VendorRec), "FOB", false, true, "PRNFLAG = 0"));
-			this.foreignReferences.Add(new ForeignReference(this, typeof(Artabl.Records.PurchTypeArtablRec), "INVCODE"));
+			this.foreignReferences.Add(new ForeignReference(this, typeof(Artabl.Records.PurchTypeArtablRec), "INVCODE", false, false));
 
 			this.fields.Add("INVCODE", "Παρ/κό", FieldType.String, 4);
 			this.fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2);

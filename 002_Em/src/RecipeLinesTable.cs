@@ -1,4 +1,3 @@
-using EvriRio.Art;
 using EvriRio.Reports.Criteria;
 
 namespace Em
@@ -23,16 +22,16 @@ namespace Em
             // for the recipe header; the two are kept distinct on purpose.
             foreignReferences.Add(new EvriRio.ForeignReference(this, typeof(RecipeRec), "COOKNO", true, true)); 
             
-            fields.Add("COOKNO", "Κωδικός συνταγής", EvriRio.FieldType.Character, 32, 0);       
-            fields.Add("LINENO", "Αρ.γραμμής", EvriRio.FieldType.Number, 3);
-            fields.Add("ITEM", "Κωδικός", EvriRio.FieldType.Character, 32);
-            fields.Add("DESCR", "Περιγραφή", EvriRio.FieldType.Character, 250);
-            fields.Add("QTY", "Ποσότητα", EvriRio.FieldType.Number, 15, 6);
-            fields.Add("WASTAGE_PERCENT", "Φύρα %", EvriRio.FieldType.Number, 7, 3);
-            fields.Add("PHASE", "Φάση", EvriRio.FieldType.Character, 4);
-            fields.Add("PROCESSING", "Επεξεργασία", EvriRio.FieldType.Character, 4);
-            fields.Add("STDY", "", EvriRio.FieldType.Character, 1);
-            fields.Add("REFERENCE", "Αιτιολογία", EvriRio.FieldType.Character, 100);
+            fields.Add("COOKNO", "Κωδικός συνταγής", EvriRio.FieldType.String, 32, 0);       
+            fields.Add("LINENO", "Αρ.γραμμής", EvriRio.FieldType.Numeric, 3);
+            fields.Add("ITEM", "Κωδικός", EvriRio.FieldType.String, 32);
+            fields.Add("DESCR", "Περιγραφή", EvriRio.FieldType.String, 250);
+            fields.Add("QTY", "Ποσότητα", EvriRio.FieldType.Numeric, 15, 6);
+            fields.Add("WASTAGE_PERCENT", "Φύρα %", EvriRio.FieldType.Numeric, 7, 3);
+            fields.Add("PHASE", "Φάση", EvriRio.FieldType.String, 4);
+            fields.Add("PROCESSING", "Επεξεργασία", EvriRio.FieldType.String, 4);
+            fields.Add("STDY", "", EvriRio.FieldType.String, 1);
+            fields.Add("REFERENCE", "Αιτιολογία", EvriRio.FieldType.String, 100);
             // Appends the shared custom field block after the fixed fields, so the fixed field
             // order above stays unchanged.
             Em.Strategies.CustomFieldsStrategy.AddCustomFieldsToTable(this, 4, 2, 2);

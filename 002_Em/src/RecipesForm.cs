@@ -89,7 +89,7 @@ namespace Em
 			}
 
 			// in Insert mode, just check whether the given Code exists already
-			if (this.state == ModelFormState.INSERT)
+			if (this.state == ModelFormState.Inserting)
 			{
 				if (database.RecipeLines.RecExists(new PrimaryKey("COOKNO", text)))
 				{
@@ -322,8 +322,8 @@ namespace Em
 			string text		= recipeRec.Notes;
 			// Notes can be edited only while inserting or updating; in any other state the memo
 			// opens read-only.
-			bool readOnly	= (this.state != ModelFormState.INSERT) &&
-								(this.state != ModelFormState.UPDATE);
+			bool readOnly	= (this.state != ModelFormState.Inserting) &&
+								(this.state != ModelFormState.Editing);
 
 			if (!Quest.MemoEdit(title, ref text, this, readOnly))
 			{
@@ -398,7 +398,7 @@ namespace Em
 			form.Text		= "Επιπλέον Στοιχεία - " + recipeRec.GetCaption();
 			// Custom fields are editable only in insert and update states, matching the notes and
 			// the grid.
-			bool readWrite	= (state == ModelFormState.INSERT) || (state == ModelFormState.UPDATE);
+			bool readWrite	= (state == ModelFormState.Inserting) || (state == ModelFormState.Editing);
 
 			// add custom fields to existing form
 			Strategies.CustomFieldsStrategy.AddCustomFieldsToForm(database, CustomFieldDomain.Recipes, form,
@@ -560,7 +560,7 @@ namespace Em
 
 			// The code is the primary key used by update and delete, so it can be typed only when
 			// inserting.
-			codeTxb.AllowEdit		= (state == ModelFormState.INSERT);
+			codeTxb.AllowEdit		= (state == ModelFormState.Inserting);
 			descripTxb.AllowEdit	= true;
 			this.PopupMenuButton	(1, 35, 12, "Επιλογές");
 
@@ -575,7 +575,7 @@ namespace Em
 
 			grid = this.Grid(8, 1, 11, 100, "Lines", gridColumns, database.RecipeLines);
 			// Lines can be edited only while inserting or updating.
-			grid.ReadWrite = (state == ModelFormState.INSERT) || (state == ModelFormState.UPDATE);
+			grid.ReadWrite = (state == ModelFormState.Inserting) || (state == ModelFormState.Editing);
 			grid.AfterEdit += new QuarofenGridAfterEditHandler(grid_AfterEdit);
 			grid.AfterDelete += new QuarofenGridAfterDeleteHandler(grid_AfterDelete);
 
@@ -587,13 +587,13 @@ namespace Em
 		{
 			if (exitMode == QuarofenControlExitMode.Up)
 			{
-				sender.GoUp();
+				sender.GoUp(1);
 			}
 			else if (exitMode == QuarofenControlExitMode.Down)
 			{
-				sender.GoDown();
+				sender.GoDown(1);
 			}
-			else if (exitMode == QuarofenControlExitMode.Return)
+			else if (exitMode == QuarofenControlExitMode.Default)
 			{
 				// Return on the code column skips the description column, which the item lookup
 				// has already filled, and lands on the quantity. Return on the quantity column
@@ -604,7 +604,7 @@ namespace Em
 				}
 				else if (sender.CurrentColNo == 2)
 				{
-					sender.GoHome(); sender.GoDown();
+					sender.GoHome(); sender.GoDown(1);
 				}
 				else
 				{

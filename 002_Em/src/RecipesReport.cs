@@ -1,7 +1,6 @@
 namespace Em
 {
     using EvriRio;
-    using EvriRio.DatabaseModelingSupport;
     using EvriRio.Reports;
     using EvriRio.Reports.Criteria;
     using System;

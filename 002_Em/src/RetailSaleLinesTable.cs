@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using EvriRio;
-using Fins;
 
 namespace Em
 {
@@ -29,24 +28,24 @@ namespace Em
 			// use it.
 			foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM", false, true));
 
-			fields.Add("REGNO", "Αρ. ταμειακής", FieldType.ftText, 20, 0);
-			fields.Add("INVNO", "Αρ. απόδειξης", FieldType.ftFloat, 12, 0);
-			fields.Add("LINENO", "Αρ. γραμμής", FieldType.ftFloat, 4, 0);
-			fields.Add("ITEM", "Κωδ.Είδους", FieldType.ftText, 32, 0);
-			fields.Add("DESCRIP", "Περιγραφή", FieldType.ftText, 250, 0);
-			fields.Add("DIM_COLOR", "Χρώμα", FieldType.ftText, 4, 0);
-			fields.Add("DIM_SIZE", "Μέγεθος", FieldType.ftText, 4, 0);
-			fields.Add("DIM_3D", "3η διάσταση", FieldType.ftText, 4, 0);
+			fields.Add("REGNO", "Αρ. ταμειακής", FieldType.String, 20, 0);
+			fields.Add("INVNO", "Αρ. απόδειξης", FieldType.Numeric, 12, 0);
+			fields.Add("LINENO", "Αρ. γραμμής", FieldType.Numeric, 4, 0);
+			fields.Add("ITEM", "Κωδ.Είδους", FieldType.String, 32, 0);
+			fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 250, 0);
+			fields.Add("DIM_COLOR", "Χρώμα", FieldType.String, 4, 0);
+			fields.Add("DIM_SIZE", "Μέγεθος", FieldType.String, 4, 0);
+			fields.Add("DIM_3D", "3η διάσταση", FieldType.String, 4, 0);
 			// Tax category is a single character, which selects one of the eight tax slots on the
 			// sale and Z.
-			fields.Add("TAXCODE", "Κατηγ. ΦΠΑ", FieldType.ftText, 1, 0);
-			fields.Add("MIXED_UNIT_PRICE", "Μεικτή τιμή μονάδας", FieldType.ftFloat, 15, 4);
-			fields.Add("QTY", "Ποσότητα", FieldType.ftFloat, 15, 3);
+			fields.Add("TAXCODE", "Κατηγ. ΦΠΑ", FieldType.String, 1, 0);
+			fields.Add("MIXED_UNIT_PRICE", "Μεικτή τιμή μονάδας", FieldType.Numeric, 15, 4);
+			fields.Add("QTY", "Ποσότητα", FieldType.Numeric, 15, 3);
 			// Discount percent and amount keep 8 decimals so repeated recalculation does not drift
 			// before the line total is rounded.
-			fields.Add("DISC", "Εκπτωση %", FieldType.ftFloat, 11, 8);
-			fields.Add("DISCAMT", "Εκπτωση ποσό", FieldType.ftFloat, 11, 8);
-			fields.Add("MIXED_EXT_PRICE", "Μεικτή άξία γραμμής", FieldType.ftFloat, 15, 4);
+			fields.Add("DISC", "Εκπτωση %", FieldType.Numeric, 11, 8);
+			fields.Add("DISCAMT", "Εκπτωση ποσό", FieldType.Numeric, 11, 8);
+			fields.Add("MIXED_EXT_PRICE", "Μεικτή άξία γραμμής", FieldType.Numeric, 15, 4);
 			indexes.Add("pk", new string[] { "REGNO", "INVNO", "LINENO" }, true);
 			// Non-unique index on ITEM supports finding every line that sold a given item.
 			indexes.Add("k4", "ITEM", false);

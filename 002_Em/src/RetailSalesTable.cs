@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using EvriRio;
-using Fins;
 
 namespace Em
 {
@@ -26,50 +25,50 @@ namespace Em
 			relations.Add(new Relation("retail_registers", "register", "Ταμειακή", "", "REGNO"));
 			foreignReferences.Add(new ForeignReference(this, typeof(RetailRegisterRec), "REGNO", false, false));
 
-			fields.Add("REGNO", "Αρ. ταμειακής", FieldType.ftText, 20, 0);
-			fields.Add("INVNO", "Αρ. απόδειξης", FieldType.ftFloat, 12, 0);
+			fields.Add("REGNO", "Αρ. ταμειακής", FieldType.String, 20, 0);
+			fields.Add("INVNO", "Αρ. απόδειξης", FieldType.Numeric, 12, 0);
 			// BATCHNO ties the receipt to the Z that closed it; k1 lets a Z collect its receipts.
-			fields.Add("BATCHNO", "Αρ. πακέτου", FieldType.ftFloat, 10, 0);
-			fields.Add("CASHIER", "Ταμίας", FieldType.ftText, 8, 0);
-			fields.Add("INVDTE", "Ημ/νία", FieldType.ftDate, 10, 0);
-			fields.Add("INVTIME", "Ωρα", FieldType.ftText, 8, 0);
+			fields.Add("BATCHNO", "Αρ. πακέτου", FieldType.Numeric, 10, 0);
+			fields.Add("CASHIER", "Ταμίας", FieldType.String, 8, 0);
+			fields.Add("INVDTE", "Ημ/νία", FieldType.Date, 10, 0);
+			fields.Add("INVTIME", "Ωρα", FieldType.String, 8, 0);
 			// Eight gross, net and tax slots per tax bucket, added into the matching slots of the
 			// Z row.
-			fields.Add("MIXED1", "Σύνολο 1", FieldType.ftFloat, 15, 2);
-			fields.Add("MIXED2", "Σύνολο 2", FieldType.ftFloat, 15, 2);
-			fields.Add("MIXED3", "Σύνολο 3", FieldType.ftFloat, 15, 2);
-			fields.Add("MIXED4", "Σύνολο 4", FieldType.ftFloat, 15, 2);
-			fields.Add("MIXED5", "Σύνολο 5", FieldType.ftFloat, 15, 2);
-			fields.Add("MIXED6", "Σύνολο 6", FieldType.ftFloat, 15, 2);
-			fields.Add("MIXED7", "Σύνολο 7", FieldType.ftFloat, 15, 2);
-			fields.Add("MIXED8", "Σύνολο 8", FieldType.ftFloat, 15, 2);
-			fields.Add("SUB1", "Κ.Αξία 1", FieldType.ftFloat, 15, 2);
-			fields.Add("SUB2", "Κ.Αξία 2", FieldType.ftFloat, 15, 2);
-			fields.Add("SUB3", "Κ.Αξία 3", FieldType.ftFloat, 15, 2);
-			fields.Add("SUB4", "Κ.Αξία 4", FieldType.ftFloat, 15, 2);
-			fields.Add("SUB5", "Κ.Αξία 5", FieldType.ftFloat, 15, 2);
-			fields.Add("SUB6", "Κ.Αξία 6", FieldType.ftFloat, 15, 2);
-			fields.Add("SUB7", "Κ.Αξία 7", FieldType.ftFloat, 15, 2);
-			fields.Add("SUB8", "Κ.Αξία 8", FieldType.ftFloat, 15, 2);
-			fields.Add("TAX1", "ΦΠΑ 1", FieldType.ftFloat, 15, 2);
-			fields.Add("TAX2", "ΦΠΑ 2", FieldType.ftFloat, 15, 2);
-			fields.Add("TAX3", "ΦΠΑ 3", FieldType.ftFloat, 15, 2);
-			fields.Add("TAX4", "ΦΠΑ 4", FieldType.ftFloat, 15, 2);
-			fields.Add("TAX5", "ΦΠΑ 5", FieldType.ftFloat, 15, 2);
-			fields.Add("TAX6", "ΦΠΑ 6", FieldType.ftFloat, 15, 2);
-			fields.Add("TAX7", "ΦΠΑ 7", FieldType.ftFloat, 15, 2);
-			fields.Add("TAX8", "ΦΠΑ 8", FieldType.ftFloat, 15, 2);
+			fields.Add("MIXED1", "Σύνολο 1", FieldType.Numeric, 15, 2);
+			fields.Add("MIXED2", "Σύνολο 2", FieldType.Numeric, 15, 2);
+			fields.Add("MIXED3", "Σύνολο 3", FieldType.Numeric, 15, 2);
+			fields.Add("MIXED4", "Σύνολο 4", FieldType.Numeric, 15, 2);
+			fields.Add("MIXED5", "Σύνολο 5", FieldType.Numeric, 15, 2);
+			fields.Add("MIXED6", "Σύνολο 6", FieldType.Numeric, 15, 2);
+			fields.Add("MIXED7", "Σύνολο 7", FieldType.Numeric, 15, 2);
+			fields.Add("MIXED8", "Σύνολο 8", FieldType.Numeric, 15, 2);
+			fields.Add("SUB1", "Κ.Αξία 1", FieldType.Numeric, 15, 2);
+			fields.Add("SUB2", "Κ.Αξία 2", FieldType.Numeric, 15, 2);
+			fields.Add("SUB3", "Κ.Αξία 3", FieldType.Numeric, 15, 2);
+			fields.Add("SUB4", "Κ.Αξία 4", FieldType.Numeric, 15, 2);
+			fields.Add("SUB5", "Κ.Αξία 5", FieldType.Numeric, 15, 2);
+			fields.Add("SUB6", "Κ.Αξία 6", FieldType.Numeric, 15, 2);
+			fields.Add("SUB7", "Κ.Αξία 7", FieldType.Numeric, 15, 2);
+			fields.Add("SUB8", "Κ.Αξία 8", FieldType.Numeric, 15, 2);
+			fields.Add("TAX1", "ΦΠΑ 1", FieldType.Numeric, 15, 2);
+			fields.Add("TAX2", "ΦΠΑ 2", FieldType.Numeric, 15, 2);
+			fields.Add("TAX3", "ΦΠΑ 3", FieldType.Numeric, 15, 2);
+			fields.Add("TAX4", "ΦΠΑ 4", FieldType.Numeric, 15, 2);
+			fields.Add("TAX5", "ΦΠΑ 5", FieldType.Numeric, 15, 2);
+			fields.Add("TAX6", "ΦΠΑ 6", FieldType.Numeric, 15, 2);
+			fields.Add("TAX7", "ΦΠΑ 7", FieldType.Numeric, 15, 2);
+			fields.Add("TAX8", "ΦΠΑ 8", FieldType.Numeric, 15, 2);
 			// INVAMT is the amount due; PAID_CASH and PAID_CARD split how it was paid, and
 			// CASH_RECEIVED is the cash handed over, which can exceed PAID_CASH when change is
 			// given.
-			fields.Add("INVAMT", "Πληρωτέο", FieldType.ftFloat, 15, 2);
-			fields.Add("CASH_RECEIVED", "Μετρητά που δόθηκαν", FieldType.ftFloat, 15, 2);
-			fields.Add("PAID_CASH", "Μετρητά", FieldType.ftFloat, 15, 2);
-			fields.Add("PAID_CARD", "Κάρτα", FieldType.ftFloat, 15, 2);
-			fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.ftText, 30, 0);
-			fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.ftDate, 10, 0);
-			fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.ftText, 30, 0);
-			fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.ftDate, 10, 0);
+			fields.Add("INVAMT", "Πληρωτέο", FieldType.Numeric, 15, 2);
+			fields.Add("CASH_RECEIVED", "Μετρητά που δόθηκαν", FieldType.Numeric, 15, 2);
+			fields.Add("PAID_CASH", "Μετρητά", FieldType.Numeric, 15, 2);
+			fields.Add("PAID_CARD", "Κάρτα", FieldType.Numeric, 15, 2);
+			fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.String, 30, 0);
+			fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.Date, 10, 0);
+			fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.String, 30, 0);
+			fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.Date, 10, 0);
 			indexes.Add("pk", new string[] { "REGNO", "INVNO" }, true);
 			indexes.Add("k1", "BATCHNO", false);
 			indexes.Add("k2", new string[] { "INVDTE", "INVTIME" }, false);

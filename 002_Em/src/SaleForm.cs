@@ -249,9 +249,9 @@ namespace Em
         {
             // Edit keys work only in Insert, Convert and Update. Viewing keys also work in View.
             // Printing is allowed only for a stored document (Update or View).
-            bool editable = (state == ModelFormState.Insert || state == ModelFormState.Convert || state == ModelFormState.Update);
-            bool viewing = (state == ModelFormState.View);
-            bool updateOrView = (state == ModelFormState.Update || state == ModelFormState.View);
+            bool editable = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing || state == ModelFormState.Editing);
+            bool viewing = (state == ModelFormState.Showing);
+            bool updateOrView = (state == ModelFormState.Editing || state == ModelFormState.Showing);
 
             if (keyData == (Keys.S | Keys.Alt))
             {
@@ -380,7 +380,7 @@ namespace Em
                 return false;
             }
 
-            if (state==ModelFormState.Insert || state == ModelFormState.Convert)
+            if (state==ModelFormState.Inserting || state == ModelFormState.ConvertEditing)
             {
                 saleRec.InvNo = EmLogic.GetNextInvoiceNum(database, Pin.SaleTypes, saleRec.RelatedInvCode, newSeira);
             }
@@ -390,7 +390,7 @@ namespace Em
 
         private bool invNoHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
         {
-            if (state == ModelFormState.Insert)
+            if (state == ModelFormState.Inserting)
             {
                 // Without a two-character type code, the number is accepted unchanged, with only a
                 // message. Nothing is checked until a type exists.
@@ -1219,7 +1219,7 @@ namespace Em
             {
                 sender.GoUp(1);
             }
-            else if (exitMode == QuarofenControlExitMode.Enter)
+            else if (exitMode == QuarofenControlExitMode.Default)
             {
                 advanceCell(sender, (IModel)rowModel);
             }
@@ -1240,7 +1240,7 @@ namespace Em
         /// </summary>
         private void showExtraData()
         {
-            bool readOnly = (state == ModelFormState.View || state == ModelFormState.Delete || state == ModelFormState.Search);
+            bool readOnly = (state == ModelFormState.Showing || state == ModelFormState.DeleteViewing || state == ModelFormState.ConvertViewing);
 
             QuarofenForm form = new QuarofenForm();
             form.SetSize(27, 130);
@@ -1327,7 +1327,7 @@ namespace Em
             // The manual-totals option can be changed only while editing. When it is on,
             // recalculateTotals skips the automatic VAT totals.
             form.CheckBox(1, 85, "MANUAL_TOTALS", "Υπολογισμός συνόλων από χρήστη", true, null).Enabled =
-                state == ModelFormState.Insert || state==ModelFormState.Convert || state==ModelFormState.Update;
+                state == ModelFormState.Inserting || state==ModelFormState.ConvertEditing || state==ModelFormState.Editing;
 
             form.Line(8, 1, 130);
 
@@ -1370,7 +1370,7 @@ namespace Em
             form.Say(9, 77, "Αριθμός");
             form.Say(9, 87, "Ημ/νία");
 
-            if (state == ModelFormState.View)
+            if (state == ModelFormState.Showing)
             {
                 form.Show(10, 48, 4, "PO_CODE", -1, HorizontalAlignment.Left);
                 form.Show(10, 54, 17, "PO_CODE-DESCR", -1, HorizontalAlignment.Left);
@@ -1398,7 +1398,7 @@ namespace Em
             saleRec["SX_PAR_3"] = QuarofenStr.SubStr(saleRec.SxetikaParastatika, 80, 40);
             saleRec["SX_PAR_4"] = QuarofenStr.SubStr(saleRec.SxetikaParastatika, 120, 40);
 
-            if (state == ModelFormState.View)
+            if (state == ModelFormState.Showing)
             {
                 form.Show(12, 48, 40, "SX_PAR_1", -1, HorizontalAlignment.Left);
                 form.Show(13, 48, 40, "SX_PAR_2", -1, HorizontalAlignment.Left);
@@ -1439,7 +1439,7 @@ namespace Em
             form.Say(20, 1, "Γραμμή 3");
             form.Say(21, 1, "Γραμμή 4");
 
-            if (state == ModelFormState.View)
+            if (state == ModelFormState.Showing)
             {
                 form.Show(17, 15, 10, "COMMENT-CODE", -1, HorizontalAlignment.Left);
                 form.Show(18, 15, 68, "COMMENT1", -1, HorizontalAlignment.Left);
@@ -1461,7 +1461,7 @@ namespace Em
             form.Say(19, 90, "Σειρά");
             form.Say(20, 90, "Αριθμός");
 
-            if (state == ModelFormState.View)
+            if (state == ModelFormState.Showing)
             {
                 form.Show(18, 105, 4, "FUEL_CODE", -1, HorizontalAlignment.Left);
                 form.Show(18, 111, 17, "FUEL_CODE-DESCR", -1, HorizontalAlignment.Left);
@@ -1472,7 +1472,7 @@ namespace Em
             {
                 // The default fuel reference from the document type is filled only for a new
                 // document. It overwrites any value typed earlier in this session.
-                if (state == ModelFormState.Insert)
+                if (state == ModelFormState.Inserting)
                 {
                     saleRec["FUEL_CODE"] = getDefaultFuelCode(saleRec.InvCode);
                     saleRec["FUEL_SEIRA"] = getDefaultFuelSeira(saleRec.InvCode);
@@ -1489,7 +1489,7 @@ namespace Em
             form.Line(22, 1, 130);
 
             Em.Strategies.CustomFieldsStrategy.AddCustomFieldsToForm(database, CustomFieldDomain.Sales, form,
-                (state == ModelFormState.View), 23, 1, 15, 58, 73, 4, 2, 2);
+                (state == ModelFormState.Showing), 23, 1, 15, 58, 73, 4, 2, 2);
 
             form.Bind(saleRec);
 
@@ -1894,7 +1894,7 @@ namespace Em
             }
 
             ItemLineSerialNumbersForm form = new ItemLineSerialNumbersForm(database, line.Item,
-                (state == ModelFormState.View));
+                (state == ModelFormState.Showing));
 
             form.SerialNumbersList = line.SerialNumsList;
 
@@ -2436,7 +2436,7 @@ namespace Em
             string text = saleRec.Notes;
 
             // Notes are read-only outside Insert, Update and Convert.
-            bool readOnly = (state != ModelFormState.Insert && state != ModelFormState.Update && state != ModelFormState.Convert);
+            bool readOnly = (state != ModelFormState.Inserting && state != ModelFormState.Editing && state != ModelFormState.ConvertEditing);
 
             bool hasChanged = Quest.MemoEdit(caption, ref text, this, readOnly);
 
@@ -2449,7 +2449,7 @@ namespace Em
 
             if (commentsButton != null)
             {
-                commentsButton.SetIcon((saleRec.Notes.Length > 0 ? ButtonIcon.RedFlag : ButtonIcon.WhiteFlag));
+                commentsButton.SetIcon((saleRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil));
             }
         }
 
@@ -2466,7 +2466,7 @@ namespace Em
             string caption = "Σχόλια Γραμμής - " + currentLine.GetCaption();
             string text = currentLine.Notes;
 
-            bool readOnly = (state != ModelFormState.Insert && state != ModelFormState.Update && state != ModelFormState.Convert);
+            bool readOnly = (state != ModelFormState.Inserting && state != ModelFormState.Editing && state != ModelFormState.ConvertEditing);
 
             bool hasChanged = Quest.MemoEdit(caption, ref text, this, readOnly);
 
@@ -2563,14 +2563,14 @@ namespace Em
 
             // Lot creation and the blanks calculation also need their license options as well as
             // an editable state.
-            bool editable = state == ModelFormState.Insert
-                || state == ModelFormState.Update
-                || state == ModelFormState.Convert;
+            bool editable = state == ModelFormState.Inserting
+                || state == ModelFormState.Editing
+                || state == ModelFormState.ConvertEditing;
 
             itemNewLotData.Enabled = (database.Environment.License.Special_ItemLots && editable);
             itemBlankData.Enabled = (database.Environment.License.Special_ItemKavaBlanks && editable);
 
-            bool printable = state == ModelFormState.Update || state == ModelFormState.View;
+            bool printable = state == ModelFormState.Editing || state == ModelFormState.Showing;
 
             printMenuItem.Enabled = printable;
 
@@ -2678,7 +2678,7 @@ namespace Em
 
             if (commentsButton != null)
             {
-                commentsButton.SetIcon(ButtonIcon.WhiteFlag);
+                commentsButton.SetIcon(ButtonIcon.Pencil);
             }
         }
 
@@ -2741,7 +2741,7 @@ namespace Em
 
             if (commentsButton != null)
             {
-                commentsButton.SetIcon((saleRec.Notes.Length > 0 ? ButtonIcon.RedFlag : ButtonIcon.WhiteFlag));
+                commentsButton.SetIcon((saleRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil));
             }
         }
 
@@ -2944,7 +2944,7 @@ namespace Em
             // (position 2).
             if (QuarofenStr.Yes(saleRec.RelatedInvCode.PaPar08, 2))
             {
-                saleRec.PostToBridge(BridgeChangeType.Insert);
+                saleRec.PostToBridge(BridgeChangeType.Inserted);
             }
 
             worker.ReportProgress((step * 100) / totalSteps, "Παραγωγή εξόφλησης"); step++;
@@ -3007,7 +3007,7 @@ namespace Em
 
             if (QuarofenStr.Yes(saleRec.RelatedInvCode.PaPar08, 2))
             {
-                saleRec.PostToBridge(BridgeChangeType.Insert);
+                saleRec.PostToBridge(BridgeChangeType.Inserted);
             }
 
             worker.ReportProgress((step * 100) / totalSteps, "Παραγωγή εξόφλησης"); step++;
@@ -3092,7 +3092,7 @@ namespace Em
             if (QuarofenStr.Yes(saleRec.RelatedInvCode.PaPar08, 2))
             {
                 // The bridge receives Update rather than Insert for an edited document.
-                saleRec.PostToBridge(BridgeChangeType.Update);
+                saleRec.PostToBridge(BridgeChangeType.Updated);
             }
 
             worker.ReportProgress((step * 100) / totalSteps, "Παραγωγή εξόφλησης"); step++;
@@ -3136,7 +3136,7 @@ namespace Em
 
             // NOTE: we pass the current rec (not the original!), because the original
             // has no lines, yielding no effect to the bridge.
-            saleRec.PostToBridge(BridgeChangeType.Delete);
+            saleRec.PostToBridge(BridgeChangeType.Deleted);
         }
 
         /// <summary>
@@ -3169,7 +3169,7 @@ namespace Em
             }
 
             if (database.Environment.User.Administrator
-                || UserRightsMapper.HasRight(database.Environment.User.Rights, UserRight.Superuser))
+                || UserRightsMapper.HasRight(database.Environment.User.Rights, UserRight.Em_Txns_Sales_Update_Printed))
             {
                 return;
             }
@@ -3227,7 +3227,7 @@ namespace Em
                 // Delete old comment as well
                 originalSaleRec.DeleteComment();
 
-                originalSaleRec.PostToBridge(BridgeChangeType.Delete);
+                originalSaleRec.PostToBridge(BridgeChangeType.Deleted);
                 EmLogic.PerformPossibleCashTransaction(database, originalSaleRec, false);
             }
         }
@@ -3278,21 +3278,21 @@ namespace Em
             commentsButton = Button(1, 74, 3, string.Empty, false, new QuarofenButtonClickHandler(commentsButtonHandler));
             commentsButton.TabStop = false;
             commentsButton.SetIcon(saleRec.Notes.Length > 0
-                ? ButtonIcon.RedFlag
-                : ButtonIcon.WhiteFlag);
+                ? ButtonIcon.PencilWithText
+                : ButtonIcon.Pencil);
             
             PopupMenuButton(1, 78, 12, "Επιλογές");
 
-            invCodeTextBox.AllowEdit = (state == ModelFormState.Insert);
-            seiraTextBox.AllowEdit = (state == ModelFormState.Insert || state == ModelFormState.Convert);
-            numTextBox.AllowEdit = (state == ModelFormState.Insert);
+            invCodeTextBox.AllowEdit = (state == ModelFormState.Inserting);
+            seiraTextBox.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing);
+            numTextBox.AllowEdit = (state == ModelFormState.Inserting);
 
             QuarofenTextBox custNoTextBox = Get(3, 10, 10, "CUSTNO", new QuarofenTextBoxValidateHandler(custNoHandler));
             QuarofenTextBox companyTextBox = Get(4, 10, 35, "COMPANY", new QuarofenTextBoxValidateHandler(companyHandler));
             QuarofenTextBox afmTextBox = Get(3, 33, 12, "CUST-AFM", new QuarofenTextBoxValidateHandler(afmHandler));
-            custNoTextBox.AllowEdit = (state == ModelFormState.Insert || state == ModelFormState.Update);
-            companyTextBox.AllowEdit = (state == ModelFormState.Insert || state == ModelFormState.Update);
-            afmTextBox.AllowEdit = (state == ModelFormState.Insert || state == ModelFormState.Update);
+            custNoTextBox.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
+            companyTextBox.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
+            afmTextBox.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
 
             QuarofenTextBox dateTextBox = Get(5, 10, 10, "INVDTE", new QuarofenTextBoxValidateHandler(invDateHandler));
             QuarofenTextBox payTermsTextBox = Get(6, 10, 4, "PTERMS", new QuarofenTextBoxValidateHandler(payTermsHandler));
@@ -3307,11 +3307,11 @@ namespace Em
             // Lines can be added, edited, moved and deleted only in Insert, Convert and Update.
             grid = Grid(9, 1, 14, 130, "Lines", gridColumns, database.SaleLines);
 
-            grid.AllowAppend = (state == ModelFormState.Insert || state == ModelFormState.Convert || state == ModelFormState.Update);
-            grid.AllowEdit = (state == ModelFormState.Insert || state == ModelFormState.Convert || state == ModelFormState.Update);
+            grid.AllowAppend = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing || state == ModelFormState.Editing);
+            grid.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing || state == ModelFormState.Editing);
 
-            grid.AllowMoveRow = (state == ModelFormState.Insert || state == ModelFormState.Convert || state == ModelFormState.Update);
-            grid.AllowDelete = (state == ModelFormState.Insert || state == ModelFormState.Convert || state == ModelFormState.Update);
+            grid.AllowMoveRow = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing || state == ModelFormState.Editing);
+            grid.AllowDelete = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing || state == ModelFormState.Editing);
 
             grid.BeforeEdit += new QuarofenGridBeforeEditHandler(grid_BeforeEdit);
             grid.AfterEdit += new QuarofenGridAfterEditHandler(grid_AfterEdit);
@@ -3343,8 +3343,8 @@ namespace Em
             commentsButton = Button(1, 74, 3, string.Empty, false, new QuarofenButtonClickHandler(commentsButtonHandler));
             commentsButton.TabStop = false;
             commentsButton.SetIcon(saleRec.Notes.Length > 0
-                ? ButtonIcon.RedFlag
-                : ButtonIcon.WhiteFlag);
+                ? ButtonIcon.PencilWithText
+                : ButtonIcon.Pencil);
             
             PopupMenuButton(1, 78, 12, "Επιλογές");
 

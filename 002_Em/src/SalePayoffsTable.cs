@@ -35,29 +35,29 @@ namespace Em
             subTableRelations.Add(new EvriRio.SubTableRelation("INVCODE", Pin.SaleTypes));
             subTableRelations.Add(new EvriRio.SubTableRelation("CASHCODE", Pin.IncomeTypes));
             
-            fields.Add("CUSTNO", "Κωδ.Πελάτη", EvriRio.FieldType.Character, 20);       
-            fields.Add("LINENO", "Α/Α", EvriRio.FieldType.Number, 10);
-            fields.Add("INVCODE", "Παρ/κό", EvriRio.FieldType.Character, 4);
-            fields.Add("INVDESCR", "Τίτλος", EvriRio.FieldType.Character, 30);
+            fields.Add("CUSTNO", "Κωδ.Πελάτη", EvriRio.FieldType.String, 20);       
+            fields.Add("LINENO", "Α/Α", EvriRio.FieldType.Numeric, 10);
+            fields.Add("INVCODE", "Παρ/κό", EvriRio.FieldType.String, 4);
+            fields.Add("INVDESCR", "Τίτλος", EvriRio.FieldType.String, 30);
             // The series is numeric with width 2, so at most 99. EmLogic.GetSeiraStr turns it into
             // its display form.
-            fields.Add("INVSEIRA", "Σειρά", EvriRio.FieldType.Number, 2);
-            fields.Add("INVNO", "Αριθμός", EvriRio.FieldType.Number, 8);
+            fields.Add("INVSEIRA", "Σειρά", EvriRio.FieldType.Numeric, 2);
+            fields.Add("INVNO", "Αριθμός", EvriRio.FieldType.Numeric, 8);
             fields.Add("INVDTE", "Ημ/νία", EvriRio.FieldType.Date, 10);
-            fields.Add("INVTIME", "Ώρα", EvriRio.FieldType.Character, 5);
-            fields.Add("INVAMT", "Ποσό κίνησης", EvriRio.FieldType.Number, 15,2);
-            fields.Add("CASHCODE", "Παρ/κό", EvriRio.FieldType.Character, 4);
-            fields.Add("CASHDESCR", "Τίτλος", EvriRio.FieldType.Character, 30);
-            fields.Add("CASHSEIRA", "Σειρά", EvriRio.FieldType.Number, 2);
-            fields.Add("CASHNUMBER", "Αριθμός", EvriRio.FieldType.Number, 8);
+            fields.Add("INVTIME", "Ώρα", EvriRio.FieldType.String, 5);
+            fields.Add("INVAMT", "Ποσό κίνησης", EvriRio.FieldType.Numeric, 15,2);
+            fields.Add("CASHCODE", "Παρ/κό", EvriRio.FieldType.String, 4);
+            fields.Add("CASHDESCR", "Τίτλος", EvriRio.FieldType.String, 30);
+            fields.Add("CASHSEIRA", "Σειρά", EvriRio.FieldType.Numeric, 2);
+            fields.Add("CASHNUMBER", "Αριθμός", EvriRio.FieldType.Numeric, 8);
             fields.Add("CASHDATE", "Ημ/νία", EvriRio.FieldType.Date, 10);
-            fields.Add("CASHTIME", "Ώρα", EvriRio.FieldType.Character, 5);
-            fields.Add("CASHAMT", "Ποσό κίνησης", EvriRio.FieldType.Number, 15,2);
+            fields.Add("CASHTIME", "Ώρα", EvriRio.FieldType.String, 5);
+            fields.Add("CASHAMT", "Ποσό κίνησης", EvriRio.FieldType.Numeric, 15,2);
             // The covered amount is the part of this invoice settled by this receipt. It is split
             // into net value (SUB_COVERED) and VAT (TAX_COVERED).
-            fields.Add("AMOUNT_COVERED", "Ποσό κάλυψης", EvriRio.FieldType.Number, 15, 2);
-            fields.Add("SUB_COVERED", "Κ.Αξία κάλυψης", EvriRio.FieldType.Number, 15, 2);
-            fields.Add("TAX_COVERED", "ΦΠΑ κάλυψης", EvriRio.FieldType.Number, 15, 2);
+            fields.Add("AMOUNT_COVERED", "Ποσό κάλυψης", EvriRio.FieldType.Numeric, 15, 2);
+            fields.Add("SUB_COVERED", "Κ.Αξία κάλυψης", EvriRio.FieldType.Numeric, 15, 2);
+            fields.Add("TAX_COVERED", "ΦΠΑ κάλυψης", EvriRio.FieldType.Numeric, 15, 2);
             
             // The key is customer plus line number, so LINENO must be unique per customer, not per
             // invoice.

@@ -75,7 +75,7 @@ namespace Em
             fields.Add("INVCODE", "Παρ/κό", FieldType.String, 4);
             fields.Add("SEIRA", "Σειρά", FieldType.Numeric, 2);
             fields.Add("INVNO", "Αριθμός", FieldType.Numeric, 8);
-            fields.Add("INVDTE", "Ημ/νία", FieldType.DateTime, 10);
+            fields.Add("INVDTE", "Ημ/νία", FieldType.Date, 10);
             fields.Add("INVTIME", "Ώρα", FieldType.String, 5);
             fields.Add("CUSTNO", "Κωδ.Πελάτη", FieldType.String, 20);
             fields.Add("COMPANY", "Επωνυμία", FieldType.String, 100);
@@ -92,14 +92,14 @@ namespace Em
             fields.Add("SHIPVIA", "Μεταφορικό μέσο", FieldType.String, 4);
             fields.Add("FOB", "", FieldType.String, 15);
             fields.Add("PTERMS", "", FieldType.String, 4);
-            fields.Add("ORDATE", "", FieldType.DateTime, 10);
+            fields.Add("ORDATE", "", FieldType.Date, 10);
             fields.Add("VAT_EXEMPTION", "Απαλλαγή ΦΠΑ", FieldType.String, 10);
             fields.Add("INSTNO", "Κωδ. Εγκατάστασης", FieldType.String, 10);
             fields.Add("WORKNOTE_FK", "Δελτίο εργασίας", FieldType.String, 20);
             fields.Add("MANUAL_TOTALS", "Χειροκίνητα σύνολα", FieldType.String, 1);
             fields.Add("INTRASTAT_TXN_TYPE", "Intrastat Φύση συναλλαγής", FieldType.String, 2);
             fields.Add("INTRASTAT_TRANSFER_TYPE", "Intrastat τρόπος μεταφοράς", FieldType.String, 1);
-            fields.Add("INTRASTAT_DATE", "Intrastat Ημ/νία", FieldType.DateTime, 10);
+            fields.Add("INTRASTAT_DATE", "Intrastat Ημ/νία", FieldType.Date, 10);
             fields.Add("INTRASTAT_TRIANGULAR", "Intrastat Τριγωνική Πώληση", FieldType.String, 1);
             fields.Add("INTRASTAT_EXPENSES", "Intrastat Εξοδα", FieldType.Numeric, 15, 2);
             fields.Add("INTRASTAT_STATISTIC_VALUE", "Intrastat Στατιστική Αξία", FieldType.Numeric, 15, 2);
@@ -149,7 +149,7 @@ namespace Em
             fields.Add("PAIDAMT", "", FieldType.Numeric, 15, 2);
             fields.Add("BALANCE", "", FieldType.Numeric, 15, 2);
             fields.Add("PREV_BAL", "Προηγούμενο υπόλοιπο", FieldType.Numeric, 15, 2);
-            fields.Add("DTEPAID", "", FieldType.DateTime, 10);
+            fields.Add("DTEPAID", "", FieldType.Date, 10);
             fields.Add("COMMID", "", FieldType.String, 6);
             fields.Add("GLAREC", "", FieldType.String, 15);
             fields.Add("PRTID", "", FieldType.String, 1);
@@ -159,7 +159,7 @@ namespace Em
             fields.Add("PO_CODE", "", FieldType.String, 4);
             fields.Add("PO_NUM", "", FieldType.Numeric, 8);
             fields.Add("PO_SEIRA", "", FieldType.Numeric, 2);
-            fields.Add("PO_DATE", "", FieldType.DateTime, 10);
+            fields.Add("PO_DATE", "", FieldType.Date, 10);
             fields.Add("FUEL_CODE", "", FieldType.String, 4);
             fields.Add("FUEL_NUM", "", FieldType.Numeric, 8);
             fields.Add("FUEL_SEIRA", "", FieldType.String, 4);
@@ -173,9 +173,9 @@ namespace Em
             fields.Add("ESEXFLAG", "", FieldType.Numeric, 1);
             fields.Add("NOTES", "Σχόλια", FieldType.String, 65536);
             fields.Add("CREATED_BY", "Χρήστης δημιουργίας", FieldType.String, 30);
-            fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.DateTime, 10);
+            fields.Add("CREATED_AT", "Ημ/νία δημιουργίας", FieldType.Date, 10);
             fields.Add("UPDATED_BY", "Χρήστης ενημέρωσης", FieldType.String, 30);
-            fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.DateTime, 10);
+            fields.Add("UPDATED_AT", "Ημ/νία ενημέρωσης", FieldType.Date, 10);
             // Custom fields are inserted here, so ELINE is added after them in field order.
             CustomFieldsStrategy.AddCustomFieldsToTable(this, 4, 2, 2);
             fields.Add("ELINE", "", FieldType.String, 400);

@@ -5,7 +5,6 @@ using EvriRio;
 using EvriRio.Reports;
 using EvriRio.Reports.Criteria;
 using Em.Artabl.Records;
-using EvriRio.Data;
 
 namespace Em
 {

@@ -601,7 +601,7 @@ namespace Em {
         private void paramsButton(QuarofenTabPage page, ref int row, int col, QuarofenButtonClickHandler handler) {
             int width = 17;
             QuarofenButton button = page.Button(row, col, width, "Παράμετροι", false, handler);
-            button.SetIcon(ButtonIcon.DownChevron16x16);
+            button.SetIcon(ButtonIcon.DropDown);
             button.TextImageRelation = TextImageRelation.TextBeforeImage;
             row += 2;
         }
@@ -805,7 +805,7 @@ namespace Em {
         private void menuItemClicked(object sender, EventArgs args) {
             SubTable subtable = (SubTable)((MenuItem)sender).Tag;
             // The edit parameters are looked up by the program id and the table code.
-            SysParamsEditsRec pare = database.Environment.RootTables.SysParamsEdits.LoadRec(QuarofenProgram.em, subtable.Code);
+            SysParamsEditsRec pare = database.Environment.RootTables.SysParamsEdits.LoadRec(QuarofenProgram.Em, subtable.Code);
             EvriRio.SubTables.ListEditingForm form = new EvriRio.SubTables.ListEditingForm(subtable, pare);
             form.ShowDialog(this);            
         }

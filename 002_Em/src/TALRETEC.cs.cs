@@ -2,18 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvriRio;
-using EvriRio.Integrip;
-using EvriRio.Utils;
-using EvriRio.Reports.Debug;
-using EvriRio.GenReport;
 using EvriRio.Reports.Criteria;
 using System.Windows.Forms;
-using Em.Generics.UtilityForms;
-using Em.Appli;
-using Em.Tsetup.Records;
-using Em.Tsetup;
-using Em.Appli.Bellos;
-using Em.Tsetup.BrowseForms;
 
 namespace Em
 {
@@ -180,7 +170,7 @@ namespace Em
 
                 // Sets the date range to a single day by writing Operator, Value1 and Value2
                 // straight into the criterio values.
-                this[dateCriterio.VariableName + "Operator"] = DateRangeOperator.Range.ToString();
+                this[dateCriterio.VariableName + "Operator"] = DateRangeOperator.FromTo.ToString();
                 this[dateCriterio.VariableName + "Value1"] = targetDate;
                 this[dateCriterio.VariableName + "Value2"] = targetDate;
 
@@ -485,9 +475,9 @@ namespace Em
                 paginator.AddString(totalsCaption + " " + QuarofenStr.SubStr(invCodeCaption, 0, 20) + " " + QuarofenStr.SubStr(fpaCaption, 0, 20), 63, HorizontalAlignment.Left);
                 // Three empty cells keep the five amounts under their header columns after the
                 // wide label cell.
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
-                paginator.AddEmptyCell();
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
+                paginator.AddEmptyCell(0);
                 paginator.AddDecimal(totals[0], 12, 2);
                 paginator.AddDecimal(totals[1], 12, 2);
                 paginator.AddDecimal(totals[2], 12, 2);

@@ -4,8 +4,6 @@ using System.Linq;
 using EvriRio;
 using EvriRio.Gsis;
 using EvriRio.XML;
-using EvriRio.Printing;
-using EvriRio.Bridges.ES;
 using EvriRio.PrintForms;
 using System.IO;
 using Em.Artabl.Records;

@@ -2,7 +2,6 @@ using System;
 using EvriRio;
 using Em.Artabl;
 using System.Windows.Forms;
-using Em.QueryPart;
 using Em.Strategies;
 
 namespace Em
@@ -68,9 +67,9 @@ namespace Em
             fields.Add("TERR",                  "Περιοχή",                       FieldType.String,  4);
             fields.Add("COUNTRY",               "Χώρα",                          FieldType.String,  4);
             fields.Add("ANTIPR",                "Αντιπρόσωπος",                  FieldType.String,  4);
-            fields.Add("DISC",                  "Εκπτωση",                       FieldType.Decimal, 5, 2);
+            fields.Add("DISC",                  "Εκπτωση",                       FieldType.Numeric, 5, 2);
             fields.Add("DROM",                  "Δρομολόγιο",                    FieldType.String, 4);
-            fields.Add("LIMIT",                 "Πλαφόν",                        FieldType.Decimal, 15, 2);
+            fields.Add("LIMIT",                 "Πλαφόν",                        FieldType.Numeric, 15, 2);
             fields.Add("GROUPCODE",             "Ομάδα",                         FieldType.String, 4);
             fields.Add("VAT_EXEMPTION",         "Απαλλαγή ΦΠΑ",                  FieldType.String,10);
             fields.Add("FEATURE",               "Χαρακτηρισμός",                 FieldType.String,  4);
@@ -117,12 +116,12 @@ namespace Em
             fields.Add("BANKACNT2_BIC",         "BIC",                           FieldType.String, 12);
             fields.Add("BANKACNT2_BANK",        "Κωδ. Τράπεζας",                 FieldType.String, 4);
 
-			fields.Add("ONOFFER",             	"Προσφορές",                     FieldType.Decimal, 15, 2);
-            fields.Add("ONORDER",               "Παραγγελίες",                   FieldType.Decimal, 15, 2);
-            fields.Add("ONDELAP",               "Δελτία αποστολής",              FieldType.Decimal, 15, 2);
+			fields.Add("ONOFFER",             	"Προσφορές",                     FieldType.Numeric, 15, 2);
+            fields.Add("ONORDER",               "Παραγγελίες",                   FieldType.Numeric, 15, 2);
+            fields.Add("ONDELAP",               "Δελτία αποστολής",              FieldType.Numeric, 15, 2);
             
-            fields.Add("YTDXONDR",              "Χονδρική YTD",                  FieldType.Decimal, 15, 2);
-            fields.Add("YTDLIAN",               "Λιανική YTD",                   FieldType.Decimal, 15, 2);
+            fields.Add("YTDXONDR",              "Χονδρική YTD",                  FieldType.Numeric, 15, 2);
+            fields.Add("YTDLIAN",               "Λιανική YTD",                   FieldType.Numeric, 15, 2);
             
             // Per-period figures packed into one string. The trial balance reads the accounts
             // table's field of this name through QuarofenStr.GetMonthlySum, using slot m for debits
@@ -136,15 +135,15 @@ namespace Em
             
             // The inventory debit and credit, together with the year-to-date debit and credit
             // below, are the figures the trial balance prints for accounts.
-            fields.Add("APXREVSH",              "Χρέωση απογραφής",              FieldType.Decimal, 15, 2);
-            fields.Add("APPISTVSH",             "Πίστωση απογραφής",             FieldType.Decimal, 15, 2);
-            fields.Add("YTDXR",                 "Χρέωση χρήσης",                 FieldType.Decimal, 15, 2);
-            fields.Add("YTDPI",                 "Πίστωση χρήσης",                FieldType.Decimal, 15, 2);
-            fields.Add("YPOLOIPO",              "Υπόλοιπο",                      FieldType.Decimal, 15, 2);
-            fields.Add("YTDSLSXR",              "ΚΕΠΥΟ: Αξία τιμολογίων",        FieldType.Decimal, 15, 2);
-            fields.Add("YTDSLSPI",              "ΚΕΠΥΟ: Αξία πιστωτικών",        FieldType.Decimal, 15, 2);
-            fields.Add("YTDARTIM",              "ΚΕΠΥΟ: Αρ. τιμολογίων",         FieldType.Decimal, 10);
-            fields.Add("YTDARPIS",              "ΚΕΠΥΟ: Αρ. πιστωτικών",         FieldType.Decimal, 10);
+            fields.Add("APXREVSH",              "Χρέωση απογραφής",              FieldType.Numeric, 15, 2);
+            fields.Add("APPISTVSH",             "Πίστωση απογραφής",             FieldType.Numeric, 15, 2);
+            fields.Add("YTDXR",                 "Χρέωση χρήσης",                 FieldType.Numeric, 15, 2);
+            fields.Add("YTDPI",                 "Πίστωση χρήσης",                FieldType.Numeric, 15, 2);
+            fields.Add("YPOLOIPO",              "Υπόλοιπο",                      FieldType.Numeric, 15, 2);
+            fields.Add("YTDSLSXR",              "ΚΕΠΥΟ: Αξία τιμολογίων",        FieldType.Numeric, 15, 2);
+            fields.Add("YTDSLSPI",              "ΚΕΠΥΟ: Αξία πιστωτικών",        FieldType.Numeric, 15, 2);
+            fields.Add("YTDARTIM",              "ΚΕΠΥΟ: Αρ. τιμολογίων",         FieldType.Numeric, 10);
+            fields.Add("YTDARPIS",              "ΚΕΠΥΟ: Αρ. πιστωτικών",         FieldType.Numeric, 10);
             
 			// Custom fields are appended after the fixed fields and before the indexes are
 			// declared.

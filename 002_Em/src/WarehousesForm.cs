@@ -34,7 +34,7 @@ namespace Em
         && this.database.Artabl.Warehouses.Count() >= 1)
       {
         Quest.Inform("Η Άδεια Χρήσης επιτρέπει μέχρι έναν αποθηκευτικό χώρο", this);
-        this.gotoState(ModelFormState.Browsing);
+        this.gotoState(ModelFormState.Menuing);
         return;
       }
 
@@ -43,7 +43,7 @@ namespace Em
 
     private bool validateCode(QuarofenTextBox sender, object boundObj, ref string text, System.Windows.Forms.Form ownerForm)
     {
-      if (this.state == ModelFormState.Creating)
+      if (this.state == ModelFormState.Inserting)
       {
         if (text.Trim().Length == 0)
         {
@@ -91,11 +91,11 @@ namespace Em
     private void changeCode()
     {
       // Code changes apply only to a saved record; a record being created has no stored code yet.
-      if (this.state == ModelFormState.Creating)
+      if (this.state == ModelFormState.Inserting)
         return;
 
       string moreInfo = string.Empty;
-      if (!this.warehouseRec.CanChangeCode(out moreInfo))
+      if (!this.warehouseRec.CanChangeCode(ref moreInfo))
       {
         Quest.Inform(moreInfo, this);
         return;
@@ -130,7 +130,7 @@ namespace Em
 
     private void showApografi()
     {
-      if (this.state == ModelFormState.Creating)
+      if (this.state == ModelFormState.Inserting)
         return;
 
       ItemsApografiReport report = new ItemsApografiReport(this.database);
@@ -148,7 +148,7 @@ namespace Em
 
     private void showYpoloipa()
     {
-      if (this.state == ModelFormState.Creating)
+      if (this.state == ModelFormState.Inserting)
         return;
 
       ItemsYpoloipaReport report = new ItemsYpoloipaReport(this.database);
@@ -166,7 +166,7 @@ namespace Em
 
     private void showIsozyg(bool periodic)
     {
-      if (this.state == ModelFormState.Creating)
+      if (this.state == ModelFormState.Inserting)
         return;
 
       ItemsIsozygioReport report = new ItemsIsozygioReport(periodic, this.database);
@@ -186,7 +186,7 @@ namespace Em
 
     private void showKartella()
     {
-      if (this.state == ModelFormState.Creating)
+      if (this.state == ModelFormState.Inserting)
         return;
 
       ItemsKartellesReport report = new ItemsKartellesReport(this.database);
@@ -298,7 +298,7 @@ namespace Em
     {
       // The code can be typed only while creating; afterwards it changes solely through the
       // "change code" menu entry.
-      this.Get(1, 13, 4, "PA_CODE", validateCode).AllowEdit = this.state == ModelFormState.Creating;
+      this.Get(1, 13, 4, "PA_CODE", validateCode).AllowEdit = this.state == ModelFormState.Inserting;
       this.PopupMenuButton(1, 20, 12, "Επιλογές");
       this.Get(2, 13, 30, "PA_DESCR", validateDescrip);
       this.Get(4, 13, 30, "PA_PAR01", -1, System.Windows.Forms.HorizontalAlignment.Left, null);

@@ -30,7 +30,7 @@ namespace Em {
         /// Descrip. In any other state ITEM is read-only, so it is accepted as it is.
         /// </summary>
         private bool itemNoHandler( QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm ) {
-            if ( this.state == ModelFormState.Add ) {
+            if ( this.state == ModelFormState.Inserting ) {
                 if ( text.Length == 0 ) {
                     return true;  // try to leave blank
                 }
@@ -64,7 +64,7 @@ namespace Em {
         /// description are kept as free text and are not resolved to another item.
         /// </summary>
         private bool itemDescripHandler( QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm ) {
-            if ( this.state == ModelFormState.Add ) {
+            if ( this.state == ModelFormState.Inserting ) {
                 // If ITEM was specified and DESCRIP changed, do not flip
                 if ( warrantyRec.Item.Length > 0 ) {
                     return true;
@@ -93,7 +93,7 @@ namespace Em {
         }
 
         private bool itemSnHandler( QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm ) {
-            if ( this.state == ModelFormState.Add ) {
+            if ( this.state == ModelFormState.Inserting ) {
                 string whereClause = "";
 
                 // Limits the serial number search to the chosen item when one is set. With no
@@ -330,7 +330,7 @@ namespace Em {
         /// state, and in the other states their dialogs open read-only.
         /// </summary>
         protected override bool ProcessCmdKey( ref Message msg, Keys keyData ) {
-            bool inEditState = this.state == ModelFormState.Add || this.state == ModelFormState.Edit;
+            bool inEditState = this.state == ModelFormState.Inserting || this.state == ModelFormState.Editing;
 
             if ( inEditState && keyData == ( Keys.F7 ) ) {
                 showItem();
@@ -389,7 +389,7 @@ namespace Em {
             extraDataForm.Text = "Επιπλέον Στοιχεία - " + warrantyRec.GetCaption();
 
             // Custom fields are read-only unless the form is in Add or Edit state.
-            bool stateIsEditable = state == ModelFormState.Add || state == ModelFormState.Edit;
+            bool stateIsEditable = state == ModelFormState.Inserting || state == ModelFormState.Editing;
             Em.Strategies.CustomFieldsStrategy.AddCustomFieldsToForm(
                 database, CustomFieldDomain.Warranties, extraDataForm,
                 !stateIsEditable, 1, 1, 15, 60, 75, 4, 2, 2 );
@@ -505,8 +505,8 @@ namespace Em {
         private void showSxolia() {
             string title = "Σχόλια - " + warrantyRec.Descrip + " " + warrantyRec.SerialNum;
             string memoText = warrantyRec.Notes;
-            bool readOnly = ( ( this.state != ModelFormState.Add )
-                && ( this.state != ModelFormState.Edit ) );
+            bool readOnly = ( ( this.state != ModelFormState.Inserting )
+                && ( this.state != ModelFormState.Editing ) );
             bool rc = Quest.MemoEdit( title, ref memoText,
                 this, readOnly );
             if ( !rc ) {
@@ -516,7 +516,7 @@ namespace Em {
             warrantyRec.Notes = memoText;
             // commentsButton is null until one of the record layout methods has created it.
             if ( commentsButton != null ) {
-                commentsButton.SetIcon( warrantyRec.Notes.Length > 0 ? ButtonIcon.Yellow : ButtonIcon.Blank );
+                commentsButton.SetIcon( warrantyRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil );
             }
         }
 
@@ -557,7 +557,7 @@ namespace Em {
             warrantyRec[ "PURCH_INVCODE_DESCR" ] = string.Empty;
             warrantyRec[ "SALE_INVCODE_DESCR" ] = string.Empty;
             if ( commentsButton != null ) {
-                commentsButton.SetIcon( ButtonIcon.Blank );
+                commentsButton.SetIcon( ButtonIcon.Pencil );
             }
         }
 
@@ -570,7 +570,7 @@ namespace Em {
             warrantyRec[ "PURCH_INVCODE_DESCR" ] = database.Artabl.PurchTypes.GetDescription( warrantyRec.PurchInvcode );
             warrantyRec[ "SALE_INVCODE_DESCR" ] = database.Artabl.SaleTypes.GetDescription( warrantyRec.SaleInvcode );
             if ( commentsButton != null ) {
-                commentsButton.SetIcon( warrantyRec.Notes.Length > 0 ? ButtonIcon.Yellow : ButtonIcon.Blank );
+                commentsButton.SetIcon( warrantyRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil );
             }
         }
 
@@ -675,7 +675,7 @@ namespace Em {
             // the current control.
             commentsButton = Button( 1, 33, 3, string.Empty, false, new QuarofenButtonClickHandler( commentsButtonHandler ) );
             commentsButton.TabStop = false;
-            commentsButton.SetIcon( warrantyRec.Notes.Length > 0 ? ButtonIcon.Yellow : ButtonIcon.Blank );
+            commentsButton.SetIcon( warrantyRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil );
 
             PopupMenuButton( 1, 37, 12, "Επιλογές" );
 
@@ -683,9 +683,9 @@ namespace Em {
             QuarofenTextBox snGet = Get( 3, 13, 18, "SN", new QuarofenTextBoxValidateHandler( itemSnHandler ) );
 
             // EDIT only on ADD (all of them: ITEM, DESCRIP, SN)
-            itemGet.AllowEdit = ( state == ModelFormState.Add );
-            descripGet.AllowEdit = ( state == ModelFormState.Add );
-            snGet.AllowEdit = ( state == ModelFormState.Add );
+            itemGet.AllowEdit = ( state == ModelFormState.Inserting );
+            descripGet.AllowEdit = ( state == ModelFormState.Inserting );
+            snGet.AllowEdit = ( state == ModelFormState.Inserting );
 
             Get( 2, 75, 10, "START", new QuarofenTextBoxValidateHandler( dateHandler ) );
             Get( 3, 75, 10, "END", new QuarofenTextBoxValidateHandler( dateHandler ) );
@@ -724,7 +724,7 @@ namespace Em {
 
             commentsButton = Button( 1, 33, 3, string.Empty, false, new QuarofenButtonClickHandler( commentsButtonHandler ) );
             commentsButton.TabStop = false;
-            commentsButton.SetIcon( warrantyRec.Notes.Length > 0 ? ButtonIcon.Yellow : ButtonIcon.Blank );
+            commentsButton.SetIcon( warrantyRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil );
 
             PopupMenuButton( 1, 37, 12, "Επιλογές" );
 

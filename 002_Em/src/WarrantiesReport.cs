@@ -117,8 +117,8 @@ namespace Em
                 descrCrit = new LookupRangeCriterio("Περιγραφή", "Descr", database.Items, "DESCRIP", 30);
                 serialCrit = new LookupRangeCriterio("Σειριακός", "SN", database.ItemSerialNums, "SN", 18);
                 custCrit = new LookupRangeCriterio("Πελάτης", "Cust", database.Customers, "CUSTNO", 10, "COMPANY", 30);
-				startCrit = new DateRangeCriterio("Εναρξη", "Start");
-				endCrit = new DateRangeCriterio("Λήξη", "End");
+				startCrit = new DateRangeCriterio("Εναρξη", "Start", DateTime.MinValue, DateTime.MinValue);
+				endCrit = new DateRangeCriterio("Λήξη", "End", DateTime.MinValue, DateTime.MinValue);
 
 				criteria.Add(new OrderCriterio("Ταξινόμηση με", Orders));
 				criteria.Add(new GapCriterio());

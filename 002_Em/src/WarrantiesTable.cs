@@ -27,33 +27,33 @@ namespace Em
 
             // The lengths set the column sizes. SN is 32 characters, the same as ITEM, and the two
             // together form the unique key "pk".
-            this.fields.Add("ITEM", "Κωδ. Είδους", FieldType.tString, 32);
-            this.fields.Add("DESCRIP", "Περιγραφή", FieldType.tString, 100);
-            this.fields.Add("SN", "Serial Number", FieldType.tString, 32);
-            this.fields.Add("START", "Εναρξη", FieldType.tDate, 10);
-            this.fields.Add("END", "Λήξη", FieldType.tDate, 10);
-            this.fields.Add("CUSTNO", "Κωδ. Πελάτη", FieldType.tString, 20);
-            this.fields.Add("CUST_COMPANY", "Επωνυμία", FieldType.tString, 100);
-            this.fields.Add("CUST_ADDRESS1", "Διεύθυνση 1", FieldType.tString, 100);
-            this.fields.Add("CUST_ADDRESS2", "Διεύθυνση 2", FieldType.tString, 100);
-            this.fields.Add("CUST_CITY", "Πόλη", FieldType.tString, 20);
-            this.fields.Add("CUST_ZIP", "Τ.Κ.", FieldType.tString, 5);
-            this.fields.Add("CUST_PHONE1", "Τηλ. 1", FieldType.tString, 15);
-            this.fields.Add("CUST_PHONE2", "Τηλ. 2", FieldType.tString, 15);
+            this.fields.Add("ITEM", "Κωδ. Είδους", FieldType.String, 32);
+            this.fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 100);
+            this.fields.Add("SN", "Serial Number", FieldType.String, 32);
+            this.fields.Add("START", "Εναρξη", FieldType.Date, 10);
+            this.fields.Add("END", "Λήξη", FieldType.Date, 10);
+            this.fields.Add("CUSTNO", "Κωδ. Πελάτη", FieldType.String, 20);
+            this.fields.Add("CUST_COMPANY", "Επωνυμία", FieldType.String, 100);
+            this.fields.Add("CUST_ADDRESS1", "Διεύθυνση 1", FieldType.String, 100);
+            this.fields.Add("CUST_ADDRESS2", "Διεύθυνση 2", FieldType.String, 100);
+            this.fields.Add("CUST_CITY", "Πόλη", FieldType.String, 20);
+            this.fields.Add("CUST_ZIP", "Τ.Κ.", FieldType.String, 5);
+            this.fields.Add("CUST_PHONE1", "Τηλ. 1", FieldType.String, 15);
+            this.fields.Add("CUST_PHONE2", "Τηλ. 2", FieldType.String, 15);
             // At 250 characters this must hold four fields joined by spaces. The source lengths
             // add up to more than that (32 + 100 + 20 + 100 plus three separators).
-            this.fields.Add("KB_NEUTRAL_SEARCH", "Keyboard neutral δεδομένα αναζήτησης", FieldType.tString, 250);
-            this.fields.Add("SALE_INVCODE", "Παρ/κό πώλησης (Κωδ)", FieldType.tString, 4);
-            this.fields.Add("SALE_SEIRA", "Παρ/κό πώλησης (Σειρά)", FieldType.tInt, 2);
-            this.fields.Add("SALE_INVNO", "Παρ/κό πώλησης (Αριθμός)", FieldType.tInt, 8);
-            this.fields.Add("SALE_INVDTE", "Παρ/κό πώλησης (Ημ/νία)", FieldType.tDate, 10);
-            this.fields.Add("VENDNO", "Κωδ. Προμηθευτή", FieldType.tString, 20);
-            this.fields.Add("VEND_COMPANY", "Επωνυμία", FieldType.tString, 100);
-            this.fields.Add("PURCH_INVCODE", "Παρ/κό αγοράς (Κωδ)", FieldType.tString, 4);
-            this.fields.Add("PURCH_SEIRA", "Παρ/κό αγοράς (Σειρά)", FieldType.tInt, 2);
-            this.fields.Add("PURCH_INVNO", "Παρ/κό αγοράς (Αριθμός)", FieldType.tInt, 8);
-            this.fields.Add("PURCH_INVDTE", "Παρ/κό αγοράς (Ημ/νία)", FieldType.tDate, 10);
-            this.fields.Add("NOTES", "Σχόλια", FieldType.tString, 65536);
+            this.fields.Add("KB_NEUTRAL_SEARCH", "Keyboard neutral δεδομένα αναζήτησης", FieldType.String, 250);
+            this.fields.Add("SALE_INVCODE", "Παρ/κό πώλησης (Κωδ)", FieldType.String, 4);
+            this.fields.Add("SALE_SEIRA", "Παρ/κό πώλησης (Σειρά)", FieldType.Numeric, 2);
+            this.fields.Add("SALE_INVNO", "Παρ/κό πώλησης (Αριθμός)", FieldType.Numeric, 8);
+            this.fields.Add("SALE_INVDTE", "Παρ/κό πώλησης (Ημ/νία)", FieldType.Date, 10);
+            this.fields.Add("VENDNO", "Κωδ. Προμηθευτή", FieldType.String, 20);
+            this.fields.Add("VEND_COMPANY", "Επωνυμία", FieldType.String, 100);
+            this.fields.Add("PURCH_INVCODE", "Παρ/κό αγοράς (Κωδ)", FieldType.String, 4);
+            this.fields.Add("PURCH_SEIRA", "Παρ/κό αγοράς (Σειρά)", FieldType.Numeric, 2);
+            this.fields.Add("PURCH_INVNO", "Παρ/κό αγοράς (Αριθμός)", FieldType.Numeric, 8);
+            this.fields.Add("PURCH_INVDTE", "Παρ/κό αγοράς (Ημ/νία)", FieldType.Date, 10);
+            this.fields.Add("NOTES", "Σχόλια", FieldType.String, 65536);
 
             // Custom fields are added after the fixed fields and before the indexes are declared.
             CustomFieldsStrategy.AddCustomFieldsToTable(

@@ -219,9 +219,9 @@ namespace Em
 		/// </summary>
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
 		{
-			bool cancelable = (state == ModelFormState.InsertB1 || state == ModelFormState.InsertA1 || state == ModelFormState.Modify1);
-			bool selecting = (state == ModelFormState.SelectB);
-			bool editing = (state == ModelFormState.Modify1 || state == ModelFormState.SelectB);
+			bool cancelable = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing || state == ModelFormState.Editing);
+			bool selecting = (state == ModelFormState.Showing);
+			bool editing = (state == ModelFormState.Editing || state == ModelFormState.Showing);
 
 			if ((cancelable || selecting) && (keyData == Keys.F5))
 			{
@@ -323,7 +323,7 @@ namespace Em
 				}
 				else
 				{
-					if (state == ModelFormState.InsertB1 || state == ModelFormState.InsertA1)
+					if (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing)
 					{
 						workNoteRec.InvNo = EmLogic.GetNextInvoiceNum(database, Em.Artabl.Pin.WorkNoteTypes, invCodeRec, invSeira);
 					}
@@ -338,7 +338,7 @@ namespace Em
 		/// </summary>
 		private bool invNoHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
 		{
-			if (state == ModelFormState.InsertB1)
+			if (state == ModelFormState.Inserting)
 			{
 				// The code must be exactly two characters and already looked up. Returning true
 				// here lets focus move on, so the user can go back and fill in the code.
@@ -1157,7 +1157,7 @@ namespace Em
 		/// </summary>
 		private bool grid_BeforeEdit(QuarofenGrid sender, object rowModel, bool usingLetter, char specificLetter, Form ownerForm)
 		{
-			if (state == ModelFormState.InsertA1)
+			if (state == ModelFormState.ConvertEditing)
 			{
 				return sender.CurrentColNo == 3;
 			}
@@ -1176,15 +1176,15 @@ namespace Em
 			recalculateAllLines();
 			recalculateTotals();
 
-			if (exitMode == QuarofenControlExitMode.ExitDown)
+			if (exitMode == QuarofenControlExitMode.Down)
 			{
 				sender.GoDown(1);
 			}
-			else if (exitMode == QuarofenControlExitMode.ExitUp)
+			else if (exitMode == QuarofenControlExitMode.Up)
 			{
 				sender.GoUp(1);
 			}
-			else if (exitMode == QuarofenControlExitMode.ExitRight)
+			else if (exitMode == QuarofenControlExitMode.Default)
 			{
 				advanceCell(sender, (IModel)rowModel);
 			}
@@ -1218,7 +1218,7 @@ namespace Em
 			frm.Say(1, 1, "Παρατηρήσεις");
 			frm.Say(2, 1, "Πελάτη");
 			QuarofenTextBox txtNotesByCust = frm.MemoEdit(1, 13, 87, 4, "NOTES_BY_CUST");
-			if (state == ModelFormState.SelectB)
+			if (state == ModelFormState.Showing)
 			{
 				txtNotesByCust.AllowEdit = false;
 			}
@@ -1228,7 +1228,7 @@ namespace Em
 			frm.Say(6, 1, "Παρατηρήσεις");
 			frm.Say(7, 1, "Τεχνικού");
 			QuarofenTextBox txtNotesByTech = frm.MemoEdit(6, 13, 87, 4, "NOTES_BY_TECH");
-			if (state == ModelFormState.SelectB)
+			if (state == ModelFormState.Showing)
 			{
 				txtNotesByTech.AllowEdit = false;
 			}
@@ -1237,7 +1237,7 @@ namespace Em
 
 			frm.Say(11, 1, "Δρομολόγιο");
 			frm.Say(12, 1, "Μεταφορικό μέσον");
-			if (state == ModelFormState.SelectB)
+			if (state == ModelFormState.Showing)
 			{
 				frm.Show(11, 18, 4, "DROM");
 				frm.Show(12, 18, 4, "SHIPVIA");
@@ -1256,7 +1256,7 @@ namespace Em
 			frm.Say(11, 73, "Σρ");
 			frm.Say(11, 77, "Αριθμός");
 			frm.Say(11, 87, "Ημ/νία");
-			if (state == ModelFormState.SelectB)
+			if (state == ModelFormState.Showing)
 			{
 				frm.Show(12, 48, 4, "PO_CODE");
 				frm.Show(12, 54, 17, "PO_CODE-DESCR");
@@ -1277,7 +1277,7 @@ namespace Em
 			frm.Line(13, 1, 100);
 
 			Em.Strategies.CustomFieldsStrategy.AddCustomFieldsToForm(
-				database, CustomFieldDomain.WorkNotes, frm, state == ModelFormState.SelectB, 14, 1, 15, 55, 70, 4, 2, 2);
+				database, CustomFieldDomain.WorkNotes, frm, state == ModelFormState.Showing, 14, 1, 15, 55, 70, 4, 2, 2);
 
 			frm.Bind(workNoteRec);
 			frm.ShowDialog(this);
@@ -1416,7 +1416,7 @@ namespace Em
 			}
 
 			// ανοιγμα φορμας και επεξεργασια
-			ItemLineSerialNumbersForm form = new ItemLineSerialNumbersForm(database, line.Item, (state == ModelFormState.SelectB));
+			ItemLineSerialNumbersForm form = new ItemLineSerialNumbersForm(database, line.Item, (state == ModelFormState.Showing));
 			form.SerialNumbersList = line.SerialNumsList;
 			if (form.ShowDialog(this) != DialogResult.OK)
 			{
@@ -1707,7 +1707,7 @@ namespace Em
 		{
 			string caption = "Σχόλια - " + workNoteRec.GetCaption();
 			string memoText = workNoteRec.Notes;
-			bool readOnly = (state == ModelFormState.InsertB1 || state == ModelFormState.Modify1 || state == ModelFormState.InsertA1) ? false : true;
+			bool readOnly = (state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing) ? false : true;
 			if (!Quest.MemoEdit(caption, ref memoText, this, readOnly))
 			{
 				return;
@@ -1716,7 +1716,7 @@ namespace Em
 
 			if (commentsButton != null)
 			{
-				commentsButton.SetIcon(workNoteRec.Notes.Length > 0 ? ButtonIcon.NoteGreen : ButtonIcon.EmptyPage);
+				commentsButton.SetIcon(workNoteRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 			}
 		}
 
@@ -1730,7 +1730,7 @@ namespace Em
 			WorkNoteItemRec line = (WorkNoteItemRec)(workNoteRec.RelatedModelList("Lines")[grid.CurrentRowNo]);
 			string caption = "Σχόλια Γραμμής - " + line.GetCaption();
 			string memoText = line.Notes;
-			bool readOnly = (state == ModelFormState.InsertB1 || state == ModelFormState.Modify1 || state == ModelFormState.InsertA1) ? false : true;
+			bool readOnly = (state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing) ? false : true;
 			if (!Quest.MemoEdit(caption, ref memoText, this, readOnly))
 			{
 				return;
@@ -1751,7 +1751,7 @@ namespace Em
 			MenuItem miLineSxolia = new MenuItem("Σχόλια γραμμής\tCtrl+Alt+S", delegate { showLineSxolia(); });
 			MenuItem miPrint = new MenuItem("Εκτύπωση\tCtrl+P", delegate { print(); });
 
-			miPrint.Enabled = state == ModelFormState.Modify1 || state == ModelFormState.SelectB;
+			miPrint.Enabled = state == ModelFormState.Editing || state == ModelFormState.Showing;
 
 			items.Add(miExtra);
 			items.Add(miSerialNums);
@@ -1828,7 +1828,7 @@ namespace Em
 			// Set controls
 			if (commentsButton != null)
 			{
-				commentsButton.SetIcon(ButtonIcon.EmptyPage);
+				commentsButton.SetIcon(ButtonIcon.Pencil);
 			}
 		}
 
@@ -1881,7 +1881,7 @@ namespace Em
 			// Set controls
 			if (commentsButton != null)
 			{
-				commentsButton.SetIcon((workNoteRec.Notes.Length > 0) ? ButtonIcon.NoteGreen : ButtonIcon.EmptyPage);
+				commentsButton.SetIcon((workNoteRec.Notes.Length > 0) ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 			}
 		}
 
@@ -2130,20 +2130,20 @@ namespace Em
 			// current notes rather than kept from before.
 			commentsButton = Button(1, 76, 3, string.Empty, false, commentsButtonHandler);
 			commentsButton.TabStop = false;
-			commentsButton.SetIcon(workNoteRec.Notes.Length > 0 ? ButtonIcon.NoteGreen : ButtonIcon.EmptyPage);
+			commentsButton.SetIcon(workNoteRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 			PopupMenuButton(1, 80, 12, "Επιλογές");
 
-			txtInvCode.AllowEdit = state == ModelFormState.InsertB1;
-			txtInvSeira.AllowEdit = state == ModelFormState.InsertB1 || state == ModelFormState.InsertA1;
-			txtInvNo.AllowEdit = state == ModelFormState.InsertB1;
+			txtInvCode.AllowEdit = state == ModelFormState.Inserting;
+			txtInvSeira.AllowEdit = state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing;
+			txtInvNo.AllowEdit = state == ModelFormState.Inserting;
 
 			QuarofenTextBox txtCustNo = Get(3, 13, 10, "CUSTNO", new QuarofenTextBoxValidateHandler(custNoHandler));
 			QuarofenTextBox txtCompany = Get(4, 13, 35, "COMPANY", new QuarofenTextBoxValidateHandler(companyHandler));
 			QuarofenTextBox txtInstNo = Get(5, 13, 10, "INSTNO", new QuarofenTextBoxValidateHandler(installationHandler));
 			Show(5, 25, 25, "INSTNO-DESCR");
-			txtCustNo.AllowEdit = (state == ModelFormState.InsertB1 || state == ModelFormState.Modify1);
-			txtCompany.AllowEdit = (state == ModelFormState.InsertB1 || state == ModelFormState.Modify1);
-			txtInstNo.AllowEdit = (state == ModelFormState.InsertB1 || state == ModelFormState.Modify1);
+			txtCustNo.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
+			txtCompany.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
+			txtInstNo.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
 
 			QuarofenTextBox txtInvDate = Get(3, 71, 10, "INVDTE", new QuarofenTextBoxValidateHandler(invDateHandler));
 
@@ -2166,9 +2166,9 @@ namespace Em
 			// Rows can be appended or moved only in Modify1 and InsertB1. In InsertA1 existing
 			// rows stay editable, but grid_BeforeEdit limits them to a single column.
 			grid = Grid(15, 1, 9, 100, "Lines", gridColumns, database.WorkNoteItems);
-			grid.AllowAppend = (state == ModelFormState.Modify1 || state == ModelFormState.InsertB1);
-			grid.AllowEdit = (state == ModelFormState.Modify1 || state == ModelFormState.InsertB1 || state == ModelFormState.InsertA1);
-			grid.AllowMoveRow = (state == ModelFormState.Modify1 || state == ModelFormState.InsertB1);
+			grid.AllowAppend = (state == ModelFormState.Editing || state == ModelFormState.Inserting);
+			grid.AllowEdit = (state == ModelFormState.Editing || state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing);
+			grid.AllowMoveRow = (state == ModelFormState.Editing || state == ModelFormState.Inserting);
 			grid.BeforeEdit += new QuarofenGridBeforeEditHandler(grid_BeforeEdit);
 			grid.AfterEdit += new QuarofenGridAfterEditHandler(grid_AfterEdit);
 			grid.AfterDelete += new QuarofenGridAfterDeleteHandler(grid_AfterDelete);
@@ -2191,7 +2191,7 @@ namespace Em
 			Show(1, 64, 8, "INVNO", 0, HorizontalAlignment.Left);
 			commentsButton = Button(1, 76, 3, string.Empty, false, commentsButtonHandler);
 			commentsButton.TabStop = false;
-			commentsButton.SetIcon(workNoteRec.Notes.Length > 0 ? ButtonIcon.NoteGreen : ButtonIcon.EmptyPage);
+			commentsButton.SetIcon(workNoteRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
 			PopupMenuButton(1, 80, 12, "Επιλογές");
 
 			Show(3, 13, 10, "CUSTNO");

@@ -22,10 +22,10 @@ namespace Em
       foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM", true, true));
 
       foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.WarehouseArtablRec), "APXVROS", false, true));
-      foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.WorkNoteTypeArtablRec), "INVCODE"));
-      foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.ItemDimensionColorArtablRec), "DIM_COLOR"));
-      foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.ItemDimensionSizeArtablRec), "DIM_SIZE"));
-      foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.ItemDimension3dArtablRec), "DIM_3D"));
+      foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.WorkNoteTypeArtablRec), "INVCODE", false, true));
+      foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.ItemDimensionColorArtablRec), "DIM_COLOR", false, true));
+      foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.ItemDimensionSizeArtablRec), "DIM_SIZE", false, true));
+      foreignReferences.Add(new ForeignReference(this, typeof(Em.Artabl.Records.ItemDimension3dArtablRec), "DIM_3D", false, true));
       
 
 

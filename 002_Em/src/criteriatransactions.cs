@@ -5,9 +5,6 @@ using EvriRio;
 using EvriRio.Reports.Criteria;
 
 namespace Em {
-	public enum TransactionDomain { Sales, Purchases, Warehouses, Corrections, Diakinisi, Paragogi, Imports,
-		Exports, Incomes, Payments, AxiogrTransactions, EconomicTransactions, WorkNotes }
-
 	internal class BaseCriteriaTransactions : BaseCriteria {
 		protected TransactionDomain domain = TransactionDomain.Sales;
 		protected SubTable invCodeSubtable;

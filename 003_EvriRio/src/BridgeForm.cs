@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using STD.BgwExt;
 using EvriRio.Reports.Executor;
 using EvriRio.Reports.Criteria;
 using EvriRio.DAL;
@@ -865,7 +864,7 @@ namespace EvriRio
             {
                 sender.GoDown(1);
             }
-            else if (exitMode == QuarofenControlExitMode.Enter)
+            else if (exitMode == QuarofenControlExitMode.Default)
             {
                 sender.GoDown(1);
             }

@@ -263,7 +263,7 @@ namespace EvriRio
                 sender.GoUp(1);
             else if (exitMode == QuarofenControlExitMode.Down)
                 sender.GoDown(1);
-            else if (exitMode == QuarofenControlExitMode.Right)
+            else if (exitMode == QuarofenControlExitMode.Default)
             {
                 // Leaving a cell rightwards moves on to the next row, because VALUE is the last
                 // editable column.

@@ -2926,25 +2926,4 @@ namespace EvriRio
 		}
 
 	}
-
-	public delegate bool FormContentAssistEventHandler
-		(
-		Form ownerForm,
-		ref string content
-		);
-
-	public delegate bool CanvasContentAssistEventHandler
-		(
-		Form ownerForm,
-		ref string content,
-		string formContent
-		);
-
-	public delegate bool ElementContentAssistEventHandler
-		(
-		Form ownerForm,
-		ref string content,
-		string formContent,
-		string canvasContent
-		);
 }

@@ -607,7 +607,7 @@ namespace EvriRio
 			else if (exitMode == QuarofenControlExitMode.Up) {
 				SelectNextControl(sender, false, true, true, false);
 			}
-			else if (exitMode == QuarofenControlExitMode.Enter) { 
+			else if (exitMode == QuarofenControlExitMode.Default) { 
 				// Enter on the last control wraps to the first when RequireF10Commit is set;
 				// otherwise it validates the active control and commits.
 				if (!SelectNextControl(sender, true, true, true, false)) {

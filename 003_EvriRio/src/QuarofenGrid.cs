@@ -1014,7 +1014,7 @@ namespace EvriRio {
             if (this.AfterEdit == null) {
                 if (exitMode == QuarofenControlExitMode.Down)  GoDown(1);
                 else if (exitMode == QuarofenControlExitMode.Up)    GoUp(1);
-                else if (exitMode == QuarofenControlExitMode.Right) GoRightOrNewLine();
+                else if (exitMode == QuarofenControlExitMode.Default) GoRightOrNewLine();
                 return true;
             }
             Form f = FindForm();

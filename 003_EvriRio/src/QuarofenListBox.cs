@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using EvriRio.DataBinding;
-using EvriRio.Validation;
 using System.ComponentModel;
 using System.Drawing;
 

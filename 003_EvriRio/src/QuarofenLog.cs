@@ -85,7 +85,7 @@ namespace EvriRio
                     // Failures are retried silently for two seconds, then the user is asked;
                     // declining drops the line.
                     if ((DateTime.Now - timeStarted).TotalSeconds < 2) { Thread.Sleep(10); continue; }
-                    if (Quest.Confirm("Παρουσιάστηκε σφάλμα κατά την εγγραφή στο log.\r\n" + ex.Message + "\r\nΝα ξαναγίνει προσπάθεια;")) { continue; }
+                    if (Quest.Confirm("Παρουσιάστηκε σφάλμα κατά την εγγραφή στο log.\r\n" + ex.Message + "\r\nΝα ξαναγίνει προσπάθεια;", null)) { continue; }
                 }
                 break;
             }

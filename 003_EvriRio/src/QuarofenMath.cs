@@ -11,7 +11,7 @@ namespace EvriRio
         /// <summary>
         /// Rounds to nearest, .5 rounds up. So QuarofenMath.Round(0.5m, 0) = 1
         /// </summary>
-        public static decimal Round(decimal value, int decimalDigits)
+        public static decimal Round(this decimal value, int decimalDigits)
         {
             // decimal.Round defaults to banker's rounding (2.5 gives 2); AwayFromZero makes 2.5
             // give 3 and -2.5 give -3.

@@ -16,7 +16,7 @@ namespace EvriRio
     /// </summary>
     public static class QuarofenStr
     {
-        public static string ConvertOldNotesField(string notes)
+        public static string ConvertOldNotesField(this string notes)
         {
             // Text that already contains CRLF is treated as converted and returned untouched.
             if (notes == null || notes.Length == 0 || notes.IndexOf("\r\n") != -1) { return notes; }
@@ -37,7 +37,7 @@ namespace EvriRio
             
             return res;
         }
-        public static decimal GetMonthlySum(String strValue, int monthIndex)
+        public static decimal GetMonthlySum(this String strValue, int monthIndex)
         {
             // The string holds up to 24 right-aligned fields of 15 characters each; slot 3 starts
             // at character 45.
@@ -78,7 +78,7 @@ namespace EvriRio
         /// Never throws on out-of-range input: a start past the end gives an empty string, and a
         /// length past the end is clipped.
         /// </summary>
-        public static string SubStr(Object anything, int start_zero_based, int len)
+        public static string SubStr(this Object anything, int start_zero_based, int len)
         {
             String str = Cv.ToString(anything);
             if (start_zero_based >= str.Length) { return String.Empty; }
@@ -118,18 +118,18 @@ namespace EvriRio
             return center.PadLeft(spaces / 2).PadRight(width);  
         }
 
-        public static bool Yes(object anything) { return Yes(Cv.ToString(anything)); }
-        public static bool Yes(object anything, int start_zero_based) { return Yes(Cv.ToString(anything), start_zero_based); }
-        public static bool Yes(string anything) { return Yes(anything, 0); }
+        public static bool Yes(this object anything) { return Yes(Cv.ToString(anything)); }
+        public static bool Yes(this object anything, int start_zero_based) { return Yes(Cv.ToString(anything), start_zero_based); }
+        public static bool Yes(this string anything) { return Yes(anything, 0); }
         /// <summary>
         /// Only the first character is tested; Latin and Greek N/n count as true, so any other
         /// character, or an empty string, gives false.
         /// </summary>
-        public static bool Yes(string anything, int start_zero_based) { return CharClass(anything, start_zero_based, "NnΝν"); }
+        public static bool Yes(this string anything, int start_zero_based) { return CharClass(anything, start_zero_based, "NnΝν"); }
         
-        public static int Sign(object anything) { return Sign(Cv.ToString(anything), 0, 0); }
-        public static int Sign(object anything, int start) { return Sign(Cv.ToString(anything), start, 0); }
-        public static int Sign(string anything, int start, int defaultValue)
+        public static int Sign(this object anything) { return Sign(Cv.ToString(anything), 0, 0); }
+        public static int Sign(this object anything, int start) { return Sign(Cv.ToString(anything), start, 0); }
+        public static int Sign(this string anything, int start, int defaultValue)
         {
             // Only the single character at start is checked; anything other than + or - gives
             // defaultValue.
@@ -139,10 +139,10 @@ namespace EvriRio
             return defaultValue;
         }
 
-        public static Boolean CharClass(object anything, int start_zero_based, String allowedCharacters) { return CharClass(Cv.ToString(anything), start_zero_based, allowedCharacters); }
-        public static Boolean CharClass(object anything, String allowedCharacters) { return CharClass(Cv.ToString(anything), 0, allowedCharacters); }
-        public static Boolean CharClass(String str, String allowedCharacters) { return CharClass(str, 0, allowedCharacters); }
-        public static Boolean CharClass(String str, int start_zero_based, String allowedCharacters)
+        public static Boolean CharClass(this object anything, int start_zero_based, String allowedCharacters) { return CharClass(Cv.ToString(anything), start_zero_based, allowedCharacters); }
+        public static Boolean CharClass(this object anything, String allowedCharacters) { return CharClass(Cv.ToString(anything), 0, allowedCharacters); }
+        public static Boolean CharClass(this String str, String allowedCharacters) { return CharClass(str, 0, allowedCharacters); }
+        public static Boolean CharClass(this String str, int start_zero_based, String allowedCharacters)
         {
             if (allowedCharacters == null || allowedCharacters.Length == 0) { return false; }
             string charcheck = SubStr(str, start_zero_based, 1);
@@ -469,7 +469,7 @@ namespace EvriRio
             return attributes.Length > 0 ? ((DescriptionAttribute)attributes[0]).Description : value.ToString();
         }
 
-        public static T GetEnumValue<T>(string description, T defaultValue)
+        public static T GetEnumValue<T>(this string description, T defaultValue)
         {
             Type type = typeof(T);
             if (!type.IsEnum) { throw new ArgumentException(); }

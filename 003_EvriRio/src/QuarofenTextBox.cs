@@ -7,7 +7,6 @@ using System.ComponentModel;
 
 namespace EvriRio
 {
-	public delegate bool QuarofenTextBoxValidateHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm);
 
     public class QuarofenTextBox : TextBox, IBindingControl, IValidatingModelControl, IExitRequestingModelControl
     {

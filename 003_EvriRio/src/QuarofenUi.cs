@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QUtilities;
-using FnUtilities;
 using System.Windows.Forms;
 using System.IO;
 using System.ComponentModel;
-using V4Data;
-using V4Controls;
 using EvriRio.DAL;
 using EvriRio.License;
 using EvriRio.VIES;
@@ -297,7 +293,7 @@ namespace EvriRio
             for (;;)
             {
                 DateTime newExpiration = DateTime.Today.AddDays(-1);
-                if (!LicenseManager.PerformUpgradeChallenge(license, ref newExpiration, ownerForm))
+                if (!License.LicenseManager.PerformUpgradeChallenge(license, ref newExpiration, ownerForm))
                     return;
 
                 license.Expires = newExpiration;
@@ -368,7 +364,7 @@ namespace EvriRio
                         continue;
                     }
 
-                    if (applicationRight != UserRight.NoAccess)
+                    if (applicationRight != UserRight.None)
                     {
                         if (!selectedUser.HasRight(applicationRight))
                         {
@@ -469,7 +465,7 @@ namespace EvriRio
                 var userDefaultYear = rootTables.UserCmps.GetUserDefaultYear(user.UserName, company.Id, program);
                 if (userDefaultYear != null)
                 {
-                    DatabaseName dbName = new DatabaseName(company.Id, userDefaultYear, program.ToString());
+                    DatabaseName dbName = new DatabaseName(company.Id, userDefaultYear, program.ToString().ToLower());
                     if (rootTables.Driver.DatabaseExists(dbName))
                         return userDefaultYear;
                 }
@@ -630,7 +626,7 @@ namespace EvriRio
             private void extend()
             {
                 DateTime newExpiration = DateTime.Today.AddDays(-1);
-                if (!LicenseManager.PerformUpgradeChallenge(license, ref newExpiration, this))
+                if (!License.LicenseManager.PerformUpgradeChallenge(license, ref newExpiration, this))
                     return;
 
                 license.Expires = newExpiration;

@@ -97,7 +97,7 @@ namespace EvriRio
 			info.questProgressPercentage = questForm.Say(progressRow, maxWidth - 4, String.Empty.PadRight(6));
 			info.questProgressPercentage.TextAlign = ContentAlignment.MiddleRight;
 			info.questProgressBar = new ProgressBar();
-			info.questProgressBar.Bounds = QuarofenControls.GetBounds(progressRow + 1, 1, 1, maxWidth);
+			info.questProgressBar.Bounds = QuarofenControls.GetBounds(progressRow + 1, 1, 1, maxWidth, false);
 			questForm.Controls.Add(info.questProgressBar);
 			finalizeQuestForm(questForm, null, false, false);
 
@@ -229,7 +229,7 @@ namespace EvriRio
 			questForm.SetSize(questForm.Rows + selectHeight, Math.Max(questForm.Cols, captionWidth));
 			QuarofenGridColumnCollection questColumns = new QuarofenGridColumnCollection();
 			questColumns.Add(new QuarofenGridColumn(captionProperty, "", 10, -1, HorizontalAlignment.Left, null));
-			questGrid = questForm.Grid(firstRow, 1, selectHeight, captionWidth, "rows", questColumns);
+			questGrid = questForm.Grid(firstRow, 1, selectHeight, captionWidth, "rows", questColumns, ModelBase.DefaultFactory);
 			questGrid.FullRowNavigation = true;
 			questGrid.AllowAppend = false;
 			questGrid.AllowDelete = false;
@@ -277,7 +277,7 @@ namespace EvriRio
 			questForm.SetSize(questForm.Rows + selectHeight, Math.Max(questForm.Cols, captionWidth));
 			QuarofenGridColumnCollection questColumns = new QuarofenGridColumnCollection();
 			questColumns.Add(new QuarofenGridColumn(captionProperty, "", 10, -1, HorizontalAlignment.Left, null));
-			questGrid = questForm.Grid(firstRow, 1, selectHeight, captionWidth, "rows", questColumns);
+			questGrid = questForm.Grid(firstRow, 1, selectHeight, captionWidth, "rows", questColumns, ModelBase.DefaultFactory);
 			questGrid.FullRowNavigation = true;
 			questGrid.AllowAppend = false;
 			questGrid.AllowDelete = false;
@@ -323,7 +323,7 @@ namespace EvriRio
 			questColumns.Add(new QuarofenGridColumn(captionAttribute, "Περιγραφή", 10, -1, HorizontalAlignment.Left, null));
 			questColumns.Add(new QuarofenGridColumn(selectAttribute, "", 2, -1, HorizontalAlignment.Center, null));
 
-			questGrid = questForm.Grid(firstRow, 1, selectHeight, captionWidth, "rows", questColumns);
+			questGrid = questForm.Grid(firstRow, 1, selectHeight, captionWidth, "rows", questColumns, ModelBase.DefaultFactory);
 			questGrid.ReadOnly = true;
 
 			message = "[Space] Εναλλαγή, [+] Ολα, [-] Κανένα, [*] Αντιστροφή";
@@ -578,7 +578,7 @@ namespace EvriRio
 				WordWrapStrategy messageLines = new WordWrapStrategy(message, f.Cols);
 				f.SetSize(messageStartRow + messageLines.Lines.Count, f.Cols);
 				Label messageText = f.Say(messageStartRow, 1, "");
-				messageText.Bounds = QuarofenControls.GetBounds(messageStartRow, 1, messageLines.Lines.Count, messageLines.LongestLineLength);
+				messageText.Bounds = QuarofenControls.GetBounds(messageStartRow, 1, messageLines.Lines.Count, messageLines.LongestLineLength, false);
 				messageText.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 				messageText.Text = message;
 				messageText.TextAlign = ContentAlignment.BottomLeft;

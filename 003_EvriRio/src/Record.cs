@@ -5,7 +5,6 @@ using System.Text;
 
 namespace EvriRio
 {
-  public delegate void RecordEventHandler(Record rec);
 
   /// <summary>
   /// A single row of its parent Table. The values are keyed by field name, and related records are

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using EvriRio;
+using EvriRio.DAL;
 
 namespace EvriRio
 {

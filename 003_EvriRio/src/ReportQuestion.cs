@@ -56,7 +56,7 @@ namespace EvriRio {
                 formModel[VarName] = Cv.ToInteger(DefaultValue);
             } else if (QuestionType == ReportQuestionType.Char) {
                 formModel[VarName] = Cv.ToString(DefaultValue);
-            } else if (QuestionType == ReportQuestionType.Dummy) {
+            } else if (QuestionType == ReportQuestionType.String) {
                 formModel[VarName] = Cv.ToString(DefaultValue);
             } else if (QuestionType == ReportQuestionType.Date) {
                 formModel[VarName] = Cv.ToDateTime(DefaultValue);
@@ -95,7 +95,7 @@ namespace EvriRio {
                     }
                 }
                 return true;
-            } else if (QuestionType == ReportQuestionType.Dummy) {
+            } else if (QuestionType == ReportQuestionType.String) {
                 return true;
             } else if (QuestionType == ReportQuestionType.Select) {
                 return true;

@@ -103,7 +103,7 @@ namespace EvriRio
 		public SysParamsEditsRec LoadRec(QuarofenProgram program, string pinCode)
 		{
 			PrimaryKey key = new PrimaryKey();
-			key["PROGRAM"] = program.ToString();
+			key["PROGRAM"] = program.ToString().ToUpper();
 			key["PIN_CODE"] = pinCode;
 			return (SysParamsEditsRec)LoadRec(key);
 		}

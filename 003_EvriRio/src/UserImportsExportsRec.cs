@@ -459,7 +459,7 @@ namespace EvriRio
                 columns.Add(new QuarofenGridColumn("#rest", "Υπόλοιπο γραμμής", 90, -1, System.Windows.Forms.HorizontalAlignment.Left, null));
 
 
-            QuarofenGridBinding bind = form.Grid(8, 1, 15, 100, "Lines", columns, ModelBase.DefaultFactory);
+            QuarofenGrid bind = form.Grid(8, 1, 15, 100, "Lines", columns, ModelBase.DefaultFactory);
             bind.ReadOnly = true;
 
             form.ShowMenu(new string[] { "OK", "Ακύρωση" });

@@ -1,5 +1,4 @@
 using System;
-using EvriRio.Drawing;
 using System.Windows.Forms;
 
 namespace EvriRio
@@ -32,14 +31,14 @@ namespace EvriRio
 		public UserReportRec LoadRec(QuarofenProgram program, string code)
 		{
 			PrimaryKey pk = new PrimaryKey();
-			pk["PROGRAM"] = program.ToString();
+			pk["PROGRAM"] = program.ToString().ToUpper();
 			pk["CODE"] = code;
 			return (UserReportRec)LoadRec(pk);
 		}
 		public bool RecExists(QuarofenProgram program, string code)
 		{
 			PrimaryKey pk = new PrimaryKey();
-			pk["PROGRAM"] = program.ToString();
+			pk["PROGRAM"] = program.ToString().ToUpper();
 			pk["CODE"] = code;
 			return RecExists(pk);
 		}

@@ -495,7 +495,7 @@ namespace Gl
       /// </summary>
       void showArthra()
          {
-         if (state != ModelFormState.Inserting && state != ModelFormState.Updating)
+         if (state != ModelFormState.Inserting && state != ModelFormState.Editing)
             return;
          QuarofenForm dlg = new QuarofenForm();
          // screen dimensions
@@ -642,7 +642,7 @@ namespace Gl
          // While a saved entry is only being displayed, confirming the dialog writes only the MYF
          // fields at once. In the other states the values stay in formModel until the record is
          // saved.
-         if (state == ModelFormState.Displaying && res == DialogResult.OK)
+         if (state == ModelFormState.Showing && res == DialogResult.OK)
             {
             try
                {
@@ -687,7 +687,7 @@ namespace Gl
       protected override bool onBeforeCommit()
          {
          if (state == ModelFormState.Inserting ||
-             state == ModelFormState.Updating)
+             state == ModelFormState.Editing)
             {
             recalculateTotals();
             decimal cd = Cv.ToDecimal( formModel["TOTAL_CREDIT"] );
@@ -1013,7 +1013,7 @@ namespace Gl
          Get( 5, 16, 10, "RDATE", dateHandler );
 
          grid = Grid( 7, 1, 14, 100, "Lines", getGridColumns(), database.Entries );
-         grid.ReadWrite = state == ModelFormState.Inserting || state == ModelFormState.Updating;
+         grid.ReadWrite = state == ModelFormState.Inserting || state == ModelFormState.Editing;
          grid.AfterEdit += grid_AfterEdit;
          grid.AfterDelete += grid_AfterDelete;
 

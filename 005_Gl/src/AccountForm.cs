@@ -33,7 +33,7 @@ namespace Gl {
 		// ------------------------------------------------------------------
 		bool accountHandler (QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm) {
 			// Προσθήκη νέου
-			if (state == ModelFormState.Addition) {
+			if (state == ModelFormState.Inserting) {
 				// A new account needs a code. The code cannot be changed in other states (see
 				// onDoRecordGets), so those states accept the value as it is.
 				if (text.Length == 0) {
@@ -56,7 +56,7 @@ namespace Gl {
 		bool descripHandler (QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm) {
 			// A description is mandatory only while adding or editing. In other states any text
 			// passes.
-			return (state == ModelFormState.Addition || state == ModelFormState.Edit) ? text.Length > 0 : true;
+			return (state == ModelFormState.Inserting || state == ModelFormState.Editing) ? text.Length > 0 : true;
 		}
 	
 		// ------------------------------------------------------------------
@@ -180,9 +180,9 @@ namespace Gl {
 		protected override bool ProcessCmdKey (ref Message msg, Keys keyData) {
 			// The period and report popups need a loaded or edited record. The tax-number checks
 			// (Alt+V, Alt+W) are handled in any state.
-			bool editingOrSomething = state == ModelFormState.Addition ||
-				state == ModelFormState.Edit ||
-				state == ModelFormState.Browse;
+			bool editingOrSomething = state == ModelFormState.Inserting ||
+				state == ModelFormState.Editing ||
+				state == ModelFormState.Showing;
 			if (editingOrSomething && keyData == (Keys.P | Keys.Alt)) {
 				showBudgets () ;
 				return true;
@@ -391,7 +391,7 @@ namespace Gl {
 			}
 
 			// προυπολογισμός φέτος
-			if (state == ModelFormState.Addition || state == ModelFormState.Edit) {
+			if (state == ModelFormState.Inserting || state == ModelFormState.Editing) {
 				for (int i = 1; i <= 12; ++i) {
 					popup.Get (3 + i, 15, 13, "PRO" + i, 2, HorizontalAlignment.Right, null);
 				}
@@ -402,7 +402,7 @@ namespace Gl {
 			}
 
 			// προυπολογισμός πέρυσι
-			if (state == ModelFormState.Addition || state == ModelFormState.Edit) {
+			if (state == ModelFormState.Inserting || state == ModelFormState.Editing) {
 				for (int i = 1; i <= 12; ++i) {
 					popup.Get (3 + i, 45, 13, "PRO" + (i+12), 2, HorizontalAlignment.Right, null);
 				}
@@ -413,7 +413,7 @@ namespace Gl {
 			}
 
 			popup.Line (16, 1, 73);
-			if (state == ModelFormState.Addition || state == ModelFormState.Edit) {
+			if (state == ModelFormState.Inserting || state == ModelFormState.Editing) {
 				// The F8/F9 hint appears only when budgets are editable, which matches the check
 				// in showBudgetsPopup_CommandKey.
 				popup.Say (17, 1, "F8: Ποσοστό αρχικής περιόδου,  F9: Ποσοστό αύξησης");
@@ -428,7 +428,7 @@ namespace Gl {
 
 		// ------------------------------------------------------------------
 		bool showBudgetsPopup_CommandKey (QuarofenForm sender, Keys keyData) {
-			if (state != ModelFormState.Addition && state != ModelFormState.Edit) {
+			if (state != ModelFormState.Inserting && state != ModelFormState.Editing) {
 				return false;
 			}
 			if (keyData == Keys.F8) {
@@ -724,7 +724,7 @@ namespace Gl {
 			
 			// The year-to-date invoice and credit values and counts are editable only while adding
 			// or editing. The counts use no decimals.
-			if (state == ModelFormState.Addition || state == ModelFormState.Edit) {
+			if (state == ModelFormState.Inserting || state == ModelFormState.Editing) {
 				popup.Get (4, 10, 14, "YTDSLSXR", 2, HorizontalAlignment.Left, null);
 				popup.Get (4, 25, 14, "YTDSLSPI", 2, HorizontalAlignment.Left, null);
 				popup.Get (5, 10, 14, "YTDARTIM", 0, HorizontalAlignment.Left, null);
@@ -962,9 +962,9 @@ namespace Gl {
 		// ------------------------------------------------------------------
 		protected override void onDoRecordGets (ModelFormState state) {
 			// The account code is editable only when adding, because it is the key.
-			Get (1, 15, 15, "GLACNT", accountHandler).AllowEdit = state == ModelFormState.Addition;
+			Get (1, 15, 15, "GLACNT", accountHandler).AllowEdit = state == ModelFormState.Inserting;
 			PopupMenuButton (1, 35, 12, "Επιλογές");
-			Get (2, 15, 35, "GLDESC", -1, HorizontalAlignment.Left, null);
+			Get (2, 15, 35, "GLDESC", -1, HorizontalAlignment.Left, descripHandler);
 			Show (3, 15, 1, "GLSTAT", -1, HorizontalAlignment.Left);
 			Get (4, 15, 4, "GLCATAG", glCategoryHandler);
 			Show (4, 21, 25, "GLCATAG-DESCR", -1, HorizontalAlignment.Left);

@@ -22,7 +22,7 @@ namespace Gl {
 			Caption = "Αναλυτικό Καθολικό";
 		}
 
-		public override Reports.Criteria.BaseCriteria CreateCriteria() {
+		public override EvriRio.Reports.Criteria.BaseCriteria CreateCriteria() {
 			return new Criteria(database, Caption);
 		}
 
@@ -32,7 +32,7 @@ namespace Gl {
 		/// Returns false and warns the user when no accounting period contains the start date,
 		/// since the carried-forward balance cannot be computed without one.
 		/// </summary>
-		public override bool Prepare(Reports.Criteria.BaseCriteria criteria, ReportOutputInfo output, Form ownerForm) {
+		public override bool Prepare(EvriRio.Reports.Criteria.BaseCriteria criteria, ReportOutputInfo output, Form ownerForm) {
 			if (!(criteria is Criteria))
 				throw new ArgumentException("Criteria is wrong type");
 			this.criteria = (Criteria)criteria;
@@ -162,9 +162,9 @@ namespace Gl {
 			paginator.AddEmptyCell(0);
 			paginator.AddEmptyCell(15);
 			paginator.AddEmptyCell(15);
-			paginator.AddDecimal(metaf_credit, 15);
-			paginator.AddDecimal(metaf_debit, 15);
-			paginator.AddDecimal(metaf_credit - metaf_debit, 15);
+			paginator.AddDecimal(metaf_credit, 15, 2);
+			paginator.AddDecimal(metaf_debit, 15, 2);
+			paginator.AddDecimal(metaf_credit - metaf_debit, 15, 2);
 			paginator.LineFinished(null);
 
 			// print entries inside date range
@@ -190,11 +190,11 @@ namespace Gl {
 				paginator.AddString(txnRec.Code, 4, HorizontalAlignment.Left);
 				paginator.AddString(txnRec.Remark, 15, HorizontalAlignment.Left);
 				paginator.AddString(txnRec.Parastatiko, 15, HorizontalAlignment.Left);
-				paginator.AddDecimal(txnRec.Credit, 15);
-				paginator.AddDecimal(txnRec.Debit, 15);
-				paginator.AddDecimal(progr_credit, 15);
-				paginator.AddDecimal(progr_debit, 15);
-				paginator.AddDecimal(progr_credit - progr_debit, 15);
+				paginator.AddDecimal(txnRec.Credit, 15, 2);
+				paginator.AddDecimal(txnRec.Debit, 15, 2);
+				paginator.AddDecimal(progr_credit, 15, 2);
+				paginator.AddDecimal(progr_debit, 15, 2);
+				paginator.AddDecimal(progr_credit - progr_debit, 15, 2);
 				// The winflag record, not the entry line, is attached to the printed row.
 				paginator.LineFinished(winflagRec);
 
@@ -208,13 +208,13 @@ namespace Gl {
 			paginator.AddEmptyCell(4);
 			paginator.AddString("Σύνολα λογαριασμού", 30, HorizontalAlignment.Left);
 			paginator.AddEmptyCell(0);
-			paginator.AddDecimal(sum_credit, 15);
-			paginator.AddDecimal(sum_debit, 15);
+			paginator.AddDecimal(sum_credit, 15, 2);
+			paginator.AddDecimal(sum_debit, 15, 2);
 			// The per-account running totals include the carried-forward amount, while sum_credit
 			// and sum_debit hold only in-range entries.
-			paginator.AddDecimal(progr_credit, 15);
-			paginator.AddDecimal(progr_debit, 15);
-			paginator.AddDecimal(progr_credit - progr_debit, 15);
+			paginator.AddDecimal(progr_credit, 15, 2);
+			paginator.AddDecimal(progr_debit, 15, 2);
+			paginator.AddDecimal(progr_credit - progr_debit, 15, 2);
 			paginator.LineFinished(null);
 			paginator.SeparatorLine(false);
 
@@ -295,11 +295,11 @@ namespace Gl {
 			paginator.AddEmptyCell(4);
 			paginator.AddString("Γενικά σύνολα", 30, HorizontalAlignment.Left);
 			paginator.AddEmptyCell(0);
-			paginator.AddDecimal(grand_total_txn_credit, 15);
-			paginator.AddDecimal(grand_total_txn_debit, 15);
-			paginator.AddDecimal(grand_total_progr_credit, 15);
-			paginator.AddDecimal(grand_total_progr_debit, 15);
-			paginator.AddDecimal(grand_total_progr_credit - grand_total_progr_debit, 15);
+			paginator.AddDecimal(grand_total_txn_credit, 15, 2);
+			paginator.AddDecimal(grand_total_txn_debit, 15, 2);
+			paginator.AddDecimal(grand_total_progr_credit, 15, 2);
+			paginator.AddDecimal(grand_total_progr_debit, 15, 2);
+			paginator.AddDecimal(grand_total_progr_credit - grand_total_progr_debit, 15, 2);
 			paginator.LineFinished(null);
 			paginator.SeparatorLine(true);
 		}
@@ -308,26 +308,26 @@ namespace Gl {
 		private decimal grand_total_progr_credit;
 		private decimal grand_total_progr_debit;
 
-		public class Criteria : Reports.Criteria.BaseCriteria {
+		public class Criteria : EvriRio.Reports.Criteria.BaseCriteria {
 			public Criteria(GlDatabase database, string caption) : base(database, caption, "analytikoKatholikoReport") {
-				acntCrit = new Reports.Criteria.LookupRangeCriterio("Λογαριασμός", "Account", database.Accounts, "GLACNT", 15, "GLDESC", 30);
-				descrCrit = new Reports.Criteria.LookupRangeCriterio("Περιγραφή", "Description", database.Accounts, "GLDESC", 30);
-				maskCrit = new Reports.Criteria.StringCriterio("Μάσκα", "Mask", 15, GlLogic.GetDefaultMask());
+				acntCrit = new EvriRio.Reports.Criteria.LookupRangeCriterio("Λογαριασμός", "Account", database.Accounts, "GLACNT", 15, "GLDESC", 30);
+				descrCrit = new EvriRio.Reports.Criteria.LookupRangeCriterio("Περιγραφή", "Description", database.Accounts, "GLDESC", 30);
+				maskCrit = new EvriRio.Reports.Criteria.StringCriterio("Μάσκα", "Mask", 15, GlLogic.GetDefaultMask());
 				// By default the range runs from the start of the previous month to today.
-				dateCrit = new Reports.Criteria.DateRangeCriterio("Ημερομηνία", "Date", database.Year.GetStartOfMonth(-1), database.Year.GetToday());
+				dateCrit = new EvriRio.Reports.Criteria.DateRangeCriterio("Ημερομηνία", "Date", database.Year.GetStartOfMonth(-1), database.Year.GetToday());
 				criteria.Add(acntCrit);
 				criteria.Add(descrCrit);
 				criteria.Add(maskCrit);
 				criteria.Add(dateCrit);
-				criteria.Add(new Reports.Criteria.GapCriterio());
-				base.Criteria.Add(new Reports.Criteria.BooleanCriterio("Λογαριασμοί χωρίς κίνηση", "AccountsWithoutTxns", true));
-				base.Criteria.Add(new Reports.Criteria.BooleanCriterio("Αλλαγή σελίδας ανά λογαριασμό", "NewPagePerAccount", false));
-				base.Criteria.Add(new Reports.Criteria.BooleanCriterio("Εμφάνιση A/A εγγραφών", "ShowNumber", true));
+				criteria.Add(new EvriRio.Reports.Criteria.GapCriterio());
+				base.Criteria.Add(new EvriRio.Reports.Criteria.BooleanCriterio("Λογαριασμοί χωρίς κίνηση", "AccountsWithoutTxns", true));
+				base.Criteria.Add(new EvriRio.Reports.Criteria.BooleanCriterio("Αλλαγή σελίδας ανά λογαριασμό", "NewPagePerAccount", false));
+				base.Criteria.Add(new EvriRio.Reports.Criteria.BooleanCriterio("Εμφάνιση A/A εγγραφών", "ShowNumber", true));
 			}
 
-			private Reports.Criteria.LookupRangeCriterio acntCrit, descrCrit;
-			private Reports.Criteria.StringCriterio maskCrit;
-			private Reports.Criteria.DateRangeCriterio dateCrit;
+			private EvriRio.Reports.Criteria.LookupRangeCriterio acntCrit, descrCrit;
+			private EvriRio.Reports.Criteria.StringCriterio maskCrit;
+			private EvriRio.Reports.Criteria.DateRangeCriterio dateCrit;
 
 			public string Mask {
 				get { return Cv.ToString(this["Mask"]); }
@@ -359,7 +359,7 @@ namespace Gl {
 			/// output turned on.
 			/// </summary>
 			public void SetForSpecificAccount(string accountCode) {
-				this["AccountOperator"] = Reports.Criteria.LookupRangeOperator.EqualTo.ToString();
+				this["AccountOperator"] = EvriRio.Reports.Criteria.LookupRangeOperator.IsEqual.ToString();
 				this["AccountValue1"] = accountCode;
 
 				Mask = GlLogic.GetDefaultMask();

@@ -36,7 +36,7 @@ namespace Gl {
 		public override IModel IModel { get { return formModel; } }
 
 		private void accountRecToLineRec(AccountRec accountRec, IModel line) {
-			line["ARLOCCODE"] = accountRec.Account;
+			line["ARLOGCODE"] = accountRec.Account;
 			line["ARLOGDESC"] = accountRec.Description;
 			// Picking an account pre-fills the line with the amount that balances the entry.
 			// TOTAL_CREDIT holds the sum of the ARCREDIT column (see recalculateTotals), so that
@@ -59,7 +59,7 @@ namespace Gl {
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
 			// F7 opens the account view only while editing. In other states the key goes to the
 			// base handling.
-			if ((state == ModelFormState.RecordOnInsert || state == ModelFormState.RecordOnUpdate)
+			if ((state == ModelFormState.Inserting || state == ModelFormState.Editing)
 				&& keyData == Keys.F7) {
 				showZoom();
 				return true;
@@ -148,8 +148,8 @@ namespace Gl {
 		private bool arDescHandler(QuarofenTextBox sender, object boundObj,
 			ref string text, Form ownerForm) {
 			// The description field accepts input only while inserting or updating.
-			if (this.state == ModelFormState.RecordOnInsert
-				|| this.state == ModelFormState.RecordOnUpdate)
+			if (this.state == ModelFormState.Inserting
+				|| this.state == ModelFormState.Editing)
 				return true;
 			return false;
 		}
@@ -161,7 +161,7 @@ namespace Gl {
 			ref string text, Form ownerForm) {
 			// The code can be entered only on insert, and it must be non-empty and not already
 			// present. In any other state the field rejects input.
-			if (state == ModelFormState.RecordOnInsert) {
+			if (state == ModelFormState.Inserting) {
 				if (text.Length == 0) 
 					// If blank do not read and stay in field
 					return false;
@@ -468,7 +468,7 @@ namespace Gl {
 			// The code is editable only on insert, because it is the key that updates and deletes
 			// use.
 			Get(1, 15, 6, "ARCODE", new QuarofenTextBoxValidateHandler(arCodeHandler)).AllowEdit 
-				= state == ModelFormState.RecordOnInsert;
+				= state == ModelFormState.Inserting;
 			this.PopupMenuButton(1, 24, 12, "Επιλογές");
 			Get(2, 15, 35, "ARDESC", new QuarofenTextBoxValidateHandler(arDescHandler));
 			Get(4, 15, 2, "ARDEFCODE", new QuarofenTextBoxValidateHandler(glCodeHandler));
@@ -480,8 +480,8 @@ namespace Gl {
 			grid = Grid(9, 1, 13, 100, "Lines", getGridColumns(), database.Arthra);
 			// The grid accepts edits only in insert or update state. In display mode
 			// onDoRecordShows makes it read-only.
-			grid.ReadWrite = (this.state == ModelFormState.RecordOnInsert)
-				|| (this.state == ModelFormState.RecordOnUpdate);
+			grid.ReadWrite = (this.state == ModelFormState.Inserting)
+				|| (this.state == ModelFormState.Editing);
 			grid.AfterEdit += new QuarofenGridAfterEditHandler(grid_AfterEdit);
 			Show(22, 56, 16, "TOTAL_CREDIT", 2, HorizontalAlignment.Right);
 			Show(22, 74, 16, "TOTAL_DEBIT", 2, HorizontalAlignment.Right);	

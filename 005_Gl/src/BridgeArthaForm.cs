@@ -42,7 +42,7 @@ namespace Gl
         {
             // F5 runs the test preview only while the record is being edited. In view mode it
             // falls through to the base key handling.
-            if ((state == ModelFormState.ReadContinuously || state == ModelFormState.ReadSelectiveControlShown)
+            if ((state == ModelFormState.Inserting || state == ModelFormState.Editing)
                 && keyData == Keys.F5)
             {
                 popupTest();
@@ -179,7 +179,7 @@ namespace Gl
         {
             // A new code is accepted only while inserting. It must be non-empty and not already
             // present in BridgeArthra, and any other state rejects the input.
-            if (state == ModelFormState.ReadContinuously)
+            if (state == ModelFormState.Inserting)
             {
                 if (text.Length == 0) return false;
                 if (database.BridgeArthra.Count("ARCODE = " + database.Driver.FormatString(text)) > 0)
@@ -516,7 +516,7 @@ namespace Gl
 
         protected override void onDoRecordGets(ModelFormState state)
         {
-            base.Get(1, 15, 6, "ARCODE", arCodeHandler).AllowEdit = state == ModelFormState.ReadContinuously;
+            base.Get(1, 15, 6, "ARCODE", arCodeHandler).AllowEdit = state == ModelFormState.Inserting;
             base.PopupMenuButton(1, 25, 12, "Επιλογές");
             base.Get(2, 15, 35, "ARDESC", -1, HorizontalAlignment.Left, null);
             base.Get(4, 15, 4, "ARDEFCODE", glCodeHandler);
@@ -525,7 +525,7 @@ namespace Gl
             // The grid is editable only in the two edit states, which are the same states where F5
             // testing is allowed.
             base.Grid(7, 1, 12, 100, "Lines", getGridColumns(), database.BridgeArthra).ReadWrite 
-                = (state == ModelFormState.ReadContinuously || state == ModelFormState.ReadSelectiveControlShown);
+                = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
             base.Get(20, 20, 1, "MYF_XONDR_PVL", myfXondrPvlHandler);
             base.Get(20, 35, 1, "MYF_LIAN_PVL", myfLianPvlHandler);
             base.Get(20, 50, 1, "MYF_XONDR_AGR", myfXondrAgrHandler);

@@ -17,43 +17,43 @@ namespace Gl
 			name = "glentr";
 			caption = "Εγγραφές Λογιστικής";
 
-			fields.Add("RCODE"       , ""                               , FieldType.CHAR, 4, 0);
-			fields.Add("RCOUNT"      , "Αρ. εγγρ. ανά κωδικό εγγραφής"  , FieldType.NUM,  8, 0);
-			fields.Add("LINENO"      , ""                               , FieldType.NUM,  3, 0);
-			fields.Add("PERMJRN"     , "Οριστικό ημερολόγιο"            , FieldType.CHAR, 4, 0);
-			fields.Add("PERMNUM"     , "Οριστικός αριθμός στο ημερολόγιο", FieldType.NUM,  8, 0);
-			fields.Add("TEMPNUM"     , "Πεδίο προσωρινού αριθμού"       , FieldType.NUM,  8, 0);
-			fields.Add("RDATE"       , ""                               , FieldType.DATE, 8, 0);
-			fields.Add("RLOGCODE"    , ""                               , FieldType.CHAR,15, 0);
-			fields.Add("RLOGDESC"    , ""                               , FieldType.CHAR,100,0);
-			fields.Add("RCREDIT"     , ""                               , FieldType.NUM, 16, 2);
-			fields.Add("RDEBIT"      , ""                               , FieldType.NUM, 16, 2);
-			fields.Add("RDESC"       , ""                               , FieldType.CHAR,100,0);
-			fields.Add("RREM"        , ""                               , FieldType.CHAR,100,0);
-			fields.Add("RPARAST"     , ""                               , FieldType.CHAR,100,0);
-			fields.Add("WINFLAG"     , ""                               , FieldType.CHAR, 1, 0);
-			fields.Add("PRNFLAG"     , ""                               , FieldType.CHAR, 1, 0);
-			fields.Add("PMF"         , ""                               , FieldType.CHAR, 10,0);
-			fields.Add("SYGGCODE"    , "Λογ/σμός συγκεντρωτικών"        , FieldType.CHAR,15, 0);
-			fields.Add("SYGGDESC"    , "Λογ/σμός συγκεντρωτικών"        , FieldType.CHAR,100,0);
-			fields.Add("ARTIM"       , "Αριθμός τιμολογίων"             , FieldType.NUM,  8, 0);
-			fields.Add("ARPIS"       , "Αριθμός πιστωτικών"             , FieldType.NUM,  8, 0);
-			fields.Add("AJXR"        , "Αξία τιμολογίων"                , FieldType.NUM, 16, 2);
-			fields.Add("AJPI"        , "Αξία πιστωτικών"                , FieldType.NUM, 16, 2);
-			fields.Add("ARAJFLAG"    , ""                               , FieldType.NUM,  1, 0);
+			fields.Add("RCODE"       , ""                               , FieldType.String, 4, 0);
+			fields.Add("RCOUNT"      , "Αρ. εγγρ. ανά κωδικό εγγραφής"  , FieldType.Numeric,  8, 0);
+			fields.Add("LINENO"      , ""                               , FieldType.Numeric,  3, 0);
+			fields.Add("PERMJRN"     , "Οριστικό ημερολόγιο"            , FieldType.String, 4, 0);
+			fields.Add("PERMNUM"     , "Οριστικός αριθμός στο ημερολόγιο", FieldType.Numeric,  8, 0);
+			fields.Add("TEMPNUM"     , "Πεδίο προσωρινού αριθμού"       , FieldType.Numeric,  8, 0);
+			fields.Add("RDATE"       , ""                               , FieldType.Date, 8, 0);
+			fields.Add("RLOGCODE"    , ""                               , FieldType.String,15, 0);
+			fields.Add("RLOGDESC"    , ""                               , FieldType.String,100,0);
+			fields.Add("RCREDIT"     , ""                               , FieldType.Numeric, 16, 2);
+			fields.Add("RDEBIT"      , ""                               , FieldType.Numeric, 16, 2);
+			fields.Add("RDESC"       , ""                               , FieldType.String,100,0);
+			fields.Add("RREM"        , ""                               , FieldType.String,100,0);
+			fields.Add("RPARAST"     , ""                               , FieldType.String,100,0);
+			fields.Add("WINFLAG"     , ""                               , FieldType.String, 1, 0);
+			fields.Add("PRNFLAG"     , ""                               , FieldType.String, 1, 0);
+			fields.Add("PMF"         , ""                               , FieldType.String, 10,0);
+			fields.Add("SYGGCODE"    , "Λογ/σμός συγκεντρωτικών"        , FieldType.String,15, 0);
+			fields.Add("SYGGDESC"    , "Λογ/σμός συγκεντρωτικών"        , FieldType.String,100,0);
+			fields.Add("ARTIM"       , "Αριθμός τιμολογίων"             , FieldType.Numeric,  8, 0);
+			fields.Add("ARPIS"       , "Αριθμός πιστωτικών"             , FieldType.Numeric,  8, 0);
+			fields.Add("AJXR"        , "Αξία τιμολογίων"                , FieldType.Numeric, 16, 2);
+			fields.Add("AJPI"        , "Αξία πιστωτικών"                , FieldType.Numeric, 16, 2);
+			fields.Add("ARAJFLAG"    , ""                               , FieldType.Numeric,  1, 0);
 
-			fields.Add("MYF_XONDR_PVL"   , "Συγκ/κές: Χονδρικές πωλήσεις"   , FieldType.CHAR, 1    , 0  );
-			fields.Add("MYF_LIAN_PVL"    , "Συγκ/κές: Λιανικές πωλήσεις"     , FieldType.CHAR, 1    , 0  );
-			fields.Add("MYF_XONDR_AGR"   , "Συγκ/κές: Χονδρικές αγορές"      , FieldType.CHAR, 1    , 0  );
-			fields.Add("MYF_OTHER_EXP"   , "Συγκ/κές: Λοιπές δαπάνες"        , FieldType.CHAR, 1    , 0  );
-			fields.Add("MYF_IS_REVERSE"  , "Συγκ/κές: αντίστροφη κίνηση"     , FieldType.CHAR, 1    , 0  );
-			fields.Add("MYF_AFM"         , "Συγκ/κές: ΑΦΜ"                   , FieldType.CHAR, 10   , 0  );
-			fields.Add("MYF_COMPANY"     , "Συγκ/κές: Επωνυμία"              , FieldType.CHAR, 100  , 0  );
-			fields.Add("MYF_KEPYO"       , "Συγκ/κές: ΚΕΠΥΟ Ν/Ο"            , FieldType.CHAR, 1    , 0  );
-			fields.Add("MYF_CASHREG"     , "Συγκ/κές: ταμειακή"              , FieldType.CHAR, 20   , 0  );
-			fields.Add("MYF_CLEAN_AMOUNT", "Συγκ/κές: καθαρή αξία"           , FieldType.NUM,  15,   2  );
-			fields.Add("MYF_VAT_AMOUNT"  , "Συγκ/κές: αξία ΦΠΑ"             , FieldType.NUM,  15,   2  );
-			fields.Add("MYF_TXNS_COUNT"  , "Συγκ/κές: πλήθος στοιχείων"      , FieldType.NUM,   5,   0  );
+			fields.Add("MYF_XONDR_PVL"   , "Συγκ/κές: Χονδρικές πωλήσεις"   , FieldType.String, 1    , 0  );
+			fields.Add("MYF_LIAN_PVL"    , "Συγκ/κές: Λιανικές πωλήσεις"     , FieldType.String, 1    , 0  );
+			fields.Add("MYF_XONDR_AGR"   , "Συγκ/κές: Χονδρικές αγορές"      , FieldType.String, 1    , 0  );
+			fields.Add("MYF_OTHER_EXP"   , "Συγκ/κές: Λοιπές δαπάνες"        , FieldType.String, 1    , 0  );
+			fields.Add("MYF_IS_REVERSE"  , "Συγκ/κές: αντίστροφη κίνηση"     , FieldType.String, 1    , 0  );
+			fields.Add("MYF_AFM"         , "Συγκ/κές: ΑΦΜ"                   , FieldType.String, 10   , 0  );
+			fields.Add("MYF_COMPANY"     , "Συγκ/κές: Επωνυμία"              , FieldType.String, 100  , 0  );
+			fields.Add("MYF_KEPYO"       , "Συγκ/κές: ΚΕΠΥΟ Ν/Ο"            , FieldType.String, 1    , 0  );
+			fields.Add("MYF_CASHREG"     , "Συγκ/κές: ταμειακή"              , FieldType.String, 20   , 0  );
+			fields.Add("MYF_CLEAN_AMOUNT", "Συγκ/κές: καθαρή αξία"           , FieldType.Numeric,  15,   2  );
+			fields.Add("MYF_VAT_AMOUNT"  , "Συγκ/κές: αξία ΦΠΑ"             , FieldType.Numeric,  15,   2  );
+			fields.Add("MYF_TXNS_COUNT"  , "Συγκ/κές: πλήθος στοιχείων"      , FieldType.Numeric,   5,   0  );
 
 			// LINENO is part of the unique key so that lines of one compound entry (same RCODE and
 			// RCOUNT) can be told apart and deleted one by one; k0 covers the whole entry.
@@ -113,7 +113,7 @@ namespace Gl
 			// The column is added before renumbering so the reinserted records have a LINENO to
 			// write into.
 			database.Driver.BeginTransaction();
-			database.Driver.AddColumn(name,new FieldStructure("LINENO",FieldType.NUM,3,0), null);
+			database.Driver.AddColumn(name,new FieldStructure("LINENO",FieldType.Numeric,3,0), null);
 			try
 			{
 				List<string> codes = new List<string>();

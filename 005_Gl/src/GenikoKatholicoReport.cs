@@ -95,7 +95,7 @@ namespace Gl
 			paginator.AddString("Πίστωση",     15, HorizontalAlignment.Right);
 			paginator.AddString("Προοδευτική", 15, HorizontalAlignment.Right);
 			paginator.AddString("Προοδευτική", 15, HorizontalAlignment.Right);
-			paginator.AddEmptyCell();
+			paginator.AddEmptyCell(0);
 			paginator.LineFinished();
 
 			paginator.AddString("Ημ/νία",   8,  HorizontalAlignment.Left);

@@ -172,13 +172,13 @@ namespace Gl
 				// the previous table do not apply to the new one.
 				if (boundObj is IModel)
 				{
-					((IModel)boundObj)["CodeOperator"] = LookupRangeOperator.Empty;
+					((IModel)boundObj)["CodeOperator"] = LookupRangeOperator.All;
 					((IModel)boundObj)["CodeValue1"] = string.Empty;
 					((IModel)boundObj)["CodeValue2"] = string.Empty;
 					((IModel)boundObj)["CodeValue1Descr"] = string.Empty;
 					((IModel)boundObj)["CodeValue2Descr"] = string.Empty;
 
-					((IModel)boundObj)["DescrOperator"] = LookupRangeOperator.Empty;
+					((IModel)boundObj)["DescrOperator"] = LookupRangeOperator.All;
 					((IModel)boundObj)["DescrValue1"] = string.Empty;
 					((IModel)boundObj)["DescrValue2"] = string.Empty;
 					((IModel)boundObj)["DescrValue1Descr"] = string.Empty;

@@ -1,7 +1,6 @@
 using System;
 
 using EvriRio;
-using EvriRio.Queries;
 using EvriRio.SubTables;
 using EvriRio.SubTables.Pars;
 

@@ -30,15 +30,15 @@ namespace Gl
 		{
 			name = "gltabl";
 			caption = "Παράμετροι";
-			fields.Add("PIN_CODE"    ,"Πίνακας",FieldType.CHAR,3,0);
-			fields.Add("PA_CODE"     ,"Κωδικός παραμέτρου",FieldType.CHAR, 4, 0);
-			fields.Add("PA_DESCR"    ,"Περιγραφή",FieldType.CHAR, 100, 0);
+			fields.Add("PIN_CODE"    ,"Πίνακας",FieldType.String,3,0);
+			fields.Add("PA_CODE"     ,"Κωδικός παραμέτρου",FieldType.String, 4, 0);
+			fields.Add("PA_DESCR"    ,"Περιγραφή",FieldType.String, 100, 0);
 			// Builds PA_PAR01 to PA_PAR15. This count must match the properties and the
 			// PaParGet/PaParSet range in GltablRec.
 			for (int i=1; i<=15; ++i)
 			{
 				string num = i.ToString().PadLeft(2,'0');
-				fields.Add("PA_PAR" + num ,"Παράμετρος " + num , FieldType.CHAR, 100, 0);
+				fields.Add("PA_PAR" + num ,"Παράμετρος " + num , FieldType.String, 100, 0);
 			}
 			// PA_CODE is unique only within one PIN_CODE, so different sub-tables may reuse the
 			// same codes.

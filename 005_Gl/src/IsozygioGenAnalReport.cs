@@ -55,7 +55,7 @@ namespace Gl
       bool limit_margin = this.criteria.Theorimeni;
       // Stamped prints always limit the margin, but the stamped header and footer are left out
       // when the output goes to the host.
-      bool header_footer = this.criteria.Theorimeni && output.Type != ReportOutputType.Host;
+      bool header_footer = this.criteria.Theorimeni && output.Type != ReportOutputType.Screen;
       TheorimeniColumnCollection columns = new TheorimeniColumnCollection();
 
       theorHelper = new TheorimeniHelper(database, 9, "09", Caption, this.criteria.PeriodNumOneBased, this.criteria.Period.End,
@@ -273,7 +273,7 @@ namespace Gl
         // This 29-wide label takes the place of the 15-wide code column and the 14-wide
         // description column of an account line.
         paginator.AddString("Σύνολα " + i.ToString() + "ου βαθμού", 29, HorizontalAlignment.Left);
-        paginator.AddEmptyCell();
+        paginator.AddEmptyCell(0);
         paginator.AddDecimal(total_metaf_credit_per_degree[degree], 13, 2);
         paginator.AddDecimal(total_metaf_debit_per_degree[degree], 13, 2);
         paginator.AddDecimal(total_metaf_balance_per_degree[degree], 12, 2);
@@ -288,26 +288,26 @@ namespace Gl
         // column it belongs to. The label text and the arrays it sits next to use opposite sides,
         // so check both together before changing either.
         paginator.AddString("  Σύνολο Χρεωστικού Υπολοίπου Προηγ. Συνόλων Βαθμού " + i.ToString() + ":", 55, HorizontalAlignment.Left);
-        paginator.AddEmptyCell();
-        paginator.AddEmptyCell();
-        paginator.AddEmptyCell();
+        paginator.AddEmptyCell(0);
+        paginator.AddEmptyCell(0);
+        paginator.AddEmptyCell(0);
         paginator.AddDecimal(total_prev_credit_balance[degree], 12 ,2);
         paginator.AddString("  Σύνολο Χρεωστικού Υπολοίπου Βαθμού " + i.ToString() + ":", 48, HorizontalAlignment.Left);
-        paginator.AddEmptyCell();
-        paginator.AddEmptyCell();
-        paginator.AddEmptyCell();
+        paginator.AddEmptyCell(0);
+        paginator.AddEmptyCell(0);
+        paginator.AddEmptyCell(0);
         paginator.AddDecimal(total_curr_credit_balance[degree], 11, 2);
         paginator.LineFinished(null);
 
         paginator.AddString("  Σύνολο Πιστωτικού Υπολοίπου Προηγ. Συνόλων Βαθμού " + i.ToString() + ":", 55, HorizontalAlignment.Left);
-        paginator.AddEmptyCell();
-        paginator.AddEmptyCell();
-        paginator.AddEmptyCell();
+        paginator.AddEmptyCell(0);
+        paginator.AddEmptyCell(0);
+        paginator.AddEmptyCell(0);
         paginator.AddDecimal(total_prev_debit_balance[degree], 12, 2);
         paginator.AddString("  Σύνολο Πιστωτικού Υπολοίπου Βαθμού " + i.ToString() + ":", 48, HorizontalAlignment.Left);
-        paginator.AddEmptyCell();
-        paginator.AddEmptyCell();
-        paginator.AddEmptyCell();
+        paginator.AddEmptyCell(0);
+        paginator.AddEmptyCell(0);
+        paginator.AddEmptyCell(0);
         paginator.AddDecimal(total_curr_debit_balance[degree], 11, 2);
         paginator.LineFinished(null);
 

@@ -64,7 +64,7 @@ namespace Gl
 
             bool printAddendum = false;
             // No cover sheet is offered after a clipboard export, only after file or print output.
-            if( outputInfo.Type != ReportOutputType.ClipBoard )
+            if( outputInfo.Type != ReportOutputType.Screen )
                 printAddendum = Quest.Confirm( "Εκτύπωση συνοδευτικού;", ownerForm );
 
             if( !printAddendum )

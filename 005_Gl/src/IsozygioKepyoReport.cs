@@ -43,7 +43,7 @@ namespace Gl
             this.criteria = criteria;
             // CSV output switches to the fixed-format export lines; every other output type gets
             // the readable layout.
-            this.readableFormat = output.Type != ReportOutputType.CSV;
+            this.readableFormat = output.Type != ReportOutputType.BinaryFile;
             return true;
         }
 

@@ -224,7 +224,7 @@ namespace Gl
 				// This label spans the account and description columns (15 + 22 = 37) so the
 				// amounts line up under the header.
 				paginator.AddString("Σύνολα " + i + "ου βαθμού", 37, HorizontalAlignment.Left);
-				paginator.AddEmptyCell();
+				paginator.AddEmptyCell(0);
 
 				paginator.AddDecimal(total_metaf_credit_per_degree[idx],  15, 2);
 				paginator.AddDecimal(total_metaf_debit_per_degree[idx],   15, 2);

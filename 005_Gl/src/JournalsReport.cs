@@ -62,9 +62,9 @@ namespace Gl
 
 			// Batch scroll headers are repeated only for certified printing to printer, file or
 			// CSV output.
-			bool bottomLess = output.Type == ReportOutputType.Printer
-				|| output.Type == ReportOutputType.File
-				|| output.Type == ReportOutputType.CommaSeparated;
+			bool bottomLess = output.Type == ReportOutputType.DotMatrix
+				|| output.Type == ReportOutputType.TextFile
+				|| output.Type == ReportOutputType.ExcelFile;
 
 			bool withTheor = this.criteria.Theorimeni;
 			// A non-short-circuit & is harmless here because both operands are plain booleans.

@@ -775,7 +775,7 @@ namespace Gl
 			}
 			
 			// Load license
-			var lic = EvriRio.QuarofenUi.LoadAndVerifyLicense(environment.RootTables, QuarofenProgram.GL, this);
+			var lic = EvriRio.QuarofenUi.LoadAndVerifyLicense(environment.RootTables, QuarofenProgram.Gl, this);
 			if (lic == null) return false;
 			environment.License = lic;
 			
@@ -783,7 +783,7 @@ namespace Gl
 			calendarForm = new CalendarForm(environment.RootTables);
 
 			// User selection
-			var user = EvriRio.QuarofenUi.UserSelection(environment.RootTables, this, UserRight.Edit, false);
+			var user = EvriRio.QuarofenUi.UserSelection(environment.RootTables, this, UserRight.Gl, false);
 			if (user == null) return false;
 			environment.User = user;
 			
@@ -793,7 +793,7 @@ namespace Gl
 			environment.Company = comp;
 			
 			// Year selection
-			Year year = EvriRio.QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή έτους", QuarofenProgram.GL, false, Year.Current, this);
+			Year year = EvriRio.QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή έτους", QuarofenProgram.Gl, false, Year.Current, this);
 			if (year == null) return false;
 			environment.Year = year;
 			
@@ -828,7 +828,7 @@ namespace Gl
 		{
 			string stiCode = (string)((MenuItem)sender).Tag;
 			var sti = environment.GlTables.Gltabl.FindSubTableByCode(stiCode);
-			var seRec = environment.RootTables.SysParamsEdits.LoadRec(QuarofenProgram.GL, stiCode);
+			var seRec = environment.RootTables.SysParamsEdits.LoadRec(QuarofenProgram.Gl, stiCode);
 			var lform = new ListEditingForm(sti, seRec);
 			lform.MdiParent = this;
 			lform.Show();
@@ -889,7 +889,7 @@ namespace Gl
 			environment.User.Update();
 			
 			var tm = environment.RootTables.UserCmps;
-			tm.SetUserDefaultYear(environment.User.UserName, environment.Company.Id, QuarofenProgram.GL, environment.Year);
+			tm.SetUserDefaultYear(environment.User.UserName, environment.Company.Id, QuarofenProgram.Gl, environment.Year);
 
 			return true;
 		}		
@@ -907,7 +907,7 @@ namespace Gl
 			Company comp = EvriRio.QuarofenUi.CompanySelection(environment.RootTables, environment.User, "Επιλογή εταιρίας", environment.Company.Id, this);
 			if (comp == null) return;
 			
-			Year year = EvriRio.QuarofenUi.YearSelection(environment.RootTables, environment.User, comp, "Επιλογή χρήσης", QuarofenProgram.GL, false, environment.Year, this);
+			Year year = EvriRio.QuarofenUi.YearSelection(environment.RootTables, environment.User, comp, "Επιλογή χρήσης", QuarofenProgram.Gl, false, environment.Year, this);
 			if (year == null) return;
 
 			// A failed open leaves the previous company and year loaded. The error has already
@@ -924,7 +924,7 @@ namespace Gl
 				return;
 			}
 
-			Year year = EvriRio.QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή χρήσης", QuarofenProgram.GL, true, environment.Year, this);
+			Year year = EvriRio.QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή χρήσης", QuarofenProgram.Gl, true, environment.Year, this);
 			if (year == null) return;
 			
 			openCompanyAndYearDatabase(environment.Company, year);
@@ -1044,7 +1044,7 @@ namespace Gl
 			var form = new BridgeForm();
 			// These are the fixed table ids passed to the bridge check.
 			var tableIds = new string[] { "armast", "apmast", "arcasr", "apcass", "axmast", "ecmast" };
-			form.Setup(environment, environment.GlTables.Company.Id, environment.GlTables.Year, QuarofenProgram.GL, tableIds);
+			form.Setup(environment, environment.GlTables.Company.Id, environment.GlTables.Year, QuarofenProgram.Gl, tableIds);
 			openQuarofenForm(form);
 		}
 		void mnuOptionsCheck_Click(object sender, EventArgs e)
@@ -1175,7 +1175,7 @@ namespace Gl
 		}
 		void mnuAbout_Click(object sender, EventArgs e)
 		{
-			EvriRio.Version.Show(EvriRio.QuarofenProgram.GL, this);
+			EvriRio.Version.Show(EvriRio.QuarofenProgram.Gl, this);
 		}
 		void mnuUnbalancedEntries_Click(object sender, EventArgs e)
 		{
@@ -1256,7 +1256,7 @@ namespace Gl
 		/// </summary>
 		void runReport(ReportBase report)
 		{			
-			Executor exec = new Executor(report, environment, environment.GlTables.PresetCriteria, this);
+			EvriRio.Reports.Executor.Executor exec = new EvriRio.Reports.Executor.Executor(report, environment, environment.GlTables.PresetCriteria, this);
 			
 			var criteria = exec.LetUserSelectCriteria();
 			if (criteria == null) return;
@@ -1410,7 +1410,7 @@ namespace Gl
 			
 			gls_periods.Clear();
 			gls_periodsList = periodsPopup_formModel.RelatedModelList("periods");
-			foreach (var s in gls_periodsList)
+			foreach (IModel s in gls_periodsList)
 			{
 				var newPeriod = new GlPeriod();
 				newPeriod.PaCode   = EvriRio.Cv.ToString(s["PA_CODE"]);
@@ -1545,7 +1545,7 @@ namespace Gl
 
 		private void mnuExternalDataDesign_Click(object sender, EventArgs e)
 		{
-			var form = new UserImportsExportsForm(QuarofenProgram.GL, environment.GlTables);
+			var form = new UserImportsExportsForm(QuarofenProgram.Gl, environment.GlTables);
 			form.FormClosed += this.userImpExpForm_FormClosed;
 			openQuarofenForm(form);
 		}
@@ -1558,8 +1558,8 @@ namespace Gl
 		private void updateImportsExportsSubMenu()
 		{
 			var tb = environment.RootTables.UserImportsExports;
-			var m1 = tb.LoadMany("`IN_IMP_MENU` = 1 AND LOWER(`PROGRAM`) = " + environment.RootTables.Driver.FormatString(QuarofenProgram.GL.ToString()), "CODE", "CODE, CAPTION");
-			var m2 = tb.LoadMany("`IN_EXP_MENU` = 1 AND LOWER(`PROGRAM`) = " + environment.RootTables.Driver.FormatString(QuarofenProgram.GL.ToString()), "CODE", "CODE, CAPTION");
+			var m1 = tb.LoadMany("`IN_IMP_MENU` = 1 AND LOWER(`PROGRAM`) = " + environment.RootTables.Driver.FormatString(QuarofenProgram.Gl.ToString().ToLower()), "CODE", "CODE, CAPTION");
+			var m2 = tb.LoadMany("`IN_EXP_MENU` = 1 AND LOWER(`PROGRAM`) = " + environment.RootTables.Driver.FormatString(QuarofenProgram.Gl.ToString().ToLower()), "CODE", "CODE, CAPTION");
 			
 			// The submenu is rebuilt from scratch on every call. The design item is re-added last,
 			// so it is always available even when no imports or exports are defined.
@@ -1610,7 +1610,7 @@ namespace Gl
 			// Substring(2) strips the two-character prefix.
 			bool isExport = EvriRio.QuarofenStr.CharClass(tag, 0, "OoΟο");
 			tag = tag.Substring(2);
-			var ie = environment.RootTables.UserImportsExports.LoadRec(QuarofenProgram.GL, tag);
+			var ie = environment.RootTables.UserImportsExports.LoadRec(QuarofenProgram.Gl, tag);
 			if (ie == null)
 			{
 				EvriRio.Quest.Inform("Ο σχεδιασμός δεν βρέθηκε", this);
@@ -1756,7 +1756,7 @@ namespace Gl
 
 		void mnuUserReportsEditor_Click(object sender, EventArgs e)
 		{
-			openQuarofenForm(new EditorForm(QuarofenProgram.GL, environment.GlTables, GlLogic.ZoomRecord));
+			openQuarofenForm(new EditorForm(QuarofenProgram.Gl, environment.GlTables, GlLogic.ZoomRecord));
 		}
 		
 		/// <summary>
@@ -1787,7 +1787,7 @@ namespace Gl
 		void reportGeneratorEntry_Click(object sender, EventArgs e)
 		{
 			string code = (string)((MenuItem)sender).Tag;
-			var rec = environment.RootTables.UserReports.LoadRec(QuarofenProgram.GL, code);
+			var rec = environment.RootTables.UserReports.LoadRec(QuarofenProgram.Gl, code);
 			if (rec == null) 
 			{
 				EvriRio.Quest.Inform("Η αναφορά δεν βρέθηκε", this);

@@ -16,33 +16,33 @@ namespace Gl {
             name = "settings";
             caption = "Ρυθμίσεις";
 
-            fields.Add("COMPANY_NAME", "Επωνυμία", FieldType.Text, 100);
-            fields.Add("COMPANY_TITLE", "Εμπορικός Τίτλος", FieldType.Text, 100);
-            fields.Add("COMPANY_INDUSTRY", "Επάγγελμα", FieldType.Text, 100);
-            fields.Add("COMPANY_AFM", "ΑΦΜ", FieldType.Text, 15);
-            fields.Add("COMPANY_DOY", "ΔΟΥ", FieldType.Text, 30);
-            fields.Add("COMPANY_ADDRESS1", "Διεύθυνση 1", FieldType.Text, 30);
-            fields.Add("COMPANY_ADDRESS2", "Διεύθυνση 2", FieldType.Text, 30);
-            fields.Add("COMPANY_CITY", "Πόλη", FieldType.Text, 20);
-            fields.Add("COMPANY_ZIP", "Τ.Κ.", FieldType.Text, 10);
-            fields.Add("COMPANY_PHONE", "Τηλέφωνο", FieldType.Text, 15);
-            fields.Add("COMPANY_FAX", "Τ.Κ.", FieldType.Text, 15);
-            fields.Add("COMPANY_EMAIL", "Τ.Κ.", FieldType.Text, 30);
-            fields.Add("COMPANY_WEBSITE", "Τ.Κ.", FieldType.Text, 100);
-            fields.Add("REPORTS_HEADER_1", "Reports Header 1", FieldType.Text, 120);
-            fields.Add("REPORTS_HEADER_2", "Reports Header 2", FieldType.Text, 120);
-            fields.Add("REPORTS_HEADER_3", "Reports Header 3", FieldType.Text, 120);
-            fields.Add("REPORTS_HEADER_4", "Reports Header 4", FieldType.Text, 120);
+            fields.Add("COMPANY_NAME", "Επωνυμία", FieldType.String, 100);
+            fields.Add("COMPANY_TITLE", "Εμπορικός Τίτλος", FieldType.String, 100);
+            fields.Add("COMPANY_INDUSTRY", "Επάγγελμα", FieldType.String, 100);
+            fields.Add("COMPANY_AFM", "ΑΦΜ", FieldType.String, 15);
+            fields.Add("COMPANY_DOY", "ΔΟΥ", FieldType.String, 30);
+            fields.Add("COMPANY_ADDRESS1", "Διεύθυνση 1", FieldType.String, 30);
+            fields.Add("COMPANY_ADDRESS2", "Διεύθυνση 2", FieldType.String, 30);
+            fields.Add("COMPANY_CITY", "Πόλη", FieldType.String, 20);
+            fields.Add("COMPANY_ZIP", "Τ.Κ.", FieldType.String, 10);
+            fields.Add("COMPANY_PHONE", "Τηλέφωνο", FieldType.String, 15);
+            fields.Add("COMPANY_FAX", "Τ.Κ.", FieldType.String, 15);
+            fields.Add("COMPANY_EMAIL", "Τ.Κ.", FieldType.String, 30);
+            fields.Add("COMPANY_WEBSITE", "Τ.Κ.", FieldType.String, 100);
+            fields.Add("REPORTS_HEADER_1", "Reports Header 1", FieldType.String, 120);
+            fields.Add("REPORTS_HEADER_2", "Reports Header 2", FieldType.String, 120);
+            fields.Add("REPORTS_HEADER_3", "Reports Header 3", FieldType.String, 120);
+            fields.Add("REPORTS_HEADER_4", "Reports Header 4", FieldType.String, 120);
 
-            fields.Add("KEPYO_LIMIT", "Οριο ΚΕΠΥΟ", FieldType.Decimal, 12, 2);
-            fields.Add("MYFUSERNAME", "Κωδικός ΜΥΦ", FieldType.Text, 30);
-            fields.Add("MYFPASSWORD", "Συνθηματικό ΜΥΦ", FieldType.Text, 30);
-            fields.Add("CHECKVATUSERNAME", "Κωδικός Ελέγχου ΑΦΜ", FieldType.Text, 30);
-            fields.Add("CHECKVATPASSWORD", "Συνθηματικό Ελέγχου ΑΦΜ", FieldType.Text, 30);
-            fields.Add("THEOR_BLANK_LINES", "Κενές γραμμές σε θεωρημένες", FieldType.Decimal, 2);
+            fields.Add("KEPYO_LIMIT", "Οριο ΚΕΠΥΟ", FieldType.Numeric, 12, 2);
+            fields.Add("MYFUSERNAME", "Κωδικός ΜΥΦ", FieldType.String, 30);
+            fields.Add("MYFPASSWORD", "Συνθηματικό ΜΥΦ", FieldType.String, 30);
+            fields.Add("CHECKVATUSERNAME", "Κωδικός Ελέγχου ΑΦΜ", FieldType.String, 30);
+            fields.Add("CHECKVATPASSWORD", "Συνθηματικό Ελέγχου ΑΦΜ", FieldType.String, 30);
+            fields.Add("THEOR_BLANK_LINES", "Κενές γραμμές σε θεωρημένες", FieldType.Numeric, 2);
 
             fields.Add("LAST_MYF_TXN_DATE", "Ημ/νία τελευταίας κίνησης τελευταίας αποστολής ΜΥΦ", FieldType.Date, 10);
-            fields.Add("ISOZYGIO_KEPYO_DATA", "Δεδομένα Ισοζυγίου ΚΕΠΥΟ", FieldType.Text, 16000);
+            fields.Add("ISOZYGIO_KEPYO_DATA", "Δεδομένα Ισοζυγίου ΚΕΠΥΟ", FieldType.String, 16000);
 
             indexes.Add("pk", new string[] { "COMPANY_NAME" }, true);
 

@@ -39,7 +39,7 @@ public class SyggEntriesForm : StatefulModelForm {
     private bool invNoHandler(EvriRio.QuarofenTextBox sender, object boundObj, ref string text, System.Windows.Forms.Form ownerForm) {
         // The invoice number is validated only while adding a record; in other states the handler
         // returns false. During increment it is accepted only when non-empty.
-        if (state == ModelFormState.Increment) {
+        if (state == ModelFormState.Inserting) {
             if (syggRec.InvCode.Length == 0) {
                 Quest.Inform("Πρέπει πρώτα να συμπληρώσετε κωδικό παραστατικού.", this);
                 // Returns true, not false, so the user is not held in the number box while the
@@ -140,7 +140,7 @@ public class SyggEntriesForm : StatefulModelForm {
     protected override bool ProcessCmdKey(ref Message msg,Keys keyData) {
         // F7 opens the chosen account only in states where a record is on screen; ProcessCmdKey is
         // used because it sees the key even when an edit box has focus.
-        if (((state == ModelFormState.Increment) || (state == ModelFormState.LookingAt) || (state == ModelFormState.Edit)) && (keyData == Keys.F7)) {
+        if (((state == ModelFormState.Inserting) || (state == ModelFormState.Showing) || (state == ModelFormState.Editing)) && (keyData == Keys.F7)) {
             showAccount();
             return true;
         }
@@ -232,26 +232,26 @@ public class SyggEntriesForm : StatefulModelForm {
     protected override void onDoRecordGets(ModelFormState state) {
         QuarofenTextBox invCodeBox, invNoBox;
         invCodeBox = Get(1, 14,  2, "INVCODE", invCodeHandler);
-        Show(1, 18, 30, "INVCODE-DESC", Align: HorizontalAlignment.Left);
+        Show(1, 18, 30, "INVCODE-DESC", alignment: HorizontalAlignment.Left);
         invNoBox   = Get(1, 60, 12, "INVNO", invNoHandler);
         // Invoice type and number can only be set when adding; after that they identify the record
         // and stay read-only.
-        invCodeBox.AllowEdit = (state == ModelFormState.Increment);
-        invNoBox.AllowEdit = (state == ModelFormState.Increment);
+        invCodeBox.AllowEdit = (state == ModelFormState.Inserting);
+        invNoBox.AllowEdit = (state == ModelFormState.Inserting);
         Get(3, 14, 15, "ACNTCODE", acntCodeHandler);
         Get(4, 14, 35, "ACNTDESC", acntDescHandler);
         Get(5, 14, 10, "INVDATE", dateHandler);
-        Get(6, 14, 12, "VALUE", NoOfDecimals: 2, Align: HorizontalAlignment.Left);
+        Get(6, 14, 12, "VALUE", decimalDigits: 2, alignment: HorizontalAlignment.Left, validator: amountHandler);
     }
 
     protected override void onDoRecordShows() {
-        Show(1, 14,  2, "INVCODE", Align: HorizontalAlignment.Left);
-        Show(1, 18, 30, "INVCODE-DESC", Align: HorizontalAlignment.Left);
-        Show(1, 60, 12, "INVNO", Align: HorizontalAlignment.Left);
-        Show(3, 14, 15, "ACNTCODE", Align: HorizontalAlignment.Left);
-        Show(4, 14, 35, "ACNTDESC", Align: HorizontalAlignment.Left);
-        Show(5, 14, 10, "INVDATE", Align: HorizontalAlignment.Left);
-        Show(6, 14, 12, "VALUE", NoOfDecimals: 2, Align:HorizontalAlignment.Right);
+        Show(1, 14,  2, "INVCODE", alignment: HorizontalAlignment.Left);
+        Show(1, 18, 30, "INVCODE-DESC", alignment: HorizontalAlignment.Left);
+        Show(1, 60, 12, "INVNO", alignment: HorizontalAlignment.Left);
+        Show(3, 14, 15, "ACNTCODE", alignment: HorizontalAlignment.Left);
+        Show(4, 14, 35, "ACNTDESC", alignment: HorizontalAlignment.Left);
+        Show(5, 14, 10, "INVDATE", alignment: HorizontalAlignment.Left);
+        Show(6, 14, 12, "VALUE", decimalDigits: 2, alignment: HorizontalAlignment.Right);
     } 
 }
 }

@@ -14,12 +14,12 @@ namespace Gl {
 			name = "glsygg";
 			caption = "Συγκεντρωτικές";
 			
-			fields.Add("INVCODE", "Τύπος παραστατικού", FieldType.Text, 4);
-			fields.Add("INVNO", "Αριθμός παραστατικού", FieldType.Text, 30);
-			fields.Add("ACNTCODE", "Λογαριασμός", FieldType.Text, 15);
-			fields.Add("ACNTDESC", "Περιγραφή λογαριασμού", FieldType.Text, 100);
+			fields.Add("INVCODE", "Τύπος παραστατικού", FieldType.String, 4);
+			fields.Add("INVNO", "Αριθμός παραστατικού", FieldType.String, 30);
+			fields.Add("ACNTCODE", "Λογαριασμός", FieldType.String, 15);
+			fields.Add("ACNTDESC", "Περιγραφή λογαριασμού", FieldType.String, 100);
 			fields.Add("INVDATE", "Ημερομηνία", FieldType.Date, 10);	
-			fields.Add("VALUE", "Καθαρή αξία", FieldType.Decimal, 15, 2);
+			fields.Add("VALUE", "Καθαρή αξία", FieldType.Numeric, 15, 2);
 			
 			indexes.Add("pk", new string[] { "INVCODE", "INVNO" }, true);
 			// Non-unique date index that supports the lookup order of newest invoices first.

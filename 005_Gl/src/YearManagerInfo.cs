@@ -15,7 +15,7 @@ namespace Gl
 		public bool Over12PeriodsYear;
 		public DateTime OpeningEntriesDate;
 		public string OpeningEntriesDescrip;
-		public List<string> PostingWarnings;
+		public List<string> PostingWarnings = new List<string>();
 
 		public GlDatabase Runtime_CurrYearDatabase;
 		public GlDatabase Runtime_NextYearDatabase;

@@ -26,7 +26,7 @@ namespace Kepyo
             this.companyId = companyId;
             this.year = year;
 
-            dbName = new DAL.DatabaseName(companyId, year, "kepyo");
+            dbName = new EvriRio.DAL.DatabaseName(companyId, year, "kepyo");
 
             schemeVersion = staticSchemeVersion;
 

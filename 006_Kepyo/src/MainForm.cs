@@ -7,10 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using EvriRio.Reports.Filters;
 using EvriRio.DAL;
 using EvriRio.Reports.Executor;
-using Kepyo.Hellotvats;
 
 namespace Kepyo
 {
@@ -70,6 +68,14 @@ namespace Kepyo
         #endregion
 
         #region Ctor/Dtor
+
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.DoEvents();
+            Application.Run(new MainForm());
+        }
 
         public MainForm()
         {
@@ -549,7 +555,7 @@ namespace Kepyo
             }
 
             // Load license
-            License.QuarofenLicense lic = QuarofenUi.LoadAndVerifyLicense(environment.RootTables, QuarofenProgram.Kepyo, this);
+            EvriRio.License.QuarofenLicense lic = QuarofenUi.LoadAndVerifyLicense(environment.RootTables, QuarofenProgram.Kepyo, this);
             if (null == lic) return false;
             environment.License = lic;
 
@@ -1236,10 +1242,10 @@ namespace Kepyo
                 return;
             }
 
-            // The folder is named "myf" here and "MYF" in the other MYF methods. The Windows file
-            // system ignores case, so these are the same folder. A failure to create it is
+            // The folder is named "MYF" as in the other MYF methods, so saved files are found
+            // there also where file names are case-sensitive. A failure to create it is
             // reported, but the dialog still opens.
-            string folder = QuarofenPath.GetApplicationRelativePath(environment.KepyoTables.Company.Id, environment.KepyoTables.Year, "myf");
+            string folder = QuarofenPath.GetApplicationRelativePath(environment.KepyoTables.Company.Id, environment.KepyoTables.Year, "MYF");
             if (!System.IO.Directory.Exists(folder))
             {
                 try { System.IO.Directory.CreateDirectory(folder); }

@@ -298,7 +298,7 @@ namespace Kepyo
                 return;
             }
 
-            MYF.Package package = modelToPackage(BoundModel);
+            MYF.Package package = modelToPackage((IModel)BoundModel);
             try
             {
                 package.SaveToZipFile(filename);

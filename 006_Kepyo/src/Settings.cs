@@ -60,11 +60,11 @@ namespace Kepyo
         {
             name = "settings";
             caption = "Ρυθμίσεις";
-            fields.Add("ID", "ID", FieldType.Int, 1, 0);
+            fields.Add("ID", "ID", FieldType.Numeric, 1, 0);
             // The field is declared Int but with two decimals, and KepyoLimit reads it as a
             // decimal.
-            fields.Add("KEPYO_LIMIT", "Οριο ΚΕΠΥΟ", FieldType.Int, 12, 2);
-            fields.Add("THEOR_BLANK_LINES", "Κενές γραμμές σε θεωρημένες", FieldType.Int, 2, 0);
+            fields.Add("KEPYO_LIMIT", "Οριο ΚΕΠΥΟ", FieldType.Numeric, 12, 2);
+            fields.Add("THEOR_BLANK_LINES", "Κενές γραμμές σε θεωρημένες", FieldType.Numeric, 2, 0);
             fields.Add("CUSTS_SYGKENTROTIKES_SOURCE", "Πηγή δεδομένων συγκεντρωτικών πελατών", FieldType.String, 2, 0);
             fields.Add("VENDS_SYGKENTROTIKES_SOURCE", "Πηγή δεδομένων συγκεντρωτικών προμηθευτών", FieldType.String, 2, 0);
             fields.Add("SYGKENTROTIKES_HEADER_DATA", "Δεδομένα Συγκεντρωτικών ΚΕΠΥΟ", FieldType.String, 16000, 0);

@@ -1,6 +1,7 @@
 using EvriRio;
 using System.Windows.Forms;
 using System.Collections.Generic;
+using Em;
 
 namespace Kepyo
 {

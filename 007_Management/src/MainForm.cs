@@ -120,13 +120,13 @@ namespace Management {
             // migrated. Migration needs an open database.
             if (!environment.RootTables.DatabaseExists())
                 environment.RootTables.CreateDatabase();
-            environment.RootTables.OpenDatabase();
+            environment.RootTables.OpenDatabase(true);
             environment.RootTables.MigrateScheme(this);
 
 
             // The licence is verified before the upgrade check, so an automatic upgrade still
             // needs a valid Administrative licence.
-            var license = QuarofenUi.LoadAndVerifyLicense(environment.RootTables, QuarofenProgram.Administrative, this);
+            var license = QuarofenUi.LoadAndVerifyLicense(environment.RootTables, QuarofenProgram.Management, this);
             if (license == null)
                 return false;
             environment.License = license;
@@ -140,7 +140,7 @@ namespace Management {
 
             // Only a user with the Administrator right gets past this point. Null means cancelled,
             // and the program closes.
-            var user = QuarofenUi.UserSelection(environment.RootTables, this, UserRight.Administrator, true);
+            var user = QuarofenUi.UserSelection(environment.RootTables, this, UserRight.None, true);
             if (user == null)
                 return false;
             environment.User = user;
@@ -164,17 +164,17 @@ namespace Management {
         private void paramsEmClicked(object sender, EventArgs e) {
             // Tag must hold the string code set by GenerateMenuItems, otherwise the cast throws.
             var code = (string)((System.Windows.Forms.MenuItem)sender).Tag;
-            editSubTableRights(QuarofenProgram.EmpCd, code);
+            editSubTableRights(QuarofenProgram.Em, code);
         }
 
         private void paramsGlClicked(object sender, EventArgs e) {
             var code = (string)((System.Windows.Forms.MenuItem)sender).Tag;
-            editSubTableRights(QuarofenProgram.FinCd, code);
+            editSubTableRights(QuarofenProgram.Gl, code);
         }
 
         private void paramsSxClicked(object sender, EventArgs e) {
             var code = (string)((System.Windows.Forms.MenuItem)sender).Tag;
-            editSubTableRights(QuarofenProgram.SalCd, code);
+            editSubTableRights(QuarofenProgram.Sx, code);
         }
 
         /// <summary>
@@ -184,11 +184,11 @@ namespace Management {
         /// </summary>
         private void editSubTableRights(QuarofenProgram program, string code) {
             SubTable subTable = null;
-            if (program == QuarofenProgram.EmpCd)
+            if (program == QuarofenProgram.Em)
                 subTable = new Em.ArtablTable(null).FindSubTableByCode(code);
-            else if (program == QuarofenProgram.FinCd)
+            else if (program == QuarofenProgram.Gl)
                 subTable = new Gl.GltablTable(null).FindSubTableByCode(code);
-            else if (program == QuarofenProgram.SalCd)
+            else if (program == QuarofenProgram.Sx)
                 subTable = new Sx.SxtablTable(null).FindSubTableByCode(code);
             if (subTable == null)
                 return;
@@ -378,7 +378,7 @@ namespace Management {
         }
 
         private void mnuAbout_Click(object sender, EventArgs e) {
-            EvriRio.Version.Show(QuarofenProgram.Administrative, this);
+            EvriRio.Version.Show(QuarofenProgram.Management, this);
         }
 
         private void mnuCheckDatabase_Click(object sender, EventArgs e) {
@@ -488,12 +488,12 @@ namespace Management {
             var form = (QuarofenForm)ownerForm;
             // The current path seeds the folder dialog. Cancelling it leaves the bound value
             // unchanged.
-            var path = Cv.ToString(form.BoundModel["BACKUP_PATH"]);
+            var path = Cv.ToString(((IModel)form.BoundModel)["BACKUP_PATH"]);
             var dlg = new System.Windows.Forms.FolderBrowserDialog();
             dlg.SelectedPath = path;
             if (dlg.ShowDialog(sender) != System.Windows.Forms.DialogResult.OK)
                 return;
-            form.BoundModel["BACKUP_PATH"] = dlg.SelectedPath;
+            ((IModel)form.BoundModel)["BACKUP_PATH"] = dlg.SelectedPath;
         }
 
         #endregion
@@ -526,7 +526,7 @@ namespace Management {
             var company = QuarofenUi.CompanySelection(environment.RootTables, environment.User, "Επιλογή εταιρίας", null, this);
             if (company == null)
                 return;
-            var year = QuarofenUi.YearSelection(environment.RootTables, environment.User, company, "Ετος χρήσης", QuarofenProgram.EmpCd, true, Year.Current, this);
+            var year = QuarofenUi.YearSelection(environment.RootTables, environment.User, company, "Ετος χρήσης", QuarofenProgram.Em, true, Year.Current, this);
             if (year == null)
                 return;
             if (!Quest.Confirm("Εταιρία: " + company.Id + ": " + company.Name + "\r\n"
@@ -547,7 +547,7 @@ namespace Management {
             string recomp_errors = string.Empty;
             try {
                 // Recomp appends its messages to recomp_errors. Empty text means success.
-                Em.EmLogic.Recomp(db, this, ref recomp_errors);
+                Em.EmLogic.Recomp(db, this, out recomp_errors);
                 if (recomp_errors.Length == 0)
                     recomp_errors = "Η διαδικασία ολοκληρώθηκε με επιτυχία";
                 else
@@ -568,14 +568,14 @@ namespace Management {
             var company = QuarofenUi.CompanySelection(environment.RootTables, environment.User, "Επιλογή εταιρίας", null, this);
             if (company == null)
                 return;
-            var year = QuarofenUi.YearSelection(environment.RootTables, environment.User, company, "Ετος χρήσης", QuarofenProgram.EmpCd, true, Year.Current, this);
+            var year = QuarofenUi.YearSelection(environment.RootTables, environment.User, company, "Ετος χρήσης", QuarofenProgram.Gl, true, Year.Current, this);
             if (year == null)
                 return;
 
             // -1 means cancelled. Index 1 marks the year as the second part of a fiscal year
             // longer than twelve months, which is passed on to Recomp.
             var chosenItem = Quest.SelectOne(new System.Collections.Generic.List<string>() { GeneralTexts.Normal, "Δεύτερο μέρος μιας υπερδωδεκάμηνης χρήσης" }
-                , "Χαρακτηρισμός του έτους " + year, 0);
+                , "Χαρακτηρισμός του έτους " + year, 0, this);
             if (chosenItem == -1)
                 return;
             bool isSecondHalfOfSuperYear = chosenItem == 1;
@@ -603,7 +603,7 @@ namespace Management {
                 Gl.GlLogic.SetAccountPicture(picture);
 
                 string recompErrors = string.Empty;
-                Gl.GlLogic.Recomp(db, this, isSecondHalfOfSuperYear, ref recompErrors);
+                Gl.GlLogic.Recomp(db, this, isSecondHalfOfSuperYear, out recompErrors);
                 if (recompErrors.Length == 0)
                     recompErrors = "Η διαδικασία ολοκληρώθηκε με επιτυχία";
                 else
@@ -701,7 +701,7 @@ namespace Management {
         }
 
         private void mnuLogLevelTrace_Click(object sender, EventArgs e) {
-            setLogLevel(LoggingLevel.Trace);
+            setLogLevel(LoggingLevel.Verbose);
         }
 
         private void mnuLogFilter_Click(object sender, EventArgs e) {
@@ -730,7 +730,7 @@ namespace Management {
             mnuLogLevelWarning.Checked = QuarofenLog.LoggingLevel == LoggingLevel.Warning;
             mnuLogLevelInfo.Checked = QuarofenLog.LoggingLevel == LoggingLevel.Info;
             mnuLogLevelDebug.Checked = QuarofenLog.LoggingLevel == LoggingLevel.Debug;
-            mnuLogLevelTrace.Checked = QuarofenLog.LoggingLevel == LoggingLevel.Trace;
+            mnuLogLevelTrace.Checked = QuarofenLog.LoggingLevel == LoggingLevel.Verbose;
 
             mnuLogFilter.Text = "Φίλτρο";
             // A non-empty filter is shown in the menu text, for example "Φίλτρο (Em)".

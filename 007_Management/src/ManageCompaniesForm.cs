@@ -42,7 +42,7 @@ namespace Management
             columns.Add(new QuarofenGridColumn("SYSID", "Id", 3));
             columns.Add(new QuarofenGridColumn("COMPANY", "Επωνυμία", 30));
             columns.Add(new QuarofenGridColumn("YEARS_RANGE", "Ετη", 12));
-            grid = Grid(1, 1, 25, 60, "Lines", columns);
+            grid = Grid(1, 1, 25, 60, "Lines", columns, ModelBase.DefaultFactory);
             grid.ReadOnly = true;
 
             ShowMenu(new string[] {"Δημιουργία", "Μετονομασία", "Διαγραφή"},

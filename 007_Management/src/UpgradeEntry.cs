@@ -233,7 +233,7 @@ namespace Management
 			{
 				// Opened exclusively so no other connection uses the tables while the schema
 				// changes.
-				database.OpenDatabase(exclusively: true);
+				database.OpenDatabase(allowDifferentVersion: true);
 				database.MigrateScheme(ownerForm);
 			}
 			catch (Exception ex)

@@ -156,7 +156,7 @@ namespace Retail
             environment.License = license;
 
             // Let the Administrator or the user with appropriate rights select a user (environment.User)
-            UserRec user = QuarofenUi.UserSelection(environment.RootTables, this, UserRight.Access_Access, false);
+            UserRec user = QuarofenUi.UserSelection(environment.RootTables, this, UserRight.Retail, false);
             if (user == null)
             {
                 return false;
@@ -174,7 +174,7 @@ namespace Retail
             // Let user select a year belonging under the selected company. Note the user
             // record passed since admin has access to all years while normal users have
             // to have explicit access to them. Year can be null on return!
-            Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή έτους", QuarofenProgram.EmInv, false, Year.Current, this);
+            Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή έτους", QuarofenProgram.Em, false, Year.Current, this);
             if (year == null)
             {
                 return false;
@@ -191,9 +191,9 @@ namespace Retail
 
             // Create and show home screen
             app = new App(environment, pnlClientArea);
-            // Management is allowed for administrators or for users holding the Manage_Manage
+            // Management is allowed for administrators or for users holding the Retail_Administration
             // right.
-            app.AllowManagement = environment.User.Administrator || environment.User.HasRight(UserRight.Manage_Manage);
+            app.AllowManagement = environment.User.Administrator || environment.User.HasRight(UserRight.Retail_Administration);
             // A configuration load failure is reported but does not stop startup; the home screen
             // is still shown.
             try
@@ -314,7 +314,7 @@ namespace Retail
 
             // Also update the PerUser permanent setting so that Quick Yearly Search for
             // this user always search in the appropriate fiscal year
-            environment.RootTables.UserCmps.SetUserDefaultYear(environment.User.UserName, environment.Company.Id, QuarofenProgram.EmInv, environment.Year);
+            environment.RootTables.UserCmps.SetUserDefaultYear(environment.User.UserName, environment.Company.Id, QuarofenProgram.Em, environment.Year);
 
             return true;
         }
@@ -359,7 +359,7 @@ namespace Retail
             }
 
             // Let user select a year belonging under the selected company
-            Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, comp, "Επιλογή χρήσης", QuarofenProgram.EmInv, false, environment.Year, this);
+            Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, comp, "Επιλογή χρήσης", QuarofenProgram.Em, false, environment.Year, this);
             if (year == null)
             {
                 return;
@@ -379,7 +379,7 @@ namespace Retail
             }
 
             // The same company. Let user select a year belonging under the selected company
-            Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή χρήσης", QuarofenProgram.EmInv, true, environment.Year, this);
+            Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή χρήσης", QuarofenProgram.Em, true, environment.Year, this);
             if (year == null)
             {
                 return;

@@ -102,7 +102,7 @@ namespace Sx
             text = this.invCodeRec.PaCode;
             this.entryRec["INVCODE-DESCR"] = this.invCodeRec.PaDescr;
 
-            if (this.state == ModelFormState.InsertingState)
+            if (this.state == ModelFormState.Inserting)
             {
                 this.proposeNextInvNo(text, Cv.ToInteger(this.entryRec["SEIRA"]));
             }
@@ -128,7 +128,7 @@ namespace Sx
 
             // In insert mode, changing the series proposes a number for the new code and series
             // pair.
-            if (this.state == ModelFormState.InsertingState)
+            if (this.state == ModelFormState.Inserting)
             {
                 this.proposeNextInvNo(Cv.ToString(this.entryRec["INVCODE"]), newSeira);
             }
@@ -139,7 +139,7 @@ namespace Sx
         private bool invNoHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
         {
             // Σε εισαγωγή μπορεί να οριστεί με το χέρι
-            if (this.state == ModelFormState.InsertingState)
+            if (this.state == ModelFormState.Inserting)
             {
                 // Numbering is per document code and series, so a full two-character code is
                 // needed first.
@@ -337,7 +337,7 @@ namespace Sx
         private void useTemplate() 
         {
             // Templates only apply while inserting or editing.
-            if (this.state != EvriRio.ModelFormState.InsertingState && this.state != EvriRio.ModelFormState.EditingState) {
+            if (this.state != EvriRio.ModelFormState.Inserting && this.state != EvriRio.ModelFormState.Editing) {
                 return;
             }
 
@@ -505,7 +505,7 @@ namespace Sx
 
         private bool grid_BeforeEdit(QuarofenGrid sender, object rowModel, bool usingLetter, char specificLetter, Form ownerForm)
         {
-            if (this.state != EvriRio.ModelFormState.InsertingState && this.state != EvriRio.ModelFormState.EditingState)
+            if (this.state != EvriRio.ModelFormState.Inserting && this.state != EvriRio.ModelFormState.Editing)
             {
                 return false;
             }
@@ -796,9 +796,9 @@ namespace Sx
             QuarofenTextBox seiraTextBox = this.Get(2, 12, 2, "SEIRA", this.seiraHandler);
             QuarofenTextBox invNoTextBox = this.Get(3, 12, 16, "INVNO", this.invNoHandler);
             // Code, series and number form the key, so they can only be entered while inserting.
-            invCodeTextBox.AllowEdit = state == ModelFormState.InsertingState;
-            seiraTextBox.AllowEdit = state == ModelFormState.InsertingState;
-            invNoTextBox.AllowEdit = state == ModelFormState.InsertingState;
+            invCodeTextBox.AllowEdit = state == ModelFormState.Inserting;
+            seiraTextBox.AllowEdit = state == ModelFormState.Inserting;
+            invNoTextBox.AllowEdit = state == ModelFormState.Inserting;
             
             this.Get(3, 42, 12, "VPNUM");
             this.Get(2, 73, 10, "INVDTE", this.invDateHandler);
@@ -814,7 +814,7 @@ namespace Sx
             this.grid = this.Grid(7, 1, 10, 100, "Lines", this.gridColumns, this.entriesTable);
             // The grid is writable only while inserting or editing. The BeforeEdit handler checks
             // the state again.
-            this.grid.ReadWrite = (state == ModelFormState.InsertingState || state == ModelFormState.EditingState);
+            this.grid.ReadWrite = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
             this.grid.BeforeEdit += this.grid_BeforeEdit;
             this.grid.AfterEdit += this.grid_AfterEdit;
             this.grid.AfterDelete += this.grid_AfterDelete;
@@ -834,8 +834,8 @@ namespace Sx
             {
                 // The person code is editable only while inserting or editing, and only when the
                 // document type's PaPar01 flag allows it.
-                this.txtPersonCode.AllowEdit = (this.state == ModelFormState.InsertingState || this.state == ModelFormState.EditingState)
-                    && this.invCodeRec != null && QuarofenStr.Yes(this.invCodeRec.PaPar01, StateSpecial.DisableEditEnableView);
+                this.txtPersonCode.AllowEdit = (this.state == ModelFormState.Inserting || this.state == ModelFormState.Editing)
+                    && this.invCodeRec != null && QuarofenStr.Yes(this.invCodeRec.PaPar01, 2);
             }
         }
 

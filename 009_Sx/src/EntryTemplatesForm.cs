@@ -91,7 +91,7 @@ namespace Sx
         private bool codeHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
         {
             // in add mode generate next code
-            if (this.state == ModelFormState.STATE_ADD)
+            if (this.state == ModelFormState.Inserting)
             {
                 if (text.Length == 0) return false;
                 // The typed text is used as a seed for the next free code unless it equals the
@@ -392,7 +392,7 @@ namespace Sx
 
         private bool grid_BeforeEdit(QuarofenGrid sender, object rowModel, bool usingLetter, char specificLetter, Form ownerForm)
         {
-            if (state != ModelFormState.STATE_EDIT && state != ModelFormState.STATE_ADD)
+            if (state != ModelFormState.Editing && state != ModelFormState.Inserting)
             {
                 return false;
             }
@@ -683,7 +683,7 @@ namespace Sx
             Get(2, 12, 30, "DESCRIP", descripHandler);
 
             // The code is the key, so it is only editable while adding.
-            c.AllowEdit = (state == ModelFormState.STATE_ADD);
+            c.AllowEdit = (state == ModelFormState.Inserting);
 
             Get(4, 12, 2, "INVCODE", invCodeHandler);
             Show(4, 16, 30, "INVCODE-DESCR");
@@ -708,7 +708,7 @@ namespace Sx
             Show(8, 77, 20, "CASHREG-DESCR");
 
             grid = base.Grid(10, 1, 10, 100, "Lines", gridColumns, this.database.EntryTemplates);
-            grid.ReadWrite = (state == ModelFormState.STATE_ADD || state == ModelFormState.STATE_EDIT);
+            grid.ReadWrite = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
 
             grid.BeforeEdit += grid_BeforeEdit;
             grid.AfterEdit += grid_AfterEdit;
@@ -725,7 +725,7 @@ namespace Sx
             if (txtPersonCode != null)
             {
                 // disable person code edit, if PaPar01 = 0, too.
-                txtPersonCode.AllowEdit = (state == ModelFormState.STATE_ADD || state == ModelFormState.STATE_EDIT) && invCodeRec != null && QuarofenStr.Yes(invCodeRec.PaPar01, 2);
+                txtPersonCode.AllowEdit = (state == ModelFormState.Inserting || state == ModelFormState.Editing) && invCodeRec != null && QuarofenStr.Yes(invCodeRec.PaPar01, 2);
             }
         }
 

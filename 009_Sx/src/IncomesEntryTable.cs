@@ -18,34 +18,34 @@ namespace Sx
             name = "recinp";
             caption = "Εγγραφές Εσόδων";
             fields.Add( "INVCODE", "Παρ/κό", FieldType.String, 4 );
-            fields.Add( "SEIRA", "Σειρά", FieldType.Int, 2 );
+            fields.Add( "SEIRA", "Σειρά", FieldType.Numeric, 2 );
             fields.Add( "INVNO", "Αριθμός", FieldType.String, 16 );
             fields.Add( "INVDTE", "Ημ/νία", FieldType.Date, 10 );
             fields.Add( "CUSTNO", "Πελάτης", FieldType.String, 20 );
             fields.Add( "COMPANY", "Επωνυμία", FieldType.String, 100 );
             fields.Add( "VPNUM", "Α/Α Προμ", FieldType.String, 16 );
-            fields.Add( "TXNS_COUNT", "Πλήθος στοιχείων", FieldType.Int, 8 );
+            fields.Add( "TXNS_COUNT", "Πλήθος στοιχείων", FieldType.Numeric, 8 );
             fields.Add( "CASHREG", "Ταμειακή", FieldType.String, 15 );
             // The four loops create SUB1..SUB8, CATEGORY1..CATEGORY8, TAXCODE1..TAXCODE8 and
             // TAX1..TAX8; index i of each group belongs to the same line, so the bound of 8 must
             // stay equal across them.
             for( int i = 1; i <= 8; i++ )
-                fields.Add( "SUB" + i.ToString(), "", FieldType.Int, 15, 2 );
+                fields.Add( "SUB" + i.ToString(), "", FieldType.Numeric, 15, 2 );
             for( int i = 1; i <= 8; i++ )
                 fields.Add( "CATEGORY" + i.ToString(), "", FieldType.String, 4 );
             for( int i = 1; i <= 8; i++ )
                 fields.Add( "TAXCODE" + i.ToString(), "", FieldType.String, 1 );
             for( int i = 1; i <= 8; i++ )
-                fields.Add( "TAX" + i.ToString(), "", FieldType.Int, 15, 2 );
-            fields.Add( "EPSUB", "", FieldType.Int, 15, 2 );
-            fields.Add( "EPTAX", "", FieldType.Int, 15, 2 );
-            fields.Add( "KENA_SUB", "Σύνολο Κ.Α. Κενών", FieldType.Int, 15, 2 );
-            fields.Add( "KENA_TAX", "Σύνολο ΦΠΑ. Κενών", FieldType.Int, 15, 2 );
-            fields.Add( "PARAKRAT_SUB", "Σύνολο Κ.Α. παρακρατήσεων", FieldType.Int, 15, 2 );
-            fields.Add( "PARAKRAT_TAX", "Σύνολο ΦΠΑ. παρακρατήσεων", FieldType.Int, 15, 2 );
-            fields.Add( "INVAMT", "", FieldType.Int, 15, 2 );
-            fields.Add( "MYF_SUB", "Καθ. αξία για Συγκεντρωτικές", FieldType.Int, 15, 2 );
-            fields.Add( "MYF_TAX", "Αξία ΦΠΑ για Συγκεντρωτικές", FieldType.Int, 15, 2 );
+                fields.Add( "TAX" + i.ToString(), "", FieldType.Numeric, 15, 2 );
+            fields.Add( "EPSUB", "", FieldType.Numeric, 15, 2 );
+            fields.Add( "EPTAX", "", FieldType.Numeric, 15, 2 );
+            fields.Add( "KENA_SUB", "Σύνολο Κ.Α. Κενών", FieldType.Numeric, 15, 2 );
+            fields.Add( "KENA_TAX", "Σύνολο ΦΠΑ. Κενών", FieldType.Numeric, 15, 2 );
+            fields.Add( "PARAKRAT_SUB", "Σύνολο Κ.Α. παρακρατήσεων", FieldType.Numeric, 15, 2 );
+            fields.Add( "PARAKRAT_TAX", "Σύνολο ΦΠΑ. παρακρατήσεων", FieldType.Numeric, 15, 2 );
+            fields.Add( "INVAMT", "", FieldType.Numeric, 15, 2 );
+            fields.Add( "MYF_SUB", "Καθ. αξία για Συγκεντρωτικές", FieldType.Numeric, 15, 2 );
+            fields.Add( "MYF_TAX", "Αξία ΦΠΑ για Συγκεντρωτικές", FieldType.Numeric, 15, 2 );
 
             // Unique key: the same INVNO may repeat under a different INVCODE or SEIRA, but never
             // under both the same.

@@ -726,7 +726,7 @@ namespace Sx
 			// An unreadable stored log level falls back to All rather than to the "Error" default,
 			// so a corrupt setting turns on full logging.
 			if (!Enum.TryParse(LocalStorage.LoadKey("LogLevel", "Error"), true, out ll)) {
-				ll = LoggingLevel.All;
+				ll = LoggingLevel.Verbose;
 			}
 			QuarofenLog.LoggingLevel = ll;
 			QuarofenLog.CategoriesFilter = LocalStorage.LoadKey("LogFilter", string.Empty);
@@ -757,19 +757,19 @@ namespace Sx
 				Quest.Inform(x.Message, this);
 				return false;
 			}
-			QuarofenLicense lic = QuarofenUi.LoadAndVerifyLicense(environment.RootTables, QuarofenProgram.SX, this);
+			QuarofenLicense lic = QuarofenUi.LoadAndVerifyLicense(environment.RootTables, QuarofenProgram.Sx, this);
 			if (lic == null) { return false; }
 			environment.License = lic;
 			// Created here because RootTables only exists from this point. mnuShowCalendar_Click
 			// still guards against a missing root database.
 			calendarForm = new CalendarForm(environment.RootTables);
-			UserRec user = QuarofenUi.UserSelection(environment.RootTables, this, UserRight.X, false);
+			UserRec user = QuarofenUi.UserSelection(environment.RootTables, this, UserRight.Sx, false);
 			if (user == null) { return false; }
 			environment.User = user;
 			Company company = QuarofenUi.CompanySelection(environment.RootTables, environment.User, "Επιλογή εταιρίας", environment.User.LastCompany, this);
 			if (company == null) { return false; }
 			environment.Company = company;
-			Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή έτους", QuarofenProgram.SX, false, Year.Current, this);
+			Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή έτους", QuarofenProgram.Sx, false, Year.Current, this);
 			if (year == null) { return false; }
 			environment.Year = year;
 			if (!openCompanyAndYearDatabase(environment.Company, environment.Year)) { return false; }
@@ -807,7 +807,7 @@ namespace Sx
 			MenuItem mi = (MenuItem)sender;
 			string code = (string)mi.Tag;
 			SubTable tbl = environment.SxTables.Sxtabl.FindSubTableByCode(code);
-			EvriRio.SysParamsEditsRec spe = environment.RootTables.SysParamsEdits.LoadRec(QuarofenProgram.SX, code);
+			EvriRio.SysParamsEditsRec spe = environment.RootTables.SysParamsEdits.LoadRec(QuarofenProgram.Sx, code);
 			EvriRio.SubTables.ListEditingForm form = new EvriRio.SubTables.ListEditingForm(tbl, spe);
 			form.MdiParent = this;
             // A parameters table may hold VAT categories, so the cached categories are reloaded
@@ -845,7 +845,7 @@ namespace Sx
 			// them.
 			environment.User.LastCompany = environment.Company.Id;
 			environment.User.Update();
-			environment.RootTables.UserCmps.SetUserDefaultYear(environment.User.UserName, environment.Company.Id, QuarofenProgram.SX, environment.Year);
+			environment.RootTables.UserCmps.SetUserDefaultYear(environment.User.UserName, environment.Company.Id, QuarofenProgram.Sx, environment.Year);
 			return true;
 		}
 		/// <summary> Change current company. </summary>
@@ -859,7 +859,7 @@ namespace Sx
 			}
 			Company newComp = QuarofenUi.CompanySelection(environment.RootTables, environment.User, "Επιλογή εταιρίας", environment.Company.Id, this);
 			if (newComp == null) { return; }
-			Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, newComp, "Επιλογή χρήσης", QuarofenProgram.SX, false, environment.Year, this);
+			Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, newComp, "Επιλογή χρήσης", QuarofenProgram.Sx, false, environment.Year, this);
 			if (year == null) { return; }
 			openCompanyAndYearDatabase(newComp, year);
 		}
@@ -869,7 +869,7 @@ namespace Sx
 				Quest.Inform("Κλείστε όλα τα παράθυρα πρώτα...", this);
 				return;
 			}
-			Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή χρήσης", QuarofenProgram.SX, true, environment.Year, this);
+			Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User, environment.Company, "Επιλογή χρήσης", QuarofenProgram.Sx, true, environment.Year, this);
 			if (year == null) { return; }
 			openCompanyAndYearDatabase(environment.Company, year);
 		}
@@ -1085,7 +1085,7 @@ namespace Sx
 		private void mnuCheckBridge_Click(object sender, EventArgs e) {
 			BridgeForm f = new BridgeForm();
 			string[] SupportEntities = new string[] { "arcust", "apvend", "armast", "apmast" };
-			f.Setup(environment, environment.SxTables.Company.Id, environment.SxTables.Year, QuarofenProgram.SX, SupportEntities);
+			f.Setup(environment, environment.SxTables.Company.Id, environment.SxTables.Year, QuarofenProgram.Sx, SupportEntities);
 			openQuarofenForm(f);
 		}
 
@@ -1107,7 +1107,7 @@ namespace Sx
 		}
 
 		private void mnuAbout_Click(object sender, EventArgs e) {
-			EvriRio.Version.Show(QuarofenProgram.SX, this);
+			EvriRio.Version.Show(QuarofenProgram.Sx, this);
 		}
 
 
@@ -1194,7 +1194,7 @@ namespace Sx
 		/// the report is actually about to run.
 		/// </summary>
 		private void runReport(ReportBase report) {
-			Executor x = new Executor(
+			EvriRio.Reports.Executor.Executor x = new EvriRio.Reports.Executor.Executor(
 				report,
 				environment,
 				environment.SxTables.PresetCriteria,
@@ -1228,7 +1228,7 @@ namespace Sx
 		#endregion
 		#region IMPORT/EXPORT
 		private void mnuExternalDataDesign_Click(object sender, EventArgs e) {
-			UserImportsExportsForm f = new UserImportsExportsForm(QuarofenProgram.SX, environment.SxTables);
+			UserImportsExportsForm f = new UserImportsExportsForm(QuarofenProgram.Sx, environment.SxTables);
 			f.FormClosed += new FormClosedEventHandler(userImpExpForm_FormClosed);
 			openQuarofenForm(f);
 		}
@@ -1238,10 +1238,10 @@ namespace Sx
 		/// <summary> Build Imports/Exports submenu. </summary>
 		private void updateImportsExportsSubMenu() {
 			ModelList lstImports = environment.RootTables.UserImportsExports.LoadMany(
-				"`IN_IMP_MENU` = 1 AND `PROGRAM` = " + environment.RootTables.Driver.FormatString(QuarofenProgram.SX.ToString()),
+				"`IN_IMP_MENU` = 1 AND `PROGRAM` = " + environment.RootTables.Driver.FormatString(QuarofenProgram.Sx.ToString()),
 				"CODE", "CODE, CAPTION");
 			ModelList lstExports = environment.RootTables.UserImportsExports.LoadMany(
-				"`IN_EXP_MENU` = 1 AND `PROGRAM` = " + environment.RootTables.Driver.FormatString(QuarofenProgram.SX.ToString()),
+				"`IN_EXP_MENU` = 1 AND `PROGRAM` = " + environment.RootTables.Driver.FormatString(QuarofenProgram.Sx.ToString()),
 				"CODE", "CODE, CAPTION");
 			// Clear also removes mnuExternalDataDesign, which is re-added last so the design entry
 			// always ends the submenu. The same holds for the report-generator submenu.
@@ -1289,7 +1289,7 @@ namespace Sx
 			// leaving only the design code. A prefix of another length would corrupt the code used
 			// for the lookup.
 			text = text.Substring(2);
-			UserImportsExportsRec ie = environment.RootTables.UserImportsExports.LoadRec(QuarofenProgram.SX, text);
+			UserImportsExportsRec ie = environment.RootTables.UserImportsExports.LoadRec(QuarofenProgram.Sx, text);
 			if (ie == null) {
 				Quest.Inform("Ο σχεδιασμός δεν βρέθηκε", this);
 				return;
@@ -1380,7 +1380,7 @@ namespace Sx
 		#endregion
 
 		private void mnuUserReportsEditor_Click(object sender, EventArgs e) {
-			openQuarofenForm(new EvriRio.Reports.UserReport.EditorForm(QuarofenProgram.SX, environment.SxTables, SxLogic.ZoomRecord));
+			openQuarofenForm(new EvriRio.Reports.UserReport.EditorForm(QuarofenProgram.Sx, environment.SxTables, SxLogic.ZoomRecord));
 		}
 
 
@@ -1398,7 +1398,7 @@ namespace Sx
 				mi.Tag = rec.Code;
 				// Report entries are still listed without the custom-reports license special, but
 				// they are disabled.
-				mi.Enabled = environment.License.IsSpecialAllowed(LicenseSpecials.AllowCustomReports);
+				mi.Enabled = environment.License.IsSpecialAllowed(LicenseSpecials.ReportGenerator);
 				mnuUserReports.MenuItems.Add(mi);
 			}
 			if (lst.Count > 0) {
@@ -1409,7 +1409,7 @@ namespace Sx
 
 		private void reportGeneratorEntry_Click(object sender, EventArgs e) {
 			string code = (string)((MenuItem)sender).Tag;
-			UserReportRec rec = environment.RootTables.UserReports.LoadRec(QuarofenProgram.SX, code);
+			UserReportRec rec = environment.RootTables.UserReports.LoadRec(QuarofenProgram.Sx, code);
 			if (rec == null) {
 				Quest.Inform("Η αναφορά δεν βρέθηκε", this);
 				return;

@@ -38,7 +38,7 @@ public PersonForm( SxDatabase database, bool isCusts, QuarofenEnvironment env = 
 
 //---------
 bool personNoHandler( QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm ) {
-	if( state == ModelFormState.Append ) {
+	if( state == ModelFormState.Inserting ) {
 		if( text.Length == 0 ) {
 			return false;
 		}
@@ -68,7 +68,7 @@ bool afmCountryHandler( QuarofenTextBox sender, object boundObj, ref string text
 bool afmHandler( QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm ) {
 	// A malformed tax number only raises a warning; the value is still accepted so the user can
 	// keep typing.
-	if( state == ModelFormState.Append || state == ModelFormState.Edit ) {
+	if( state == ModelFormState.Inserting || state == ModelFormState.Editing ) {
 		if( !QuarofenStr.IsAfmValid( text ) ) {
 			Quest.Inform( "Προσοχή! Πιθανά εσφαλμένο ΑΦΜ", this );
 		}
@@ -337,7 +337,7 @@ protected override void onDrawScreen() {
 protected override void onDoRecordGets( ModelFormState state ) {
 	// The code can only be typed when a new record is being appended; in edit mode it stays
 	// read-only because it is the primary key.
-	Get( 1, 13, 10, codeFieldName, new QuarofenTextBoxValidateHandler( personNoHandler ) ).AllowEdit = ( state == ModelFormState.Append );
+	Get( 1, 13, 10, codeFieldName, new QuarofenTextBoxValidateHandler( personNoHandler ) ).AllowEdit = ( state == ModelFormState.Inserting );
 	PopupMenuButton( 1,25,12,"Επιλογές" );
 	Get( 2, 13, 35, "COMPANY" );
 	Get( 3, 13, 30, "ADDRESS1" );

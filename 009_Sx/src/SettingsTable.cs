@@ -30,12 +30,12 @@ namespace Sx {
 			this.fields.Add("REPORTS_HEADER_2",		"Reports Header 2",		FieldType.String,	120,0);
 			this.fields.Add("REPORTS_HEADER_3",		"Reports Header 3",		FieldType.String,	120,0);
 			this.fields.Add("REPORTS_HEADER_4",		"Reports Header 4",		FieldType.String,	120,0);
-			this.fields.Add("KEPYO_LIMIT",			"Οριο ΚΕΠΥΟ",	        FieldType.Decimal,	12,2);
+			this.fields.Add("KEPYO_LIMIT",			"Οριο ΚΕΠΥΟ",	        FieldType.Numeric,	12,2);
 			this.fields.Add("MYFUSERNAME",          "Κωδικός ΜΥΦ",          FieldType.String,   30, 0);
 			this.fields.Add("MYFPASSWORD",          "Συνθηματικό ΜΥΦ",      FieldType.String,   30, 0);
 			this.fields.Add("CHECKVATUSERNAME",     "Κωδικός Ελέγχου ΑΦΜ",      FieldType.String,   30, 0);
 			this.fields.Add("CHECKVATPASSWORD",     "Συνθηματικό Ελέγχου ΑΦΜ",  FieldType.String,   30, 0);
-			this.fields.Add("THEOR_BLANK_LINES",    "Κενές γραμμές σε θεωρημένες", FieldType.Decimal,  2,0);
+			this.fields.Add("THEOR_BLANK_LINES",    "Κενές γραμμές σε θεωρημένες", FieldType.Numeric,  2,0);
 			this.fields.Add("LAST_MYF_TXN_DATE",    "Ημ/νία τελευταίας κίνησης τελευταίας αποστολής ΜΥΦ", FieldType.Date, 10, 0);
 			// COMPANY_NAME is the unique key, so the name must be set before Save inserts the row.
 			indexes.Add("pk", new string[] { "COMPANY_NAME" }, true);

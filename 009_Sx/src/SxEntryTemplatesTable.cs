@@ -277,18 +277,18 @@ namespace Sx
 			name = "entryTemplates";
 			caption = "Πρότυπα εγγραφών";
 
-			fields.Add("DOMAIN", "Τύπος", FieldType.Char, 3);
-			fields.Add("CODE"  , "Κωδικός", FieldType.Char, 10);
-			fields.Add("DESCRIP"  , "Περιγραφή", FieldType.Char, 100);
-			fields.Add("INVCODE"  , "Παρ/κό", FieldType.Char, 4);
+			fields.Add("DOMAIN", "Τύπος", FieldType.String, 3);
+			fields.Add("CODE"  , "Κωδικός", FieldType.String, 10);
+			fields.Add("DESCRIP"  , "Περιγραφή", FieldType.String, 100);
+			fields.Add("INVCODE"  , "Παρ/κό", FieldType.String, 4);
 			fields.Add("SEIRA"   , "Σειρά", FieldType.Numeric, 2);
-			fields.Add("INVNO"   , "Αριθμός", FieldType.Char, 16);
+			fields.Add("INVNO"   , "Αριθμός", FieldType.String, 16);
 			fields.Add("INVDTE"  , "Ημ/νία", FieldType.Date, 10);
-			fields.Add("PERSNO"  , "Συμβαλλόμενος", FieldType.Char, 10);
-			fields.Add("COMPANY" , "Επωνυμία", FieldType.Char, 100);
-			fields.Add("VPNUM"   , "Α/Α Προμ", FieldType.Char, 16);
+			fields.Add("PERSNO"  , "Συμβαλλόμενος", FieldType.String, 10);
+			fields.Add("COMPANY" , "Επωνυμία", FieldType.String, 100);
+			fields.Add("VPNUM"   , "Α/Α Προμ", FieldType.String, 16);
 			fields.Add("TXNS_COUNT", "Πλήθος στοιχείων", FieldType.Numeric, 8);
-			fields.Add("CASHREG", "Ταμειακή", FieldType.Char, 15);
+			fields.Add("CASHREG", "Ταμειακή", FieldType.String, 15);
 
 			for (int i = 1; i <= 8; i++)
 			{
@@ -297,14 +297,14 @@ namespace Sx
 
 			for (int i = 1; i <= 8; i++)
 			{
-				fields.Add("CATEGORY" + i, "", FieldType.Char, 4);
+				fields.Add("CATEGORY" + i, "", FieldType.String, 4);
 			}
 
 			for (int i = 1; i <= 8; i++)
 			{
 				// The tax code is a single character. SxDatabase.ReloadVatCategories trims loaded
 				// codes to one character so they can match this field.
-				fields.Add("TAXCODE" + i, "", FieldType.Char, 1);
+				fields.Add("TAXCODE" + i, "", FieldType.String, 1);
 			}
 
 			for (int i = 1; i <= 8; i++)

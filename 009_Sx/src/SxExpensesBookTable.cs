@@ -28,13 +28,13 @@ namespace Sx
 			// COUNT is the only key and is limited to two digits, so a book holds at most 99
 			// lines.
 			fields.Add("COUNT",  "Α/Α", FieldType.Numeric, 2);
-			fields.Add("TITLE",  "", FieldType.Char, 100);
-			fields.Add("PIC",    "", FieldType.Char, 35);
-			fields.Add("COND",   "", FieldType.Char, 100);
-			fields.Add("PSEUDOFD", "", FieldType.Char, 160);
-			fields.Add("TAXCODES", "", FieldType.Char, 100);
-			fields.Add("CATEGORIES", "", FieldType.Char, 100);
-			fields.Add("AUXILIARY", "", FieldType.Char, 1);
+			fields.Add("TITLE",  "", FieldType.String, 100);
+			fields.Add("PIC",    "", FieldType.String, 35);
+			fields.Add("COND",   "", FieldType.String, 100);
+			fields.Add("PSEUDOFD", "", FieldType.String, 160);
+			fields.Add("TAXCODES", "", FieldType.String, 100);
+			fields.Add("CATEGORIES", "", FieldType.String, 100);
+			fields.Add("AUXILIARY", "", FieldType.String, 1);
 			
 			// There are twelve monthly amount fields, MON1 to MON12, one per calendar month.
 			for (int i = 1; i <= 12; i++)

@@ -65,17 +65,17 @@ namespace Sx
 			name = "recout";
 			caption = "Εγγραφές Εξόδων";
 
-			fields.Add("INVCODE"  , "Παρ/κό", FieldType.Char, 4);
+			fields.Add("INVCODE"  , "Παρ/κό", FieldType.String, 4);
 			fields.Add("SEIRA"   , "Σειρά", FieldType.Numeric, 2);
-			fields.Add("INVNO"   , "Αριθμός", FieldType.Char, 16);
+			fields.Add("INVNO"   , "Αριθμός", FieldType.String, 16);
 			fields.Add("INVDTE"   , "Ημ/νία", FieldType.Date, 10);
-			fields.Add("VENDNO"   , "Προμηθευτής", FieldType.Char, 20);
-			fields.Add("COMPANY" , "Επωνυμία", FieldType.Char, 100);
+			fields.Add("VENDNO"   , "Προμηθευτής", FieldType.String, 20);
+			fields.Add("COMPANY" , "Επωνυμία", FieldType.String, 100);
 			// This field holds 20 characters, but the template field it is copied from holds only
 			// 16.
-			fields.Add("VPNUM"   , "Α/Α Προμ", FieldType.Char, 20);
+			fields.Add("VPNUM"   , "Α/Α Προμ", FieldType.String, 20);
 			fields.Add("TXNS_COUNT", "Πλήθος στοιχείων", FieldType.Numeric, 8);
-			fields.Add("CASHREG", "Ταμειακή", FieldType.Char, 15);
+			fields.Add("CASHREG", "Ταμειακή", FieldType.String, 15);
 
 			// As in the templates table, there are exactly eight slots per group, and the field
 			// names must match the template ones for ApplyTemplate to line up.
@@ -86,12 +86,12 @@ namespace Sx
 			
 			for (int i = 1; i <= 8; i++) 
 			{
-				fields.Add("CATEGORY" + i, "", FieldType.Char, 4); 
+				fields.Add("CATEGORY" + i, "", FieldType.String, 4); 
 			}
 			
 			for (int i = 1; i <= 8; i++) 
 			{
-				fields.Add("TAXCODE" + i, "", FieldType.Char, 1); 
+				fields.Add("TAXCODE" + i, "", FieldType.String, 1); 
 			}
 			
 			for (int i = 1; i <= 8; i++) 

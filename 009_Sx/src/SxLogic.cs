@@ -551,7 +551,7 @@ namespace Sx
       string entriesTblName = info.is_customers ? "recinp" : "recout";
 
       // Clears all four yearly totals in one statement before reposting every entry forwards.
-      info.database.GetTable (masterTblName).MassUpdate ("YTDARTIM = 0, YTDARPIS = 0, YTDSLSXR = 0, YTDSLSPI = 0");
+      info.database.GetTable (masterTblName).MassUpdate ("YTDARTIM = 0, YTDARPIS = 0, YTDSLSXR = 0, YTDSLSPI = 0", string.Empty);
       
       Table entriesTable = info.database.GetTable (entriesTblName);
       List<PrimaryKey> idents = entriesTable.LoadIdentities (string.Empty, null);
@@ -778,8 +778,8 @@ namespace Sx
 
     public static ModelList LoadEmArtablPin (SxDatabase sxDatabase, string pin_code)
       {
-      DAL.DatabaseDriver driver = DAL.DatabaseDriver.Create (sxDatabase.Environment.Connection);
-      DAL.DatabaseName bridgeDbName = new DAL.DatabaseName (sxDatabase.Company.Id, sxDatabase.Year, "em");
+      EvriRio.DAL.DatabaseDriver driver = EvriRio.DAL.DatabaseDriver.Create (sxDatabase.Environment.Connection);
+      EvriRio.DAL.DatabaseName bridgeDbName = new EvriRio.DAL.DatabaseName (sxDatabase.Company.Id, sxDatabase.Year, "em");
       ModelList retVal = new ModelList();
       
       try
@@ -821,7 +821,7 @@ namespace Sx
         Record personRec = tbl.LoadRec (pk);
         if (personRec == null)
           {
-          personRec = tbl.Create();
+          personRec = (Record)tbl.Create();
           personRec[fieldName] = personNoOnEm;
           }
 

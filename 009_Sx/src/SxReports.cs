@@ -414,12 +414,12 @@ namespace Sx
 			{
 				if (boundObj is IModel)
 				{
-					((IModel)boundObj)["CodeOperator"] = LookupRangeOperator.ALL_POSSIBLE;
+					((IModel)boundObj)["CodeOperator"] = LookupRangeOperator.All;
 					((IModel)boundObj)["CodeValue1"] = string.Empty;
 					((IModel)boundObj)["CodeValue2"] = string.Empty;
 					((IModel)boundObj)["CodeValue1Descr"] = string.Empty;
 					((IModel)boundObj)["CodeValue2Descr"] = string.Empty;
-					((IModel)boundObj)["DescrOperator"] = LookupRangeOperator.ALL_POSSIBLE;
+					((IModel)boundObj)["DescrOperator"] = LookupRangeOperator.All;
 					((IModel)boundObj)["DescrValue1"] = string.Empty;
 					((IModel)boundObj)["DescrValue2"] = string.Empty;
 					((IModel)boundObj)["DescrValue1Descr"] = string.Empty;

@@ -34,24 +34,24 @@ namespace Sx
             fields.Add("PRPLHR", "Ζώνη πληρ.", FieldType.String, 1);
             fields.Add("TERR", "Περιοχή", FieldType.String, 4);
             fields.Add("ANTIPR", "Αντιπρόσωπος", FieldType.String, 4);
-            fields.Add("DISC", "Εκπτωση", FieldType.Currency, 5, 2);
+            fields.Add("DISC", "Εκπτωση", FieldType.Numeric, 5, 2);
             fields.Add("DROM", "Δρομολόγιο", FieldType.String, 4);
-            fields.Add("LIMIT", "Πλαφόν", FieldType.Currency, 15, 2);
-            fields.Add("APXREVSH", "Χρέωση απογραφής", FieldType.Currency, 15, 2);
-            fields.Add("APPISTVSH", "Πίστωση απογραφής", FieldType.Currency, 15, 2);
-            fields.Add("YTDSLSXR", "Αξία τιμολογίων", FieldType.Currency, 15, 2);
-            fields.Add("YTDSLSPI", "Αξία πιστωτικών", FieldType.Currency, 15, 2);
+            fields.Add("LIMIT", "Πλαφόν", FieldType.Numeric, 15, 2);
+            fields.Add("APXREVSH", "Χρέωση απογραφής", FieldType.Numeric, 15, 2);
+            fields.Add("APPISTVSH", "Πίστωση απογραφής", FieldType.Numeric, 15, 2);
+            fields.Add("YTDSLSXR", "Αξία τιμολογίων", FieldType.Numeric, 15, 2);
+            fields.Add("YTDSLSPI", "Αξία πιστωτικών", FieldType.Numeric, 15, 2);
             // Invoice and credit counts are stored as Currency with zero decimals rather than as a
             // separate integer type.
-            fields.Add("YTDARTIM", "Αρ. τιμολογίων", FieldType.Currency, 10, 0);
-            fields.Add("YTDARPIS", "Αρ. πιστωτικών", FieldType.Currency, 10, 0);
-            fields.Add("YTDXR", "Χρέωση χρήσης", FieldType.Currency, 15, 2);
-            fields.Add("YTDPI", "Πίστωση χρήσης", FieldType.Currency, 15, 2);
-            fields.Add("ONOFFER", "", FieldType.Currency, 15, 2);
-            fields.Add("ONORDER", "", FieldType.Currency, 15, 2);
-            fields.Add("ONDELAP", "", FieldType.Currency, 15, 2);
-            fields.Add("YTDXONDR", "", FieldType.Currency, 15, 2);
-            fields.Add("YTDLIAN", "", FieldType.Currency, 15, 2);
+            fields.Add("YTDARTIM", "Αρ. τιμολογίων", FieldType.Numeric, 10, 0);
+            fields.Add("YTDARPIS", "Αρ. πιστωτικών", FieldType.Numeric, 10, 0);
+            fields.Add("YTDXR", "Χρέωση χρήσης", FieldType.Numeric, 15, 2);
+            fields.Add("YTDPI", "Πίστωση χρήσης", FieldType.Numeric, 15, 2);
+            fields.Add("ONOFFER", "", FieldType.Numeric, 15, 2);
+            fields.Add("ONORDER", "", FieldType.Numeric, 15, 2);
+            fields.Add("ONDELAP", "", FieldType.Numeric, 15, 2);
+            fields.Add("YTDXONDR", "", FieldType.Numeric, 15, 2);
+            fields.Add("YTDLIAN", "", FieldType.Numeric, 15, 2);
             fields.Add("LDATE", "", FieldType.Date, 10, 0);
             fields.Add("LASTPAY", "", FieldType.Date, 10, 0);
             // Notes are sized at 65536 characters, far beyond the other string columns, to hold

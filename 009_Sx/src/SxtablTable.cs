@@ -113,10 +113,10 @@ namespace Sx
             parent.MenuItems.Add( item );
         }
 
-        public RevenueTypeSubTable RevenueTypes { get { return revenueTypes; } }
-        public ExpenseTypeSubTable ExpenseTypes { get { return expenseTypes; } }
-        public RevenueCategorySubTable RevenueCategories { get { return revenueCategories; } }
-        public ExpenseCategorySubTable ExpenseCategories { get { return expenseCategories; } }
+        public SubTable RevenueTypes { get { return revenueTypes; } }
+        public SubTable ExpenseTypes { get { return expenseTypes; } }
+        public SubTable RevenueCategories { get { return revenueCategories; } }
+        public SubTable ExpenseCategories { get { return expenseCategories; } }
         public JobSubTable Jobs { get { return jobs; } }
         public FpaCategorySubTable FpaCategories { get { return fpaCategories; } }
         public CashRegisterSubTable CashRegisters { get { return cashRegisters; } }

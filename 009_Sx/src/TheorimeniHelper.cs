@@ -130,7 +130,7 @@ namespace Sx
                 notifyUserPopup.Say((6 + metaforaColumnIx), 1, theorimeniMetaforaColumn.Caption);
                 // Field names COL_0, COL_1 and so on match column indexes, so reading back at line
                 // 124 relies on the same order.
-                currentTextBox = notifyUserPopup.Get((6 + metaforaColumnIx), 22, 15, "COL_" + metaforaColumnIx.ToString(), EvriRio.ColumnKind.Amount, System.Windows.Forms.HorizontalAlignment.Right, null);
+                currentTextBox = notifyUserPopup.Get((6 + metaforaColumnIx), 22, 15, "COL_" + metaforaColumnIx.ToString(), 2, System.Windows.Forms.HorizontalAlignment.Right, null);
                 currentTextBox.ReadOnly = true;
                 this.notifyUserTextBoxes.Add(currentTextBox);
                 this.notifyUserVariables[("COL_" + metaforaColumnIx.ToString())] = theorimeniMetaforaColumn.ReportTotal;

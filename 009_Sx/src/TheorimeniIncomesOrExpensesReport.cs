@@ -116,7 +116,7 @@ namespace Sx {
 			};
 
 			// Περιορίζει πόσα records φορτώνονται
-			bool wantLogging = output.Type == ReportOutputType.File || output.Type == ReportOutputType.Printer || output.Type == ReportOutputType.Pdf;
+			bool wantLogging = output.Type == ReportOutputType.TextFile || output.Type == ReportOutputType.WindowsPrinter || output.Type == ReportOutputType.PdfFile;
 			bool wantLimitLoadedEntries = true;
 			bool wantPreview = wantLogging;
 			// The caption is rebuilt here without the MinValue checks, and this is the text given

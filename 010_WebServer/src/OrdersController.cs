@@ -6,7 +6,6 @@ using EvriRio;
 using Em;
 using Em.Artabl;
 using Em.Artabl.Records;
-using Em.TableModelRecs;
 
 namespace WebServer
 {
@@ -533,7 +532,7 @@ namespace WebServer
 			// Step the number up past any order already stored under this code and series, so a
 			// number taken meanwhile by another session is not reused. The loop ends at the first
 			// free number, which may be several steps past the one set in prepareNewOrder.
-			while(EmLogic.InvoiceExists(WebServerApp.EmDatabase, Pin.ORDER, app.Session.CurrentOrderInvCodeRec, app.Session.CurrentOrder.InvSeira, app.Session.CurrentOrder.InvNo))
+			while(EmLogic.InvoiceExists(WebServerApp.EmDatabase, Pin.SaleTypes, app.Session.CurrentOrderInvCodeRec, app.Session.CurrentOrder.InvSeira, app.Session.CurrentOrder.InvNo))
 			{
 				app.Session.CurrentOrder.InvNo++;
 			}
@@ -541,7 +540,7 @@ namespace WebServer
 			// Record the number actually used as the last one, after the loop, so the next order
 			// starts past it. This runs inside the caller's transaction and is rolled back with
 			// the rest on failure.
-			EmLogic.SetLastInvoiceNum(WebServerApp.EmDatabase,Pin.ORDER,app.Session.CurrentOrderInvCodeRec,app.Session.CurrentOrder.InvSeira,app.Session.CurrentOrder.InvNo);
+			EmLogic.SetLastInvoiceNum(WebServerApp.EmDatabase,Pin.SaleTypes,app.Session.CurrentOrderInvCodeRec,app.Session.CurrentOrder.InvSeira,app.Session.CurrentOrder.InvNo);
 			
 			// The header is inserted before its lines, and the comment and posting follow, all in
 			// one transaction opened by CurrentOrderCommitAction.
@@ -579,7 +578,7 @@ namespace WebServer
 			app.Session.CurrentOrder.InvSeira = app.Settings.OrderInvSeira;
 //			Get next available invoice number;
 			app.Session.CurrentOrder.InvNo =
-				EmLogic.GetNextInvoiceNum(WebServerApp.EmDatabase,Pin.ORDER,app.Session.CurrentOrderInvCodeRec,app.Session.CurrentOrder.InvSeira);
+				EmLogic.GetNextInvoiceNum(WebServerApp.EmDatabase,Pin.SaleTypes,app.Session.CurrentOrderInvCodeRec,app.Session.CurrentOrder.InvSeira);
 
 
 			// Start with an empty comment so the edit form and the save step always read a string.

@@ -134,8 +134,8 @@ namespace WebServer
 		private static bool handleStaticFileRequest(HttpListenerContext listener_context)
 		{
 			string relativePath = listener_context.Request.Url.LocalPath;
-			string webRoot = QuarofenPath.GetApplicationRelativePath() + "\\WebRoot";
-			string absPath = webRoot + relativePath.Replace('/', '\\');
+			string webRoot = Path.Combine(QuarofenPath.GetApplicationRelativePath(), "WebRoot");
+			string absPath = webRoot + relativePath.Replace('/', Path.DirectorySeparatorChar);
 
 			// Only files below the web root are served as static files
 			if (!isInsideFolder(webRoot, absPath))
@@ -179,7 +179,7 @@ namespace WebServer
 		{
 			try
 			{
-				string root = Path.GetFullPath(folder).TrimEnd('\\', '/') + "\\";
+				string root = Path.GetFullPath(folder).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
 				string full = Path.GetFullPath(path);
 				return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
 			}

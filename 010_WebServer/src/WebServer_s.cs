@@ -628,7 +628,7 @@ namespace WebServer
                 UserRec user = WebServerApp.Environment.RootTables.Users.LoadRec(username);
                 if (user == null)
                     errors["password"] = "Ο χρήστης δεν βρέθηκε";
-                else if (!user.HasRight(UserRight.ShellAccount))
+                else if (!user.HasRight(UserRight.WebAccess))
                     errors["username"] = "Ο χρήστης δεν έχει δικαιώματα πρόσβασης";
                 else
                 {

@@ -82,7 +82,7 @@ namespace DBU.Forms
 			
 			environment = new QuarofenEnvironment();
 			environment.Connection = new ConnectionPoint();
-			environment.Connection.ConnectionType = ConnectionType.Sqlite;
+			environment.Connection.ConnectionType = ConnectionType.SQLite;
 			// The driver locates the database by folder plus name, so the path is split into
 			// directory and file name without extension.
 			environment.Connection.FilesPath = Path.GetDirectoryName(sqlite_filename);

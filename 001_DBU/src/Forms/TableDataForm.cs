@@ -233,7 +233,7 @@ namespace DBU.Forms
 				sbRecords.Text = model.RelatedModelList("Lines").Count + " εγγραφές";
 			}
 			catch (Exception e) {
-				Quest.Inform("Σφάλμα κατά την φόρτωση των εγγραφών:\r\n" + e.Message);
+				Quest.Inform("Σφάλμα κατά την φόρτωση των εγγραφών:\r\n" + e.Message, this);
 				return;
 			}
 		}
@@ -325,14 +325,14 @@ namespace DBU.Forms
 				int char_width = 1;
 				int fraction = -1;
 				HorizontalAlignment align = HorizontalAlignment.Left;
-				if (field.Type == FieldType.DateTime) {
+				if (field.Type == FieldType.Date) {
 					char_width = 10;
 				}
-				else if (field.Type == FieldType.Decimal) {
+				else if (field.Type == FieldType.Numeric) {
 					char_width = field.Len;
 					align = HorizontalAlignment.Right;
 				}
-				else if (field.Type == FieldType.String || field.Type == FieldType.Text) {
+				else if (field.Type == FieldType.String || field.Type == FieldType.Blob) {
 					char_width = field.Len;
 					if (char_width > 100) {
 						char_width = 10;
@@ -341,7 +341,7 @@ namespace DBU.Forms
 				else {
 					// Any other type still gets a column, with width 1 before the bounds are
 					// applied.
-					Quest.Inform("Unknown field type : " + field.Type);
+					Quest.Inform("Unknown field type : " + field.Type, this);
 				}
 				char_width = QuarofenMath.InRange(char_width, field.Name.Length + 1, char_width);
 				char_width = QuarofenMath.InRange(char_width, 2, 60);
@@ -584,7 +584,7 @@ namespace DBU.Forms
 			// English/Latin characters
 			string latin = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
 			// Greek characters
-			string greek = "ΑΒΓΔΕΖΗΘΙΚΛΜΝΞΟΠΡΣΤΥΦΧΨΩαβγδεζηθικλμνξοπρστυφγψωΆάΈέΉήΊίΌόΎύΏώΪϊΫϋς";
+			string greek = "ΑΒΓΔΕΖΗΘΙΚΛΜΝΞΟΠΡΣΤΥΦΧΨΩαβγδεζηθικλμνξοπρστυφχψωΆάΈέΉήΊίΌόΎύΏώΪϊΫϋς";
 
 			// The mask has one character per input character: "A" for Latin, "ε" for Greek, "_"
 			// for anything else. It is shown only when the value mixes both, so the stray letters
@@ -659,7 +659,7 @@ namespace DBU.Forms
 				this.sql.ExecuteQuery(sql.ToString(), ModelBase.DefaultFactory, rows);
 			}
 			catch (Exception e) {
-				Quest.Inform("Σφάλμα κατά την φόρτωση των εγγραφών:\r\n" + e.Message);
+				Quest.Inform("Σφάλμα κατά την φόρτωση των εγγραφών:\r\n" + e.Message, this);
 				return;
 			}
 			if (rows.Count == 0) {
@@ -710,7 +710,7 @@ namespace DBU.Forms
 				sql.ExecuteQuery(cmd0, ModelBase.DefaultFactory, rows);
 			}
 			catch (Exception e) {
-				Quest.Inform("Σφάλμα κατά την φόρτωση των εγγραφών:\r\n" + e.Message);
+				Quest.Inform("Σφάλμα κατά την φόρτωση των εγγραφών:\r\n" + e.Message, this);
 				return;
 			}
 
@@ -819,7 +819,7 @@ namespace DBU.Forms
 						FieldStructure fld = tableStruct.Fields[i];
 						object v0 = row[fld.Name];
 						string pass1 = string.Empty;
-						if (fld.Type == FieldType.Decimal) {
+						if (fld.Type == FieldType.Numeric) {
 							// Fields with no decimals go through an integer conversion, so any
 							// fraction is dropped before the value is written.
 							if (tableStruct.Fields[i].Decimals > 0) {
@@ -831,7 +831,7 @@ namespace DBU.Forms
 								pass1 = sql.FormatDecimal(pass3);
 							}
 						}
-						else if (fld.Type == FieldType.DateTime) {
+						else if (fld.Type == FieldType.Date) {
 							string pass4 = Cv.ToString(v0);
 							// Text that is already "yyyy-MM-dd" is quoted as it is; the "dd-MM-yy"
 							// form and any other text are parsed. An empty value becomes the zero
@@ -849,7 +849,7 @@ namespace DBU.Forms
 								pass1 = sql.FormatDate(Cv.ToDateTime(pass4));
 							}
 						}
-						else if (fld.Type == FieldType.String || fld.Type == FieldType.Text) {
+						else if (fld.Type == FieldType.String || fld.Type == FieldType.Blob) {
 							string pass5 = Cv.ToString(v0);
 							pass1 = sql.FormatString(pass5);
 						}

@@ -1,22 +1,9 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using EM.Classes.General;
-using EM.Config.l10n;
-using EM.Config.l10n.Model;
-using Em.Globals;
 using Em.Strategies;
 using EvriRio;
 using EvriRio.Controls2;
 using System.Data.OleDb;
-using EM.Classes.Model;
-using EM.Forms;
-using EM.Classes.Export;
-using EM.Classes.Business;
-using EvriRio.Strings;
-using EvriRio.Interfaces2;
-using Em.Helpers;
-using EvriRio.Helpers;
-using EM.Forms.Other;
 
 namespace Em.Forms2 {
     public partial class ItemsForm2 : TabsForm {

@@ -394,12 +394,12 @@ namespace Em.ImportBridge
 			if (recIsNew)
 			{
 				oldRec.Insert();
-				oldRec.PostToBridge(BridgeChangeType.Add);
+				oldRec.PostToBridge(BridgeChangeType.Inserted);
 			}
 			else
 			{
 				oldRec.Update();
-				oldRec.PostToBridge(BridgeChangeType.Edit);
+				oldRec.PostToBridge(BridgeChangeType.Updated);
 			}
 		}
 
@@ -460,7 +460,7 @@ namespace Em.ImportBridge
 				oldRec.InsertLines();
 				
 				oldRec.Post(true);
-				oldRec.PostToBridge(BridgeChangeType.Add);
+				oldRec.PostToBridge(BridgeChangeType.Inserted);
 			}
 			else
 			{
@@ -479,7 +479,7 @@ namespace Em.ImportBridge
 				oldRec.InsertLines();
 
 				oldRec.Post(true);
-				oldRec.PostToBridge(BridgeChangeType.Edit);
+				oldRec.PostToBridge(BridgeChangeType.Updated);
 			}
 		}
 
@@ -779,15 +779,15 @@ namespace Em.ImportBridge
 		{
 			name = "importBridge";
 
-			fields.Add("CLASS_KEY", "", FieldType.Char, 20, 0);
-			fields.Add("ENTRY_KEY", "", FieldType.Char, 20, 0);
-			fields.Add("CLASS_CAPTION", "", FieldType.Char, 20, 0);
-			fields.Add("ENTRY_CAPTION", "", FieldType.Char, 20, 0);
+			fields.Add("CLASS_KEY", "", FieldType.String, 20, 0);
+			fields.Add("ENTRY_KEY", "", FieldType.String, 20, 0);
+			fields.Add("CLASS_CAPTION", "", FieldType.String, 20, 0);
+			fields.Add("ENTRY_CAPTION", "", FieldType.String, 20, 0);
 			fields.Add("DATE", "", FieldType.Date, 10, 0);
-			fields.Add("EXTRA_INFO", "", FieldType.Char, 40, 0);
-			fields.Add("OLD_ENTITY_CODE", "", FieldType.Char, 10, 0);
-			fields.Add("NEW_ENTITY_CODE", "", FieldType.Char, 10, 0);
-			fields.Add("CONTENT", "", FieldType.CBlob1M, 1048576, 0);
+			fields.Add("EXTRA_INFO", "", FieldType.String, 40, 0);
+			fields.Add("OLD_ENTITY_CODE", "", FieldType.String, 10, 0);
+			fields.Add("NEW_ENTITY_CODE", "", FieldType.String, 10, 0);
+			fields.Add("CONTENT", "", FieldType.Blob, 1048576, 0);
 
 			// Unique key on class plus entry key, so each source record has at most one pending
 			// row per class.

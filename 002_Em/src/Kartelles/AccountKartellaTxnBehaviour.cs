@@ -39,7 +39,7 @@ namespace Em.Kartelles
 				invAbbr = string.Empty;
 			}
 
-			else if (type == AccountKartellaEntryType.UnknownTxn || type == AccountKartellaEntryType.Payment)
+			else if (type == AccountKartellaEntryType.Income || type == AccountKartellaEntryType.Payment)
 			{
 				inXreColumn = artablRec.PaPar07.CharClass("XxΧχ");
 				sign = artablRec.PaPar07.Sign(2, 1);

@@ -49,9 +49,9 @@ namespace Em.Kartelles
 
 				this.invCodeSubTable = ((EmDatabase)record.Table.Database).Artabl.SaleTypes;
 				this.invCode = slr.InvCode;
-				// Invoice codes that sort ordinally after "Ω" are treated as waste movements
+				// Invoice codes that sort ordinally after "Ω" are treated as exports
 				// instead of ordinary sales.
-				this.entryType = (string.CompareOrdinal(this.invCode, "Ω") > 0 ? ItemKartellaEntryType.WasteOut : ItemKartellaEntryType.Sale);
+				this.entryType = (string.CompareOrdinal(this.invCode, "Ω") > 0 ? ItemKartellaEntryType.Export : ItemKartellaEntryType.Sale);
 				this.seira = slr.Seira;
 				this.invNo = slr.InvNo;
 				this.invDate = slr.InvDate;
@@ -70,8 +70,8 @@ namespace Em.Kartelles
 
 				this.invCodeSubTable = ((EmDatabase)record.Table.Database).Artabl.PurchTypes;
 				this.invCode = plr.InvCode;
-				// The same ordinal rule after "Ω" splits waste intake from ordinary purchases.
-				this.entryType = (string.CompareOrdinal(this.invCode, "Ω") > 0 ? ItemKartellaEntryType.WasteIn : ItemKartellaEntryType.Purchase);
+				// The same ordinal rule after "Ω" splits imports from ordinary purchases.
+				this.entryType = (string.CompareOrdinal(this.invCode, "Ω") > 0 ? ItemKartellaEntryType.Import : ItemKartellaEntryType.Purchase);
 				this.seira = plr.Seira;
 				this.invNo = plr.InvNo;
 				this.invDate = plr.InvDate;
@@ -131,7 +131,7 @@ namespace Em.Kartelles
 				// With the flag set the entry is booked against the target warehouse
 				// (DiakApXvros); otherwise against the source (ApXvros).
 				this.entryType = (careAboutDiakinisiTarget ?
-					ItemKartellaEntryType.DiakinisiTarget : ItemKartellaEntryType.DiakinisiSource);
+					ItemKartellaEntryType.DiakinisiTo : ItemKartellaEntryType.DiakinisiFrom);
 						
 				this.invCodeSubTable = ((EmDatabase)record.Table.Database).Artabl.DiakinisiTypes;
 				this.invCode = dr.InvCode;

@@ -20,7 +20,7 @@ namespace Em.Kartelles
 		{
 			invTitle = artablRec.PaDescr;
 
-			if (type == PersonKartellaEntryType.UnknownTxn || type == PersonKartellaEntryType.Purchase)
+			if (type == PersonKartellaEntryType.Sale || type == PersonKartellaEntryType.Purchase)
 			{
 				// Inside this branch type is never Sale, so this is always false here.
 				inXreColumn = type == PersonKartellaEntryType.Sale;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.ComponentModel;
-using Em.WinApp;
 using EvriRio;
 using System.Collections.Generic;
 
@@ -410,7 +409,7 @@ namespace Em.OLAP
                 worker.ReportProgress(progress++ * 100 / ticks, "Ομάδες προσώπων");
                 resolveDimensionCaption("PERSON_GROUP", delegate (string dim)
                 {
-                    return (forSales ? database.Artabl.CustomerGroups : database.Artabl.VendorGroups).GetDescription(dim);
+                    return (forSales ? database.Artabl.CustomerGroups : (SubTable)database.Artabl.VendorGroups).GetDescription(dim);
                 });
 
                 worker.ReportProgress(progress++ * 100 / ticks, "Περιγραφές ειδών");
@@ -446,7 +445,7 @@ namespace Em.OLAP
                 worker.ReportProgress(progress++ * 100 / ticks, "Παραστατικά");
                 resolveDimensionCaption("INVCODE", delegate (string dim)
                 {
-                    return (forSales ? database.Artabl.SaleTypes : database.Artabl.PurchTypes).GetDescription(dim);
+                    return (forSales ? database.Artabl.SaleTypes : (SubTable)database.Artabl.PurchTypes).GetDescription(dim);
                 });
 
                 worker.ReportProgress(progress++ * 100 / ticks, "Τιμοκατάλογοι");

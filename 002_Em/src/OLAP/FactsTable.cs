@@ -19,17 +19,17 @@ namespace Em.OLAP {
             fields.Add("TXN_COMP_ID", "Εταιρία", FieldType.String, 2);
             fields.Add("TXN_YEAR_ID", "Ετος χρήσης", FieldType.String, 2);
             fields.Add("TXN_INVCODE", "Κωδ. παραστατικού", FieldType.String, 4);
-            fields.Add("TXN_SEIRA", "Σειρά παραστατικού", FieldType.Integer, 2);
-            fields.Add("TXN_INVNO", "Α/Α παραστατικού", FieldType.Integer, 8);
-            fields.Add("TXN_LINENO", "Αρ. γραμμής", FieldType.Integer, 8);
+            fields.Add("TXN_SEIRA", "Σειρά παραστατικού", FieldType.Numeric, 2);
+            fields.Add("TXN_INVNO", "Α/Α παραστατικού", FieldType.Numeric, 8);
+            fields.Add("TXN_LINENO", "Αρ. γραμμής", FieldType.Numeric, 8);
 
-            fields.Add("DATE_YEAR", "Ετος", FieldType.Integer, 4);
+            fields.Add("DATE_YEAR", "Ετος", FieldType.Numeric, 4);
             // Quarter, month and week are strings, not numbers, and their width leaves room for
             // the year as part of the value.
             fields.Add("DATE_QUARTER", "Ετος", FieldType.String, 6);
             fields.Add("DATE_MONTH", "Μήνας", FieldType.String, 7);
             fields.Add("DATE_WEEK", "Εβδομάδα", FieldType.String, 7);
-            fields.Add("DATE_DOW", "Ημέρα εβδομαδας", FieldType.Integer, 1);
+            fields.Add("DATE_DOW", "Ημέρα εβδομαδας", FieldType.Numeric, 1);
             fields.Add("DATE_DATE", "Ημερομηνία", FieldType.Date, 10);
 
             fields.Add("PERSON_CODE", "Πελάτης/Προμηθευτής", FieldType.String, 10);
@@ -59,9 +59,9 @@ namespace Em.OLAP {
 
             // These measures are declared Integer but carry six decimal places, so they can hold
             // fractional prices and quantities.
-            fields.Add("UNIT_PRICE", "Τιμή μονάδας", FieldType.Integer, 15, 6);
-            fields.Add("QTY", "Ποσότητα", FieldType.Integer, 15, 6);
-            fields.Add("CLEAN_VALUE", "Καθαρή αξία γραμμής", FieldType.Integer, 15, 6);
+            fields.Add("UNIT_PRICE", "Τιμή μονάδας", FieldType.Numeric, 15, 6);
+            fields.Add("QTY", "Ποσότητα", FieldType.Numeric, 15, 6);
+            fields.Add("CLEAN_VALUE", "Καθαρή αξία γραμμής", FieldType.Numeric, 15, 6);
 
             // The primary key identifies one invoice line: domain, company, year, document code,
             // series, number and line number. Two lines of the same invoice stay distinct only
@@ -157,7 +157,7 @@ namespace Em.OLAP {
                 // The column is added only if it is missing, so running the migration a second
                 // time does not fail with a duplicate column.
                 if (!database.Driver.GetTableStructure(this.name).ContainsField("TXN_LINENO")) {
-                    FieldStructure f = new FieldStructure("TXN_LINENO", FieldType.Integer, 8);
+                    FieldStructure f = new FieldStructure("TXN_LINENO", FieldType.Numeric, 8, 0);
                     // TXN_LINENO goes right after TXN_INVNO, which keeps the physical column order
                     // the same as the key order.
                     database.Driver.AddColumn(this.name, f, "TXN_INVNO");

@@ -13,11 +13,11 @@ namespace Em.Strategies
             // The field names are numbered from 1, for example CUSTOM_STR1. Forms, layouts and
             // macros use the same numbering to bind to these fields.
             for (int x = 1; x <= strCount; x++)
-                table.Fields.Add("CUSTOM_STR" + x, "Ελεύθερο πεδίο κειμένου #" + x, FieldType.AnyStr, 50, 0);
+                table.Fields.Add("CUSTOM_STR" + x, "Ελεύθερο πεδίο κειμένου #" + x, FieldType.String, 50, 0);
             for (int y = 1; y <= numCount; y++)
-                table.Fields.Add("CUSTOM_NUM" + y, "Ελεύθερο αριθμητικό πεδίο #" + y, FieldType.NumStr, 15, 3);
+                table.Fields.Add("CUSTOM_NUM" + y, "Ελεύθερο αριθμητικό πεδίο #" + y, FieldType.Numeric, 15, 3);
             for (int z = 1; z <= dateCount; z++)
-                table.Fields.Add("CUSTOM_DATE" + z, "Ελεύθερο πεδίο ημερομηνίας #" + z, FieldType.DateStr, 10, 0);
+                table.Fields.Add("CUSTOM_DATE" + z, "Ελεύθερο πεδίο ημερομηνίας #" + z, FieldType.Date, 10, 0);
         }
         /// <summary>
         /// Προσθέτει custom πεδία σε μια φόρμα

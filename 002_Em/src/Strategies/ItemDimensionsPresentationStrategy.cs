@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Em.Artabl.Records;
-using Em.Records;
 using EvriRio;
 
 namespace Em.Strategies

@@ -8,6 +8,12 @@ using EvriRio.Api.DatabaseLayer;
 using EvriRio.Api.DatabaseLayer.DbSchema;
 
 namespace EvriRio.Api {
+	// The sample uses the Api schema classes, not EvriRio.Table/Field/Index/FieldType.
+	using Table = EvriRio.Api.DatabaseLayer.DbSchema.Table;
+	using Field = EvriRio.Api.DatabaseLayer.DbSchema.Field;
+	using Index = EvriRio.Api.DatabaseLayer.DbSchema.Index;
+	using FieldType = EvriRio.Api.DatabaseLayer.DbSchema.FieldType;
+
 	/// <summary>
 	/// Shows the intended flow: open a connection, wrap it in Database, build an object graph and
 	/// save it through a factory.

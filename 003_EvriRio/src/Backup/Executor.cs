@@ -62,10 +62,10 @@ namespace EvriRio.Backup
             BackupOptions options = new BackupOptions();
             options.BackupType = (BackupType)type;
             // Recorded in the info file, so a restore can tell which engine produced the archive.
-            options.DbType = rootTables.Driver.Connection.ConnectionType == DatabaseConnectionType.Sqlite ? "SQLite" : "MySQL";
+            options.DbType = rootTables.Driver.Connection.ConnectionType == ConnectionType.SQLite ? "SQLite" : "MySQL";
             if (options.BackupType == BackupType.OneCompanyFull || options.BackupType == BackupType.OneYearAccounting ||
                 options.BackupType == BackupType.OneYearEmproriki || options.BackupType == BackupType.OneYearBridge ||
-                options.BackupType == BackupType.OneYear)
+                options.BackupType == BackupType.OneYearFull)
             {
                 // Need to select a company
                 Company company = QuarofenUi.CompanySelection(rootTables, rootTables.Environment.User, "Επιλογή εταιρίας", null, ownerForm);
@@ -76,7 +76,7 @@ namespace EvriRio.Backup
 
                 // Per-year types need a year as well as a company; OneCompanyFull stops after the
                 // company.
-                if (options.BackupType == BackupType.OneYearAccounting || options.BackupType == BackupType.OneYearEmproriki || options.BackupType == BackupType.OneYearBridge || options.BackupType == BackupType.OneYear)
+                if (options.BackupType == BackupType.OneYearAccounting || options.BackupType == BackupType.OneYearEmproriki || options.BackupType == BackupType.OneYearBridge || options.BackupType == BackupType.OneYearFull)
                 {
 
                     // Need to select a year
@@ -291,7 +291,7 @@ namespace EvriRio.Backup
             if (options.BackupType == BackupType.RootArea)
                 // Backup only root area DB
                 dbsToBackup.Add(rootTables.DbName);
-            else if (options.BackupType == BackupType.OneYear)
+            else if (options.BackupType == BackupType.OneYearFull)
             {
                 // Export all this year's databases
                 dbsToBackup = existing.FindAll(delegate(DatabaseName db)
@@ -411,7 +411,7 @@ namespace EvriRio.Backup
 
             // Check if selection is ok
             if (options.BackupType == BackupType.OneCompanyFull || options.BackupType == BackupType.OneYearAccounting ||
-                options.BackupType == BackupType.OneYearBridge || options.BackupType == BackupType.OneYear)
+                options.BackupType == BackupType.OneYearBridge || options.BackupType == BackupType.OneYearFull)
             {
                 // Need to select a company
                 Company company = QuarofenUi.CompanySelection(rootTables, rootTables.Environment.User, 
@@ -495,7 +495,7 @@ namespace EvriRio.Backup
 
 
                 if (options.BackupType == BackupType.OneCompanyFull || options.BackupType == BackupType.OneYearAccounting ||
-                options.BackupType == BackupType.OneYearBridge || options.BackupType == BackupType.OneYear) 
+                options.BackupType == BackupType.OneYearBridge || options.BackupType == BackupType.OneYearFull) 
                 {
                     // We want to restore in a specific company
                     dbname.CompanyId = options.RestoreCompanyId;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using EvriRio.Data2;
 
 
 namespace EvriRio.Controls2
@@ -57,32 +56,32 @@ namespace EvriRio.Controls2
         {
             this.components = new System.ComponentModel.Container();
             this.tabRowCol = new EvriRio.Controls2.RowColLayout();
-            this.quarofenButton1 = new EvriRio.Controls2.QuarofenButton();
-            this.quarofenDropDownList2 = new EvriRio.Controls2.QuarofenDropDownList();
-            this.quarofenDropDownList1 = new EvriRio.Controls2.QuarofenDropDownList();
-            this.quarofenLabel11 = new EvriRio.Controls2.QuarofenLabel();
-            this.quarofenLabel7 = new EvriRio.Controls2.QuarofenLabel();
-            this.quarofenLabel10 = new EvriRio.Controls2.QuarofenLabel();
-            this.quarofenLabel6 = new EvriRio.Controls2.QuarofenLabel();
-            this.quarofenTextBox8 = new EvriRio.Controls2.QuarofenTextBox();
-            this.quarofenTextBox10 = new EvriRio.Controls2.QuarofenTextBox();
-            this.quarofenTextBox9 = new EvriRio.Controls2.QuarofenTextBox();
-            this.quarofenTextBox7 = new EvriRio.Controls2.QuarofenTextBox();
-            this.quarofenTextBox2 = new EvriRio.Controls2.QuarofenTextBox();
-            this.quarofenLabel9 = new EvriRio.Controls2.QuarofenLabel();
-            this.quarofenLabel2 = new EvriRio.Controls2.QuarofenLabel();
-            this.quarofenTextBox1 = new EvriRio.Controls2.QuarofenTextBox();
+            this.quarofenButton1 = new EvriRio.QuarofenButton();
+            this.quarofenDropDownList2 = new EvriRio.QuarofenDropDownList();
+            this.quarofenDropDownList1 = new EvriRio.QuarofenDropDownList();
+            this.quarofenLabel11 = new EvriRio.QuarofenLabel();
+            this.quarofenLabel7 = new EvriRio.QuarofenLabel();
+            this.quarofenLabel10 = new EvriRio.QuarofenLabel();
+            this.quarofenLabel6 = new EvriRio.QuarofenLabel();
+            this.quarofenTextBox8 = new EvriRio.QuarofenTextBox();
+            this.quarofenTextBox10 = new EvriRio.QuarofenTextBox();
+            this.quarofenTextBox9 = new EvriRio.QuarofenTextBox();
+            this.quarofenTextBox7 = new EvriRio.QuarofenTextBox();
+            this.quarofenTextBox2 = new EvriRio.QuarofenTextBox();
+            this.quarofenLabel9 = new EvriRio.QuarofenLabel();
+            this.quarofenLabel2 = new EvriRio.QuarofenLabel();
+            this.quarofenTextBox1 = new EvriRio.QuarofenTextBox();
             this.formBindingSource = new System.Windows.Forms.BindingSource(this.components);
-            this.quarofenLabel8 = new EvriRio.Controls2.QuarofenLabel();
-            this.quarofenLabel1 = new EvriRio.Controls2.QuarofenLabel();
+            this.quarofenLabel8 = new EvriRio.QuarofenLabel();
+            this.quarofenLabel1 = new EvriRio.QuarofenLabel();
             this.tabPage1 = new System.Windows.Forms.TabPage();
-            this.quarofenTextBox4 = new EvriRio.Controls2.QuarofenTextBox();
-            this.quarofenTextBox6 = new EvriRio.Controls2.QuarofenTextBox();
-            this.quarofenTextBox5 = new EvriRio.Controls2.QuarofenTextBox();
-            this.quarofenTextBox3 = new EvriRio.Controls2.QuarofenTextBox();
-            this.quarofenLabel5 = new EvriRio.Controls2.QuarofenLabel();
-            this.quarofenLabel4 = new EvriRio.Controls2.QuarofenLabel();
-            this.quarofenLabel3 = new EvriRio.Controls2.QuarofenLabel();
+            this.quarofenTextBox4 = new EvriRio.QuarofenTextBox();
+            this.quarofenTextBox6 = new EvriRio.QuarofenTextBox();
+            this.quarofenTextBox5 = new EvriRio.QuarofenTextBox();
+            this.quarofenTextBox3 = new EvriRio.QuarofenTextBox();
+            this.quarofenLabel5 = new EvriRio.QuarofenLabel();
+            this.quarofenLabel4 = new EvriRio.QuarofenLabel();
+            this.quarofenLabel3 = new EvriRio.QuarofenLabel();
             this.button1 = new System.Windows.Forms.Button();
             this.tabs.SuspendLayout();
             this.header.SuspendLayout();
@@ -334,7 +333,7 @@ namespace EvriRio.Controls2
             // 
             // formBindingSource
             // 
-            this.formBindingSource.DataSource = typeof(EvriRio.Data2.Company);
+            this.formBindingSource.DataSource = typeof(EvriRio.Company);
             // 
             // quarofenLabel8
             // 

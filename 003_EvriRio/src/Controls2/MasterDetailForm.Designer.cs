@@ -20,7 +20,7 @@ namespace EvriRio.Controls2
 		private void InitializeComponent()
 		{
 			this.tabs = new System.Windows.Forms.TabControl();
-			this.grid = new EvriRio.Controls2.QuarofenGrid();
+			this.grid = new EvriRio.QuarofenGrid();
 			this.header = new EvriRio.Controls2.RowColLayout();
 			this.footer = new EvriRio.Controls2.RowColLayout();
 			this.SuspendLayout();

@@ -21,7 +21,7 @@ public class DatabaseDriver : DbCriteria.IValueFormatter
 
 	public static DatabaseDriver Create(ConnectionPoint cp)
 	{
-		if ( cp.ConnectionType == DatabaseManagementSystem.Sqlite )
+		if ( cp.ConnectionType == ConnectionType.SQLite )
 			return new SqliteDriver(cp);
 		return new MySqlDriver(cp);
 	}

@@ -175,7 +175,7 @@ namespace EvriRio.License
                 int rnd2 = LicenseManager.Calc(rnd1) & 0xFFFF;
                 s += Cv.ToString(rnd1) + " -> " + Cv.ToString(rnd2) + "\r\n";
             }
-            Quest.Inform(s);
+            Quest.Inform(s, null);
             //Challenge
             int number = 0;
             string letters = LicenseManager.GenerateUserChallenge(666, 123, out number);

@@ -5,8 +5,6 @@ using System.Drawing.Printing;
 using System.IO;
 using EvriRio.PrintForms.Text;
 using System.Diagnostics;
-using EvriRio.DataSets;
-using EvriRio.Common;
 using EvriRio.Reports.Outputs;
 
 namespace EvriRio.PrintForms
@@ -167,7 +165,7 @@ namespace EvriRio.PrintForms
             docInfo.ForcedPagination = ep.ForcedPagination;
             docInfo.ForcedPagesCount = ep.ForcedPagesCount;
             docInfo.ForcedFirstPageNο = ep.ForcedFirstPageNο;
-            docInfo.Form = new EvriRio.PrintForms.Laser.PrintForm();
+            docInfo.Form = new EvriRio.PrintForms.PrintForm();
             docInfo.Form.FromFastText(ft);
 
             if (masterMacros == null)
@@ -283,7 +281,7 @@ namespace EvriRio.PrintForms
             docInfo.ForcedPagination = ep.ForcedPagination;
             docInfo.ForcedPagesCount = ep.ForcedPagesCount;
             docInfo.ForcedFirstPageNο = ep.ForcedFirstPageNο;
-            docInfo.Form = new EvriRio.PrintForms.Laser.PrintForm();
+            docInfo.Form = new EvriRio.PrintForms.PrintForm();
             docInfo.Form.FromFastText(ft);
 
             if (masterMacros == null)
@@ -324,7 +322,7 @@ namespace EvriRio.PrintForms
 
         private class PrintDocRuntimeInfo
         {
-            public EvriRio.PrintForms.Laser.PrintForm Form;
+            public EvriRio.PrintForms.PrintForm Form;
             public EvriRio.PrintForms.Laser.Pagination Pagination;
             public bool Initialized;
             public BufferedContentProvider Provider;

@@ -11,7 +11,7 @@ namespace EvriRio.Strategies
     {
         #region Constructor
 
-        public KeywordSearchStrategy(Table table, string permanentFilter, EvriRio.UserControls.QuarofenGridColumnCollection visibleColumns, string searchText)
+        public KeywordSearchStrategy(Table table, string permanentFilter, EvriRio.QuarofenGridColumnCollection visibleColumns, string searchText)
         {
             this.table = table;
             this.permanentFilter = permanentFilter;
@@ -30,7 +30,7 @@ namespace EvriRio.Strategies
 
         protected Table table;
         protected string permanentFilter;
-        protected UserControls.QuarofenGridColumnCollection visibleColumns;
+        protected QuarofenGridColumnCollection visibleColumns;
         private List<searchToken> searchTokens = new List<searchToken>();
         
         protected string selectFields;
@@ -80,7 +80,7 @@ namespace EvriRio.Strategies
             }
 
             // Προσθέτουμε τα εμφανισιμα πεδία.
-            foreach (UserControls.QuarofenGridColumn col in visibleColumns)
+            foreach (QuarofenGridColumn col in visibleColumns)
             {
                 string fn = col.AttributeName;
                 // A column name already in parentheses is taken as an expression and is not
@@ -118,7 +118,7 @@ namespace EvriRio.Strategies
 					
                     // on all visible fields
                     List<string> keywordConditions = new List<string>();
-					foreach (UserControls.QuarofenGridColumn col in visibleColumns)
+					foreach (QuarofenGridColumn col in visibleColumns)
 					{
 						Field field = table.Fields[col.AttributeName];
 						// Visible columns that are not table fields, such as expressions, are

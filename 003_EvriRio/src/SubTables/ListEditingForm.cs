@@ -38,9 +38,9 @@ namespace EvriRio.SubTables
             Text = subTable.Title;
             
             ValidateEscape = true;
-            UserControls.QuarofenGridColumnCollection columns = new UserControls.QuarofenGridColumnCollection();
-            columns.Add(new UserControls.QuarofenGridColumn("PA_CODE", "Κδ", 4, new QuarofenTextBoxValidateHandler(validatePaCode)));
-            columns.Add(new UserControls.QuarofenGridColumn("PA_DESCR", "Τίτλος", 30, -1, System.Windows.Forms.HorizontalAlignment.Left, null));
+            QuarofenGridColumnCollection columns = new QuarofenGridColumnCollection();
+            columns.Add(new QuarofenGridColumn("PA_CODE", "Κδ", 4, new QuarofenTextBoxValidateHandler(validatePaCode)));
+            columns.Add(new QuarofenGridColumn("PA_DESCR", "Τίτλος", 30, -1, System.Windows.Forms.HorizontalAlignment.Left, null));
 
             foreach (EvriRio.SubTables.Pars.BasePar par in subTable.Pars)
             {
@@ -49,7 +49,7 @@ namespace EvriRio.SubTables
                 if (!(par is Pars.SeparatorPar) && 
                     !(par is Pars.SubtitlePar) )
                 {
-                    columns.Add(new UserControls.QuarofenGridColumn(par.FieldName, par.Caption, par.DataLength, -1, System.Windows.Forms.HorizontalAlignment.Left, null));
+                    columns.Add(new QuarofenGridColumn(par.FieldName, par.Caption, par.DataLength, -1, System.Windows.Forms.HorizontalAlignment.Left, null));
                 }
             }
 

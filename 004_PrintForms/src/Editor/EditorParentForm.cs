@@ -17,6 +17,7 @@ using EvriRio.Strategies;
 using EvriRio.PrintForms;
 using EvriRio.PrintForms.Text;
 using EvriRio.PrintForms.Laser;
+using EvriRio.License;
 
 namespace PrintForms.Editor
 {
@@ -249,7 +250,7 @@ namespace PrintForms.Editor
         return false;
       }
 
-      QuarofenLicense fl = QuarofenUi.LoadAndVerifyLicense(environment.RootTables, QuarofenProgram.Mylo, this);
+      QuarofenLicense fl = QuarofenUi.LoadAndVerifyLicense(environment.RootTables, QuarofenProgram.None, this);
       if (fl == null)
         return false;
       environment.License = fl;
@@ -505,7 +506,7 @@ namespace PrintForms.Editor
 
     private void mnuAbout_Click(object sender, EventArgs e)
     {
-      EvriRio.Version.Show(QuarofenProgram.Mylo, this);
+      EvriRio.Version.Show(QuarofenProgram.None, this);
     }
 
     private void mnuLabelWizzard_Click(object sender, EventArgs e)
@@ -1229,6 +1230,8 @@ namespace PrintForms.Editor
       // Print form properties
       printFormProperties = new PropertiesOfForm();
       printFormProperties.EditorCommitChangesRequest += new EditorCommitChangesEventHandler(printFormProperties_EditorCommitChangesRequest);
+      printFormProperties.AddPageRequested += new EventHandler(printFormProperties_AddPageRequested);
+      printFormProperties.DelPageRequested += new EventHandler(printFormProperties_DelPageRequested);
       pnlPropertiesHost.Controls.Add(printFormProperties);
 
       // Canvas properties

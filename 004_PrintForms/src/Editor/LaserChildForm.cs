@@ -484,7 +484,7 @@ namespace PrintForms.Editor
 			Size change = new Size(e.Location.X - this.mouseOriginalLocation.X, e.Location.Y - this.mouseOriginalLocation.Y);
 			SizeF realchange = this.unitConverter.DotsToMillimeters(change);
 			if (this.snapToGrid && ((Control.ModifierKeys & Keys.Shift) == 0)) realchange = this.snapValue(realchange, this.GridSize);
-			bool isMoving = this.mouseOriginalHitPos == Printable.HitPosition.Middle;
+			bool isMoving = this.mouseOriginalHitPos == Printable.HitPosition.ClientArea;
 
 			// The saved bounds are matched to the selection by index, so the drag is applied only
 			// while both lists have the same count; if the selection changed during the drag,
@@ -602,11 +602,11 @@ namespace PrintForms.Editor
 		{
 			switch (pos)
 			{
-			case Printable.HitPosition.Top:
-			case Printable.HitPosition.Bottom:
+			case Printable.HitPosition.TopCenter:
+			case Printable.HitPosition.BottomCenter:
 				return Cursors.SizeNS;
-			case Printable.HitPosition.Left:
-			case Printable.HitPosition.Right:
+			case Printable.HitPosition.MiddleLeft:
+			case Printable.HitPosition.MiddleRight:
 				return Cursors.SizeWE;
 			case Printable.HitPosition.TopLeft:
 			case Printable.HitPosition.BottomRight:
@@ -614,7 +614,7 @@ namespace PrintForms.Editor
 			case Printable.HitPosition.TopRight:
 			case Printable.HitPosition.BottomLeft:
 				return Cursors.SizeNESW;
-			case Printable.HitPosition.Middle:
+			case Printable.HitPosition.ClientArea:
 			default:
 				return Cursors.Default;
 			}
@@ -721,7 +721,7 @@ namespace PrintForms.Editor
 			if (insertable.NeedsCanvas)
 			{
 				dropZone = this.itemAtPoint(mousePixelsInPanel, true, ref hitPos);
-				if (dropZone == null || hitPos != Printable.HitPosition.Middle)
+				if (dropZone == null || hitPos != Printable.HitPosition.ClientArea)
 					return false;
 
 				bool match = false;
@@ -747,7 +747,7 @@ namespace PrintForms.Editor
 					-this.unitConverter.MillimetersToDots(plate.Left),
 					-this.unitConverter.MillimetersToDots(plate.Top));
 				hitPos = plate.GetHitPosition(this.unitConverter, mousePointOnPlate, false);
-				if (hitPos != Printable.HitPosition.Middle)
+				if (hitPos != Printable.HitPosition.ClientArea)
 					return false;
 
 				PointF mousePointOnForm = this.unitConverter.DotsToMillimeters(mousePixelsInPanel);
@@ -1431,9 +1431,9 @@ namespace PrintForms.Editor
 
 			// canvas
 			Canvas canvas = new Canvas();
-			// The canvas holds a single label cell, which RowColumn replication repeats across the
+			// The canvas holds a single label cell, which RightThenDown replication repeats across the
 			// plate.
-			canvas.Replication = Canvas.ReplicationType.RowColumn;
+			canvas.Replication = Canvas.ReplicationType.RightThenDown;
 			canvas.Text = "Labels";
 			canvas.Top = 0;
 			canvas.Left = 0;
@@ -1443,7 +1443,7 @@ namespace PrintForms.Editor
 
 			// labels
 			Element label = new Element();
-			label.BorderStyle = Printable.BorderStyleType.OneLine;
+			label.BorderStyle = Printable.BorderStyleType.Normal;
 			label.BorderWidth = 1;
 			label.BorderRadius = 4;
 			label.Top = 0;

@@ -140,7 +140,7 @@ namespace PrintForms.Editor
             takeSnapshot();
 
             // REPEAT is used only if no item is selected.
-            Canvas.ReplicationType replication = Canvas.ReplicationType.REPEAT;
+            Canvas.ReplicationType replication = Canvas.ReplicationType.Vertical;
             if (cmbReplication.SelectedItem != null) replication = (Canvas.ReplicationType)Enum.Parse(typeof(Canvas.ReplicationType), cmbReplication.SelectedItem.ToString());
 
             // Only Canvas items are changed; other selected printables keep their value but still

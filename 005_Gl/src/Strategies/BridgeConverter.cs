@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 
 using EvriRio;
-using EvriRio.Extensions;
-using EvriRio.Forms;
 using EvriRio.SubTables;
 
 namespace Gl.Strategies {

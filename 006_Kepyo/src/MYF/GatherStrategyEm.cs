@@ -186,7 +186,7 @@ namespace Kepyo.MYF
                             if (parameters.ShowInvoices)
                             {
                                 target.RevenuesSources.Add(new TxnSource(
-                                        QuarofenProgram.EM,
+                                        QuarofenProgram.Em,
                                         sale.GetFriendlyIdentification(),
                                         sale.InvDate,
                                         sale.Company,
@@ -261,7 +261,7 @@ namespace Kepyo.MYF
                             if (parameters.ShowInvoices)
                             {
                                 target.CashRegSources.Add(new TxnSource(
-                                        QuarofenProgram.EM,
+                                        QuarofenProgram.Em,
                                         sale.GetFriendlyIdentification(),
                                         sale.InvDate,
                                         sale.Company,
@@ -305,7 +305,7 @@ namespace Kepyo.MYF
                     if (parameters.ShowInvoices)
                     {
                         target.CashRegSources.Add(new TxnSource(
-                                QuarofenProgram.EM,
+                                QuarofenProgram.Em,
                                 "Cash Reg. " + cashReg.PaCode,
                                 parameters.FromDate,
                                 "(πελάτης ταμειακής)",
@@ -368,7 +368,7 @@ namespace Kepyo.MYF
                             if (parameters.ShowInvoices)
                             {
                                 target.ExpensesSources.Add(new TxnSource(
-                                        QuarofenProgram.EM,
+                                        QuarofenProgram.Em,
                                         purchase.GetFriendlyIdentification(),
                                         purchase.InvDate,
                                         purchase.Company,
@@ -424,7 +424,7 @@ namespace Kepyo.MYF
                             if (parameters.ShowInvoices)
                             {
                                 target.OtherExpensesSources.Add(new TxnSource(
-                                        QuarofenProgram.EM,
+                                        QuarofenProgram.Em,
                                         purchase.GetFriendlyIdentification(),
                                         purchase.InvDate,
                                         purchase.Company,

@@ -59,7 +59,7 @@ namespace Kepyo.MYF
                     if (parameters.ShowInvoices)
                     {
                         target.RevenuesSources.Add(new TxnSource(
-                                QuarofenProgram.GL,
+                                QuarofenProgram.Gl,
                                 txn.Code + " " + txn.TempNum,
                                 txn.Date,
                                 txn.MyfCompany,
@@ -87,7 +87,7 @@ namespace Kepyo.MYF
                     if (parameters.ShowInvoices)
                     {
                         target.ExpensesSources.Add(new TxnSource(
-                                QuarofenProgram.GL,
+                                QuarofenProgram.Gl,
                                 txn.Code + " " + txn.TempNum,
                                 txn.Date,
                                 txn.MyfCompany,
@@ -129,7 +129,7 @@ namespace Kepyo.MYF
                     if (parameters.ShowInvoices)
                     {
                         target.CashRegSources.Add(new TxnSource(
-                                QuarofenProgram.GL,
+                                QuarofenProgram.Gl,
                                 txn.Code + " " + txn.TempNum,
                                 txn.Date,
                                 txn.MyfCompany,
@@ -162,7 +162,7 @@ namespace Kepyo.MYF
                     if (parameters.ShowInvoices)
                     {
                         target.OtherExpensesSources.Add(new TxnSource(
-                                QuarofenProgram.GL,
+                                QuarofenProgram.Gl,
                                 txn.Code + " " + txn.TempNum,
                                 txn.Date,
                                 txn.MyfCompany,

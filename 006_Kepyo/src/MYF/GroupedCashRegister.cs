@@ -2,6 +2,7 @@ using System;
 using EvriRio;
 using System.Windows.Forms;
 using EvriRio.XML;
+using XML = EvriRio.XML;
 
 namespace Kepyo.MYF
 {

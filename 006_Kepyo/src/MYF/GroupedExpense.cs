@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using EvriRio;
 using EvriRio.XML;
+using XML = EvriRio.XML;
 
 namespace Kepyo.MYF
 {

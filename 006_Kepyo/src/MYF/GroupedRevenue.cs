@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using EvriRio;
-using EvriRio.Data;
 using EvriRio.XML;
 
 namespace Kepyo.MYF {

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 
 using EvriRio;
-using EvriRio.Data;
 
 namespace Kepyo.MYF {
     public class MyfReport : ReportBase {

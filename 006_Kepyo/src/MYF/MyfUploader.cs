@@ -20,8 +20,8 @@ namespace Kepyo.MYF {
         public string Username = String.Empty;
         public string Password = String.Empty;
         public string Filename = String.Empty;
-        public string UploadUrl = "https://www1.gsis.gr/myf/oltp/api/post/file";
-        public string StatusUrl = "https://www1.gsis.gr/myf/oltp/api/post/status";
+        public string UploadUrl = LocalStorage.LoadKey("MyfUploadUrl", "https://www1.gsis.gr/myf/oltp/api/post/file");
+        public string StatusUrl = LocalStorage.LoadKey("MyfStatusUrl", "https://www1.gsis.gr/myf/oltp/api/post/status");
         public string StatusPackageId = String.Empty;
 
         #region Upload file

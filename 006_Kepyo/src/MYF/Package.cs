@@ -7,7 +7,6 @@ using System.Text;
 using Ionic.Zip;
 
 using EvriRio;
-using EvriRio.MyLabel;
 using EvriRio.XML;
 
 namespace Kepyo.MYF

@@ -54,13 +54,13 @@ namespace Kepyo.MYF
 			// Programs other than the three listed print as unknown rather than failing.
 			string progtext = "(άγνωστο)";
 
-			if (Program == QuarofenProgram.Purchase)
+			if (Program == QuarofenProgram.Em)
 				progtext = "Εμπ. Διαχ/ση";
 
-			else if (Program == QuarofenProgram.General)
+			else if (Program == QuarofenProgram.Gl)
 				progtext = "Γεν. Λογ/κή";
 
-			else if (Program == QuarofenProgram.StockBook)
+			else if (Program == QuarofenProgram.Sx)
 				progtext = "Εσοδα Εξοδα";
 
 			paginator.AddString(progtext, 12, System.Windows.Forms.HorizontalAlignment.Left);

@@ -517,7 +517,7 @@ namespace Management.DosQuarofen
       {
         // Duplicates are not errors: the user is told and the record is skipped. An import run
         // twice keeps the first copy.
-        Quest.Inform( "Στον πίνακα " + table.Name + "\r\nη εγγραφή " + recValues.ToString() + "\r\nυπάρχει ήδη και θα αγνοηθεί" );
+        Quest.Inform( "Στον πίνακα " + table.Name + "\r\nη εγγραφή " + recValues.ToString() + "\r\nυπάρχει ήδη και θα αγνοηθεί", null );
         return false;
       }
       return true;
@@ -530,7 +530,7 @@ namespace Management.DosQuarofen
       foreach (string idFieldName in table.IdFieldNames) pk[idFieldName] = recValues[idFieldName];
       if (table.RecExists( pk ))
       {
-        Quest.Inform( "Στον πίνακα " + table.Name + "\r\nη εγγραφή " + recValues.ToString() + "\r\nυπάρχει ήδη και θα αγνοηθεί" );
+        Quest.Inform( "Στον πίνακα " + table.Name + "\r\nη εγγραφή " + recValues.ToString() + "\r\nυπάρχει ήδη και θα αγνοηθεί", null );
         return false;
       }
       string cashKey = Cv.ToString( recValues["CASHKEY"] );
@@ -571,7 +571,7 @@ namespace Management.DosQuarofen
       foreach (string idFieldName in table.IdFieldNames) pk[idFieldName] = recValues[idFieldName];
       if (table.RecExists( pk ))
       {
-        Quest.Inform( "Στον πίνακα " + table.Name + "\r\nη εγγραφή " + recValues.ToString() + "\r\nυπάρχει ήδη και θα αγνοηθεί" );
+        Quest.Inform( "Στον πίνακα " + table.Name + "\r\nη εγγραφή " + recValues.ToString() + "\r\nυπάρχει ήδη και θα αγνοηθεί", null );
         return false;
       }
       return true;
@@ -619,7 +619,7 @@ namespace Management.DosQuarofen
 
       if (table.RecExists( new PrimaryKey( "GLACNT", recValues["GLACNT"] ) ))
       {
-        Quest.Inform( "Στον πίνακα " + table.Name + "\r\nο λογαριασμός " + old_acnt + "\r\nυπάρχει ήδη και θα αγνοηθεί" );
+        Quest.Inform( "Στον πίνακα " + table.Name + "\r\nο λογαριασμός " + old_acnt + "\r\nυπάρχει ήδη και θα αγνοηθεί", null );
         return false;
       }
       GlDatabase gldb = (GlDatabase)table.Database;

@@ -61,7 +61,7 @@ namespace Management.DosQuarofen {
                 if (importInfo.targetCompany == null)
                     return;
                 importInfo.targetYear = QuarofenUi.YearSelection(environment.RootTables, environment.User, importInfo.targetCompany,
-                    "Επιλογή έτους κατάληξης", QuarofenProgram.Unknown, true,
+                    "Επιλογή έτους κατάληξης", QuarofenProgram.None, true,
                     new Year(importInfo.sourceYearId), ownerForm);
                 if (importInfo.targetYear == null)
                     return;

@@ -5,7 +5,6 @@ using System.Linq;
 using EvriRio;
 using EvriRio.DataBinding;
 using EvriRio.DAL;
-using EvriRio.Runnables;
 using Em;
 using Gl;
 using Sx;
@@ -44,9 +43,9 @@ namespace Management.Runnables
 			var gl = new GlDatabase(new GlEnvironment(environment), company.Id, year);
 			var sx = new SxDatabase(new SxEnvironment(environment), company.Id, year);
 
-			em.OpenDatabase(exclusively: false);
-			gl.OpenDatabase(exclusively: false);
-			sx.OpenDatabase(exclusively: false);
+			em.OpenDatabase(allowDifferentVersion: false);
+			gl.OpenDatabase(allowDifferentVersion: false);
+			sx.OpenDatabase(allowDifferentVersion: false);
 
 			checkMixedLanguage_background_db(worker, em, tables_db01);
 			checkMixedLanguage_background_db(worker, gl, tables_db05);
@@ -201,7 +200,7 @@ namespace Management.Runnables
 			// The prompt repeats only when the manual input box is cancelled.
 			do
 			{
-				option = Quest.SelectOne(options, title);
+				option = Quest.SelectOne(options, title, 0, null);
 				//
 				// Είτε escape, είτε "ως έχει"
 				if (option == -1 || option == 0)
@@ -219,7 +218,7 @@ namespace Management.Runnables
 				else if (option == 3)
 				{
 					newWord = word;
-					if (Quest.InputBox("Δώστε νέα τιμή", ref newWord, word.Length))
+					if (Quest.InputBox("Δώστε νέα τιμή", ref newWord, word.Length, null))
 						return true;
 				}
 				else if (option == 4)

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Linq;
 using EvriRio;
-using EvriRio.Runnables;
 using Em;
 using Gl;
 using Sx;
@@ -38,7 +37,7 @@ namespace Management.Runnables
 			// A database that does not exist is skipped without any note in the result.
 			if (emDatabase.DatabaseExists())
 			{
-				emDatabase.OpenDatabase(exclusively: false);
+				emDatabase.OpenDatabase(allowDifferentVersion: false);
 				try
 				{
 					// Every em table is checked, but in gl and sx only the tables listed below.
@@ -56,7 +55,7 @@ namespace Management.Runnables
 			var glDatabase = new GlDatabase(new GlEnvironment(environment), company.Id, year);
 			if (glDatabase.DatabaseExists())
 			{
-				glDatabase.OpenDatabase(exclusively: false);
+				glDatabase.OpenDatabase(allowDifferentVersion: false);
 				try
 				{
 					checkUninqueRecords_checkTable(worker, ref so_far, total, glDatabase.Accounts);
@@ -71,7 +70,7 @@ namespace Management.Runnables
 			var sxDatabase = new SxDatabase(new SxEnvironment(environment), company.Id, year);
 			if (sxDatabase.DatabaseExists())
 			{
-				sxDatabase.OpenDatabase(exclusively: false);
+				sxDatabase.OpenDatabase(allowDifferentVersion: false);
 				try
 				{
 					checkUninqueRecords_checkTable(worker, ref so_far, total, sxDatabase.Customers);

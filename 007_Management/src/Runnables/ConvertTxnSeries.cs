@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using EvriRio;
 using EvriRio.DAL;
-using EvriRio.Runnables;
 using Em;
 
 namespace Management.Runnables

@@ -31,7 +31,7 @@ namespace Management.Runnables {
                 environment.User,
                 copyInfo.TargetComp,
                 "Ετος προορισμού (Εσοδα-Εξοδα)",
-                QuarofenProgram.SX,
+                QuarofenProgram.Sx,
                 true,
                 year,
                 ownerForm

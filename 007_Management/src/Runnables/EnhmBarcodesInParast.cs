@@ -6,7 +6,6 @@ using EvriRio;
 using EvriRio.DAL;
 using Em;
 using System.Collections.Generic;
-using EvriRio.Runnables;
 
 namespace Management.Runnables
 {

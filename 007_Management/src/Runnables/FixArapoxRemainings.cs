@@ -46,7 +46,7 @@ namespace Management.Runnables
                 {
                     pas[i] = ((Em.ArtablRec)artablRecs[i]).PaCode + ": " + ((Em.ArtablRec)artablRecs[i]).PaDescr;
                 }
-                int idxPaCode = Quest.SelectOne(pas, "Χώρος μετακύλισης υπολοίπων", 0);
+                int idxPaCode = Quest.SelectOne(pas, "Χώρος μετακύλισης υπολοίπων", 0, null);
                 // Cancelling the choice ends the job quietly before any transaction is opened.
                 if (idxPaCode == -1) return;
                 paCode = ((Em.ArtablRec)artablRecs[idxPaCode]).PaCode;

@@ -143,7 +143,7 @@ namespace Management.Runnables
 
             // For DoseisPicking items the whole amount is moved into FPITEM and both prices are
             // set to zero. This only happens once, while FPITEM is still zero.
-            if (item.ItemType == Em.ItemType.DoseisPicking)
+            if (item.ItemType == Em.ItemType.FPA)
             {
                 if (extprice != decimal.Zero && fpitem == decimal.Zero)
                 {

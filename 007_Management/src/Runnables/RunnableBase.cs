@@ -39,7 +39,7 @@ namespace Management.Runnables {
                 return false;
             // Cancelling either selection returns false; company and year are needed by
             // onRunBackground in the subclasses.
-            this.year = QuarofenUi.YearSelection(environment.RootTables, environment.User, company, "Ετος χρήσης", QuarofenProgram.Unknown, true, Year.Current, ownerForm);
+            this.year = QuarofenUi.YearSelection(environment.RootTables, environment.User, company, "Ετος χρήσης", QuarofenProgram.None, true, Year.Current, ownerForm);
             if (this.year == null)
                 return false;
             return true;

@@ -120,7 +120,7 @@ namespace Management.Runnables
                 {
                     worker.ReportProgress(i * 100 / num, "Πωλήσεις " + sale.InvCode + " " + sale.InvSeira + " " + sale.InvNo);
                     sale.LoadLines();
-                    sale.PostToBridge(BridgeChangeType.New);
+                    sale.PostToBridge(BridgeChangeType.Inserted);
                 }
 
                 worker.ReportProgress(i++ * 100 / num, "Αγορές");
@@ -128,7 +128,7 @@ namespace Management.Runnables
                 {
                     worker.ReportProgress(i * 100 / num, "Αγορές " + purch.InvCode + " " + purch.InvSeira + " " + purch.InvNo);
                     purch.LoadLines();
-                    purch.PostToBridge(BridgeChangeType.New);
+                    purch.PostToBridge(BridgeChangeType.Inserted);
                 }
 
                 worker.ReportProgress(i++ * 100 / num, "Εισπράξεις");
@@ -136,7 +136,7 @@ namespace Management.Runnables
                 {
                     worker.ReportProgress(i * 100 / num, "Εισπράξεις " + income.InvCode + " " + income.InvSeira + " " + income.InvNo);
                     income.LoadLines();
-                    income.PostToBridge(BridgeChangeType.New);
+                    income.PostToBridge(BridgeChangeType.Inserted);
                 }
 
                 worker.ReportProgress(i++ * 100 / num, "Πληρωμές");
@@ -144,7 +144,7 @@ namespace Management.Runnables
                 {
                     worker.ReportProgress(i * 100 / num, "Πληρωμές " + payment.InvCode + " " + payment.InvSeira + " " + payment.InvNo);
                     payment.LoadLines();
-                    payment.PostToBridge(BridgeChangeType.New);
+                    payment.PostToBridge(BridgeChangeType.Inserted);
                 }
 
                 worker.ReportProgress(i++ * 100 / num, "Κιν. Αξιογράφων");
@@ -152,7 +152,7 @@ namespace Management.Runnables
                 {
                     worker.ReportProgress(i * 100 / num, "Αξιογράφων " + axiogrTxn.InvCode + " " + axiogrTxn.InvSeira + " " + axiogrTxn.InvNo);
                     axiogrTxn.LoadLines();
-                    axiogrTxn.PostToBridge(BridgeChangeType.New);
+                    axiogrTxn.PostToBridge(BridgeChangeType.Inserted);
                 }
 
                 worker.ReportProgress(i++ * 100 / num, "Οικονομικές");
@@ -160,7 +160,7 @@ namespace Management.Runnables
                 foreach (Em.EcoTransactionRec economic in transferToBridge_loadRecs(this.info.economics, "ecmast", this.database, "CASHDATE", this.info.fromDate, this.info.toDate))
                 {
                     worker.ReportProgress(i * 100 / num, "Οικονομικές " + economic.InvCode + " " + economic.InvSeira + " " + economic.InvNo);
-                    economic.PostToBridge(BridgeChangeType.New);
+                    economic.PostToBridge(BridgeChangeType.Inserted);
                 }
 
                 this.database.Driver.CommitTransaction();

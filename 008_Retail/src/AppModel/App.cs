@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Xml;
 using Retail.Ui;
-using Retail.DAL;
 using Em;
 using EvriRio;
 using EvriRio.DAL;
@@ -336,12 +335,12 @@ namespace Retail.AppModel
                 sale.Insert();
                 sale.InsertLines();
 
-                sale.Post();
+                sale.Post(true);
 
-                sale.PostToBridge();
+                sale.PostToBridge(BridgeChangeType.Inserted);
                 
                 // Keeps the sales series numbering in step with the document just created.
-                EmLogic.SetLastInvoiceNum(environment.EmDatabase, Artabl.Pin.Sales, sale.RelatedInvCode, sale.InvSeira, sale.InvNo);
+                EmLogic.SetLastInvoiceNum(environment.EmDatabase, Em.Artabl.Pin.SaleTypes, sale.RelatedInvCode, sale.InvSeira, sale.InvNo);
 
                 register.SetLastBatch(batch);
                 register.Update();
@@ -415,7 +414,7 @@ namespace Retail.AppModel
             BaseCriteria crit = new BaseCriteria(Environment.EmDatabase);
 
             ReportOutputInfo ro = new ReportOutputInfo();
-            ro.Type = ReportOutputType.Printer;
+            ro.Type = ReportOutputType.WindowsPrinter;
             ro.PrinterName = register.GeneralPrinterName;
             ro.PrinterInfo = PrinterManager.GetPrinterInfo(ro.PrinterName);
 
@@ -440,7 +439,7 @@ namespace Retail.AppModel
             BaseCriteria crit = new BaseCriteria(Environment.EmDatabase);
 
             ReportOutputInfo ro = new ReportOutputInfo();
-            ro.Type = ReportOutputType.Printer;
+            ro.Type = ReportOutputType.WindowsPrinter;
             ro.PrinterName = register.GeneralPrinterName;
             ro.PrinterInfo = PrinterManager.GetPrinterInfo(ro.PrinterName);
 
@@ -466,7 +465,7 @@ namespace Retail.AppModel
             BaseCriteria crit = new BaseCriteria(Environment.EmDatabase);
 
             ReportOutputInfo ro = new ReportOutputInfo();
-            ro.Type = ReportOutputType.Printer;
+            ro.Type = ReportOutputType.WindowsPrinter;
             ro.PrinterName = register.GeneralPrinterName;
             ro.PrinterInfo = PrinterManager.GetPrinterInfo(ro.PrinterName);
 

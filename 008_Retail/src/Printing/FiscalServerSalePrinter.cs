@@ -40,7 +40,7 @@ namespace Retail.Printing
             
             // The file is created straight in the watched folder, so the server may see it before
             // it is fully written.
-            using (StreamWriter writer = File.CreateText(register.FiscalServerFolder + @"\" + fname))
+            using (StreamWriter writer = File.CreateText(Path.Combine(register.FiscalServerFolder, fname)))
             {
                 printHeader(sale, writer);
 

@@ -33,7 +33,7 @@ namespace Retail.Printing
             EvriRio.Reports.Criteria.BaseCriteria critData = new EvriRio.Reports.Criteria.BaseCriteria(environment.EmDatabase);
 
             ReportOutputInfo outputInfo = new ReportOutputInfo();
-            outputInfo.Type = ReportOutputType.Printer;
+            outputInfo.Type = ReportOutputType.WindowsPrinter;
             outputInfo.PrinterName = register.ReceiptWindowsPrinterName;
             outputInfo.PrinterInfo = PrinterManager.GetPrinterInfo(outputInfo.PrinterName);
 

@@ -156,7 +156,7 @@ namespace Retail.Reports
             paginator.AddEmptyCell(1);
             paginator.AddEmptyCell(1);
             paginator.AddEmptyCell(1);
-            paginator.AddDecimal(amt, 8);
+            paginator.AddDecimal(amt, 8, 2);
             paginator.LineFinished(null);
         }
     }

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using EvriRio;
 using Retail.UiLib;
-using Em.Library;
 
 namespace Retail.Ui
 {

@@ -1083,11 +1083,11 @@ namespace Retail.Ui
                     }
                     report += "\r\n";
                     report += "Τ.Μ.: " + EvriRio.Cv.ToString(item.Price);
-                    InformationForm.Inform(report);
+                    InformationForm.Inform(report, this);
                     return;
                 }
 
-                InformationForm.Inform("Ο κωδικός δεν βρέθηκε: " + barcode);
+                InformationForm.Inform("Ο κωδικός δεν βρέθηκε: " + barcode, this);
                 entryBuffer = string.Empty;
             }
         }
@@ -1302,7 +1302,7 @@ namespace Retail.Ui
             // the buffer.
             if (!search.SearchWithoutPopup(entryBuffer, ref itemCode, ref dimColor, ref dimSize, ref dim3d))
             {
-                InformationForm.Inform("Ο κωδικός δεν βρέθηκε: " + entryBuffer);
+                InformationForm.Inform("Ο κωδικός δεν βρέθηκε: " + entryBuffer, this);
                 entryBuffer = string.Empty;
                 return;
             }

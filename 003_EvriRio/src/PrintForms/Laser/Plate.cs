@@ -21,7 +21,7 @@ namespace EvriRio.PrintForms.Laser
             {
                 // Only replicated canvases naming a relation in Text take part. Two canvases with
                 // the same Text make Add throw.
-                if (c.Text == null || c.Text.Length == 0 || c.Replication == CanvasReplicate.No) continue;
+                if (c.Text == null || c.Text.Length == 0 || c.Replication == Canvas.ReplicationType.None) continue;
                 List<Pagination.ReplicatedSlotsCollection> slots = c.CalculatePrintingSlots(paintParams);
                 if (slots == null || slots.Count == 0) continue;
                 slotsPerRelation.Add(c.Text, slots);

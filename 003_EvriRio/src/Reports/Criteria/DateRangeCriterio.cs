@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using EvriRio.Printing;
 using EvriRio.Reports;
 using EvriRio.DAL;
 
@@ -169,7 +168,7 @@ namespace EvriRio.Reports.Criteria
             fieldName = SqlSyntax.EscapeName(fieldName);
             DateTime today = DateTime.Today;                       
             switch (op) {
-                case DateRangeOperator.ShowAll:
+                case DateRangeOperator.All:
                     return string.Empty;                                                                                                
                 case DateRangeOperator.FromTo:
                     DateTime d1 = Cv.ToDateTime(model[VariableName + "Value1"]);
@@ -218,7 +217,7 @@ namespace EvriRio.Reports.Criteria
         protected DateTime getDateFor(DateRangeOperator op, bool from) {
             DateTime today = DateTime.Today;
             switch (op) {
-                case DateRangeOperator.ShowAll:
+                case DateRangeOperator.All:
                     return DateTime.MinValue;
                 case DateRangeOperator.Today:
                     return today;

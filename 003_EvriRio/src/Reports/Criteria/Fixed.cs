@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using EvriRio.Persistence;
 
 namespace EvriRio.Reports.Criteria
 {
@@ -34,7 +33,7 @@ namespace EvriRio.Reports.Criteria
         
         protected override void onGenerateControls(QuarofenForm form, int row, ControlsLayout layout) {
             // Drawn emphasised and clipped to the caption width.
-            form.Say(row, layout.CaptionColumn, layout.CaptionWidth, Caption, stress:true);
+            form.Say(row, layout.CaptionColumn, layout.CaptionWidth, Caption, bold:true);
         }
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using EvriRio.DAL;
-using EvriRio.Utils;
 
 namespace EvriRio.Reports.Criteria
 {

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using EvriRio.DAL;
-using EvriRio.Persistence;
 
 namespace EvriRio.Reports.Criteria
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using EvriRio.Printing;
 using EvriRio.Reports;
 using EvriRio.DAL;
 

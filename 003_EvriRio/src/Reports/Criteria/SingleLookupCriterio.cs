@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using EvriRio.Reports;
 using EvriRio.DAL;
-using EvriRio.Persistence;
 
 namespace EvriRio.Reports.Criteria
 {

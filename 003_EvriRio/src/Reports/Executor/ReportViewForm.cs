@@ -217,7 +217,7 @@ namespace EvriRio.Reports.Executor {
 			if (lineData.Type == CellsLineType.ReportFinished)
 				return;
 
-			if (lineData.Type == CellsLineType.Normal) {
+			if (lineData.Type == CellsLineType.Cells) {
 
 				if (lineData.IsHeader) {	// header
 					// Header lines are shown only until the first body line, so headers repeated

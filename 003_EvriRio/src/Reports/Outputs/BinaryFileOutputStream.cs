@@ -34,7 +34,7 @@ namespace EvriRio.Reports.Outputs
                     line.Type != CellsLineType.HorizontalLine &&
                     line.Type != CellsLineType.PageBreak &&
                     line.Type != CellsLineType.ReportFinished &&
-                    line.Type == CellsLineType.Normal)
+                    line.Type == CellsLineType.Cells)
                 {
                     // A width of 0 with false is passed, so the cells are not padded to the
                     // printer width as they are in the text output.

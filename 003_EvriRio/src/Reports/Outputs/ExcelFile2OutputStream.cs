@@ -36,7 +36,7 @@ namespace EvriRio.Reports.Outputs
                 line.Type != CellsLineType.HorizontalLine &&
                 line.Type != CellsLineType.PageBreak &&
                 line.Type != CellsLineType.ReportFinished &&
-                line.Type == CellsLineType.Normal)
+                line.Type == CellsLineType.Cells)
             {
                 // Σάρωση των κελιών της γραμμής
                 ModelBase modelBase = new ModelBase();

@@ -54,7 +54,7 @@ namespace EvriRio.Reports.Outputs
 					thisLogicalPage = new List<CellsLine>();
 					continue;
 				}
-				if(line.Type == CellsLineType.HorizontalLine || line.Type == CellsLineType.HorizontalLineDouble || line.Type == CellsLineType.Normal) {
+				if(line.Type == CellsLineType.HorizontalLine || line.Type == CellsLineType.HorizontalLineDouble || line.Type == CellsLineType.Cells) {
 					thisLogicalPage.Add(line);
 					continue;
 				}
@@ -105,7 +105,7 @@ namespace EvriRio.Reports.Outputs
 				return;
 			}
 
-			if(line.Type == CellsLineType.Normal) {
+			if(line.Type == CellsLineType.Cells) {
 				List<Printable> printablesLeft = new List<Printable>();
 				List<Printable> printablesCenter = new List<Printable>();
 				List<Printable> printablesRight = new List<Printable>();
@@ -294,7 +294,7 @@ namespace EvriRio.Reports.Outputs
 			{
 				// A new XGraphics is created for every printable, once per item on the page.
 				using(XGraphics g = XGraphics.FromPdfPage(page)) {
-					XPen pen = new XPen(Color);
+					XPen pen = new XPen(XColor.FromArgb(Color.ToArgb()));
 					if(IsLine) {
 						float y = Top + Height/2;
 						g.DrawLine(pen, Left, y, Right, y);
@@ -309,12 +309,12 @@ namespace EvriRio.Reports.Outputs
 					}
 					if(Text != null && Text.Length > 0) {
 						XPdfFontOptions options = new XPdfFontOptions(PdfFontEncoding.Unicode);
-						XFont font = new XFont(FontName, FontSize, XFontStyle.Regular, options);
-						XBrush brush = new SolidBrush(Color);
+						XFont font = new XFont(FontName, FontSize, XFontStyleEx.Regular, options);
+						XBrush brush = new XSolidBrush(XColor.FromArgb(Color.ToArgb()));
 						XStringFormat format = new XStringFormat();
-						format.Alignment = Alignment;
+						format.Alignment = (XStringAlignment)Alignment;
 						
-						g.DrawString(Text, font, brush, Bounds, format);
+						g.DrawString(Text, font, brush, new XRect(Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height), format);
 					}
 				}
 			}

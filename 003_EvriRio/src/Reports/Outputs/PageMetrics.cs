@@ -92,7 +92,7 @@ namespace EvriRio.Reports.Outputs
 
             XPdfFontOptions options = new XPdfFontOptions(PdfFontEncoding.Unicode);
 
-            XFont font = new XFont(fontName, fontSize, XFontStyle.Regular, options);
+            XFont font = new XFont(fontName, fontSize, XFontStyleEx.Regular, options);
             result.Height = (float)font.GetHeight();
 
             // XGraphics needs a page to measure on, so a temporary page is added and then removed
@@ -101,7 +101,7 @@ namespace EvriRio.Reports.Outputs
             page.Size = PdfSharp.PageSize.A4;
             page.Orientation = landscape ? PdfSharp.PageOrientation.Landscape : PdfSharp.PageOrientation.Portrait;
 
-            XFont monospacedFont = new XFont("Courier New", fontSize, XFontStyle.Regular, options);
+            XFont monospacedFont = new XFont("Courier New", fontSize, XFontStyleEx.Regular, options);
             XGraphics gfx = XGraphics.FromPdfPage(page);
 
             string testString = new string('M', 100);

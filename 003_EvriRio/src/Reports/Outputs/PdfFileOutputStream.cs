@@ -73,6 +73,7 @@ namespace EvriRio.Reports.Outputs
 
         private void generatePdf()
         {
+            PdfFontResolver.Install();
             PdfDocument document = new PdfDocument();
 
             PageMetrics metrics = new PageMetrics(document, this.landscape, this.fontName, this.fontSize);

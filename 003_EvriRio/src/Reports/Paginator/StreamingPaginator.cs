@@ -130,7 +130,7 @@ namespace EvriRio.Reports.Paginator
 		public void SeparatorLine(bool doubleRuler = false)
 		{
 			checkBeforePrintLine();
-			sendLine(doubleRuler?CellsLineType.DoubleRuler:CellsLineType.SimpleRuler,null);			pageLinesSoFar++;
+			sendLine(doubleRuler?CellsLineType.HorizontalLineDouble:CellsLineType.HorizontalLine,null);			pageLinesSoFar++;
 		}
 
         public void PageFinished()

@@ -30,7 +30,7 @@ namespace EvriRio.Reports.UserReport
 			Caption = "Αναφορές Χρήστη";
 			// Limits browsing to reports of the current program, matching the PROGRAM value
 			// onClearRec writes into every new record.
-			this.permanentTableFilter = "PROGRAM = '" + program.ToString() + "'";
+			this.permanentTableFilter = "PROGRAM = '" + program.ToString().ToUpper() + "'";
 			onDrawScreen();
 			this.rec = (UserReportRec) database.Environment.RootTables.UserReports.Create();
 			onClearRec();
@@ -40,7 +40,7 @@ namespace EvriRio.Reports.UserReport
 		protected override void onClearRec()
 		{
 			rec.Clear();
-			rec["PROGRAM"] = program.ToString();
+			rec["PROGRAM"] = program.ToString().ToUpper();
 			rec["FONT_NAME"] = "Tahoma";
 			rec["FONT_SIZE"] = 9M;
 			// "O" is read back by packReportData as landscape, so a new report starts in landscape

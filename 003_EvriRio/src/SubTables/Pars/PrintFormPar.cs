@@ -93,7 +93,7 @@ namespace EvriRio.SubTables.Pars {
 			RootDatabase rootDb = BoundRec.Table.Database.Environment.RootTables;
 			PrimaryKey key = SearchStrategy.SearchingFor(rootDb.PrintForms, "CODE", text, "PREFIX = " + rootDb.Driver.FormatString(this.printFormDomain), ownerForm);
 			if (key != null) {
-				PrintFormRec printForm = rootDb.PrintForms.LoadRec(key);
+				PrintFormRec printForm = (PrintFormRec) rootDb.PrintForms.LoadRec(key);
 				if (printForm != null) {
 					text = printForm.Code;
 					model[varPrefix + "PRINT_FORM_CODE-DESCR"] = printForm.Title;

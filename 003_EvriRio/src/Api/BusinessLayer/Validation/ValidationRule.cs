@@ -33,11 +33,11 @@ namespace EvriRio.Api.BusinessLayer.Validation
         public bool AppliesTo(ValidationScenario validation)
         {
             if (this.scenario == ValidationScenario.Save)
-                return validation == ValidationScenario.None ||
+                return validation == ValidationScenario.Insert ||
                        validation == ValidationScenario.Update ||
                        validation == ValidationScenario.Save;
-            else if (this.scenario == ValidationScenario.None)
-                return validation == ValidationScenario.None ||
+            else if (this.scenario == ValidationScenario.Insert)
+                return validation == ValidationScenario.Insert ||
                        validation == ValidationScenario.Save;
             else if (this.scenario == ValidationScenario.Update)
                 return validation == ValidationScenario.Update ||
