@@ -919,9 +919,9 @@ namespace DBU
 		private bool tryLoadCsv(string filename, QuarofenGridColumnCollection columns, ModelList rows)
 		{
 			// The two arrays are parallel: the shown name at index i maps to the encoding name at
-			// i, e.g. "DOS 737" -> "737".
+			// i, e.g. "DOS 737" -> "ibm737".
 			string[] encodingNames = new string[] { "UTF-8", "Windows-1253", "DOS 737" };
-			string[] encodingPages = new string[] { "utf8", "1253", "737" };
+			string[] encodingPages = new string[] { "utf-8", "windows-1253", "ibm737" };
 
 			int opt = Quest.SelectOne(encodingNames, "Κωδικοσελίδα", 0, this);
 			if (opt == -1)

@@ -400,7 +400,7 @@ namespace Em
         /// position_zeroBased ones, so with position 2, "AB  CD" becomes "ABCD". It only touches
         /// rows where those two characters are both spaces, so other values are kept.
         /// </summary>
-        public void RemoveTwoExtraSpaces(int paparNo_oneBased, int position_zeroBased, string[] pinCodes)
+        public void RemoveTwoExtraSpaces(int paparNo_oneBased, int position_zeroBased, params string[] pinCodes)
         {
             string paparN = "PA_PAR" + paparNo_oneBased.ToString().PadLeft(2, '0');
             string newValue = database.Driver.GenerateConcatenationExpression(new string[] { 

@@ -173,7 +173,7 @@ namespace Em
 
 			void init()
 			{
-				expCrit = new DateRangeCriterio("Ημ/νία λήξης", "ExpirationDate");
+				expCrit = new DateRangeCriterio("Ημ/νία λήξης", "ExpirationDate", QuarofenDate.StartOfMonth(DateTime.Today), DateTime.Today);
 				this.Criteria.Add(this.expCrit);
 			}
 

@@ -236,7 +236,7 @@ namespace Em
 
 			void init()
 			{
-				expCrit = new DateRangeCriterio("Ημ/νία λήξης", "ExpirationDate");
+				expCrit = new DateRangeCriterio("Ημ/νία λήξης", "ExpirationDate", QuarofenDate.StartOfMonth(DateTime.Today), DateTime.Today);
 				bankCrit = new LookupRangeCriterio("Τράπεζα", "Bank", 
 					((EmDatabase)this.Database).Artabl,
 					"PA_CODE", 4, "PA_DESCR", 20,

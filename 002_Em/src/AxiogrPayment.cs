@@ -91,7 +91,7 @@ namespace Em {
 			// (AX_ID, TXN_ID) can be built without duplicates.
 			if (existingVersion < 35 && database.Driver.TableExists(name)) {
 				if (!database.Driver.GetTableStructure(name).ContainsField("TXN_ID")) {
-					FieldStructure txnId = new FieldStructure("TXN_ID", FieldType.Numeric, 8);
+					FieldStructure txnId = new FieldStructure("TXN_ID", FieldType.Numeric, 8, 0);
 					database.Driver.AddColumn(name, txnId, "AX_ID");
 					migrateTxnId();
 				}

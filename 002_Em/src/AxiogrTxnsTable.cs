@@ -41,7 +41,7 @@ namespace Em
             // and in the PRNFLAG condition, so printed and unprinted transactions are treated
             // differently.
             foreignReferences.Add(new ForeignReference(this, typeof(AccountRec), "ACNTNO", false, true, "PRNFLAG = 0"));
-            foreignReferences.Add(new ForeignReference(this, typeof(AxiogrTxnTypeArtablRec), "INVCODE"));
+            foreignReferences.Add(new ForeignReference(this, typeof(AxiogrTxnTypeArtablRec), "INVCODE", false, false, null));
 
 
             // Fields      

@@ -152,7 +152,7 @@ namespace Em
       
       // Each failure path sets a status message and plays the asterisk sound, then returns false
       // without touching any count.
-      if (!this.strategy.SearchWithoutPopup(barCode, out itemCode, out group1, out group2, out group3))
+      if (!this.strategy.SearchWithoutPopup(barCode, ref itemCode, ref group1, ref group2, ref group3))
       {
         this.formModel["STATUS"] = "Δεν βρέθηκε είδος με BarCode ή κωδικό το '" + barCode + "'"; 
         SystemSounds.Asterisk.Play();

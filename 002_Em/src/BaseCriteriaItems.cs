@@ -54,15 +54,15 @@ namespace Em
 			descripCrit = new LookupRangeCriterio("Περιγραφή", "Descrip", db.Items, "DESCRIP", 35);
 			// The filter keeps items with an empty barcode out of the lookup list, so the user
 			// only picks from real values; the same holds for ITEM2, COMMON_CODE and SHELF below.
-			barcodeCrit = new LookupRangeCriterio("Barcode", "Barcode", db.Items, "BARCODE", 18, filter: "BARCODE <> ''");
-			code2Crit = new LookupRangeCriterio("Κωδικός 2", "Code2", db.Items, "ITEM2", 18, filter: "ITEM2 <> ''");
-			commonCodeCrit = new LookupRangeCriterio("Κωδ. Ομαδοποίησης", "CommonCode", db.Items, "COMMON_CODE", 18, filter: "COMMON_CODE <> ''");
+			barcodeCrit = new LookupRangeCriterio("Barcode", "Barcode", db.Items, "BARCODE", 18, lookupFilter: "BARCODE <> ''");
+			code2Crit = new LookupRangeCriterio("Κωδικός 2", "Code2", db.Items, "ITEM2", 18, lookupFilter: "ITEM2 <> ''");
+			commonCodeCrit = new LookupRangeCriterio("Κωδ. Ομαδοποίησης", "CommonCode", db.Items, "COMMON_CODE", 18, lookupFilter: "COMMON_CODE <> ''");
 			supplierCrit = new LookupRangeCriterio("Προμηθευτής", "Supplier", db.Vendors, "VENDNO", 10, "COMPANY", 20);
 			// Class and category both read PA_CODE from the shared lookup table; only the subtable
 			// filter tells them apart.
 			classCrit = new LookupRangeCriterio("Ομάδα είδους", "Class", db.Artabl, "PA_CODE", 4, "PA_DESCR", 20, db.Artabl.ItemClasses.GetSqlFilter());
 			categoryCrit = new LookupRangeCriterio("Κατηγορία είδους", "Category", db.Artabl, "PA_CODE", 4, "PA_DESCR", 20, db.Artabl.ItemCategories.GetSqlFilter());
-			shelfCrit = new LookupRangeCriterio("Ράφι", "Shelf", db.Items, "SHELF", 10, filter: "SHELF <> ''");
+			shelfCrit = new LookupRangeCriterio("Ράφι", "Shelf", db.Items, "SHELF", 10, lookupFilter: "SHELF <> ''");
 			helpItemsCrit = new BooleanCriterio("Να περιλαμβάνονται βοηθητικά είδη", "HelpItemsToo", false);
 
 			// The order of these Add calls is the on-screen order of the form; subclasses append

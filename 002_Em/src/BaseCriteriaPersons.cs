@@ -81,7 +81,7 @@ namespace Em
             codeCrit = new LookupRangeCriterio("Κωδικός", "Code", personsTable, personFieldname, 10, "COMPANY", 20);
             nameCrit = new LookupRangeCriterio("Επωνυμία", "Name", personsTable, "COMPANY", 20);
             afmCrit = new LookupRangeCriterio("ΑΦΜ", "Afm", personsTable, "AFM", 20);
-            commonCodeCrit = new LookupRangeCriterio("Κωδ. Ομαδοποίησης", "CommonCode", personsTable, "COMMON_CODE", 10, filter: "COMMON_CODE <> ''");
+            commonCodeCrit = new LookupRangeCriterio("Κωδ. Ομαδοποίησης", "CommonCode", personsTable, "COMMON_CODE", 10, lookupFilter: "COMMON_CODE <> ''");
             // Salesman, job, route, area, country, feature and group all look up PA_CODE in the
             // shared lookup table and are told apart only by the subtable filter.
             salesmanCrit = new LookupRangeCriterio(salesmanOnom, "SalesMan", ((EmDatabase)Database).Artabl, "PA_CODE", 4, "PA_DESCR", 20, salesmanSubtable.GetSqlFilter());

@@ -83,10 +83,10 @@ namespace Em
         protected bool cashRegCodeValidator(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
         {
             return this.database.Artabl.CashRegisters.UserLookupValidate(
-                code: ref text,
-                rowModel: this.model,
-                descrFieldName: "CASHREG_DESCR",
-                toUpperCase: false,
+                enteredText: ref text,
+                model: this.model,
+                descriptionPropertyName: "CASHREG_DESCR",
+                allowEmpty: false,
                 ownerForm: ownerForm);
         }
 
@@ -98,9 +98,9 @@ namespace Em
         {
             PrimaryKey result = SearchStrategy.SearchingFor(
                 table: this.database.Artabl,
-                keyField: "PA_DESCR",
-                value: text,
-                baseCondition: "PIN_CODE='REG'",
+                fieldName: "PA_DESCR",
+                enteredText: text,
+                permanentSqlFilter: "PIN_CODE='REG'",
                 ownerForm: ownerForm);
 
             if (result == null)

@@ -273,10 +273,10 @@ namespace Em
 
             if (sort_selection == 0)
             {
-                questions.AskInt("Σειρά", "SEIRA", 2);
+                questions.AskInt("Σειρά", "SEIRA", 2, 0);
                 questions.Gap();
-                questions.AskInt("Από αριθμό", "FROM-INVNO", 8);
-                questions.AskInt("Εως αριθμό", "TO-INVNO", 8);
+                questions.AskInt("Από αριθμό", "FROM-INVNO", 8, 0);
+                questions.AskInt("Εως αριθμό", "TO-INVNO", 8, 0);
             }
 
             else if (sort_selection == 1)    // ORDER BY INVDTE

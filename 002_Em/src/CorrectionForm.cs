@@ -471,9 +471,9 @@ namespace Em
       recalculateTotals();
 
       if (exitMode == QuarofenControlExitMode.Up)
-        sender.GoUp();
+        sender.GoUp(1);
       else if (exitMode == QuarofenControlExitMode.Down)
-        sender.GoDown();
+        sender.GoDown(1);
       else if (exitMode == QuarofenControlExitMode.Default)
         advanceCell(sender, (IModel)rowModel);
 
@@ -610,7 +610,7 @@ namespace Em
       {
         sender.GoHome();
         sender.GoBottom();
-        sender.GoDown();
+        sender.GoDown(1);
       }
       else if (database.Environment.Flags.IsOn(EmFlags.Serial))
       {
@@ -634,7 +634,7 @@ namespace Em
           if (Cv.ToDecimal(lineRec["PRICE"]) != decimal.Zero && !database.Environment.Flags.IsOn(EmFlags.NavigateToDiscount))
           {
             sender.GoHome();
-            sender.GoDown();
+            sender.GoDown(1);
           }
           else
             sender.GoRight();
@@ -646,13 +646,13 @@ namespace Em
           else
           {
             sender.GoHome();
-            sender.GoDown();
+            sender.GoDown(1);
           }
         }
         else if (attr == "DISC" && database.Environment.Flags.IsOn(EmFlags.NavigateToDiscount))
         {
           sender.GoHome();
-          sender.GoDown();
+          sender.GoDown(1);
         }
         else
           sender.GoRightOrNewLine();

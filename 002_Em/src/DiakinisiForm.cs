@@ -1457,7 +1457,7 @@ public class DiakinisiForm : StatefulModelForm {
                 diakRec.SaveComment(storedComments);
             }
 
-            diakRec.Post();
+            diakRec.Post(true);
 
             database.Driver.CommitTransaction();
 
@@ -1521,7 +1521,7 @@ public class DiakinisiForm : StatefulModelForm {
             }
 
             // Update Finance
-            diakRec.Post();
+            diakRec.Post(true);
 
             // Update converted
             updateConvertedRec();
@@ -1629,7 +1629,7 @@ public class DiakinisiForm : StatefulModelForm {
 
         userHasRight = EvriRio.UserRightsMapper.HasRight(
             database.Environment.User.Rights,
-            EmRight.AllowPrintedDocumentModification
+            UserRight.Em_Txns_Transfers_Update_Printed
         );
 
         if (!(superuser || userHasRight)) {
@@ -1683,7 +1683,7 @@ public class DiakinisiForm : StatefulModelForm {
             }
 
             // Update Finance
-            diakRec.Post();
+            diakRec.Post(true);
 
             // Commit
             database.Driver.CommitTransaction();

@@ -371,7 +371,7 @@ namespace Em
       // Extra fields follow the same rule as notes: editable in insert, update and delete,
       // read-only otherwise.
       bool isEditMode = this.state == ModelFormState.Inserting || this.state == ModelFormState.ConvertEditing || this.state == ModelFormState.Editing;
-      CustomFieldsStrategy.AddCustomFieldsToForm(this.database, CustomFieldDomain.EcoTxns, form, !isEditMode);
+      CustomFieldsStrategy.AddCustomFieldsToForm(this.database, CustomFieldDomain.EcoTxns, form, !isEditMode, 1, 1, 15, 60, 75, 4, 2, 2);
 
       form.Bind(this.ecoTxnRec);
       form.ShowDialog(this);

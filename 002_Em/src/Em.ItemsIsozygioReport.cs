@@ -477,7 +477,7 @@ namespace Em
 			else if (criteria.AllWarehouses)
 			{
 				// Items with no storage records print no rows in this mode.
-				ItemStorageRec[] storageRecs = database.ItemStorages.LoadRecordsOfItem(itemRec.Item);
+				ModelList storageRecs = database.ItemStorages.LoadRecordsOfItem(itemRec.Item);
 
 				foreach (ItemStorageRec itemStorageRec in storageRecs)
 				{

@@ -14,7 +14,7 @@ namespace Em
         /// tables, the detail list only by header tables, and the tax machine type is passed on but
         /// not read by the shown branches.
         /// </summary>
-        public static void GeneratePrintFormMacros(PrintFormMacros macros, Table table, Record rec, Record possibleParentRecord, ModelList possibleDetailRecords, Gsis.TaxMachineType taxMachineType)
+        public static void GeneratePrintFormMacros(PrintFormMacros macros, Table table, Record rec = null, Record possibleParentRecord = null, ModelList possibleDetailRecords = null, Gsis.TaxMachineType taxMachineType = Gsis.TaxMachineType.None)
         {
             EmDatabase em = (EmDatabase)table.Database;
 

@@ -120,7 +120,7 @@ namespace Em
 			{
 				// Sets the item criterion to exactly this item, all warehouses ("?") and the full
 				// year, and also shows items without transactions.
-				this[itemCodeCrit.VariableName + "Operator"] = LookupRangeOperator.Equals.ToString();
+				this[itemCodeCrit.VariableName + "Operator"] = LookupRangeOperator.IsEqual.ToString();
 				this[itemCodeCrit.VariableName + "Value1"] = itemCode;
 				this ["Companies"] = companyId;
 				WarehouseCode = "?";

@@ -149,7 +149,7 @@ namespace Em
 			{
 				// An empty code clears the item fields, resets the price to a blank item's cost
 				// and resets the quantity decimals.
-				itemRecToImportRec(database.Items.Create());
+				itemRecToImportRec((ItemRec)database.Items.Create());
 				return true;
 			}
 
@@ -184,7 +184,7 @@ namespace Em
 		{
 			if (text.Length == 0)
 			{
-				itemRecToImportRec(database.Items.Create());
+				itemRecToImportRec((ItemRec)database.Items.Create());
 				return true;
 			}
 
@@ -391,7 +391,7 @@ namespace Em
 			lineRec.InvDate = DateTime.Today;
 			
 			// Resets the item fields and quantity decimals as for a blank item.
-			itemRecToImportRec(database.Items.Create());
+			itemRecToImportRec((ItemRec)database.Items.Create());
 		}
 
 		protected override void onLoadRec(PrimaryKey idValues)

@@ -699,7 +699,7 @@ namespace Em
 
                 txnRec.Insert();
                 txnRec.InsertLines();
-                txnRec.Post(increaseMode: true);
+                txnRec.Post(forwards: true);
                 txnRec.PostToBridge(BridgeChangeType.Inserted);
 
                 database.Driver.CommitTransaction();
@@ -738,7 +738,7 @@ namespace Em
                 originalTxnRec.DeleteLines();
                 // Reverse posting uses the original record loaded in onLoadRec, not the edited
                 // one, so the amounts taken back are the ones that were posted.
-                originalTxnRec.Post(increaseMode: false);
+                originalTxnRec.Post(forwards: false);
 
                 // update invoice totals by the axiografa
                 recalculateTotals();
@@ -746,7 +746,7 @@ namespace Em
                 // just insert invoice
                 txnRec.Insert();
                 txnRec.InsertLines();
-                txnRec.Post(increaseMode: true);
+                txnRec.Post(forwards: true);
                 txnRec.PostToBridge(BridgeChangeType.Updated);
                 // Runs after the new lines are inserted, so cheques still used by the edited
                 // document are still referenced when orphans are looked for.
@@ -772,7 +772,7 @@ namespace Em
 
                 originalTxnRec.Delete();
                 originalTxnRec.DeleteLines();
-                originalTxnRec.Post(increaseMode: false);
+                originalTxnRec.Post(forwards: false);
                 originalTxnRec.PostToBridge(BridgeChangeType.Deleted);
                 EmLogic.DeletePossibleOrphanAxiografa(originalTxnRec);
 

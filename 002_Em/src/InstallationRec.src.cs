@@ -274,13 +274,13 @@ namespace Em
             PrintFormMacros myMacros = new PrintFormMacros();
             // The header macros get the full line list, and each line below gets its own macros as
             // well. Only the header macros are passed to the executor.
-            EmPrintFormMacros.GeneratePrintFormMacros(myMacros, table, this, null, RelatedModelList("Lines"));
+            EmPrintFormMacros.GeneratePrintFormMacros(myMacros, table, this, null, RelatedModelList("Lines"), default(EvriRio.Gsis.TaxMachineType));
 
             List<PrintFormMacros> lineMacrosList = new List<PrintFormMacros>();
             foreach (Record lineRec in RelatedModelList("Lines"))
             {
                 PrintFormMacros lineMacros = new PrintFormMacros();
-                EmPrintFormMacros.GeneratePrintFormMacros(lineMacros, lineRec.Table, lineRec, this, RelatedModelList("Lines"));
+                EmPrintFormMacros.GeneratePrintFormMacros(lineMacros, lineRec.Table, lineRec, this, RelatedModelList("Lines"), default(EvriRio.Gsis.TaxMachineType));
                 lineMacrosList.Add(lineMacros);
             }
 

@@ -476,13 +476,13 @@ namespace Em
 			// Vertical exit moves up and Manual exit moves down, both staying in the same column.
 			if (exitMode == QuarofenControlExitMode.Up)
 			{
-				sender.GoUp();
+				sender.GoUp(1);
 
 				return true;
 			}
 			else if (exitMode == QuarofenControlExitMode.Down)
 			{
-				sender.GoDown();
+				sender.GoDown(1);
 
 				return true;
 			}
@@ -511,7 +511,7 @@ namespace Em
 					if (((ApografiRow)rowModel).UnitCost == decimal.Zero)
 					{
 						sender.GoHome();
-						sender.GoDown();
+						sender.GoDown(1);
 					}
 					else
 					{
@@ -522,7 +522,7 @@ namespace Em
 				{
 					// Any other column ends the row and starts the next one.
 					sender.GoHome();
-					sender.GoDown();
+					sender.GoDown(1);
 				}
 
 				return true;
@@ -533,7 +533,7 @@ namespace Em
 
 		private bool storageCodeHandler(QuarofenTextBox sender, object model, ref string text, System.Windows.Forms.Form ownerForm)
 		{
-			return database.Warehouses.UserLookupValidate(ref text, model, "StorageDescr", false, ownerForm);
+			return database.Artabl.Warehouses.UserLookupValidate(ref text, model, "StorageDescr", false, ownerForm);
 		}
 
 		protected override void getPopupMenuItems(Menu.MenuItemCollection items)

@@ -1125,7 +1125,7 @@ namespace Em
 
       #endregion
 
-      ItemStorageRecCollection storages = this.database.ItemStorages.LoadRecordsOfItem(this.itemRec.Item);
+      ModelList storages = this.database.ItemStorages.LoadRecordsOfItem(this.itemRec.Item);
 
       foreach (ItemStorageRec storage in storages)
       {

@@ -14,7 +14,7 @@ namespace Em
       caption = "Παρτίδες ειδών";
 
       relations.Add(new Relation("arinvt", "item", "Είδος", "", "ITEM"));
-      foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM"));
+      foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM", true, true, null));
 
       fields.Add("ITEM", "Κωδικός", FieldType.String, 32, 0);
       fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 250, 0);
@@ -164,7 +164,7 @@ namespace Em
       // to this item's lots, which may replace it with a generated lot number.
       if (text != newLotRec.Item)
       {
-        Strategies.NextCodeStrategy nbs = new Strategies.NextCodeStrategy(
+        EvriRio.Strategies.NextCodeStrategy nbs = new EvriRio.Strategies.NextCodeStrategy(
         newLotRec.Table, "LOT_ID", text, "ITEM = " + Database.Driver.FormatString(newLotRec.Item));
         text = nbs.GetNextCode();
       }

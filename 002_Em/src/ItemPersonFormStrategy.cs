@@ -139,8 +139,8 @@ namespace Em
             // the typed text is replaced by the stored value of the column being edited.
             PrimaryKey result = SearchStrategy.SearchingFor(
                 table: this.database.Customers,
-                keyField: "CUSTNO",
-                value: text,
+                fieldName: "CUSTNO",
+                enteredText: text,
                 ownerForm: ownerForm);
 
             if (result == null)
@@ -162,8 +162,8 @@ namespace Em
 
             PrimaryKey result = SearchStrategy.SearchingFor(
                 table: this.database.Customers,
-                keyField: "COMPANY",
-                value: text,
+                fieldName: "COMPANY",
+                enteredText: text,
                 ownerForm: ownerForm);
 
             if (result == null)
@@ -185,8 +185,8 @@ namespace Em
 
             PrimaryKey result = SearchStrategy.SearchingFor(
                 table: this.database.Vendors,
-                keyField: "VENDNO",
-                value: text,
+                fieldName: "VENDNO",
+                enteredText: text,
                 ownerForm: ownerForm);
 
             if (result == null)
@@ -208,8 +208,8 @@ namespace Em
 
             PrimaryKey result = SearchStrategy.SearchingFor(
                 table: this.database.Vendors,
-                keyField: "COMPANY",
-                value: text,
+                fieldName: "COMPANY",
+                enteredText: text,
                 ownerForm: ownerForm);
 
             if (result == null)
@@ -231,8 +231,8 @@ namespace Em
 
             PrimaryKey result = SearchStrategy.SearchingFor(
                 table: this.database.Items,
-                keyField: "ITEM",
-                value: text,
+                fieldName: "ITEM",
+                enteredText: text,
                 ownerForm: ownerForm);
 
             if (result == null)
@@ -254,8 +254,8 @@ namespace Em
 
             PrimaryKey result = SearchStrategy.SearchingFor(
                 table: this.database.Items,
-                keyField: "DESCRIP",
-                value: text,
+                fieldName: "DESCRIP",
+                enteredText: text,
                 ownerForm: ownerForm);
 
             if (result == null)

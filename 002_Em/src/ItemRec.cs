@@ -654,6 +654,13 @@ namespace Em
         }
 
         /// <summary>
+        /// Field names of the three dimension templates, for code that reads the field by name.
+        /// </summary>
+        public const string C_DimColorGroup = "DIM_COLOR_GROUP";
+        public const string C_DimSizeGroup = "DIM_SIZE_GROUP";
+        public const string C_Dim3dGroup = "DIM_3D_GROUP";
+
+        /// <summary>
         /// Code of Template for Colors Dimension
         /// </summary>
         public string DimensionsColorGroup

@@ -248,7 +248,7 @@ namespace Em
 		/// </summary>
 		private void migrateKbNeutralSearch()
 		{
-			PrimaryKey[] pks = LoadIdentities( null, null );
+			System.Collections.Generic.List<PrimaryKey> pks = LoadIdentities( null, null );
 			foreach ( PrimaryKey pk in pks )
 			{
 				ItemRec rec = (ItemRec) LoadRec( pk );

@@ -44,8 +44,8 @@ namespace Em
 
             // Listed as referencing vendor and item records so that code changes or deletes on
             // those records can reach the rows here.
-            this.foreignReferences.Add(new ForeignReference(this, typeof(VendorRec), "VENDNO"));
-            this.foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM"));
+            this.foreignReferences.Add(new ForeignReference(this, typeof(VendorRec), "VENDNO", true, true, null));
+            this.foreignReferences.Add(new ForeignReference(this, typeof(ItemRec), "ITEM", true, true, null));
 
             this.fields.Add("ITEM", "Είδος", FieldType.String, 32);
             this.fields.Add("DESCRIP", "Περιγραφή", FieldType.String, 250);

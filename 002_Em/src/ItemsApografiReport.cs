@@ -45,7 +45,7 @@ namespace Em
             bool printTheorimeni = this.criteria.Theorimeni;
             // The printout is only recorded as printed when it is certified and sent to an output
             // other than the default type.
-            bool tryToAlertThatItWasPrinted = this.criteria.Theorimeni && output.Type != default(ReportOutputInfo.ToType);
+            bool tryToAlertThatItWasPrinted = this.criteria.Theorimeni && output.Type != default(ReportOutputType);
             theorHelper = new TheorimeniHelper(database, database.Artabl.TheorTotals, "00", Caption, printTheorimeni, tryToAlertThatItWasPrinted);
 
             // Quantity and value columns are kept so their totals can be fed row by row from

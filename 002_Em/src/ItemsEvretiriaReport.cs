@@ -20,7 +20,7 @@ namespace Em
         public class Criteria : BaseCriteriaItems
         {
             public Criteria(EmDatabase database, string caption)
-                : base(database, caption, reportId: "itemsEvretiria")
+                : base(database, caption, presetsDomain: "itemsEvretiria")
             {
             }
         }
@@ -53,18 +53,18 @@ namespace Em
         protected override void onHeaderNeeded(EvriRio.IReportPaginator paginator)
         {
             base.standardPageHeader(paginator);
-            paginator.AddString(label: "Κωδικός", width: 18, align: HorizontalAlignment.Left);
-            paginator.AddString(label: "Περιγραφή", width: 35, align: HorizontalAlignment.Left);
-            paginator.AddString(label: "Προμ/τής", width: 10, align: HorizontalAlignment.Left);
-            paginator.AddString(label: "Επωνυμία", width: 30, align: HorizontalAlignment.Left);
-            paginator.AddString(label: "Oμαδ", width: 4, align: HorizontalAlignment.Left);
-            paginator.AddString(label: "ΡΑΦΙ", width: 6, align: HorizontalAlignment.Left);
-            paginator.AddString(label: "M.M.", width: 4, align: HorizontalAlignment.Left);
-            paginator.AddString(label: "Κατγ", width: 4, align: HorizontalAlignment.Left);
-            paginator.AddString(label: "ΣΚΚΧ", width: 4, align: HorizontalAlignment.Left);
-            paginator.AddString(label: "ΣΚΚΛ", width: 4, align: HorizontalAlignment.Left);
+            paginator.AddString(what: "Κωδικός", width: 18, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: "Περιγραφή", width: 35, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: "Προμ/τής", width: 10, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: "Επωνυμία", width: 30, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: "Oμαδ", width: 4, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: "ΡΑΦΙ", width: 6, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: "M.M.", width: 4, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: "Κατγ", width: 4, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: "ΣΚΚΧ", width: 4, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: "ΣΚΚΛ", width: 4, alignment: HorizontalAlignment.Left);
             paginator.LineFinished();
-            paginator.SeparatorLine(doubled: false);
+            paginator.SeparatorLine(doubleLine: false);
         }
 
         /// <summary>
@@ -93,18 +93,18 @@ namespace Em
 
         private void printMainRec(IReportPaginator paginator, ItemRec itemRec)
         {
-            paginator.AddString(label: itemRec.Item, width: 18, align: HorizontalAlignment.Left);
-            paginator.AddString(label: itemRec.Descrip, width: 35, align: HorizontalAlignment.Left);
-            paginator.AddString(label: itemRec.Supplier, width: 10, align: HorizontalAlignment.Left);
+            paginator.AddString(what: itemRec.Item, width: 18, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: itemRec.Descrip, width: 35, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: itemRec.Supplier, width: 10, alignment: HorizontalAlignment.Left);
             // An item with no related vendor prints an empty company column instead of throwing.
-            paginator.AddString(label: itemRec.RelatedVendor == null ? string.Empty : itemRec.RelatedVendor.Company, width: 30, align: HorizontalAlignment.Left);
-            paginator.AddString(label: itemRec.Class, width: 4, align: HorizontalAlignment.Left);
-            paginator.AddString(label: itemRec.Shelf, width: 6, align: HorizontalAlignment.Left);
-            paginator.AddString(label: itemRec.UnitMeasurement, width: 4, align: HorizontalAlignment.Left);
-            paginator.AddString(label: itemRec.Category, width: 4, align: HorizontalAlignment.Left);
-            paginator.AddString(label: itemRec.SyntKathKerdXondr, width: 4, align: HorizontalAlignment.Left);
-            paginator.AddString(label: itemRec.SyntKathKerdLian, width: 4, align: HorizontalAlignment.Left);
-            paginator.LineFinished(rec: itemRec);
+            paginator.AddString(what: itemRec.RelatedVendor == null ? string.Empty : itemRec.RelatedVendor.Company, width: 30, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: itemRec.Class, width: 4, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: itemRec.Shelf, width: 6, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: itemRec.UnitMeasurement, width: 4, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: itemRec.Category, width: 4, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: itemRec.SyntKathKerdXondr, width: 4, alignment: HorizontalAlignment.Left);
+            paginator.AddString(what: itemRec.SyntKathKerdLian, width: 4, alignment: HorizontalAlignment.Left);
+            paginator.LineFinished(associatedRecord: itemRec);
         }
     }
 }

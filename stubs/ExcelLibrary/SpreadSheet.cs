@@ -95,27 +95,27 @@ namespace ExcelLibrary.SpreadSheet
             {
                 w.WriteStartDocument();
                 w.WriteProcessingInstruction("mso-application", "progid=\"Excel.Sheet\"");
-                w.WriteStartElement("Workbook", ss);
+                w.WriteStartElement("", "Workbook", ss);
                 w.WriteAttributeString("xmlns", "ss", null, ss);
 
-                w.WriteStartElement("Styles", ss);
-                w.WriteStartElement("Style", ss);
-                w.WriteAttributeString("ID", ss, "Date");
-                w.WriteStartElement("NumberFormat", ss);
-                w.WriteAttributeString("Format", ss, CellFormat.Date.NumberFormat);
+                w.WriteStartElement("", "Styles", ss);
+                w.WriteStartElement("", "Style", ss);
+                w.WriteAttributeString("ss", "ID", ss, "Date");
+                w.WriteStartElement("", "NumberFormat", ss);
+                w.WriteAttributeString("ss", "Format", ss, CellFormat.Date.NumberFormat);
                 w.WriteEndElement();
                 w.WriteEndElement();
                 w.WriteEndElement();
 
                 foreach (Worksheet sheet in Worksheets)
                 {
-                    w.WriteStartElement("Worksheet", ss);
-                    w.WriteAttributeString("Name", ss, sheet.Name);
-                    w.WriteStartElement("Table", ss);
+                    w.WriteStartElement("", "Worksheet", ss);
+                    w.WriteAttributeString("ss", "Name", ss, sheet.Name);
+                    w.WriteStartElement("", "Table", ss);
                     foreach (KeyValuePair<int, SortedDictionary<int, Cell>> row in sheet.Cells.Rows)
                     {
-                        w.WriteStartElement("Row", ss);
-                        w.WriteAttributeString("Index", ss, (row.Key + 1).ToString(CultureInfo.InvariantCulture));
+                        w.WriteStartElement("", "Row", ss);
+                        w.WriteAttributeString("ss", "Index", ss, (row.Key + 1).ToString(CultureInfo.InvariantCulture));
                         foreach (KeyValuePair<int, Cell> cell in row.Value)
                         {
                             writeCell(w, cell.Key, cell.Value);
@@ -133,12 +133,12 @@ namespace ExcelLibrary.SpreadSheet
 
         private static void writeCell(XmlWriter w, int col, Cell cell)
         {
-            w.WriteStartElement("Cell", ss);
-            w.WriteAttributeString("Index", ss, (col + 1).ToString(CultureInfo.InvariantCulture));
+            w.WriteStartElement("", "Cell", ss);
+            w.WriteAttributeString("ss", "Index", ss, (col + 1).ToString(CultureInfo.InvariantCulture));
             object value = cell == null ? null : cell.Value;
             if (value is DateTime && cell.Format.NumberFormat != null)
             {
-                w.WriteAttributeString("StyleID", ss, "Date");
+                w.WriteAttributeString("ss", "StyleID", ss, "Date");
             }
             if (value != null && !(value is DBNull))
             {
@@ -165,8 +165,8 @@ namespace ExcelLibrary.SpreadSheet
                     type = "String";
                     text = value.ToString();
                 }
-                w.WriteStartElement("Data", ss);
-                w.WriteAttributeString("Type", ss, type);
+                w.WriteStartElement("", "Data", ss);
+                w.WriteAttributeString("ss", "Type", ss, type);
                 w.WriteString(text);
                 w.WriteEndElement();
             }

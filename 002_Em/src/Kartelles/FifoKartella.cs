@@ -347,6 +347,9 @@ namespace Em.Kartelles
 				database, "aptran", "ITEM", itemCode, "LOT_ID", lotId, "DIM_COLOR", colorCode, "DIM_SIZE", sizeCode, "DIM_3D", thirdCode, fromDate, toDate, "APXVROS", apXvros, string.Empty);
 
 			FifoEntriesCollection sales = loadEntriesFromTable(
+				database, "artran", "ITEM", itemCode, "LOT_ID", lotId, "DIM_COLOR", colorCode, "DIM_SIZE", sizeCode, "DIM_3D", thirdCode, fromDate, toDate, "APXVROS", apXvros, string.Empty);
+
+			FifoEntriesCollection corrections = loadEntriesFromTable(
 				database, "cortran", "ITEM", itemCode, "LOT_ID", lotId, "DIM_COLOR", colorCode, "DIM_SIZE", sizeCode, "DIM_3D", thirdCode, fromDate, toDate, "APXVROS", apXvros, string.Empty);
 
 			FifoEntriesCollection diak_from = new FifoEntriesCollection();
@@ -382,6 +385,7 @@ namespace Em.Kartelles
 			// keeps existing entries ahead on ties.
 			merged.MergeWith(sales);
 			merged.MergeWith(purchases);
+			merged.MergeWith(corrections);
 
 			merged.MergeWith(diak_from);
 			merged.MergeWith(parag_prod);

@@ -391,7 +391,7 @@ namespace Em.OLAP
                 worker.ReportProgress(progress++ * 100 / ticks, "Πωλητές");
                 resolveDimensionCaption("PERSON_SALESMN", delegate (string dim)
                 {
-                    return (forSales ? database.Artabl.Salesmen : database.Artabl.Antiprosopoi).GetDescription(dim);
+                    return (forSales ? database.Artabl.Salesmen : (SubTable)database.Artabl.Antiprosopoi).GetDescription(dim);
                 });
 
                 worker.ReportProgress(progress++ * 100 / ticks, "Χαρακτηρισμοί");
@@ -477,7 +477,7 @@ namespace Em.OLAP
                 worker.ReportProgress(progress++ * 100 / ticks, "Πωλητές");
                 resolveDimensionCaption("SALESMN", delegate (string dim)
                 {
-                    return (forSales ? database.Artabl.Salesmen : database.Artabl.Antiprosopoi).GetDescription(dim);
+                    return (forSales ? database.Artabl.Salesmen : (SubTable)database.Artabl.Antiprosopoi).GetDescription(dim);
                 });
 
                 database.Driver.CommitTransaction();

@@ -81,6 +81,7 @@ public class DatabaseName
 			return false;
 
 		path = path.Substring(connection.FilesPath.Length);
+		path = path.Replace(Path.DirectorySeparatorChar, '\\');
 
 		// Fixed offsets assume a two-character company id and a two-character year id, matching
 		// "\CMP02\ET08"; longer ids would be cut.

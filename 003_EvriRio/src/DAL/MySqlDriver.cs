@@ -28,7 +28,7 @@ namespace EvriRio.DAL
             // The password is placed in the connection string. Only the host and username are
             // written to the log.
             string connectionstr = String.Format(
-                "server={0};user={1};password={2};charset=utf8;allow zero datetime=true",
+                "server={0};user={1};password={2};charset=utf8;allow zero datetime=true;commandinterceptors=EvriRio.DAL.MySqlCollationsInterceptor,EvriRio",
                 connection.HostAddress,
                 connection.HostUsername,
                 connection.HostPassword
@@ -687,5 +687,20 @@ namespace EvriRio.DAL
             return "`" + (name ?? "").Replace("`", "``") + "`";
         }
         #endregion
+    }
+
+    /// <summary>
+    /// MariaDB 10.10 and later list collations with no Id (uca1400_*) and name utf8 "utf8mb3".
+    /// MySql.Data 6.9 reads every row of SHOW COLLATION when it connects and knows neither, so
+    /// that query is asked for the collations that have an Id, under the charset names it knows.
+    /// </summary>
+    public class MySqlCollationsInterceptor : BaseCommandInterceptor {
+        public override bool ExecuteReader(string sql, CommandBehavior behavior, ref MySqlDataReader returnValue) {
+            if (sql != "SHOW COLLATION")
+                return false;
+            returnValue = new MySqlCommand("SELECT REPLACE(CHARACTER_SET_NAME, 'utf8mb3', 'utf8') AS charset, ID AS id"
+                + " FROM information_schema.COLLATIONS WHERE ID IS NOT NULL", ActiveConnection).ExecuteReader(behavior);
+            return true;
+        }
     }
 }

@@ -18,7 +18,7 @@ namespace Retail.Ui
         private App app;
         private Configuration configuration;
         private RetailRegisterRec registerRec;
-        private List<IBindingControl> configurationControls = new List<IBindingControl>();
+        private List<Action<object>> configurationControls = new List<Action<object>>();
 
         private int col1 = 1;
         private int col2 = 26;
@@ -42,8 +42,8 @@ namespace Retail.Ui
             else
                 Bind(configuration);
 
-            foreach (IBindingControl ctrl in configurationControls)
-                ctrl.Bind(configuration);
+            foreach (Action<object> bind in configurationControls)
+                bind(configuration);
         }
 
         private void drawScreen()
@@ -53,10 +53,10 @@ namespace Retail.Ui
 
             // Configuration
             Say(1, col1, "Κωδικοί ταμιών");
-            configurationControls.Add(Get(1, col2, 40, "CashiersCodes"));
-            configurationControls.Add(CheckBox(2, col2, "ShowItemsPanel", "Εμφάνιση πίνακα ειδών"));
-            configurationControls.Add(CheckBox(3, col2, "ShowDiscountColumns", "Εμφάνιση στηλών έκπτωσης"));
-            configurationControls.Add(CheckBox(4, col2, "ShowDimensionsColumns", "Εμφάνιση στηλών διαστάσεων"));
+            configurationControls.Add(Get(1, col2, 40, "CashiersCodes").Bind);
+            configurationControls.Add(CheckBox(2, col2, "ShowItemsPanel", "Εμφάνιση πίνακα ειδών").Bind);
+            configurationControls.Add(CheckBox(3, col2, "ShowDiscountColumns", "Εμφάνιση στηλών έκπτωσης").Bind);
+            configurationControls.Add(CheckBox(4, col2, "ShowDimensionsColumns", "Εμφάνιση στηλών διαστάσεων").Bind);
 
             if (registerRec != null)
             {

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using EvriRio;
 using System.Windows.Forms;
-using EvriRio.Records;
-using EvriRio.Records.Fields;
 using EvriRio.SubTables;
 using EvriRio.SubTables.Pars;
-using EvriRio.Reports.RpgiiGeneric;
 using Em.Artabl.Records;
 
 namespace Em.Artabl.SubTables

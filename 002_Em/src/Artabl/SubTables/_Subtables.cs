@@ -562,4 +562,74 @@ namespace Em.Artabl.SubTables
       return new SalesManArtablRec(this.Owner);
     }
   } // SalesManSubTable
+  public class AntiprosopoiSubTable : SubTable
+  {
+    public AntiprosopoiSubTable(TableWithSubtables owner)
+      : base(owner, Pin.Antiprosopoi, "ANT", "Αντιπρόσωποι")
+    {
+    }
+    public override object Create()
+    {
+      return new AntiprosoposArtablRec(this.Owner);
+    }
+  } // AntiprosopoiSubTable
+  /// <summary>
+  /// Receivable or payable type, and the bridge code of the general ledger.
+  /// </summary>
+  public class AxiogrTypeSubTable : SubTable
+  {
+    public AxiogrTypeSubTable(TableWithSubtables owner)
+      : base(owner, Pin.AxiogrTypes, "AXT", "Τύποι αξιογράφων")
+    {
+      this.Pars.Add(new AxiogrTypePar(1));
+      this.Pars.Add(new GenericEditPar(2, "Κωδ. Γέφυρας Γ.Λ.", 15));
+    }
+    public override object Create()
+    {
+      return new AxiogrTypeArtablRec(this.Owner);
+    }
+  } // AxiogrTypeSubTable
+  /// <summary>
+  /// The six yes/no flags of a status (in hands, delayed, stamped, paid, lixiario, pending), and
+  /// the bridge code of the general ledger.
+  /// </summary>
+  public class AxiogrStatusSubTable : SubTable
+  {
+    public AxiogrStatusSubTable(TableWithSubtables owner)
+      : base(owner, Pin.AxiogrStatuses, "AXS", "Καταστάσεις αξιογράφων")
+    {
+      this.Pars.Add(new AxiogrStatusPar(1));
+      this.Pars.Add(new GenericEditPar(2, "Κωδ. Γέφυρας Γ.Λ.", 15));
+    }
+    public override object Create()
+    {
+      return new AxiogrStatusArtablRec(this.Owner);
+    }
+  } // AxiogrStatusSubTable
+  /// <summary>
+  /// Settings laid out as AxiogrTxnTypeArtablRec reads them: 1 inventory, 2 order, 3 statuses, 4
+  /// print form, 5 and 6 bridge, 7 account posting, 8 abbreviation and series.
+  /// </summary>
+  public class AxiogrTxnTypeSubTable : SubTable
+  {
+    public AxiogrTxnTypeSubTable(TableWithSubtables owner)
+      : base(owner, Pin.AxiogrTxnTypes, "ATT", "Παραστατικά κινήσεων αξιογράφων")
+    {
+      this.Pars.Add(new EmAbbrSeriesPar(8));
+      this.Pars.Add(new SeparatorPar());
+      this.Pars.Add(new GenericYesNoPar(1, "Απογραφή", "Να ενημερώνεται η απογραφή των αξιογράφων"));
+      this.Pars.Add(new GenericYesNoPar(2, "Παραγγελία", "Αν το παραστατικό είναι παραγγελία"));
+      this.Pars.Add(new TxnAxiogrStatusPar(3));
+      this.Pars.Add(new AccountUpdatingPar(7));
+      this.Pars.Add(new SeparatorPar());
+      this.Pars.Add(new PrintFormPar(4, "ATT"));
+      this.Pars.Add(new SeparatorPar());
+      this.Pars.Add(new GlBridgeArthroPar(5, "Αρθρο Γέφυρας Γ.Λ."));
+      this.Pars.Add(new GenericEditPar(6, "Κωδ. Γέφυρας Γ.Λ.", 15));
+    }
+    public override object Create()
+    {
+      return new AxiogrTxnTypeArtablRec(this.Owner);
+    }
+  } // AxiogrTxnTypeSubTable
 } // Em.Artabl.SubTables

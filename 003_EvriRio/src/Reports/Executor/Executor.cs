@@ -286,7 +286,12 @@ namespace EvriRio.Reports.Executor
                 execParams.Output.Type == ReportOutputType.ExcelFile ||
                 execParams.Output.Type == ReportOutputType.PdfFile)
             {
-                System.Diagnostics.Process.Start(execParams.Output.Filename);
+                // Mono's shell execute finds xdg-open but never runs it, so on Linux the file is
+                // handed to xdg-open directly.
+                if (System.Environment.OSVersion.Platform == PlatformID.Unix)
+                    System.Diagnostics.Process.Start("xdg-open", "\"" + execParams.Output.Filename + "\"");
+                else
+                    System.Diagnostics.Process.Start(execParams.Output.Filename);
             }
         }
 

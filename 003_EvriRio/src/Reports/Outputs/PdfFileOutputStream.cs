@@ -75,6 +75,9 @@ namespace EvriRio.Reports.Outputs
         {
             PdfFontResolver.Install();
             PdfDocument document = new PdfDocument();
+            // PDFsharp 6 leaves an empty compressed stream without any deflate block (an XGraphics
+            // that draws nothing, e.g. a blank cell), which readers report as a broken stream.
+            document.Options.CompressContentStreams = false;
 
             PageMetrics metrics = new PageMetrics(document, this.landscape, this.fontName, this.fontSize);
 

@@ -1,0 +1,108 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Xml;
+using EvriRio;
+using EvriRio.Reports.Executor;
+using EvriRio.Reports.UserReport;
+using Tests.Gl;
+using Xunit;
+
+namespace Tests.EvriRio
+{
+    public class ReportsTests
+    {
+        /// <summary>
+        /// ALL-8 and ALL-9: a user report saved the way the designer saves it (over the root's
+        /// companies) is loaded and run as MainForm.reportGeneratorEntry_Click runs it, to a text
+        /// file, a PDF and an Excel file, and each is read back.
+        /// </summary>
+        [Fact]
+        public void SavedUserReportRunsToTextPdfAndExcel()
+        {
+            using (var folder = new SqliteFolder())
+            {
+                var environment = folder.Prepare(new QuarofenEnvironment());
+                var root = environment.RootTables;
+                var company = (Company)root.Sysdata.Create();
+                company.Id = "07";
+                company.Name = "Δοκιμαστική Α.Ε.";
+                company.Insert();
+
+                var columns = new FastTextCollection();
+                foreach (var field in new[] { "SYSID:Κωδ.", "COMPANY:Επωνυμία" })
+                {
+                    var column = new FastText();
+                    column.Set("FieldName", field.Split(':')[0]);
+                    column.Set("Caption", field.Split(':')[1]);
+                    column.Set("Width", root.Sysdata.Fields[field.Split(':')[0]].Len);
+                    columns.Add(column);
+                }
+                var level = new FastText();
+                level.Set("TableName", "sysdata");
+                level.Set("columns", columns);
+                var design = new UserReport(root) { Caption = "Εταιρείες" }.ToFastText();
+                design.Set("Levels", new FastTextCollection { level });
+                var rec = (UserReportRec)root.UserReports.Create();
+                rec["PROGRAM"] = "EM";
+                rec.Code = "ΕΤ";
+                rec.Content = design.Serialize();
+                rec.Insert();
+
+                var data = new FastText();
+                data.Unserialize(root.UserReports.LoadRec(QuarofenProgram.Em, "ΕΤ").Content);
+                var report = new UserReport(root);
+                report.FromFastText(data);
+
+                string text = run(environment, report, ReportOutputType.TextFile, Path.Combine(folder.FilesPath, "r.txt"));
+                Assert.Contains("Εταιρείες", text);
+                Assert.Contains("Κωδ. Επωνυμία", text);
+                Assert.Contains("07   Δοκιμαστική Α.Ε.", text);
+
+                string pdf = Path.Combine(folder.FilesPath, "r.pdf");
+                Assert.StartsWith("%PDF-", run(environment, report, ReportOutputType.PdfFile, pdf));
+                string pdfText = tool("pdftotext", "-layout \"" + pdf + "\" -");
+                Assert.Contains("Δοκιμαστική Α.Ε.", pdfText);
+                Assert.DoesNotContain("Error", pdfText);
+
+                // The Excel file is one a spreadsheet program opens (LibreOffice where there is
+                // one), with a row per report line.
+                string xls = Path.Combine(folder.FilesPath, "r.xls");
+                run(environment, report, ReportOutputType.ExcelFile, xls);
+                string csv = Path.Combine(folder.FilesPath, "r.csv");
+                if (tool("sh", "-c \"command -v soffice\"").Length > 0)
+                {
+                    tool("soffice", "--headless --convert-to csv:\"Text - txt - csv (StarCalc)\":44,34,76 --outdir \"" + folder.FilesPath + "\" \"" + xls + "\"");
+                    Assert.Contains("07,Δοκιμαστική Α.Ε.", File.ReadAllText(csv));
+                }
+                var sheet = new XmlDocument();
+                sheet.Load(xls);
+                Assert.Contains("Δοκιμαστική Α.Ε.", sheet.DocumentElement.InnerText);
+            }
+        }
+
+        static string run(QuarofenEnvironment environment, UserReport report, ReportOutputType type, string file)
+        {
+            Dialogs.NoOpOpener();
+            var executor = new Executor(report, environment, null, null);
+            using (var dialogs = new Dialogs())
+            {
+                executor.Execute(executor.LetUserSelectCriteria(), new ReportOutputInfo { Type = type, Filename = file, FileEncoding = Encoding.UTF8 });
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+            }
+            return File.ReadAllText(file);
+        }
+
+        static string tool(string name, string arguments)
+        {
+            var start = new ProcessStartInfo(name, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, StandardOutputEncoding = Encoding.UTF8 };
+            using (var process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output + process.StandardError.ReadToEnd();
+            }
+        }
+    }
+}

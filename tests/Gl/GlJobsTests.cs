@@ -1,0 +1,290 @@
+using System;
+using System.Windows.Forms;
+using EvriRio;
+using EvriRio.DataBinding;
+using Gl;
+using Xunit;
+
+namespace Tests.Gl
+{
+    /// <summary>The Gl jobs (JOBS.md GL-1..GL-6) as MainForm's menu handlers run them.</summary>
+    [Collection("Gl")]
+    public class GlJobsTests
+    {
+        /// <summary>MainForm.openQuarofenForm: an MDI child of the main window.</summary>
+        static T open<T>(Form host, T form) where T : QuarofenForm
+        {
+            form.MdiParent = host;
+            form.Show();
+            (form as StatefulModelForm)?.InteractiveMode();
+            return form;
+        }
+
+        /// <summary>A choice of the form's own menu row (Νέα εγγραφή, Διόρθωση, ...).</summary>
+        static void choose(Control form, string caption)
+        {
+            foreach (Control c in form.Controls)
+            {
+                if (c is QuarofenButton && c.Text.Trim() == caption) { ((QuarofenButton)c).PerformClick(); return; }
+                if (c.HasChildren) choose(c, caption);
+            }
+        }
+
+        static Form host()
+        {
+            var main = new Form { IsMdiContainer = true };
+            main.Show();
+            return main;
+        }
+
+        [Fact]
+        public void GL1_AccountFormAddsAccountsUnderTheirParents()
+        {
+            using (var gl = new GlCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                var form = open(main, new AccountForm(gl.Db));
+                foreach (var code in new[] { "38", "38.00" })
+                {
+                    choose(form, "Νέα εγγραφή");
+                    form.IModel["GLACNT"] = code;
+                    form.IModel["GLDESC"] = "Ταμείο " + code;
+                    form.IModel["LTYPE"] = "Ο";
+                    form.PerformCommit();
+                }
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                Assert.Equal("O", (string)gl.Db.Accounts.LoadRec("38")["GLSTAT"]);
+                Assert.True(gl.Db.Accounts.LoadRec("38.00").Active);
+                Assert.Equal("2", gl.Db.Accounts.LoadRec("38.00").Degree);
+
+                // A parent with children is not deleted.
+                form.EditState(gl.Db.Accounts.LoadRec("38").GetPrimaryKey());
+                Assert.Throws<Exception>(() => form.DeleteRec());
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void GL2_ArticleExecutionMakesNumbersAndPostsEntries()
+        {
+            using (var gl = new GlCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                gl.Account("38.00.000", "Ταμείο");
+                gl.Account("70.00.000", "Πωλήσεις");
+                gl.Account("54.00.000", "ΦΠΑ");
+                // Article 01: the given account gets Χρέωση, sales and VAT share Πίστωση 100:24.
+                foreach (var line in new[] { new object[] { "@", 1m, 0m }, new object[] { "70.00.000", 0m, 100m }, new object[] { "54.00.000", 0m, 24m } })
+                {
+                    var a = (ArthroRec)gl.Db.Arthra.Create();
+                    a.Code = "01";
+                    a.Description = "Πώληση";
+                    a.TxnCode = "01";
+                    a.TxnDesc = "Πώληση";
+                    a.AcntCode = (string)line[0];
+                    a.AcntCredit = (decimal)line[1];
+                    a.AcntDebit = (decimal)line[2];
+                    a.LineNo = gl.Db.Arthra.Count() + 1;
+                    a.Insert();
+                }
+
+                var form = open(main, new ArthraExecForm(gl.Db));
+                var row = new ModelBase();
+                row["ARCODE"] = "01";
+                row["DATE"] = new DateTime(2024, 5, 2);
+                row["ACCOUNT"] = "38.00.000";
+                row["DESC"] = "Λιανικές";
+                row["AMOUNT"] = 62m;
+                ((IModel)form.BoundModel).RelatedModelList("Lines").Add(row);
+                form.PerformCommit();
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+
+                var lines = gl.Db.Entries.LoadMany("RCODE = '01' AND RCOUNT = 1", "LINENO", null);
+                Assert.Equal(3, lines.Count);
+                Assert.Equal(62m, ((EntryRec)lines[0]).Credit);
+                Assert.Equal(50m, ((EntryRec)lines[1]).Debit);
+                Assert.Equal(12m, ((EntryRec)lines[2]).Debit);
+                Assert.Equal(1, GlLogic.GetLastEntryNum(gl.Db, "01"));
+                Assert.Equal(12m, gl.Db.Accounts.LoadRec("54").DebitGet(5));
+            }
+        }
+
+        [Fact]
+        public void GL3_EntriesFormSavesAndEditsAnEntryAndMassDeleteReversesIt()
+        {
+            using (var gl = new GlCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                gl.Account("38.00.000", "Ταμείο");
+                gl.Account("70.00.000", "Πωλήσεις");
+                gl.Entry(1, new DateTime(2024, 2, 1), "38.00.000", 10m, 0m, "70.00.000", 0m, 10m);
+
+                // EntriesForm, new entry with number 1 proposed: saved as 2, posted.
+                var form = open(main, new EntriesForm(gl.Db));
+                choose(form, "Νέα εγγραφή");
+                var model = (EntryRec)form.IModel;
+                model.Code = "01";
+                model.Count = 1;
+                model.Date = new DateTime(2024, 2, 5);
+                model.Remark = "Είσπραξη";
+                var lines = (BindableList<EntryRec>)model["Lines"];
+                foreach (var l in new[] { new object[] { "38.00.000", 30m, 0m }, new object[] { "70.00.000", 0m, 30m } })
+                {
+                    var line = (EntryRec)gl.Db.Entries.Create();
+                    line.AcntCode = (string)l[0];
+                    line.Credit = (decimal)l[1];
+                    line.Debit = (decimal)l[2];
+                    lines.Add(line);
+                }
+                form.PerformCommit();
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                Assert.Equal(2, gl.Db.Entries.Count("RCODE = '01' AND RCOUNT = 2"));
+                Assert.Equal(2, GlLogic.GetLastEntryNum(gl.Db, "01"));
+                Assert.Equal(40m, gl.Db.Accounts.LoadRec("38").CreditGet(2));
+
+                // Διόρθωση of 01-2 to 25: the old lines are reversed, the new ones posted.
+                var pk = new PrimaryKey();
+                pk["RCODE"] = "01";
+                pk["RCOUNT"] = 2;
+                form = open(main, new EntriesForm(gl.Db));
+                form.EditState(pk);
+                foreach (EntryRec line in (BindableList<EntryRec>)form.IModel["Lines"])
+                {
+                    if (line.Credit != 0) line.Credit = 25m; else line.Debit = 25m;
+                }
+                form.PerformCommit();
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                Assert.Equal(35m, gl.Db.Accounts.LoadRec("38").CreditGet(2));
+                Assert.Equal(35m, gl.Db.Accounts.LoadRec("70.00.000").DebitGet(2));
+
+                // Κινήσεις › Ομαδική διαγραφή of 01, 1..2 (confirmed): balances go back to zero.
+                var delete = open(main, new MassDeleteEntriesForm(gl.Db));
+                var criteria = (IModel)delete.BoundModel;
+                criteria["RCODE"] = "01";
+                criteria["FROM-RCOUNT"] = 1;
+                criteria["TO-RCOUNT"] = 2;
+                delete.PerformCommit();
+                Assert.Single(dialogs.Seen); // the confirmation
+                Assert.Equal(0, gl.Db.Entries.Count("RCODE = '01'"));
+                Assert.Equal(0m, gl.Db.Accounts.LoadRec("38").CreditGet(2));
+                Assert.Equal(0m, gl.Db.Accounts.LoadRec("70.00.000").DebitGet(2));
+            }
+        }
+
+        [Fact]
+        public void GL4_LogistikopoihshGivesPermanentNumbersInDateOrder()
+        {
+            using (var gl = new GlCompany())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                gl.Account("38.00.000", "Ταμείο");
+                gl.Account("70.00.000", "Πωλήσεις");
+                gl.Entry(7, new DateTime(2024, 3, 10), "38.00.000", 5m, 0m, "70.00.000", 0m, 5m);
+                gl.Entry(3, new DateTime(2024, 2, 1), "38.00.000", 8m, 0m, "70.00.000", 0m, 8m);
+                gl.Entry(9, new DateTime(2024, 4, 20), "38.00.000", 1m, 0m, "70.00.000", 0m, 1m);
+
+                // MainForm.oristikopoihsh with working date 15/04/2024: the user accepts the
+                // proposed range 01/01/2024 - 31/03/2024.
+                var type = typeof(GlDatabase).Assembly.GetType("Gl.Strategies.LogistikopoihshStrategy", true);
+                var strategy = Activator.CreateInstance(type, gl.Db, new DateTime(2024, 4, 15));
+                Func<string, object[], object> call = (name, args) => type.GetMethod(name).Invoke(strategy, args);
+                Assert.True((bool)call("CheckJournalsIntegrity", new object[] { null }));
+                Assert.True((bool)call("GetDatesFromUser", new object[] { null }));
+                Assert.Equal(new DateTime(2024, 3, 31), (DateTime)type.GetProperty("ToDate").GetValue(strategy));
+                Assert.Equal(2, (int)call("CountNominees", new object[0]));
+                Action run = () => Quest.Progress("Λογιστικοποίηση", (System.ComponentModel.DoWorkEventHandler)Delegate.CreateDelegate(
+                    typeof(System.ComponentModel.DoWorkEventHandler), strategy, type.GetMethod("RunBackground")), null, null);
+
+                // An unbalanced entry in the range stops it all, and nothing is numbered.
+                gl.Entry(4, new DateTime(2024, 1, 5), "38.00.000", 2m, 0m);
+                Assert.Contains("01-4", Assert.ThrowsAny<Exception>(run).Message);
+                Assert.Equal(0, gl.Db.Entries.Count("PERMNUM <> 0"));
+                gl.Db.Entries.MassDelete("RCOUNT = 4");
+
+                run();
+                GlLogic.SetOristikopoihshDate(gl.Db, new DateTime(2024, 3, 31));
+
+                Func<int, EntryRec> entry = count => (EntryRec)gl.Db.Entries.LoadMany("RCODE = '01' AND RCOUNT = " + count + " AND WINFLAG = '1'")[0];
+                Assert.Equal(1, entry(1).PermNum);
+                Assert.Equal(new DateTime(2024, 2, 1), entry(1).Date);
+                Assert.Equal(2, entry(2).PermNum);
+                Assert.Equal(0, entry(3).PermNum);
+                Assert.Equal(new DateTime(2024, 4, 20), entry(3).Date);
+                Assert.Equal(new DateTime(2024, 3, 31), GlLogic.GetOristikopoihshDate(gl.Db));
+                Assert.Single(dialogs.Seen); // the dates form
+            }
+        }
+
+        [Fact]
+        public void GL6_CompanySettingsAreSavedAndHeadTheReports()
+        {
+            using (var gl = new GlCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                // Βοηθητικά › Εταιρία; closing it reloads the settings (settingsForm_FormClosed).
+                var form = new SettingsForm(gl.Db) { MdiParent = main };
+                form.FormClosed += delegate { gl.Db.ReloadCompanySettings(); };
+                form.Show();
+                var settings = (IModel)form.BoundModel;
+                Assert.Equal("Λογιστική Α.Ε.", settings["COMPANY_NAME"]);
+                settings["COMPANY_NAME"] = "Λογιστική Β.Ε.";
+                settings["REPORTS_HEADER_1"] = "ΛΟΓΙΣΤΙΚΗ Β.Ε. - ΑΘΗΝΑ";
+                form.PerformCommit();
+                form.Close();
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                Assert.Contains("ΛΟΓΙΣΤΙΚΗ Β.Ε. - ΑΘΗΝΑ", gl.Db.CompanySettings.ReportsHeaders);
+                Assert.Equal("Λογιστική Β.Ε.", gl.Environment.RootTables.Sysdata.LoadCompany("01").Name);
+            }
+        }
+
+        [Fact]
+        public void GL6_YearIsOpenedThenClosedIntoOpeningEntries()
+        {
+            using (var gl = new GlCompany())
+            {
+                gl.Account("38.00.000", "Ταμείο");
+                gl.Account("70.00.000", "Πωλήσεις");
+                gl.Account("89.00.000", "Ισολογισμός έναρξης");
+                var apogr = gl.Param(gl.Db.Gltabl.EntryTypes, "02", "Απογραφή", "89.00.000");
+                apogr.PaPar06 = "Ν";
+                apogr.Update();
+                gl.Param(gl.Db.Gltabl.Journals, "02", "Απογραφής", "02");
+                gl.Entry(1, new DateTime(2024, 6, 1), "38.00.000", 70m, 0m, "70.00.000", 0m, 70m);
+
+                // Κλεισίματα › Ανοιγμα έτους (options form answered: 01/01/2025).
+                var open = new YearManagerInfo(gl.Db.Year, gl.Db.Year.Next(), true) { FirstPeriodStartingDate = new DateTime(2025, 1, 1) };
+                YearManager.PerformYearOperation(gl.Db, null, open);
+                var next = open.Runtime_NextYearDatabase;
+                try
+                {
+                    Assert.Equal(new DateTime(2025, 3, 1), GlLogic.LoadPeriods(next)[2].Start);
+                    Assert.Equal(70m, next.Accounts.LoadRec("38.00.000").CreditGet(18)); // June of the previous year
+                    Assert.Equal(0m, next.Accounts.LoadRec("38.00.000").CreditGet(6));
+
+                    // Κλεισίματα › Κλείσιμο έτους: not over 12 months, opening entries on 01/01/2025.
+                    var close = new YearManagerInfo(gl.Db.Year, gl.Db.Year.Next(), false)
+                    {
+                        OpeningEntriesDate = new DateTime(2025, 1, 1),
+                        OpeningEntriesDescrip = "Απογραφή Εναρξης 2025"
+                    };
+                    YearManager.PerformYearOperation(gl.Db, null, close);
+                    Assert.Empty(close.PostingWarnings);
+                    next = close.Runtime_NextYearDatabase;
+                    var cash = next.Accounts.LoadRec("38.00.000");
+                    Assert.Equal(70m, cash.ApogXre);
+                    Assert.Equal(70m, next.Accounts.LoadRec("38").ApogXre);
+                    Assert.Equal(70m, next.Accounts.LoadRec("70").ApogPis);
+                    // 89 takes the other side of both opening entries (02-1 and 02-2).
+                    Assert.Equal(70m, next.Accounts.LoadRec("89.00.000").ApogPis);
+                    Assert.Equal(70m, next.Accounts.LoadRec("89.00.000").ApogXre);
+                    Assert.Equal(4, next.Entries.Count("RCODE = '02'"));
+                }
+                finally { next.CloseDatabase(); open.Runtime_NextYearDatabase.CloseDatabase(); }
+            }
+        }
+    }
+}
