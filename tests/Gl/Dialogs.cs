@@ -16,6 +16,8 @@ namespace Tests.Gl
         readonly Timer timer = new Timer { Interval = 300 };
         public readonly List<string> Seen = new List<string>();
         public DialogResult Answer;
+        /// <summary>Fills a dialog's fields (its text boxes, say) before it is closed.</summary>
+        public Action<Form> Fill;
 
         public Dialogs(DialogResult answer = DialogResult.Cancel)
         {
@@ -26,6 +28,7 @@ namespace Tests.Gl
                 {
                     if (!form.Modal || !form.ControlBox || form.DialogResult != DialogResult.None) continue;
                     Seen.Add(form.Text + ": " + string.Join(" ", form.Controls.OfType<Label>().Select(l => l.Text.Trim())));
+                    if (Fill != null) Fill(form);
                     form.DialogResult = Answer;
                 }
             };
