@@ -385,7 +385,7 @@ namespace Em
 			if (values == null) return false;
 
 			recipeToParagogi(values);
-			text = parRec.ParItem;
+			text = parRec.CookNo;
 
 			return true;
 		}

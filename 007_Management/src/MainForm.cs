@@ -200,7 +200,7 @@ namespace Management {
             var sysParamsEdits = environment.RootTables.SysParamsEdits.LoadRec(program, code);
             if (sysParamsEdits == null) {
                 sysParamsEdits = (SysParamsEditsRec)environment.RootTables.SysParamsEdits.Create();
-                sysParamsEdits.Program = program.ToString();
+                sysParamsEdits.Program = program.ToString().ToUpper();
                 sysParamsEdits.PinCode = code;
                 newRecord = true;
             }

@@ -107,6 +107,7 @@ namespace Management
             List<UserCmpRec> rights = new List<UserCmpRec>();
             // Rights are matched on the source company's SYSID. Each copy keeps every loaded value
             // except CompanyId, which is switched to the new id.
+            if (info.SourceYear != null)
             environment.RootTables.UserCmps.LoadMany(
                 "SYSID = " + environment.RootTables.Driver.FormatString(info.SourceCompId),
                 null, null, rights, 0);
@@ -172,9 +173,10 @@ namespace Management
             dialog.ShowMenu(new string[] { "ΟΚ", "Ακυρο" }, -1, 0, 1);
 
             CreateCompanyInfo info = new CreateCompanyInfo();
-            // Preselects the first company in SYSID order. This needs at least one company to
-            // exist, which deleteCompanyClicked guards by refusing to delete the last one.
-            info.SourceCompId = companies[0].Id;
+            // Preselects the first company in SYSID order. A fresh installation has none yet: its
+            // first company has nothing to copy from and gets empty databases.
+            if (companies.Count > 0)
+                info.SourceCompId = companies[0].Id;
             // TargetYearStr reads through targetYear, so TargetYear must be set before Bind or the
             // year text box would read a null Year.
             info.TargetYear = Year.Current;
@@ -182,6 +184,14 @@ namespace Management
 
             if (dialog.ShowDialog(this) != DialogResult.OK)
                 return null;
+
+            // Nothing to copy from: SourceYear stays null, and createCompanyTables makes the
+            // databases empty.
+            if (companies.Count == 0)
+            {
+                info.TargetCompId = environment.RootTables.Sysdata.GetNextCompanyId();
+                return info;
+            }
 
             // find year of source company
             List<Year> years = environment.RootTables.Driver.GetExistingDatabasesYears(
@@ -215,6 +225,12 @@ namespace Management
 
         void createCompanyTables(CreateCompanyInfo info)
         {
+            if (info.SourceYear == null)
+            {
+                createEmptyCompanyTables(info);
+                return;
+            }
+
             #region Em
 
             Em.EmDatabase sourceEmDatabase = new EmDatabase(new EmEnvironment(environment),
@@ -354,6 +370,26 @@ namespace Management
             }
 
             #endregion
+        }
+
+        /// <summary>
+        /// The first company of an installation: its databases are created and migrated as the
+        /// targets above are, with nothing copied into them.
+        /// </summary>
+        void createEmptyCompanyTables(CreateCompanyInfo info)
+        {
+            DatabaseWithTables[] databases = new DatabaseWithTables[] {
+                new EmDatabase(new EmEnvironment(environment), info.TargetCompId, info.TargetYear),
+                new BridgeDatabase(new EmEnvironment(environment), info.TargetCompId, info.TargetYear),
+                new GlDatabase(new GlEnvironment(environment), info.TargetCompId, info.TargetYear),
+                new SxDatabase(new SxEnvironment(environment), info.TargetCompId, info.TargetYear) };
+            foreach (DatabaseWithTables database in databases)
+            {
+                database.CreateDatabase();
+                database.OpenDatabase(true);
+                database.MigrateScheme(this);
+                database.CloseDatabase();
+            }
         }
 
         #endregion

@@ -41,6 +41,16 @@ namespace Tests.Management
             catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
         }
 
+        public static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        public static object Property(object target, string name)
+        {
+            return target.GetType().GetProperty(name).GetValue(target, null);
+        }
+
         /// <summary>Types into a dialog's text boxes in order, as the user would before OK.</summary>
         public static Action<Form> Typing(params string[] texts)
         {
@@ -52,7 +62,15 @@ namespace Tests.Management
             };
         }
 
-        /// <summary>A company with its databases, made as ManageCompaniesForm's Δημιουργία does.</summary>
+        /// <summary>The program's main form as onStartup leaves it (its environment set).</summary>
+        public static global::Management.MainForm Main(global::Em.EmEnvironment environment)
+        {
+            var main = new global::Management.MainForm();
+            typeof(global::Management.MainForm).GetField("environment", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, environment);
+            return main;
+        }
+
+        /// <summary>ManageCompaniesForm, as the Εταιρίες menu opens it.</summary>
         public QuarofenForm Companies()
         {
             var form = (QuarofenForm)New("ManageCompaniesForm", Environment);

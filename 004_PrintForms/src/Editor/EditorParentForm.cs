@@ -1410,25 +1410,28 @@ namespace PrintForms.Editor
 
       ListViewGroup g;
       g = new ListViewGroup("Γενικά");
+      lstInsertables.Groups.Add(g);
       scatterInsertable(g, "Καμβάς", "", new Insertable("[canvas]"));
       scatterInsertable(g, "Στοιχείο", "", new Insertable("[element]"));
       scatterInsertable(g, "Αρ. Σελίδας", "@page", new Insertable("@page"));
       scatterInsertable(g, "Πλήθος σελίδων", "@pages", new Insertable("@pages"));
       scatterInsertable(g, "Πρωτότυπο / Αντίγραφο", "@original", new Insertable("@original"));
-      lstInsertables.Groups.Add(g);
 
       if (domain != null)
       {
         foreach (VariableGroup vg in domain.Groups)
         {
           g = new ListViewGroup(vg.Caption);
+          lstInsertables.Groups.Add(g);
           foreach (Variable v in vg.Variables)
             scatterInsertable(g, v.Caption, v.Keyword, new Insertable(vg, v));
-          lstInsertables.Groups.Add(g);
         }
       }
 
       g = new ListViewGroup("Φόρμες κειμένου");
+      // Each group joins the list before its items: Mono lays out items of a group not yet in
+      // Groups past the end of its position array.
+      lstInsertables.Groups.Add(g);
       scatterInsertable(g, "Γραμμές XX", "@lines", new Insertable("@lines:XX"));
       scatterInsertable(g, "Bold", "@bold", new Insertable("@bold"));
       scatterInsertable(g, "No Bold", "@nobold", new Insertable("@nobold"));
@@ -1436,7 +1439,6 @@ namespace PrintForms.Editor
       scatterInsertable(g, "No Cond", "@nocond", new Insertable("@nocond"));
       // This item inserts a sample control-character macro for the user to edit.
       scatterInsertable(g, "Control χαρακτήρες", "@[]", new Insertable("@[chr(27)+1]"));
-      lstInsertables.Groups.Add(g);
     }
 
     private void scatterInsertable(ListViewGroup group, string caption, string macro, object tag)

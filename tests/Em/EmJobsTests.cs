@@ -1,0 +1,432 @@
+using System;
+using System.Windows.Forms;
+using EvriRio;
+using EvriRio.Menus;
+using Em;
+using Tests.Gl;
+using Xunit;
+
+namespace Tests.Em
+{
+    /// <summary>The Em jobs (JOBS.md EM-1..EM-37) as MainForm's menu handlers run them.</summary>
+    public class EmJobsTests
+    {
+        /// <summary>MainForm.openQuarofenForm: an MDI child of the main window.</summary>
+        static T open<T>(Form host, T form) where T : QuarofenForm
+        {
+            form.MdiParent = host;
+            form.Show();
+            (form as StatefulModelForm)?.InteractiveMode();
+            return form;
+        }
+
+        /// <summary>A choice of the form's own menu row (Νέα εγγραφή, Διόρθωση, ...).</summary>
+        static bool choose(Control form, string caption)
+        {
+            foreach (Control c in form.Controls)
+            {
+                if (c is QuarofenButton && c.Text.Trim() == caption) { ((QuarofenButton)c).PerformClick(); return true; }
+                if (c.HasChildren && choose(c, caption)) return true;
+            }
+            return false;
+        }
+
+        static Form host()
+        {
+            var main = new Form { IsMdiContainer = true };
+            main.Show();
+            return main;
+        }
+
+        /// <summary>
+        /// F10 from the lines grid, where the user ends a document. (Under Mono, ClearGets after a save validates the focused box again once it is
+        /// unbound and empty; PurchForm's code box then opens its lookup for "?".)
+        /// </summary>
+        static void commit(QuarofenForm form)
+        {
+            foreach (Control c in form.Controls)
+                if (c is QuarofenGrid) form.ActiveControl = c;
+            form.PerformCommit();
+        }
+
+        /// <summary>The user types into a header box and leaves it (its validator runs).</summary>
+        static void type(Form form, string attribute, string text)
+        {
+            foreach (Control c in form.Controls)
+            {
+                var box = c as QuarofenTextBox;
+                if (box == null || box.AttributeName != attribute) continue;
+                form.ActiveControl = box;
+                box.Text = text;
+                foreach (Control g in form.Controls)
+                    if (g is QuarofenGrid) form.ActiveControl = g;
+                return;
+            }
+            throw new Exception("no box " + attribute);
+        }
+
+        static void noDialogs(Dialogs dialogs)
+        {
+            Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+        }
+
+        /// <summary>Νέα εγγραφή, then the header as the user fills it.</summary>
+        static TransactionMasterRec newDocument(StatefulModelForm form, string code, int no, DateTime date)
+        {
+            choose(form, "Νέα εγγραφή");
+            var rec = (TransactionMasterRec)form.IModel;
+            rec.InvCode = code;
+            rec.InvNo = no;
+            rec.InvDate = date;
+            return rec;
+        }
+
+        static global::EvriRio.Record stockLine(IModel master, Table lines, string item, decimal qty, decimal price, string warehouse = "01")
+        {
+            var line = (global::EvriRio.Record)lines.Create();
+            line["ITEM"] = item;
+            line["QTY"] = qty;
+            line["PRICE"] = price;
+            line["APXVROS"] = warehouse;
+            master.RelatedModelList("Lines").Add(line);
+            return line;
+        }
+
+        [Fact]
+        public void EM11_IncomeFormCreditsTheCustomer()
+        {
+            using (var em = new EmCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                em.Param(em.Db.Artabl.IncomeTypes, "ΑΠ", "Απόδειξη είσπραξης", "+ N");
+                em.Person(true, "Π001", "Πελάτης Α");
+
+                var form = open(main, new IncomePaymentForm(em.Db, true));
+                var income = (IncomeRec)newDocument(form, "ΑΠ", 1, new DateTime(2024, 5, 6));
+                income.PersonCode = "Π001";
+                income.CashAmount = 40m;
+                commit(form);
+                noDialogs(dialogs);
+                var cust = em.Db.Customers.LoadRec("Π001");
+                Assert.Equal(40m, cust.YtdPi);
+                Assert.Equal(-40m, cust.Ypoloipo);
+                Assert.Equal(40m, ((IncomeRec)em.Db.Incomes.LoadMany()[0]).TotalAmount);
+
+                // A receipt with no customer is refused and nothing is saved.
+                newDocument(form, "ΑΠ", 2, new DateTime(2024, 5, 7));
+                commit(form);
+                Assert.Contains("Πρέπει να ορίσετε συμβαλλόμενο", string.Join("\n", dialogs.Seen));
+                Assert.Equal(1, em.Db.Incomes.Count(null));
+            }
+        }
+
+        [Fact]
+        public void EM12_CorrectionFormTakesStockOut()
+        {
+            using (var em = new EmCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                // Type: not a stock count; warehouse "O + N N" (outbound, +, qty, value).
+                em.Param(em.Db.Artabl.CorrectionTypes, "ΑΚ", "Ακατάλληλα", "", "O + N N");
+                em.Item("A1", "Βίδα", 2.5m);
+
+                var form = open(main, new CorrectionForm(em.Db));
+                var corr = newDocument(form, "ΑΚ", 1, new DateTime(2024, 6, 1));
+                stockLine(corr, em.Db.CorrectionLines, "A1", 3, 2m);
+                commit(form);
+                noDialogs(dialogs);
+                Assert.Equal(3m, em.Db.Items.LoadRec("A1").YtdExQty);
+                Assert.Equal(6m, em.Db.Items.LoadRec("A1").YtdExAj);
+                Assert.Equal(3m, em.Db.ItemStorages.LoadRec("01", "A1").YtdExQty);
+            }
+        }
+
+        [Fact]
+        public void EM14_DiakinisiFormMovesStockBetweenWarehouses()
+        {
+            using (var em = new EmCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                em.Param(em.Db.Artabl.Warehouses, "02", "Υποκατάστημα");
+                // From the line's warehouse out, into the header's counterpart warehouse.
+                em.Param(em.Db.Artabl.DiakinisiTypes, "ΔΑ", "Δελτίο διακίνησης", "", "O + N N", "I + N N");
+                em.Item("A1", "Βίδα", 2.5m);
+
+                var form = open(main, new DiakinisiForm(em.Db));
+                var diak = (DiakinisiRec)newDocument(form, "ΔΑ", 1, new DateTime(2024, 6, 2));
+                diak.ApXvros = "01";
+                diak.DiakApXvros = "02";
+                stockLine(diak, em.Db.DiakinisiLines, "A1", 5, 1m);
+                commit(form);
+                noDialogs(dialogs);
+                Assert.Equal(5m, em.Db.ItemStorages.LoadRec("01", "A1").YtdExQty);
+                Assert.Equal(5m, em.Db.ItemStorages.LoadRec("02", "A1").YtdEisQty);
+                Assert.Equal(5m, em.Db.Items.LoadRec("A1").YtdEisQty);
+            }
+        }
+
+        [Fact]
+        public void EM15_ParagogiFormProducesFromARecipe()
+        {
+            using (var em = new EmCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                em.Param(em.Db.Artabl.ParagogiTypes, "ΔΠ", "Δελτίο παραγωγής", "", "I + N N", "O + N N");
+                em.Item("A1", "Αλεύρι");
+                em.Item("P1", "Ψωμί");
+                var recipe = (RecipeRec)em.Db.Recipes.Create();
+                recipe.CookNo = "Σ1";
+                recipe.Descrip = "Ψωμί χωριάτικο";
+                recipe.Item = "P1";
+                recipe.Qty = 2;
+                var ingredient = (RecipeLineRec)em.Db.RecipeLines.Create();
+                ingredient.Item = "A1";
+                ingredient.Descr = "Αλεύρι";
+                ingredient["QTY"] = 3m;
+                recipe.ClearLines();
+                recipe.Lines.Add(ingredient);
+                recipe.Insert();
+                recipe.InsertLines();
+
+                var form = open(main, new ParagogiForm(em.Db));
+                var par = (ParagogiRec)newDocument(form, "ΔΠ", 1, new DateTime(2024, 6, 3));
+                type(form, "COOKNO", "Σ1");
+                Assert.Equal("Σ1", par.CookNo);
+                Assert.Equal("P1", par.ParItem);
+                Assert.Single(par.RelatedModelList("Lines"));
+                commit(form);
+                noDialogs(dialogs);
+                Assert.Equal(2m, em.Db.Items.LoadRec("P1").YtdEisQty);
+                Assert.Equal(3m, em.Db.Items.LoadRec("A1").YtdExQty);
+            }
+        }
+
+        [Fact]
+        public void EM23_OptionFlagsAreKeptPerUserAndCompany()
+        {
+            using (var em = new EmCompany())
+            {
+                // Επιλογές › Ελεγχος Στοκ clicked, then MainForm.saveMenuFlags at shutdown.
+                var options = new MenuEntry("Επιλογές");
+                em.Environment.Flags.GenerateMenuEntries(options);
+                Assert.Equal(21, options.Entries.Count); // 18 flags and 3 separators
+                foreach (MenuEntry entry in options.Entries)
+                    if (entry.Caption == "Ελεγχος Στοκ") entry.ClickHandler(entry);
+                var ucr = em.Environment.RootTables.UserCmps.LoadRec(em.Environment.User.UserName, em.Company.Id);
+                string flags = ucr.Flags;
+                em.Environment.Flags.SaveToString(ref flags);
+                ucr.Flags = flags;
+                ucr.Update();
+
+                // The next start (loadMenuFlags) finds it on, and only it.
+                var next = new EmEnvironment();
+                next.Flags.LoadFromString(em.Environment.RootTables.UserCmps.LoadRec(em.Environment.User.UserName, em.Company.Id).Flags);
+                Assert.True(next.Flags.IsOn(EmFlags.CheckStock));
+                Assert.False(next.Flags.IsOn(EmFlags.DirectPrint));
+            }
+        }
+
+        [Fact]
+        public void EM32_EM33_CompanySettingsAndTheOneWarehouseOfAPlainLicence()
+        {
+            using (var em = new EmCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                // Βοηθητικά › Εταιρία: the settings came from root Sysdata at migration.
+                var settings = new SettingsForm(em.Db);
+                settings.FormClosed += delegate { em.Db.ReloadCompanySettings(); };
+                open(main, settings);
+                var rec = (SettingsRec)settings.BoundModel;
+                Assert.Equal("Εμπορική Α.Ε.", rec.CompanyName);
+                rec.ReportsHeader1 = "ΕΜΠΟΡΙΚΗ Α.Ε. - ΠΑΤΡΑ";
+                settings.PerformCommit();
+                noDialogs(dialogs);
+                Assert.Equal("ΕΜΠΟΡΙΚΗ Α.Ε. - ΠΑΤΡΑ", em.Db.CompanySettings.ReportsHeader1);
+
+                // Βοηθητικά › Αποθηκευτικοί χώροι: one is allowed, a second is refused.
+                var form = open(main, new WarehousesForm(em.Db));
+                choose(form, "Νέα εγγραφή");
+                form.IModel["PA_CODE"] = "01";
+                form.IModel["PA_DESCR"] = "Κεντρικός";
+                commit(form);
+                noDialogs(dialogs);
+                Assert.Equal("Κεντρικός", em.Db.Artabl.Warehouses.GetDescription("01"));
+                choose(form, "Νέα εγγραφή");
+                Assert.Contains("επιτρέπει μέχρι έναν αποθηκευτικό χώρο", string.Join("\n", dialogs.Seen));
+                Assert.Equal(1, em.Db.Artabl.Warehouses.Count());
+            }
+        }
+
+        [Fact]
+        public void EM36_YearOpeningCarriesBalancesIntoTheNextYear()
+        {
+            using (var em = new EmCompany())
+            using (var dialogs = new Dialogs())
+            {
+                em.Param(em.Db.Artabl.SaleTypes, "ΤΙΜ", "Τιμολόγιο", null, null, null, null, null, "+ N N", "+ N N", "+ N");
+                em.Item("A1", "Βίδα", 2.5m);
+                em.Person(true, "Π001", "Πελάτης Α");
+                var sale = (SaleRec)em.Db.Sales.Create();
+                sale.ClearLines();
+                sale.InvCode = "ΤΙΜ";
+                sale.InvSeira = 1;
+                sale.InvNo = 1;
+                sale.InvDate = new DateTime(2024, 11, 5);
+                sale.CustNo = "Π001";
+                addLine(sale, em.Db.SaleLines, "A1", 4, 2.5m);
+                sale.Recalculate();
+                sale.Insert();
+                sale.InsertLines();
+                sale.Post(true);
+
+                // Κλεισίματα › Ανοιγμα έτους with the options form's defaults.
+                var info = new YearManagerInfo(em.Db.Year, em.Db.Year.Next(), true);
+                YearManager.PerformYearOperation(em.Db, null, info);
+                var next = info.Runtime_NextYearDatabase;
+                try
+                {
+                    noDialogs(dialogs);
+                    Assert.True(next.DatabaseExists());
+                    Assert.NotNull(next.Artabl.SaleTypes.LoadRec("ΤΙΜ"));
+                    var item = next.Items.LoadRec("A1");
+                    Assert.Equal(-4m, item.ApEisQty - item.ApExQty);
+                    Assert.Equal(0m, item.YtdExQty);
+                    Assert.Equal(12.4m, next.Customers.LoadRec("Π001").Ypoloipo);
+                }
+                finally { next.CloseDatabase(); }
+            }
+        }
+
+        [Fact]
+        public void EM31_OlapFormOpens()
+        {
+            using (var em = new EmCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                var form = open(main, new global::Em.OLAP.Form(em.Db));
+                Assert.True(form.Visible);
+                form.Close();
+                noDialogs(dialogs);
+            }
+        }
+
+        [Fact]
+        public void CompanyDatabaseIsCreatedMigratedAndKeepsItemsAndCustomers()
+        {
+            using (var em = new EmCompany())
+            {
+                Assert.Equal(EmDatabase.StaticSchemeVersion, em.Db.Driver.GetUserVersion());
+                em.Item("A1", "Βίδα", 2.5m);
+                em.Person(true, "Π001", "Πελάτης Α");
+
+                var item = em.Db.Items.LoadRec("A1");
+                Assert.Equal("Βίδα", item.Descrip);
+                Assert.Equal(2.5m, item.Price);
+                var cust = em.Db.Customers.LoadRec("Π001");
+                Assert.Equal("Πελάτης Α", cust.Company);
+                Assert.Null(em.Db.Customers.LoadRec("Π002"));
+
+                // Αλλαγή χρήσης: the year the user last opened is found again (em.db, lower case).
+                Assert.Equal(em.Db.Year.Id, QuarofenUi.YearSelection(em.Environment.RootTables, em.Environment.User,
+                    em.Company, "", QuarofenProgram.Em, false, em.Db.Year, null).Id);
+            }
+        }
+
+        /// <summary>A document line as the grid's item, quantity and price cells fill it.</summary>
+        static void addLine(IModel master, Table lines, string item, decimal qty, decimal price)
+        {
+            var line = (SaleLinePurchLineBaseRec)lines.Create();
+            line.Item = item;
+            line.Descrip = item;
+            line.TaxCode = "1";
+            line.Qty = qty;
+            line.Price = price;
+            line.ApXvros = "01";
+            master.RelatedModelList("Lines").Add(line);
+        }
+
+        static PrimaryKey key(string code, int no)
+        {
+            var pk = new PrimaryKey();
+            pk["INVCODE"] = code;
+            pk["SEIRA"] = 1;
+            pk["INVNO"] = no;
+            return pk;
+        }
+
+        [Fact]
+        public void EM9_SaleFormPostsASaleAndItsCorrection()
+        {
+            using (var em = new EmCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                // Τ.Δ.: χονδρική "+ N N", εξαγωγή αποθήκης "+ N N", πελάτης χρέωση "+ N".
+                em.Param(em.Db.Artabl.SaleTypes, "ΤΙΜ", "Τιμολόγιο", null, null, null, null, null, "+ N N", "+ N N", "+ N");
+                em.Item("A1", "Βίδα", 2.5m);
+                em.Person(true, "Π001", "Πελάτης Α");
+
+                var form = open(main, new SaleForm(em.Db));
+                choose(form, "Νέα εγγραφή");
+                var sale = (SaleRec)form.IModel;
+                sale.InvCode = "ΤΙΜ";
+                sale.InvNo = 1;
+                sale.InvDate = new DateTime(2024, 4, 2);
+                sale.CustNo = "Π001";
+                addLine(sale, em.Db.SaleLines, "A1", 4, 2.5m);
+                commit(form);
+                noDialogs(dialogs);
+                Assert.Equal(4m, em.Db.Items.LoadRec("A1").YtdExQty);
+                Assert.Equal(10m, em.Db.Items.LoadRec("A1").CXondrAj);
+                Assert.Equal(12.4m, em.Db.Customers.LoadRec("Π001").Ypoloipo);
+                Assert.Equal(4m, em.Db.ItemStorages.LoadRec("01", "A1").YtdExQty);
+
+                // Διόρθωση to 6 pieces: the first posting is reversed, the new one posted.
+                form.EditState(key("ΤΙΜ", 1));
+                ((SaleLineRec)form.IModel.RelatedModelList("Lines")[0]).Qty = 6;
+                commit(form);
+                noDialogs(dialogs);
+                Assert.Equal(1, em.Db.Sales.Count(null));
+                Assert.Equal(6m, em.Db.Items.LoadRec("A1").YtdExQty);
+                Assert.Equal(18.6m, em.Db.Customers.LoadRec("Π001").Ypoloipo);
+            }
+        }
+
+        [Fact]
+        public void EM10_PurchFormPostsAPurchase()
+        {
+            using (var em = new EmCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                em.Param(em.Db.Artabl.PurchTypes, "ΤΙΑ", "Τιμολόγιο αγοράς", null, null, null, null, null, "+ N N", "+ N N", "+ N");
+                em.Item("A1", "Βίδα", 2.5m);
+                em.Person(false, "Π100", "Προμηθευτής");
+
+                var form = open(main, new PurchForm(em.Db));
+                choose(form, "Νέα εγγραφή");
+                var purch = (PurchRec)form.IModel;
+                purch.InvCode = "ΤΙΑ";
+                purch.InvNo = 7;
+                purch.InvDate = new DateTime(2024, 3, 1);
+                purch.VendNo = "Π100";
+                addLine(purch, em.Db.PurchaseLines, "A1", 10, 1m);
+                commit(form);
+                noDialogs(dialogs);
+                var item = em.Db.Items.LoadRec("A1");
+                Assert.Equal(10m, item.YtdEisQty);
+                Assert.Equal(10m, item.VXondrAj);
+                // The vendor is credited: balance = Χρέωση - Πίστωση.
+                Assert.Equal(12.4m, em.Db.Vendors.LoadRec("Π100").YtdPi);
+                Assert.Equal(-12.4m, em.Db.Vendors.LoadRec("Π100").Ypoloipo);
+                Assert.Equal(8, EmLogic.GetNextInvoiceNum(em.Db, global::Em.Artabl.Pin.PurchTypes, (ArtablRec)em.Db.Artabl.PurchTypes.LoadRec("ΤΙΑ"), 1));
+            }
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using EvriRio;
+using Tests.Gl;
+using Xunit;
+
+namespace Tests.Management
+{
+    public class DbVersionsTests
+    {
+        /// <summary>
+        /// MA-3 through ManageDbVersionsForm (Upgrader.GatherEntries): a Gl database left behind the
+        /// program's version, a table missing, is listed as needing an upgrade; Αναβάθμιση όλων
+        /// migrates it (UpgradeEntry.Upgrade) and the table is back; left behind again, the /upgrade
+        /// start (MainForm.performAutomaticUpgrade) brings it up.
+        /// </summary>
+        [Fact]
+        public void ListsAnOldDatabaseAndUpgradesIt()
+        {
+            using (var ma = new Install())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var gl = new global::Gl.GlDatabase(new global::Gl.GlEnvironment(ma.Environment), "01", new Year(2024));
+                gl.CreateDatabase();
+                gl.OpenDatabase(true);
+                gl.MigrateScheme(null);
+                gl.Driver.DropTable(gl.Arthra.Name);
+                gl.Driver.SetUserVersion(global::Gl.GlDatabase.StaticSchemeVersion - 1);
+                gl.CloseDatabase();
+
+                var form = (QuarofenForm)Install.New("ManageDbVersionsForm", ma.Environment);
+                form.Show();
+                Assert.Equal(new[] { "gl Χρειάζεται αναβάθμιση", "root OK" }, Statuses(form));
+
+                Install.Call(form, "upgradeAllClicked", (object)null);
+                Assert.Equal(new[] { "gl OK", "root OK" }, Statuses(form));
+                gl.OpenDatabase(false);
+                Assert.True(gl.Driver.TableExists(gl.Arthra.Name));
+                gl.Driver.SetUserVersion(global::Gl.GlDatabase.StaticSchemeVersion - 1);
+                gl.CloseDatabase();
+
+                using (var main = Install.Main(ma.Environment))
+                {
+                    Install.Call(main, "performAutomaticUpgrade");
+                }
+                Install.Call(form, "refreshData");
+                Assert.Equal(new[] { "gl OK", "root OK" }, Statuses(form));
+                Assert.Empty(dialogs.Seen.Where(s => s.Contains("Σφάλμα")));
+            }
+        }
+
+        static string[] Statuses(QuarofenForm form)
+        {
+            var lines = (IEnumerable<object>)((IModel)form.BoundModel)["Lines"];
+            return lines.Select(e => Install.Property(e, "Name") + " " + Install.Property(e, "Status")).OrderBy(s => s).ToArray();
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using EvriRio;
+using Tests.Gl;
+using Xunit;
+
+namespace Tests.Management
+{
+    public class UsersTests
+    {
+        /// <summary>
+        /// MA-2 through ManageUsersForm: a user made with a password and the management flag, given
+        /// every right and the company, read back as QuarofenUi.UserSelection and CompanySelection
+        /// read them; then deleted with his companies; the current user may not be deleted.
+        /// </summary>
+        [Fact]
+        public void CreatesAUserWithRightsAndCompaniesAndDeletesHim()
+        {
+            using (var ma = new Install())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var company = (Company)ma.Root.Sysdata.Create();
+                company.Id = "01";
+                company.Name = "Α";
+                company.Insert();
+                var form = (QuarofenForm)Install.New("ManageUsersForm", ma.Environment);
+                form.Show();
+
+                dialogs.Fill = f => { Install.Typing("Μαρία", "1234")(f); f.Controls.OfType<CheckBox>().First().Checked = true; };
+                Install.Call(form, "newUserClicked", (object)null);
+                Select(form, "Μαρία");
+                dialogs.Fill = TickAll;
+                Install.Call(form, "rightsClicked", (object)null);
+                Install.Call(form, "companiesClicked", (object)null);
+
+                var users = ma.Root.Users.LoadMany().Cast<UserRec>().ToList();
+                var maria = users.Single(u => u.UserName == "Μαρία");
+                Assert.Equal("1234", maria.Password);
+                Assert.True(maria.Administrator);
+                Assert.True(UserRightsMapper.HasRight(maria.Rights, UserRight.Gl));
+                var ids = new List<string>();
+                ma.Root.UserCmps.GetUserAccessibleCompanies(maria, ids, new List<string>());
+                Assert.Equal(new[] { "01" }, ids);
+
+                dialogs.Fill = null;
+                Install.Call(form, "deleteUserClicked", (object)null);
+                Assert.Null(ma.Root.Users.LoadRec("Μαρία"));
+                Assert.Null(ma.Root.UserCmps.LoadRec("Μαρία", "01"));
+                Select(form, ma.Environment.User.UserName);
+                dialogs.Seen.Clear();
+                Install.Call(form, "deleteUserClicked", (object)null);
+                Assert.Equal(new[] { "Διαχείριση Χρηστών: Δεν μπορεί να διαγραφεί ο τρέχων χρήστης" }, dialogs.Seen);
+            }
+        }
+
+        static void Select(QuarofenForm form, string userName)
+        {
+            var lines = ((IModel)form.BoundModel).RelatedModelList("Lines").Cast<UserRec>().ToList();
+            ((QuarofenGrid)Install.Field(form, "grid")).CurrentRowNo = lines.FindIndex(u => u.UserName == userName);
+        }
+
+        /// <summary>Quest.SelectMany's [+]: every row ticked.</summary>
+        static void TickAll(Form form)
+        {
+            foreach (IModel row in ((IModel)((QuarofenForm)form).BoundModel).RelatedModelList("rows")) row["enabled"] = true;
+        }
+    }
+}

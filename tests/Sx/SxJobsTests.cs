@@ -1,0 +1,312 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using EvriRio;
+using EvriRio.Reports.Executor;
+using Em;
+using Sx;
+using Tests.Gl;
+using Xunit;
+
+namespace Tests.Sx
+{
+    /// <summary>The Sx jobs (JOBS.md SX-1..SX-7) as MainForm's menu handlers run them.</summary>
+    public class SxJobsTests
+    {
+        static T open<T>(Form host, T form) where T : QuarofenForm
+        {
+            form.MdiParent = host;
+            form.Show();
+            (form as StatefulModelForm)?.InteractiveMode();
+            return form;
+        }
+
+        static void choose(Control form, string caption)
+        {
+            foreach (Control c in form.Controls)
+            {
+                if (c is QuarofenButton && c.Text.Trim() == caption) { ((QuarofenButton)c).PerformClick(); return; }
+                if (c.HasChildren) choose(c, caption);
+            }
+        }
+
+        /// <summary>F10 from the lines grid, where the user ends a document.</summary>
+        static void commit(QuarofenForm form)
+        {
+            foreach (Control c in form.Controls)
+                if (c is QuarofenGrid) form.ActiveControl = c;
+            form.PerformCommit();
+        }
+
+        static Form host()
+        {
+            var main = new Form { IsMdiContainer = true };
+            main.Show();
+            return main;
+        }
+
+        static IModel line(decimal sub)
+        {
+            var l = new ModelBase();
+            l["TAXCODE"] = "1"; l["TAX_PC"] = 24m; l["CATEGORY"] = "01";
+            l["SUB"] = sub; l["TAX"] = sub * 0.24m; l["TOTAL"] = sub * 1.24m;
+            return l;
+        }
+
+        /// <summary>Σχ. Βιβλίου › Υπολογισμός συνόλων / Αθροιστές πελατών: one transaction each.</summary>
+        static void recalculate(SxDatabase db, DoWorkEventHandler job, object argument)
+        {
+            db.Driver.BeginTransaction();
+            Quest.Progress("Υπολογισμός συνόλων", job, argument, null);
+            db.Driver.CommitTransaction();
+        }
+
+        [Fact]
+        public void SX1_SX3_CustomerAndIncomeEntryAreSavedPostedAndReadBack()
+        {
+            using (var sx = new SxCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                // Αρχεία › Πελάτες: the tests' empty licence expired in 2001, so the form refuses.
+                var persons = open(main, new global::Sx.PersonForm(sx.Db, true, sx.Environment, sx.Em.Company.Id, sx.Db.Year));
+                choose(persons, "Νέα εγγραφή");
+                persons.IModel["CUSTNO"] = "Π1";
+                persons.IModel["COMPANY"] = "Πελάτης Α";
+                persons.PerformCommit();
+                Assert.Contains("Άδεια Χρήσης", string.Join("\n", dialogs.Seen));
+                Assert.Equal(0, sx.Db.Customers.Count(null));
+                persons.Close();
+                dialogs.Seen.Clear();
+                sx.Customer("Π1", "Πελάτης Α", "094019245");
+
+                // Εγγραφές › Εγγραφές εσόδων, Νέα εγγραφή 01-1-1 for Π1, 100 + 24% ΦΠΑ.
+                var form = open(main, new EntriesForm(sx.Db, true));
+                choose(form, "Νέα εγγραφή");
+                var entry = (IncomesEntryRec)form.IModel;
+                entry.InvCode = "01";
+                entry.InvNo = "1";
+                entry.InvDate = DateTime.Today;
+                entry.CustNo = "Π1";
+                entry.Company = "Πελάτης Α";
+                entry.RelatedModelList("Lines").Add(line(100m));
+                commit(form);
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+
+                var pk = new PrimaryKey();
+                pk["INVCODE"] = "01"; pk["SEIRA"] = 1; pk["INVNO"] = "1";
+                var saved = (IncomesEntryRec)sx.Db.IncomesEntries.LoadRec(pk);
+                Assert.Equal("Π1", saved.CustNo);
+                Assert.Equal(100m, saved.SubGet(1));
+                Assert.Equal(24m, saved.TaxGet(1));
+                Assert.Equal(DateTime.Today, saved.InvDate.Date);
+                var book = sx.Db.IncomesBook.LoadMany(string.Empty, "`COUNT`");
+                Assert.Equal(100m, ((BookBaseRec)book[1]).MonthGet(DateTime.Today.Month));
+                Assert.Equal(24m, ((BookBaseRec)book[2]).MonthGet(DateTime.Today.Month));
+                var cust = sx.Db.Customers.LoadRec(new PrimaryKey("CUSTNO", "Π1"));
+                Assert.Equal(100m, Cv.ToDecimal(cust["YTDSLSXR"]));
+                Assert.Equal(1, Cv.ToInteger(cust["YTDARTIM"]));
+            }
+        }
+
+        [Fact]
+        public void SX3_EntryTemplateFillsANewEntry()
+        {
+            using (var sx = new SxCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                sx.Customer("Π1", "Πελάτης Α", "094019245");
+
+                // Εγγραφές › Πρότυπα εσόδων: template T1 (01, Π1, 50 + ΦΠΑ).
+                var templates = open(main, new EntryTemplatesForm(sx.Db, true));
+                choose(templates, "Νέα εγγραφή");
+                var t = templates.IModel;
+                t["CODE"] = "T1"; t["DESCRIP"] = "Μηνιαία αμοιβή"; t["INVCODE"] = "01"; t["SEIRA"] = 1;
+                t["PERSNO"] = "Π1"; t["COMPANY"] = "Πελάτης Α"; t["TXNS_COUNT"] = 1;
+                t.RelatedModelList("Lines").Add(line(50m));
+                commit(templates);
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                Assert.Equal(1, sx.Db.EntryTemplates.Count("DOMAIN = 'ESO'"));
+
+                // Εγγραφές εσόδων, Νέα εγγραφή, Ctrl+O: the user picks T1 in the lookup.
+                var form = open(main, new EntriesForm(sx.Db, true));
+                choose(form, "Νέα εγγραφή");
+                using (var pick = new Timer { Interval = 300 })
+                {
+                    pick.Tick += delegate
+                    {
+                        var lookup = Application.OpenForms.OfType<LookupForm>().FirstOrDefault();
+                        if (lookup != null) lookup.PerformCommit();
+                    };
+                    pick.Start();
+                    typeof(EntriesForm).GetMethod("useTemplate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, null);
+                }
+                var entry = (IncomesEntryRec)form.IModel;
+                Assert.Equal("01", entry.InvCode);
+                Assert.Equal("Π1", entry.CustNo);
+                entry.InvNo = "7";
+                entry.InvDate = DateTime.Today;
+                commit(form);
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+
+                var saved = (IncomesEntryRec)sx.Db.IncomesEntries.LoadMany("INVNO = '7'")[0];
+                Assert.Equal(50m, saved.SubGet(1));
+                Assert.Equal(12m, saved.TaxGet(1));
+                Assert.Equal("Π1", saved.CustNo);
+            }
+        }
+
+        [Fact]
+        public void SX2_SX4_BridgeFromEmBringsCustomersAndSalesThroughTheLinks()
+        {
+            using (var sx = new SxCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                // Em: sale type ΤΔ posts to the bridge (PA_PAR08 position 2); customer and two sales
+                // are posted to bridge.db as Em's PersonForm and SaleForm do.
+                var em = sx.Em;
+                var pvl = new string[16];
+                pvl[7] = "+ N";
+                em.Param(em.Db.Artabl.SaleTypes, "ΤΔ", "Τιμολόγιο - Δελτίο αποστολής", pvl);
+                em.Param(em.Db.Artabl.ItemCategories, "ΥΠ", "Υπηρεσίες");
+                var customer = em.Person(true, "Π1", "Πελάτης Α");
+                customer.PostToBridge(BridgeChangeType.Inserted);
+                foreach (var no in new[] { 1, 2 })
+                {
+                    var sale = (SaleRec)em.Db.Sales.Create();
+                    sale.InvCode = "ΤΔ"; sale.InvSeira = 1; sale.InvNo = no; sale.InvDate = DateTime.Today;
+                    sale.PersonCode = "Π1"; sale.Company = "Πελάτης Α";
+                    var l = (SaleLineRec)em.Db.SaleLines.Create();
+                    l["ITEM"] = "A1"; l.Qty = 1; l.Price = 100; l.ExtPrice = 100; l.TaxCode = "1"; l["FPITEM"] = 24m;
+                    l.Category = no == 1 ? "ΥΠ" : "ΑΛ"; // ΑΛ has no link: that sale fails
+                    sale.RelatedModelList("Lines").Add(l);
+                    sale.Insert();
+                    sale.InsertLines();
+                    sale.PostToBridge(BridgeChangeType.Inserted);
+                }
+
+                // Αρχεία › Σύνδεση εσόδων / κατηγοριών εσόδων: ΤΔ -> 01, ΥΠ -> 01.
+                foreach (var link in new[] { new[] { "ΤΔ", "01", "INV" }, new[] { "ΥΠ", "01", "CAT" } })
+                {
+                    var form = open(main, new BridgeParamsForm(sx.Db, false, link[2] == "INV"));
+                    var row = new ModelBase();
+                    row["EM_CODE"] = link[0]; row["EM_DESCR"] = link[0]; row["SX_CODE"] = link[1]; row["SX_DESCR"] = link[1]; row["CONDITION"] = "";
+                    ((IModel)form.BoundModel).RelatedModelList("Lines").Add(row);
+                    form.PerformCommit();
+                }
+                Assert.Equal(2, sx.Db.BridgeParams.Count("ESO_EXO = 'ESO'"));
+
+                // Εγγραφές › Γέφυρα με Εμπορική: dates of this month (answered OK), confirmed.
+                SxLogic.PerformBridge(sx.Db, main);
+                string report = dialogs.Seen.Last();
+                Assert.Contains("Ενημερώθηκαν 2 εγγραφές", report);
+                Assert.Contains("1 εγγραφές παρουσίασαν σφάλματα", report);
+                Assert.Equal("Πελάτης Α", sx.Db.Customers.LoadRec(new PrimaryKey("CUSTNO", "Π1"))["COMPANY"]);
+                var entries = sx.Db.IncomesEntries.LoadMany(null);
+                Assert.Single(entries);
+                var entry = (IncomesEntryRec)entries[0];
+                Assert.Equal("01", entry.InvCode);
+                Assert.Equal("1", entry.InvNo);
+                Assert.Equal(100m, entry.SubGet(1));
+                Assert.Equal(24m, entry.TaxGet(1));
+                Assert.Equal("01", entry.CategoryGet(1));
+
+                // A second run takes only the failed sale again.
+                SxLogic.PerformBridge(sx.Db, main);
+                Assert.DoesNotContain("Ενημερώθηκαν", dialogs.Seen.Last());
+                Assert.Contains("1 εγγραφές παρουσίασαν σφάλματα", dialogs.Seen.Last());
+                Assert.Single(sx.Db.IncomesEntries.LoadMany(null));
+            }
+        }
+
+        [Fact]
+        public void SX5_IncomesBookGoesToATextFileWithCarriedTotals()
+        {
+            using (var sx = new SxCompany())
+            {
+                sx.Customer("Π1", "Πελάτης Α", "094019245");
+                sx.Income("1", new DateTime(SxCompany.ThisYear, 1, 1), "Π1", 40m);
+                sx.Income("2", new DateTime(SxCompany.ThisYear, 12, 31), "Π1", 100m);
+
+                // Εκτυπώσεις › Εσόδων for December, to a text file.
+                Dialogs.NoOpOpener();
+                string file = Path.Combine(sx.Em.Folder.FilesPath, "incomes.txt");
+                var report = (ReportBase)Activator.CreateInstance(typeof(SxDatabase).Assembly.GetType("Sx.IncomesOrExpensesReport", true), sx.Db, true);
+                var exec = new Executor(report, sx.Environment, sx.Db.PresetCriteria, null);
+                var criteria = exec.GetFifoCriteria();
+                criteria["DateFrom"] = new DateTime(SxCompany.ThisYear, 12, 1);
+                criteria["DateTo"] = new DateTime(SxCompany.ThisYear, 12, 31);
+                using (var dialogs = new Dialogs())
+                {
+                    exec.Execute(criteria, new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = Encoding.UTF8 });
+                    Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                }
+                string text = File.ReadAllText(file); File.Copy(file, "/tmp/sx5.txt", true);
+                Assert.Contains("Εσοδα από 01/12/" + SxCompany.ThisYear, text);
+                // Στήλη, Από μεταφορά, Κίνηση περιόδου, Σε μεταφορά
+                string net = text.Split('\n').First(l => l.StartsWith("Καθαρή αξία"));
+                Assert.Matches(@"40[,.]00\s+100[,.]00\s+140[,.]00$", net.TrimEnd());
+            }
+        }
+
+        [Fact]
+        public void SX6_TotalsAndPersonTotalsAreRebuiltFromTheEntries()
+        {
+            using (var sx = new SxCompany())
+            {
+                sx.Customer("Π1", "Πελάτης Α", "094019245");
+                sx.Income("1", new DateTime(SxCompany.ThisYear, 3, 5), "Π1", 100m);
+                sx.Income("2", new DateTime(SxCompany.ThisYear, 3, 9), "Π1", 50m);
+                sx.Db.IncomesBook.MassUpdate("MON3 = 0", string.Empty);
+                sx.Db.Customers.MassUpdate("YTDSLSXR = 7, YTDARTIM = 9", string.Empty);
+
+                recalculate(sx.Db, SxLogic.BgCalculateTotals, sx.Db);
+                var book = sx.Db.IncomesBook.LoadMany(string.Empty, "`COUNT`");
+                Assert.Equal(150m, ((BookBaseRec)book[1]).MonthGet(3));
+                Assert.Equal(36m, ((BookBaseRec)book[2]).MonthGet(3));
+
+                recalculate(sx.Db, SxLogic.BgCalculatePersons, new SxLogic.BgCalculatePersonsInfo { database = sx.Db, is_customers = true });
+                var cust = sx.Db.Customers.LoadRec(new PrimaryKey("CUSTNO", "Π1"));
+                Assert.Equal(150m, Cv.ToDecimal(cust["YTDSLSXR"]));
+                Assert.Equal(2, Cv.ToInteger(cust["YTDARTIM"]));
+
+                // An entry of an income type that no longer exists stops the rebuild.
+                sx.Db.Sxtabl.MassDelete("PIN_CODE = 'ESO'");
+                Assert.ThrowsAny<Exception>(() => recalculate(sx.Db, SxLogic.BgCalculatePersons, new SxLogic.BgCalculatePersonsInfo { database = sx.Db, is_customers = true }));
+                sx.Db.Driver.RollbackTransaction();
+            }
+        }
+
+        [Fact]
+        public void SX7_YearClosingCopiesBookParametersPersonsAndLinks()
+        {
+            using (var sx = new SxCompany())
+            {
+                sx.Customer("Π1", "Πελάτης Α", "094019245");
+                sx.Income("1", new DateTime(SxCompany.ThisYear, 3, 5), "Π1", 100m);
+                var link = (SxBridgeParamsRec)sx.Db.BridgeParams.Create();
+                link.EsoExo = "ESO"; link.PinCode = "INV"; link.EmCode = "ΤΔ"; link.SxCode = "01";
+                link.Insert();
+
+                // Κλεισίματα › Κλείσιμο έτους.
+                var info = new global::Sx.YearManagerInfo(sx.Db.Year, sx.Db.Year.Next());
+                global::Sx.YearManager.PerformYearOperation(sx.Db, null, info);
+                var next = info.Runtime_NextYearDatabase;
+                try
+                {
+                    Assert.Equal(3, next.IncomesBook.Count(null));
+                    Assert.NotNull(next.Sxtabl.RevenueTypes.LoadRec("01"));
+                    Assert.Equal("Πελάτης Α", next.Customers.LoadRec(new PrimaryKey("CUSTNO", "Π1"))["COMPANY"]);
+                    Assert.Equal(1, next.BridgeParams.Count(null));
+                    Assert.Equal(0, next.IncomesEntries.Count(null));
+                }
+                finally { next.CloseDatabase(); }
+            }
+        }
+    }
+}
