@@ -39,8 +39,9 @@ namespace Tests.Em
         }
 
         /// <summary>
-        /// F10 from the lines grid, where the user ends a document. (Under Mono, ClearGets after a save validates the focused box again once it is
-        /// unbound and empty; PurchForm's code box then opens its lookup for "?".)
+        /// F10 from the lines grid, where the user ends a document. (Under Mono, ClearGets after a
+        /// save validates the focused box again once it is unbound and empty; were that PurchForm's
+        /// code box, it would open its lookup for "?".)
         /// </summary>
         static void commit(QuarofenForm form)
         {

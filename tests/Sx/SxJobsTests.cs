@@ -33,12 +33,16 @@ namespace Tests.Sx
             }
         }
 
-        /// <summary>F10 from the lines grid, where the user ends a document.</summary>
-        static void commit(QuarofenForm form)
+        /// <summary>
+        /// Νέα εγγραφή, then the user goes to the lines grid (the header boxes are left and
+        /// validated while still empty); the test then fills the document and ends it with F10.
+        /// </summary>
+        static IModel newEntry(StatefulModelForm form)
         {
+            choose(form, "Νέα εγγραφή");
             foreach (Control c in form.Controls)
                 if (c is QuarofenGrid) form.ActiveControl = c;
-            form.PerformCommit();
+            return form.IModel;
         }
 
         static Form host()
@@ -85,15 +89,14 @@ namespace Tests.Sx
 
                 // Εγγραφές › Εγγραφές εσόδων, Νέα εγγραφή 01-1-1 for Π1, 100 + 24% ΦΠΑ.
                 var form = open(main, new EntriesForm(sx.Db, true));
-                choose(form, "Νέα εγγραφή");
-                var entry = (IncomesEntryRec)form.IModel;
+                var entry = (IncomesEntryRec)newEntry(form);
                 entry.InvCode = "01";
                 entry.InvNo = "1";
                 entry.InvDate = DateTime.Today;
                 entry.CustNo = "Π1";
                 entry.Company = "Πελάτης Α";
                 entry.RelatedModelList("Lines").Add(line(100m));
-                commit(form);
+                form.PerformCommit();
                 Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
 
                 var pk = new PrimaryKey();
@@ -123,34 +126,31 @@ namespace Tests.Sx
 
                 // Εγγραφές › Πρότυπα εσόδων: template T1 (01, Π1, 50 + ΦΠΑ).
                 var templates = open(main, new EntryTemplatesForm(sx.Db, true));
-                choose(templates, "Νέα εγγραφή");
-                var t = templates.IModel;
+                var t = newEntry(templates);
                 t["CODE"] = "T1"; t["DESCRIP"] = "Μηνιαία αμοιβή"; t["INVCODE"] = "01"; t["SEIRA"] = 1;
                 t["PERSNO"] = "Π1"; t["COMPANY"] = "Πελάτης Α"; t["TXNS_COUNT"] = 1;
                 t.RelatedModelList("Lines").Add(line(50m));
-                commit(templates);
+                templates.PerformCommit();
                 Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
                 Assert.Equal(1, sx.Db.EntryTemplates.Count("DOMAIN = 'ESO'"));
 
                 // Εγγραφές εσόδων, Νέα εγγραφή, Ctrl+O: the user picks T1 in the lookup.
                 var form = open(main, new EntriesForm(sx.Db, true));
-                choose(form, "Νέα εγγραφή");
-                using (var pick = new Timer { Interval = 300 })
+                newEntry(form);
+                EventHandler pick = delegate
                 {
-                    pick.Tick += delegate
-                    {
-                        var lookup = Application.OpenForms.OfType<LookupForm>().FirstOrDefault();
-                        if (lookup != null) lookup.PerformCommit();
-                    };
-                    pick.Start();
-                    typeof(EntriesForm).GetMethod("useTemplate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, null);
-                }
+                    var lookup = Application.OpenForms.OfType<LookupForm>().FirstOrDefault();
+                    if (lookup != null) lookup.PerformCommit();
+                };
+                Application.Idle += pick; // before Dialogs' timer would cancel the lookup
+                typeof(EntriesForm).GetMethod("useTemplate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, null);
+                Application.Idle -= pick;
                 var entry = (IncomesEntryRec)form.IModel;
                 Assert.Equal("01", entry.InvCode);
                 Assert.Equal("Π1", entry.CustNo);
                 entry.InvNo = "7";
                 entry.InvDate = DateTime.Today;
-                commit(form);
+                form.PerformCommit();
                 Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
 
                 var saved = (IncomesEntryRec)sx.Db.IncomesEntries.LoadMany("INVNO = '7'")[0];
@@ -181,6 +181,7 @@ namespace Tests.Sx
                     var sale = (SaleRec)em.Db.Sales.Create();
                     sale.InvCode = "ΤΔ"; sale.InvSeira = 1; sale.InvNo = no; sale.InvDate = DateTime.Today;
                     sale.PersonCode = "Π1"; sale.Company = "Πελάτης Α";
+                    sale["Lines"] = new ModelList();
                     var l = (SaleLineRec)em.Db.SaleLines.Create();
                     l["ITEM"] = "A1"; l.Qty = 1; l.Price = 100; l.ExtPrice = 100; l.TaxCode = "1"; l["FPITEM"] = 24m;
                     l.Category = no == 1 ? "ΥΠ" : "ΑΛ"; // ΑΛ has no link: that sale fails
@@ -239,15 +240,16 @@ namespace Tests.Sx
                 var report = (ReportBase)Activator.CreateInstance(typeof(SxDatabase).Assembly.GetType("Sx.IncomesOrExpensesReport", true), sx.Db, true);
                 var exec = new Executor(report, sx.Environment, sx.Db.PresetCriteria, null);
                 var criteria = exec.GetFifoCriteria();
-                criteria["DateFrom"] = new DateTime(SxCompany.ThisYear, 12, 1);
-                criteria["DateTo"] = new DateTime(SxCompany.ThisYear, 12, 31);
+                // The date boxes (Value1/2) and the From/To values the criteria form derives from them.
+                criteria["DateValue1"] = criteria["DateFrom"] = new DateTime(SxCompany.ThisYear, 12, 1);
+                criteria["DateValue2"] = criteria["DateTo"] = new DateTime(SxCompany.ThisYear, 12, 31);
                 using (var dialogs = new Dialogs())
                 {
                     exec.Execute(criteria, new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = Encoding.UTF8 });
                     Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
                 }
-                string text = File.ReadAllText(file); File.Copy(file, "/tmp/sx5.txt", true);
-                Assert.Contains("Εσοδα από 01/12/" + SxCompany.ThisYear, text);
+                string text = File.ReadAllText(file);
+                Assert.Contains("Εσοδα από " + Cv.ToString(new DateTime(SxCompany.ThisYear, 12, 1)), text);
                 // Στήλη, Από μεταφορά, Κίνηση περιόδου, Σε μεταφορά
                 string net = text.Split('\n').First(l => l.StartsWith("Καθαρή αξία"));
                 Assert.Matches(@"40[,.]00\s+100[,.]00\s+140[,.]00$", net.TrimEnd());

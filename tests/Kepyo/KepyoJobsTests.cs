@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using EvriRio;
+using EvriRio.Reports.Executor;
+using Em;
+using Kepyo;
+using Tests.Em;
+using Tests.Gl;
+using Xunit;
+
+namespace Tests.Kepyo
+{
+    /// <summary>
+    /// The Kepyo jobs (JOBS.md KE-1..KE-5) as MainForm's menu handlers run them, over an Em company
+    /// whose ΚΕΠΥΟ limit (root Sysdata NUM2) is 1000, with the company's kepyo.db created,
+    /// opened and migrated as createDefaultDatabaseIfNeeded does, then opened as
+    /// openCompanyAndYearDatabase does. Em has sale type ΤΔ (ΚΕΠΥΟ sales, ΜΥΦ included) and two
+    /// sales of 2024: Π1 2000 + 480 ΦΠΑ, Π2 300 without ΦΠΑ (VAT-exempt).
+    /// </summary>
+    public sealed class KepyoCompany : IDisposable
+    {
+        public readonly EmCompany Em = new EmCompany();
+        public readonly KepyoEnvironment Environment;
+        public readonly KepyoDatabase Db;
+
+        public KepyoCompany()
+        {
+            var sysdata = Em.Environment.RootTables.Sysdata.LoadRec(new PrimaryKey("SYSID", Em.Company.Id));
+            sysdata["NUM2"] = 1000m;
+            sysdata.Update();
+
+            Environment = new KepyoEnvironment(Em.Environment);
+            var created = new KepyoDatabase(Environment, Em.Company.Id, Em.Db.Year);
+            created.CreateDatabase();
+            created.OpenDatabase(true);
+            created.MigrateScheme(null);
+            created.CloseDatabase();
+            Db = new KepyoDatabase(Environment, Em.Company.Id, Em.Db.Year);
+            Db.OpenDatabase(false);
+            Environment.KepyoTables = Db;
+
+            var pars = new string[16];
+            pars[7] = "+ N+N";  // PA_PAR08: ΚΕΠΥΟ sign +, sales
+            pars[15] = "N";     // PA_PAR16: in ΜΥΦ
+            Em.Param(Em.Db.Artabl.SaleTypes, "ΤΔ", "Τιμολόγιο", pars);
+            sale(1, customer("Π1", "Πελάτης Α", "123456783"), 2000m, 480m, "");
+            sale(2, customer("Π2", "Πελάτης Β", "094014298"), 300m, 0m, "01");
+        }
+
+        PersonRec customer(string code, string name, string afm)
+        {
+            var c = Em.Person(true, code, name);
+            c.Afm = afm;
+            c.KepyoStatus = "N";
+            c["ADDRESS1"] = "Ερμού 12";
+            c["CITY"] = "Αθήνα";
+            c.Update();
+            return c;
+        }
+
+        void sale(int no, PersonRec cust, decimal sub, decimal tax, string exemption)
+        {
+            var s = (SaleRec)Em.Db.Sales.Create();
+            s.InvCode = "ΤΔ"; s.InvSeira = 1; s.InvNo = no; s.InvDate = new DateTime(2024, 3, no);
+            s.PersonCode = cust.PersonCode; s.Company = cust.Company;
+            s.SetSub(1, sub); s.SetTax(1, tax);
+            s["VAT_EXEMPTION"] = exemption;
+            s.Insert();
+        }
+
+        public void Dispose()
+        {
+            Db.CloseDatabase();
+            // Kepyo keeps its files under the program's folder (QuarofenPath).
+            string files = Path.Combine(Application.StartupPath, "CMP" + Em.Company.Id, "ET" + Em.Db.Year.Id, "KEPYO");
+            if (Directory.Exists(files)) Directory.Delete(files, true);
+            for (var dir = Directory.GetParent(files); Directory.Exists(dir.FullName) && !Directory.EnumerateFileSystemEntries(dir.FullName).Any(); dir = dir.Parent)
+                Directory.Delete(dir.FullName);
+            Em.Dispose();
+        }
+    }
+
+    public class KepyoJobsTests
+    {
+        static readonly Assembly kepyo = typeof(KepyoDatabase).Assembly;
+
+        /// <summary>Kepyo's helper classes are internal; MainForm makes them so.</summary>
+        static object make(string type, params object[] args)
+        {
+            return Activator.CreateInstance(kepyo.GetType(type, true), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
+        }
+
+        static object call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method).Invoke(target, args);
+        }
+
+        [Fact]
+        public void KE5_DatabaseIsSeededFromTheCompanyAndKeepsItsSettings()
+        {
+            using (var k = new KepyoCompany())
+            using (var main = new Form { IsMdiContainer = true })
+            using (var dialogs = new Dialogs())
+            {
+                Assert.Equal(1000m, k.Db.CompanySettings.KepyoLimit);
+
+                // Βοηθητικά › Εταιρία; closing it reloads the settings.
+                main.Show();
+                var form = new global::Kepyo.SettingsForm(k.Db) { MdiParent = main };
+                form.FormClosed += delegate { k.Db.ReloadCompanySettings(); };
+                form.Show();
+                var settings = (IModel)form.BoundModel;
+                settings["COMPANY_NAME"] = "Εμπορική Β.Ε.";
+                settings["CUSTS_SYGKENTROTIKES_SOURCE"] = "E";
+                settings["VENDS_SYGKENTROTIKES_SOURCE"] = "S";
+                settings["KEPYO_LIMIT"] = 1500m;
+                form.PerformCommit();
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                Assert.Equal(1500m, k.Db.CompanySettings.KepyoLimit);
+                Assert.Equal("S", k.Db.CompanySettings.VendsSygkentrotikesSource);
+                Assert.Equal(1, k.Db.Settings.Count(null));
+                Assert.Equal("Εμπορική Β.Ε.", k.Environment.RootTables.Sysdata.LoadCompany(k.Em.Company.Id).Name);
+            }
+        }
+
+        [Fact]
+        public void KE1_YearlySalesSummaryGoesToTheZipFileAndBack()
+        {
+            using (var k = new KepyoCompany())
+            {
+                // Ετήσιες Συγκεντρωτικές › Πωλήσεων σε αρχείο (MainForm.createOneFile), sources Em.
+                var header = make("Kepyo.SyggHeaderData");
+                call(header, "LoadFromString", k.Db.CompanySettings.SygkentrotikesHeaderData);
+                var exec = make("Kepyo.SyggExec", k.Environment, k.Db.Company, k.Db.Year, k.Db.CompanySettings.KepyoLimit);
+                var lines = (List<string>)call(exec, "GenerateLines", true, "E", "E", header, null);
+                // Level 0 and 1, Π1 (Π2's 300 is under the limit of 1000), the customers' totals.
+                Assert.Equal(4, lines.Count);
+                Assert.Contains(lines, l => l.StartsWith("2") && l.Contains("123456783") && l.Contains("Πελάτης Α"));
+                Assert.DoesNotContain(lines, l => l.Contains("094014298"));
+
+                string path = call(exec, "GetFilesFolder", true) + "\\" + call(exec, "GetZipFileName", true);
+                string entry = (string)call(exec, "GetCompressedFileName", true);
+                call(exec, "LinesToZip", lines, path, entry);
+                call(exec, "LinesToReadableTxt", lines, true);
+
+                // Εμφάνιση Πωλήσεων από αρχείο.
+                Assert.Equal(lines, (List<string>)call(exec, "LinesFromZip", path, entry));
+                Assert.Null(call(exec, "LinesFromZip", path, "IL01.PIS"));
+
+                // No credits: Πιστωτικών σε αρχείο finds nothing to write.
+                Assert.Empty((List<string>)call(exec, "GenerateLines", false, "E", "E", header, null));
+            }
+        }
+
+        [Fact]
+        public void KE2_MyfIsGatheredSavedAndLoadedBack()
+        {
+            using (var k = new KepyoCompany())
+            {
+                // Νέες Συγκεντρωτικές › Αποθήκευση σε αρχείο, year 2024, months 1..3.
+                var pars = new global::EvriRio.Gsis.MyfParameters
+                {
+                    IncludeRevenues = true, IncludeExpenses = true, Year = 2024, FromMonth = 1, ToMonth = 3, ActorAfm = "123456783"
+                };
+                var package = global::Kepyo.MYF.GatherStrategy.Gather(k.Db, pars);
+                // The invoices are grouped per customer (ΑΦΜ) and kind.
+                Assert.Equal(2, package.GroupedRevenues.Count);
+                var inv = package.GroupedRevenues.First(i => i.Afm == "123456783");
+                Assert.Equal(1, inv.InvoicesCount);
+                Assert.Equal(2000m, inv.AmountWithoutVat);
+                Assert.Equal(480m, inv.VatAmount);
+
+                string file = Path.Combine(k.Em.Folder.FilesPath, package.GetProposedFileName("zip"));
+                package.SaveToZipFile(file);
+                var loaded = new global::Kepyo.MYF.Package();
+                loaded.LoadFromZipFile(file);
+                Assert.Equal("123456783", loaded.ActorAfm);
+                Assert.Equal(3, loaded.Month);
+                Assert.Equal(new DateTime(2024, 3, 31), loaded.PeriodEnd.Date);
+                Assert.Equal(2300m, loaded.GroupedRevenues.Sum(i => i.AmountWithoutVat));
+
+                // A customer with a wrong ΑΦΜ stops the gathering.
+                var bad = k.Em.Db.Customers.LoadRec("Π2");
+                bad.Afm = "123456789";
+                bad.Update();
+                Assert.Contains("123456789", Assert.ThrowsAny<Exception>(() => { global::Kepyo.MYF.GatherStrategy.Gather(k.Db, pars); }).Message);
+            }
+        }
+
+        [Fact]
+        public void KE3_UploadAndPacketStatusGoToTheAddressesOfTheSettings()
+        {
+            using (var k = new KepyoCompany())
+            using (var dialogs = new Dialogs())
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                var http = new HttpListener();
+                http.Prefixes.Add("http://localhost:" + port + "/");
+                http.Start();
+                var requests = new List<string>();
+                http.BeginGetContext(serve, null);
+                void serve(IAsyncResult ar)
+                {
+                    var ctx = http.EndGetContext(ar);
+                    string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                    lock (requests) requests.Add(ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath + " " + ctx.Request.Headers["Authorization"] + " " + body);
+                    byte[] answer = Encoding.UTF8.GetBytes("<result><status>OK</status><id>77</id></result>");
+                    ctx.Response.OutputStream.Write(answer, 0, answer.Length);
+                    ctx.Response.Close();
+                    if (http.IsListening) http.BeginGetContext(serve, null);
+                }
+
+                string zip = Path.Combine(k.Em.Folder.FilesPath, "myf.zip");
+                File.WriteAllText(zip, "PACKAGE");
+                LocalStorage.SaveKey("MyfUploadUrl", "http://localhost:" + port + "/post/file");
+                LocalStorage.SaveKey("MyfStatusUrl", "http://localhost:" + port + "/post/status");
+                try
+                {
+                    // Αποστολή στη Γ.Γ.Π.Σ. and Κατάσταση πακέτου, after the credentials dialog.
+                    var uploader = make("Kepyo.MYF.MyfUploader");
+                    var type = uploader.GetType();
+                    Assert.Equal("http://localhost:" + port + "/post/file", type.GetField("UploadUrl").GetValue(uploader));
+                    type.GetField("Filename").SetValue(uploader, zip);
+                    type.GetField("Username").SetValue(uploader, "user");
+                    type.GetField("Password").SetValue(uploader, "pass");
+                    type.GetField("StatusPackageId").SetValue(uploader, "77");
+                    Assert.True((bool)call(uploader, "Upload", (Form)null));
+                    call(uploader, "PacketStatus", (Form)null);
+                }
+                finally
+                {
+                    LocalStorage.DeleteKey("MyfUploadUrl");
+                    LocalStorage.DeleteKey("MyfStatusUrl");
+                    http.Close();
+                }
+                string basic = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("user:pass"));
+                Assert.Equal(2, requests.Count);
+                Assert.StartsWith("POST /post/file " + basic, requests[0]);
+                Assert.Contains("filename=\"myf.zip\"", requests[0]);
+                Assert.Contains("PACKAGE", requests[0]);
+                Assert.StartsWith("GET /post/status/77 " + basic, requests[1]);
+                Assert.Equal(2, dialogs.Seen.Count(s => s.Contains("OK, ID: 77")));
+            }
+        }
+
+        [Fact]
+        public void KE4_VatExemptTransactionsReportGoesToATextFile()
+        {
+            using (var k = new KepyoCompany())
+            {
+                // Εκτυπώσεις › Απαλλασσόμενες συναλλαγές (MainForm.vatExemptedTxns), to a text file.
+                Dialogs.NoOpOpener();
+                var dbEm = new EmDatabase(new EmEnvironment(k.Environment), k.Db.Company.Id, k.Db.Year);
+                dbEm.OpenDatabase(false);
+                string file = Path.Combine(k.Em.Folder.FilesPath, "exempt.txt");
+                try
+                {
+                    var exec = new Executor((ReportBase)make("Kepyo.VatExemptedTxns", dbEm), k.Environment, null, null);
+                    using (var dialogs = new Dialogs())
+                    {
+                        exec.Execute(exec.GetFifoCriteria(), new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = Encoding.UTF8 });
+                        Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                    }
+                }
+                finally { dbEm.CloseDatabase(); }
+                string text = File.ReadAllText(file);
+                Assert.Contains("ΑΠΑΛΛΑΣΣΟΜΕΝΕΣ ΣΥΝΑΛΛΑΓΕΣ", text);
+                string line = text.Split('\n').Single(l => l.Contains("Πελάτης"));
+                Assert.Contains("094014298", line);
+                Assert.Contains("Ερμού 12 Αθήνα", line);
+                Assert.Matches(@"\s1\s+300[,.]00\s*$", line);
+            }
+        }
+    }
+}
