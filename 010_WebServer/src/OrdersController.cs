@@ -143,7 +143,7 @@ namespace WebServer
 			if (lineNo == -1) //if new line
 			{
 				// Create a new line
-				line = new ModelBase();
+				line = (IModel)WebServerApp.EmDatabase.SaleLines.Create();
 				lines.Add(line);
 			
 				//Get its line number;

@@ -199,6 +199,10 @@ namespace WebServer
 
 			// Parsing HTTP request
 			app.Request.Initialize (listener_context.Request);
+			// Form posts (login, quantities, comments) give their fields as variables; the tablet's
+			// XML posts keep their body for GetPostInputStream.
+			if (listener_context.Request.ContentType != null && listener_context.Request.ContentType.StartsWith ("application/x-www-form-urlencoded"))
+				app.Request.ParsePostFormData ();
 
 			// Creating HTTP response
 			app.Response.Initialize (listener_context.Response, SessionDuration);

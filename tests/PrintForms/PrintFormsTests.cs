@@ -1,0 +1,127 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using EvriRio;
+using EvriRio.PrintForms.Laser;
+using PrintForms.Editor;
+using Tests.Gl;
+using Xunit;
+using static Tests.Retail.Internals;
+
+namespace Tests.PrintForms
+{
+    /// <summary>
+    /// The print-form editor (JOBS.md PF-1, PF-2) as onStartup leaves it after the licence check:
+    /// the root database open and a user chosen; forms made and edited in its MDI children and
+    /// saved to the root database's print forms through Αρχείο › Καταχώρηση (save) and its
+    /// dialog, then opened again the way open() does after its search.
+    /// </summary>
+    public class PrintFormsTests
+    {
+        /// <summary>
+        /// The editor's window as it stands once onStartup has passed (connection, root database,
+        /// licence, user): the test has set up that environment itself, so OnLoad does not run
+        /// onStartup again.
+        /// </summary>
+        class BehindTheLicenceCheck : EditorParentForm
+        {
+            protected override void OnLoad(EventArgs e)
+            {
+            }
+        }
+
+        static readonly Assembly Editor = typeof(EditorParentForm).Assembly;
+
+        /// <summary>A toolbox item dropped on a parent: the printable the drop makes, inserted through EditorCommands.</summary>
+        static Printable drop(LaserChildForm form, string macro, Printable parent)
+        {
+            var insertable = New(Editor, "PrintForms.Editor.Insertable", macro);
+            var printable = (Printable)Call(form, "createDroppedPrintable", insertable, parent, new PointF(5, 5));
+            Call(Get(form, "commander"), "Execute", New(Editor, "PrintForms.Editor.EditorInsertItemCommand", form, printable, parent));
+            return printable;
+        }
+
+        [Fact]
+        public void PF1_PF2_LaserAndTextFormsAreEditedSavedAndOpenedAgain()
+        {
+            using (var folder = new SqliteFolder())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var env = folder.Prepare(new QuarofenEnvironment());
+                env.License = new global::EvriRio.License.QuarofenLicense();
+                env.User = QuarofenUi.UserSelection(env.RootTables, null, UserRight.None, false);
+                var editor = new BehindTheLicenceCheck();
+                Set(editor, "environment", env);
+                editor.Show();
+                try
+                {
+                    // Νέα φόρμα laser: a canvas on the first page, an element with @page in it.
+                    Call(editor, "openNewForm", true);
+                    var laser = (LaserChildForm)editor.MdiChildren.Last();
+                    var plate = laser.PrintForm.Plates[0];
+                    var canvas = drop(laser, "[canvas]", plate);
+                    var element = drop(laser, "@page", canvas);
+                    Assert.Same(canvas, element.Parent);
+                    Assert.Equal("@page", element.Text);
+
+                    // PF-2: undo and redo of the drop; copy and paste into the canvas, undo; cut, undo.
+                    laser.Undo();
+                    Assert.Empty(canvas.Children);
+                    laser.Redo();
+                    Assert.Same(element, canvas.Children.Cast<Printable>().Single());
+                    laser.SelectOne(element);
+                    laser.Copy();
+                    laser.SelectOne(canvas);
+                    laser.Paste();
+                    Assert.Equal(2, canvas.Children.Count);
+                    Assert.Equal("@page", canvas.Children[1].Text);
+                    laser.Undo();
+                    Assert.Single(canvas.Children);
+                    laser.SelectOne(element);
+                    laser.Cut();
+                    Assert.Empty(canvas.Children);
+                    laser.Undo();
+                    Assert.Same(element, canvas.Children.Cast<Printable>().Single());
+                    Assert.Single(plate.Children);
+                    Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+
+                    // Καταχώρηση of the active child under the first domain (Πωλήσεις, PVL).
+                    laser.FormCode = "L01";
+                    laser.FormTitle = "Τιμολόγιο";
+                    Call(editor, "save");
+                    Assert.True(dialogs.Seen.Count == 1, string.Join("\n", dialogs.Seen));
+                    var record = env.RootTables.PrintForms.LoadMany("PREFIX = 'PVL' AND CODE = 'L01'").Cast<global::EvriRio.Record>().Single();
+                    Assert.Equal(0, Cv.ToInteger(record["ISDOS"]));
+                    Assert.Equal("Τιμολόγιο", Cv.ToString(record["TITLE"]));
+
+                    Call(editor, "openForm", true, "L01", "Τιμολόγιο", "Τιμολόγιο", Cv.ToString(record["CONTENT"]));
+                    var again = (LaserChildForm)editor.MdiChildren.Last();
+                    Assert.NotSame(laser, again);
+                    var canvasAgain = again.PrintForm.Plates[0].Children.Cast<Printable>().Single();
+                    Assert.IsType<Canvas>(canvasAgain);
+                    Assert.Equal("@page", canvasAgain.Children.Cast<Printable>().Single().Text);
+
+                    // Νέα φόρμα text, saved and read back.
+                    dialogs.Seen.Clear();
+                    Call(editor, "openNewForm", false);
+                    var text = (TextChildForm)editor.MdiChildren.Last();
+                    text.FormContent = "ΤΙΜΟΛΟΓΙΟ @page\r\n@lines:10";
+                    text.FormCode = "T01";
+                    text.FormTitle = "Κείμενο";
+                    Call(editor, "save");
+                    Assert.True(dialogs.Seen.Count == 1, string.Join("\n", dialogs.Seen));
+                    record = env.RootTables.PrintForms.LoadMany("PREFIX = 'PVL' AND CODE = 'T01'").Cast<global::EvriRio.Record>().Single();
+                    Assert.Equal(1, Cv.ToInteger(record["ISDOS"]));
+                    Assert.Equal("ΤΙΜΟΛΟΓΙΟ @page\r\n@lines:10", Cv.ToString(record["CONTENT"]));
+                }
+                finally
+                {
+                    foreach (Form child in editor.MdiChildren) child.Dispose();
+                    editor.Dispose();
+                }
+            }
+        }
+    }
+}

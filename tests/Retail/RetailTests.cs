@@ -1,0 +1,236 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using EvriRio;
+using EvriRio.Reports.Criteria;
+using EvriRio.Reports.Executor;
+using Em;
+using Tests.Em;
+using Tests.Gl;
+using Xunit;
+using static Tests.Retail.Internals;
+
+namespace Tests.Retail
+{
+    /// <summary>
+    /// The point of sale (JOBS.md RE-1, RE-3) as MainForm builds it after the licence check: an Em
+    /// company, a register "01" that sends receipts to a fiscal-server folder and closes its Z into
+    /// the retail document "ΛΙΑ", and the App with its home and sales screens on a shown window.
+    /// </summary>
+    public sealed class Pos : IDisposable
+    {
+        public static readonly Assembly Retail = typeof(global::Retail.MainForm).Assembly;
+        public readonly EmCompany Em = new EmCompany();
+        public readonly Form Window = new Form { Width = 1024, Height = 700 };
+        public readonly string FiscalFolder;
+        public readonly object App;
+
+        public Pos()
+        {
+            var db = Em.Db;
+            db.CompanySettings.PricesInclVat = true;
+            db.CompanySettings.Update();
+            // Λιανική: retail posting "+ N N N", items qty and value out, customer debit.
+            Em.Param(db.Artabl.SaleTypes, "ΛΙΑ", "Απόδειξη λιανικής", null, null, null, null, "+ N N N", "+ N N", "+ N N", "+ N");
+            Em.Person(true, "ΛΙΑΝ", "Πελάτες λιανικής");
+            var item = Em.Item("A1", "ΚΑΦΕΣ", 12.40m);
+            item.BarCode = "5200000000017";
+            item.TaxCode1 = "1";
+            item.Update();
+            item = Em.Item("B2", "Ζαχαρη", 2.48m);
+            item.TaxCode1 = "1";
+            item.Update();
+
+            FiscalFolder = Path.Combine(Em.Folder.FilesPath, "fiscal");
+            Directory.CreateDirectory(FiscalFolder);
+            var register = (RetailRegisterRec)db.RetailRegisters.Create();
+            register.RegNo = "01";
+            register.Descrip = "Ταμείο 1";
+            register.PriceCode = "1";
+            register.ReceiptPrintDeviceType_FiscalServer = true;
+            register.FiscalServerFolder = FiscalFolder;
+            register.BatchInvCode = "ΛΙΑ";
+            register.BatchSeira = 1;
+            register.BatchCustNo = "ΛΙΑΝ";
+            register.BatchWarehouseCode = "01";
+            register.Insert();
+
+            var panel = new Panel { Dock = DockStyle.Fill };
+            Window.Controls.Add(panel);
+            Window.Show();
+            App = New(Retail, "Retail.AppModel.App", Em.Environment, panel);
+            Set(App, "AllowManagement", true);
+            // Ρυθμίσεις (ConfigurationForm, OK): the cashiers' codes saved in the company settings.
+            Set(Get(App, "Configuration"), "CashiersCodes", "0101, 0202");
+            Call(App, "SaveConfiguration");
+            Call(App, "LoadConfiguration");
+            Call(App, "ShowHomeScreen");
+        }
+
+        public RetailRegisterRec Register { get { return (RetailRegisterRec)Get(App, "CurrentRegister"); } }
+        public object Screen { get { return Get(App, "SalesScreen"); } }
+        public RetailSaleRec Sale { get { return (RetailSaleRec)Get(Screen, "CurrentSale"); } }
+
+        /// <summary>What a key of the sales screen's keypad does: the typed text, then its command.</summary>
+        public void Key(string typed, string command)
+        {
+            Set(Screen, "EntryBuffer", typed);
+            Call(Screen, "handleCommand", New(Retail, "Retail.AppModel.Command", Enum(Retail, "Retail.AppModel.CommandType", command), null));
+        }
+
+        /// <summary>PaymentForm (F10) with the given keys pressed, then Καταχώρηση; the sale is saved and printed as handlePayment does on OK.</summary>
+        public void Pay(params object[] commands)
+        {
+            var form = (Form)New(Retail, "Retail.Ui.PaymentForm", Sale);
+            form.Show();
+            for (int i = 0; i < commands.Length; i += 2)
+                Call(form, "handleCommand", New(Retail, "Retail.AppModel.Command", Enum(Retail, "Retail.AppModel.CommandType", (string)commands[i]), commands[i + 1]));
+            Call(form, "btnSave_Click", form, EventArgs.Empty);
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+            Call(Screen, "CommitCurrentSale");
+        }
+
+        /// <summary>A Retail report through the Executor into a text file, as the general printer would get it.</summary>
+        public string Report(string name, params object[] args)
+        {
+            Dialogs.NoOpOpener();
+            string file = Path.Combine(Em.Folder.FilesPath, name + ".txt");
+            var exec = new Executor((ReportBase)New(Retail, "Retail.Reports." + name, args), Em.Environment, null, Window);
+            exec.Execute(new BaseCriteria(Em.Db), new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = Encoding.UTF8 });
+            return File.ReadAllText(file);
+        }
+
+        public void Dispose()
+        {
+            Window.Close();
+            Em.Dispose();
+        }
+    }
+
+    public class RetailTests
+    {
+        static void noDialogs(Dialogs dialogs)
+        {
+            Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+        }
+
+        /// <summary>
+        /// RE-3: on the sales screen an item by barcode and one by code, price, quantity and
+        /// discount keys, payment in cash and card; the sale is saved for the register with its
+        /// counters, and the receipt goes to the fiscal-server folder.
+        /// </summary>
+        [Fact]
+        public void RE3_SalesScreenSavesTheSaleAndWritesTheReceiptForTheFiscalServer()
+        {
+            using (var pos = new Pos())
+            using (var dialogs = new Dialogs())
+            {
+                Assert.True((bool)Call(pos.App, "CashierCodeValid", "0202"));
+                Assert.False((bool)Call(pos.App, "CashierCodeValid", "9999"));
+                pos.Register.OpenShift("0101", 50m);
+                Call(pos.App, "ShowSalesScreen");
+
+                pos.Key("5200000000017", "EnterItemCode");      // barcode: A1 at price 1, 12.40
+                pos.Key("2", "EnterQty");                       // 2 x 12.40 = 24.80
+                pos.Key("10", "EnterDiscPercent");              // -2.48 = 22.32
+                pos.Key("B2", "EnterItemCode");                 // code: B2 at 2.48
+                pos.Key("3", "EnterUnitPrice");                 // price 3.00
+                pos.Key("", "EnterQtyPlus");                    // 2 x 3.00 = 6.00
+                Assert.Equal(2, pos.Sale.Lines.Count);
+                Assert.Equal(28.32m, pos.Sale.InvoiceAmount);
+                Assert.Equal(22.84m, Math.Round(pos.Sale.GetSub(1), 2));
+
+                // 10.00 by card, 20 in notes: cash kept 18.32, change 1.68.
+                pos.Pay("NumberPressed", 1, "NumberPressed", 0, "PaymentCard", null, "PaymentReceivedBill", 20m);
+                noDialogs(dialogs);
+                Assert.Empty(pos.Sale.Lines);
+
+                var sale = (RetailSaleRec)pos.Em.Db.RetailSales.LoadMany("REGNO = '01'").Cast<RetailSaleRec>().Single();
+                sale.LoadLines();
+                Assert.Equal(1, sale.InvNo);
+                Assert.Equal(1, sale.BatchNo);
+                Assert.Equal("0101", sale.Cashier);
+                Assert.Equal(28.32m, sale.InvoiceAmount);
+                Assert.Equal(18.32m, sale.PaidCash);
+                Assert.Equal(10m, sale.PaidCard);
+                Assert.Equal(2, sale.Lines.Count);
+                var first = (RetailSaleLineRec)sale.Lines[0];
+                Assert.Equal("A1", first.Item);
+                Assert.Equal(2.48m, first.DiscountAmount);
+                var register = pos.Em.Db.RetailRegisters.LoadRec("01");
+                Assert.Equal(1, register.LastInvNo);
+                Assert.Equal(1, register.ShiftSalesCount);
+                Assert.Equal(18.32m, register.ShiftSalesCash);
+                Assert.Equal(68.32m, register.ShiftExpectedCash);
+
+                // The receipt: header, item lines, discount record, card and cash payments.
+                string receipt = Directory.GetFiles(pos.FiscalFolder, "retail_01_00000001_*.txt").Single();
+                Assert.Equal(new[] {
+                    "0^1^1^0101^^^",
+                    "1^S^ΚΑΦΕΣ^^2.000^12.40^0^24.00^",
+                    "2^1^2.48^0^^^",
+                    "1^S^ΖΑΧΑΡΗ^^2.000^3.00^0^24.00^",
+                    "3^10.00^2^^1^^",
+                    "3^18.32^1^^1^^" }, File.ReadAllLines(receipt));
+            }
+        }
+
+        /// <summary>
+        /// RE-1: a shift with a sale, the X journal of the open batch, the shift's end, then the Z:
+        /// the batch totals become an Em retail document (App.CreateEmSalesRec), posted to the
+        /// item and the customer, and the register moves to the next batch.
+        /// </summary>
+        [Fact]
+        public void RE1_ShiftXJournalAndZIssueCarryTheBatchIntoEm()
+        {
+            using (var pos = new Pos())
+            using (var dialogs = new Dialogs())
+            {
+                pos.Register.OpenShift("0101", 0m);
+                Call(pos.App, "ShowSalesScreen");
+                pos.Key("A1", "EnterItemCode");
+                pos.Key("5", "EnterQty");                       // 5 x 12.40 = 62.00
+                pos.Pay("PaymentReceivedExactCash", null);
+                noDialogs(dialogs);
+                Call(pos.App, "ShowHomeScreen");
+
+                Assert.Equal(1, (int)Call(pos.App, "CountBatchTxns", "01", 1));
+                Assert.False((bool)Call(pos.App, "NeedBatchClose", "01", 1));
+                string x = pos.Report("JournalXReport", pos.App, "01", 1);
+                Assert.Contains("62", x);
+                string shift = pos.Report("CloseShiftReport", pos.Register, 62m);
+                Assert.Contains("62", shift);
+                pos.Register.CloseShift();
+
+                Call(pos.App, "CloseBatch", "01", 1, pos.Window);
+                noDialogs(dialogs);
+
+                var batch = pos.Em.Db.RetailBatches.LoadRec("01", 1);
+                Assert.Equal(1, batch.TxnCount);
+                Assert.Equal(50m, batch.GetSub(1));
+                Assert.Equal(12m, batch.GetTax(1));
+                Assert.Equal(1, pos.Em.Db.RetailRegisters.LoadRec("01").LastBatchNo);
+                Assert.Equal(1, pos.Register.LastBatchNo);
+
+                var z = (SaleRec)pos.Em.Db.Sales.LoadMany("INVCODE = 'ΛΙΑ'").Cast<SaleRec>().Single();
+                z.LoadLines();
+                Assert.Equal(1, z.InvNo);
+                Assert.Equal("ΛΙΑΝ", z.CustNo);
+                Assert.Equal(62m, z.InvoiceAmount);
+                Assert.Equal(50m, z.GetSub(1));
+                var line = (SaleLineRec)z.Lines.Cast<SaleLineRec>().Single();
+                Assert.Equal(5m, line.Qty);
+                Assert.Equal(50m, line.ExtPrice);
+                Assert.Equal(5m, pos.Em.Db.Items.LoadRec("A1").YtdExQty);
+                Assert.Equal(62m, pos.Em.Db.Customers.LoadRec("ΛΙΑΝ").Ypoloipo);
+                Assert.Equal(0, (int)Call(pos.App, "CountBatchTxns", "01", 2));
+
+                string zReport = pos.Report("BatchZReport", pos.App, "01", 1);
+                Assert.Contains("50", zReport);
+            }
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reflection;
+using EvriRio;
+using Em;
+using Tests.Em;
+using Xunit;
+using static Tests.Retail.Internals;
+
+namespace Tests.WebServer
+{
+    /// <summary>
+    /// The web server (JOBS.md WS-2..WS-6) as Program.Main starts it after the licence check: the
+    /// settings (company, year, order type, a free port), ServerListener.Start against the Em
+    /// database, pages fetched over loopback with the session cookie, then Stop.
+    /// </summary>
+    public class WebServerTests
+    {
+        static readonly Assembly Web = Assembly.Load("WebServer");
+
+        static int freePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void WS2to6_LoginItemsPersonsOrderCommitAndTabletOverHttp()
+        {
+            using (var em = new EmCompany())
+            {
+                em.Param(em.Db.Artabl.SaleTypes, "ΠΑΡ", "Παραγγελία", null, null, "+ N N N");
+                em.Item("A1", "Βίδα γαλβανιζέ", 2.5m);
+                em.Person(true, "Π001", "Σιδηρικά Παπαδόπουλος");
+                // A salesman with the web right and access to the company (Management's users form).
+                var user = (UserRec)em.Environment.RootTables.Users.Create();
+                user.UserName = "ΠΩΛΗΤΗΣ";
+                user.Password = "1234";
+                user.AllowTablet = true;
+                string rights = user.Rights;
+                UserRightsMapper.SetRight(ref rights, UserRight.WebAccess, true);
+                user.Rights = rights;
+                user.Insert();
+                var ucr = (UserCmpRec)em.Environment.RootTables.UserCmps.Create();
+                ucr.UserName = "ΠΩΛΗΤΗΣ";
+                ucr.CompanyId = em.Company.Id;
+                ucr.EmYear = "2024";
+                ucr.Insert();
+
+                Set(Type(Web, "WebServer.WebServerApp"), "Environment", em.Environment);
+                var settings = New(Web, "WebServer.ServerSettings");
+                Set(settings, "CompanyId", em.Company.Id);
+                Set(settings, "Year", "2024");
+                Set(settings, "OrderInvCode", "ΠΑΡ");
+                Set(settings, "OrderInvSeira", 1);
+                Set(settings, "Port", freePort());
+                Set(settings, "SessionDurationMinutes", 60);
+                var listener = Type(Web, "WebServer.ServerListener");
+                Call(listener, "Start", settings);
+                var client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() })
+                {
+                    BaseAddress = new Uri("http://localhost:" + Get(settings, "Port") + "/"),
+                    Timeout = TimeSpan.FromSeconds(20)
+                };
+                Func<string, string> get = url => client.GetStringAsync(url).Result;
+                Func<string, Dictionary<string, string>, string> post = (url, form) =>
+                    client.PostAsync(url, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+                try
+                {
+                    // WS-2: the users' buttons, a wrong then the right password, the home page.
+                    Assert.Contains("Είσοδος", get("items/index"));
+                    string page = get("site/login");
+                    Assert.Contains("ΠΩΛΗΤΗΣ", page);
+                    Assert.Contains("/compass/compass.js", page);
+                    var login = new Dictionary<string, string> { { "username", "ΠΩΛΗΤΗΣ" }, { "after", "" }, { "password", "0000" }, { "_submit_", "1" } };
+                    Assert.Contains("Ο κωδικός δεν είναι σωστός", post("site/login2", login));
+                    login["password"] = "1234";
+                    Assert.Contains("Αρχική σελίδα", post("site/login2", login));
+
+                    // WS-3, WS-4: an item's and a customer's page.
+                    Assert.Contains("Βίδα γαλβανιζέ", get("items/view?item=A1"));
+                    Assert.Contains("Βίδα γαλβανιζέ", get("items/search?q=Βίδα"));
+                    Assert.Contains("Σιδηρικά Παπαδόπουλος", get("persons/view?type=c&id=" + Uri.EscapeDataString("Π001")));
+
+                    // WS-5: the current order: customer, a line of A1, quantity +1 then 3, a comment, commit.
+                    Assert.Contains("Σιδηρικά Παπαδόπουλος", get("orders/customerSelected?id=" + Uri.EscapeDataString("Π001")));
+                    get("orders/itemSelected?item=A1&lineNo=-1");
+                    get("orders/increaseOrderLineQty?lineNo=0&delta=1");
+                    post("orders/saveOrderLineQty", new Dictionary<string, string> { { "lineNo", "0" }, { "qty", "3" }, { "_submit_", "1" } });
+                    post("orders/saveOrderComments", new Dictionary<string, string> { { "comments", "Παράδοση Τρίτη" }, { "_submit_", "1" } });
+                    Assert.Contains("Επιβεβαίωση", get("orders/currentOrderCommit"));
+                    page = get("orders/currentOrderCommit?confirmed=1");
+                    Assert.False(page.Contains("Σφάλμα"), page);
+
+                    var order = em.Db.Sales.LoadRec("ΠΑΡ", 1, 1);
+                    Assert.NotNull(order);
+                    order.LoadLines();
+                    Assert.Equal("Π001", order.CustNo);
+                    var line = order.Lines.Cast<SaleLineRec>().Single();
+                    Assert.Equal("A1", line.Item);
+                    Assert.Equal(3m, line.Qty);
+                    Assert.Contains("Παράδοση Τρίτη", order.LoadComment());
+                    Assert.Contains("Βίδα γαλβανιζέ", get("orders/view?invcode=" + Uri.EscapeDataString("ΠΑΡ") + "&seira=1&invno=1"));
+
+                    // WS-6: the tablet's calls need no session, only the user's credentials.
+                    Assert.Contains("<message>", get("tablet/ping"));
+                    page = get("tablet/getFullSyncData?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234");
+                    Assert.True(page.Contains("<company_data") && page.Contains("Βίδα γαλβανιζέ") && page.Contains("Σιδηρικά Παπαδόπουλος"), page);
+                    Assert.Contains("Wrong username", get("tablet/query?username=x&password=y&cmp=01&year=2024&query=x"));
+
+                    // The logout ends the session.
+                    get("site/logout");
+                    Assert.Contains("Είσοδος", get("items/index"));
+                }
+                finally
+                {
+                    client.Dispose();
+                    Call(listener, "Stop");
+                }
+            }
+        }
+    }
+}
