@@ -233,12 +233,6 @@ namespace Management
             if (user == null)
                 return;
 
-            if (environment.User != null && environment.User.UserName == user.UserName)
-            {
-                Quest.Inform("Δεν μπορεί να διαγραφεί ο τρέχων χρήστης", this);
-                return;
-            }
-
             if (!Quest.Confirm("Διαγραφή του χρήστη " + user.UserName + "\r\n\r\nΕίστε σίγουροι;", this))
                 return;
 

@@ -12,7 +12,7 @@ namespace Tests.Management
         /// <summary>
         /// MA-2 through ManageUsersForm: a user made with a password and the management flag, given
         /// every right and the company, read back as QuarofenUi.UserSelection and CompanySelection
-        /// read them; then deleted with his companies; the current user may not be deleted.
+        /// read them; then deleted with his companies.
         /// </summary>
         [Fact]
         public void CreatesAUserWithRightsAndCompaniesAndDeletesHim()
@@ -47,10 +47,6 @@ namespace Tests.Management
                 Install.Call(form, "deleteUserClicked", (object)null);
                 Assert.Null(ma.Root.Users.LoadRec("Μαρία"));
                 Assert.Null(ma.Root.UserCmps.LoadRec("Μαρία", "01"));
-                Select(form, ma.Environment.User.UserName);
-                dialogs.Seen.Clear();
-                Install.Call(form, "deleteUserClicked", (object)null);
-                Assert.Equal(new[] { "Διαχείριση Χρηστών: Δεν μπορεί να διαγραφεί ο τρέχων χρήστης" }, dialogs.Seen);
             }
         }
 

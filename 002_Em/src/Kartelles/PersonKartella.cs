@@ -211,10 +211,5 @@ namespace Em.Kartelles
 		{
 			get { return this.priorTotals; }
 		}
-
-		public decimal PayDelay
-		{
-			get { return this.pay_delay; }
-		}
 	}
 }
