@@ -44,6 +44,57 @@ namespace Tests.PrintForms
         }
 
         [Fact]
+        public void PF2_PasteDuplicateDeleteAndCutAreUndoneAndRedoneAgainAndAgain()
+        {
+            using (var folder = new SqliteFolder())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var env = folder.Prepare(new QuarofenEnvironment());
+                env.User = QuarofenUi.UserSelection(env.RootTables, null, UserRight.None, false);
+                var editor = new BehindTheLicenceCheck();
+                Set(editor, "environment", env);
+                editor.Show();
+                try
+                {
+                    Call(editor, "openNewForm", true);
+                    var laser = (LaserChildForm)editor.MdiChildren.Last();
+                    var canvas = drop(laser, "[canvas]", laser.PrintForm.Plates[0]);
+                    var a = drop(laser, "@page", canvas);
+                    var b = drop(laser, "@date", canvas);
+                    // Each command, then undo and redo twice: the canvas holds what the command left,
+                    // and after the last undo the two elements stand as they did, in their order.
+                    void cycle(Printable selected, Action command, int after)
+                    {
+                        laser.SelectOne(selected);
+                        command();
+                        for (var i = 0; i < 2; i++)
+                        {
+                            Assert.Equal(after, canvas.Children.Count);
+                            laser.Undo();
+                            Assert.Equal(new[] { a, b }, canvas.Children.Cast<Printable>());
+                            laser.Redo();
+                        }
+                        Assert.Equal(after, canvas.Children.Count);
+                        laser.Undo();
+                    }
+                    laser.SelectOne(a);
+                    laser.Copy();
+                    cycle(canvas, laser.Paste, 3);
+                    cycle(a, laser.Duplicate, 3);
+                    cycle(a, laser.Delete, 1);
+                    cycle(b, laser.Cut, 1);
+                    Assert.Equal(new[] { a, b }, canvas.Children.Cast<Printable>());
+                    Assert.Empty(dialogs.Seen);
+                }
+                finally
+                {
+                    foreach (Form child in editor.MdiChildren) child.Dispose();
+                    editor.Dispose();
+                }
+            }
+        }
+
+        [Fact]
         public void PF1_PF2_LaserAndTextFormsAreEditedSavedAndOpenedAgain()
         {
             using (var folder = new SqliteFolder())

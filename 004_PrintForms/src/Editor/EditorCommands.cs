@@ -62,6 +62,7 @@ internal class EditorPasteCommand : EditorCommand
 {
     private int plateNo;
     private List<Printable> inserted;
+    private List<Printable> parents = new List<Printable>();
 
     public EditorPasteCommand( LaserChildForm clientForm, int plateNo ) : base(clientForm)
     {
@@ -71,6 +72,14 @@ internal class EditorPasteCommand : EditorCommand
 
     public override void Forwards()
     {
+        // Redo puts back what the first paste inserted, on the same parents; the clipboard and the
+        // selection may have changed since.
+        if (parents.Count > 0)
+        {
+            for (var i = 0; i < inserted.Count; i++)
+                parents[i].Children.Add(inserted[i]);
+            return;
+        }
         var iData = Clipboard.GetDataObject();
         if (iData.GetDataPresent(typeof(String)))
         {
@@ -121,7 +130,10 @@ internal class EditorPasteCommand : EditorCommand
 
                 form.SelectedPrintables.Clear();
                 foreach (var p in inserted)
+                {
                     form.SelectedPrintables.Add(p);
+                    parents.Add(p.Parent);
+                }
             }
             catch
             {
@@ -143,6 +155,7 @@ internal class EditorPasteCommand : EditorCommand
 internal class EditorDuplicateCommand : EditorCommand
 {
     private List<Printable> inserted;
+    private List<Printable> parents = new List<Printable>();
 
     public EditorDuplicateCommand(LaserChildForm clientForm) : base(clientForm)
     {
@@ -151,6 +164,14 @@ internal class EditorDuplicateCommand : EditorCommand
 
     public override void Forwards()
     {
+        // Redo puts the copies of the first run back on their parents; the selection then holds the
+        // detached copies themselves.
+        if (parents.Count > 0)
+        {
+            for (var i = 0; i < inserted.Count; i++)
+                parents[i].Children.Add(inserted[i]);
+            return;
+        }
         foreach (var selected in form.SelectedPrintables)
         {
             Printable p = null;
@@ -172,6 +193,7 @@ internal class EditorDuplicateCommand : EditorCommand
             p.Left += form.GridSize;
             p.Top += form.GridSize;
             inserted.Add(p);
+            parents.Add(selected.Parent);
             // The copy shares the original's parent, so a duplicated element stays on the same
             // canvas.
             selected.Parent.Children.Add(p);
@@ -268,6 +290,13 @@ internal class EditorDeleteSelectionsCommand : EditorCommand
 
     public override void Forwards()
     {
+        // Redo removes again what the first run removed: the selection was emptied after it.
+        if (selected.Count > 0)
+        {
+            for (var i = 0; i < selected.Count; i++)
+                parents[i].Children.RemoveAt(parentIndexes[i]);
+            return;
+        }
         foreach (var selected in form.SelectedPrintables)
         {
             this.selected.Add(selected);
