@@ -86,6 +86,38 @@ namespace Tests.Em
                 Assert.Matches(@"A1\s+Βίδα γαλβανιζέ\s+01\s+-6\s", text);
             }
         }
+
+        [Fact]
+        public void EM24_BranchJournalGoesToATextFileWithItsFourSections()
+        {
+            using (var em = new EmCompany())
+            {
+                em.Param(em.Db.Artabl.SaleTypes, "ΤΙΜ", "Τιμολόγιο", null, null, null, null, null, "+ N N", "+ N N", "+ N");
+                em.Param(em.Db.Artabl.SaleJournals, "ΗΠ", "Ημερολόγιο τιμολογίων", "ΤΙΜ");
+                em.Param(em.Db.Artabl.PurchJournals, "ΗΑ", "Ημερολόγιο αγορών", "ΤΙΑ");
+                em.Param(em.Db.Artabl.IncomeTypes, "ΑΠ", "Απόδειξη είσπραξης", "+ N");
+                em.Param(em.Db.Artabl.IncomeJournals, "ΗΕ", "Ημερολόγιο εισπράξεων", "ΑΠ");
+                em.Param(em.Db.Artabl.PaymentJournals, "ΗΛ", "Ημερολόγιο πληρωμών", "ΑΠΛ");
+                em.Item("A1", "Βίδα γαλβανιζέ", 2.5m);
+                em.Person(true, "Π001", "Πελάτης Α");
+                sale(em, 1, new DateTime(2024, 4, 2), "A1", 4, 2.5m);
+                var income = (IncomeRec)em.Db.Incomes.Create();
+                income.InvCode = "ΑΠ";
+                income.InvNo = 1;
+                income.InvDate = new DateTime(2024, 4, 2);
+                income.PersonCode = "Π001";
+                income.CashAmount = income.TotalAmount = 40m;
+                income.Insert();
+
+                string text = run(em, report("JournalYpokatast", em.Db), c =>
+                {
+                    c["Sales"] = "ΗΠ"; c["Purchases"] = "ΗΑ"; c["Incomes"] = "ΗΕ"; c["Payments"] = "ΗΛ";
+                    c["Date"] = new DateTime(2024, 4, 2);
+                });
+                Assert.Matches(@"(?s)Πωλήσεις.*ΤΙΜ Α-1.*Αγορές.*Εισπράξεις.*Πληρωμές.*Σύνολο εισπράξεων\s+40[,.]00", text);
+            }
+        }
+
         /// <summary>
         /// EM-9 printing (ALL-13): a saved sale printed through its type's laser print form, as
         /// SaleForm.print does it (Print, then MarkAsPrinted), on the CUPS PDF printer; the page

@@ -53,14 +53,18 @@ namespace EvriRio.Reports.Paginator
             get { return this.worker.CancellationPending; }
 		}
 
+        // A report run inside another on the same paginator (JournalYpokatast's sub-journals)
+        // writes into the outer run's output: only the outermost run opens and closes it.
+        int reportDepth;
+
         public void BeforeReport()
         {
-            onBeforeReport();
+            if (reportDepth++ == 0) onBeforeReport();
         }
 
         public void AfterReport()
         {
-            onAfterReport();
+            if (--reportDepth == 0) onAfterReport();
         }
 		
 		public event PaginatorHeaderEventHandler HeaderNeeded;
