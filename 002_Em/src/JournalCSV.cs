@@ -449,8 +449,8 @@ namespace Em
             string TYPOSPARAST = fixCorLength(parastData.getJournalCSVCode(theInvCode), 3);
             string SEIRAPARAST = fixCorLength(Cv.ToString(invModel["SEIRA"]), 2);
             string ARPARAST = fixCorLength(Cv.ToString(invModel["INVNO"]), 6);
-            // The indexer throws KeyNotFoundException when the document's PTERMS has no TRM row.
-            string METRHTOIS = troposPlir[Cv.ToString(invModel["PTERMS"])];
+            // A document without payment terms (no TRM row) is written with the default mode "2".
+            string METRHTOIS = troposPlir.TryGetValue(Cv.ToString(invModel["PTERMS"]), out string tropos) ? tropos : "2";
             string EPONYMIA = fixCorLength((fixSingleQuote(Cv.ToString(invModel["COMPANY"]))), 40);
             string DOY = fixCorLength(fixSingleQuote(Cv.ToString(persModel["GLLINK"])), 15);
             string DIEYUYNSH = fixCorLength(fixSingleQuote(Cv.ToString(persModel["ADDRESS1"])), 30);

@@ -36,10 +36,11 @@ namespace Tests.Em
         }
 
         /// <summary>A sale saved and posted as SaleForm.insertBg does it.</summary>
-        static void sale(EmCompany em, int no, DateTime date, string item, decimal qty, decimal price)
+        static void sale(EmCompany em, int no, DateTime date, string item, decimal qty, decimal price, string terms = "")
         {
             var sale = (SaleRec)em.Db.Sales.Create();
             sale.ClearLines();
+            sale.PayTerms = terms;
             sale.InvCode = "ΤΙΜ";
             sale.InvSeira = 1;
             sale.InvNo = no;
@@ -115,6 +116,32 @@ namespace Tests.Em
                     c["Date"] = new DateTime(2024, 4, 2);
                 });
                 Assert.Matches(@"(?s)Πωλήσεις.*ΤΙΜ Α-1.*Αγορές.*Εισπράξεις.*Πληρωμές.*Σύνολο εισπράξεων\s+40[,.]00", text);
+            }
+        }
+
+        [Fact]
+        public void EM26_CsvBridgeFileHoldsDocumentsWithAndWithoutPaymentTerms()
+        {
+            using (var em = new EmCompany())
+            {
+                em.Param(em.Db.Artabl.SaleTypes, "ΤΙΜ", "Τιμολόγιο", null, null, null, null, null, "+ N N", "+ N N", "+ N");
+                em.Param(em.Db.Artabl.SaleJournals, "ΗΠ", "Ημερολόγιο τιμολογίων", "ΤΙΜ");
+                em.Param(em.Db.Artabl.PaymentTerms, "ΜΕ", "Μετρητοίς", "Ν");
+                em.Item("A1", "Βίδα γαλβανιζέ", 2.5m);
+                em.Person(true, "Π001", "Πελάτης Α");
+                sale(em, 1, new DateTime(2024, 4, 2), "A1", 4, 2.5m, "ΜΕ");
+                sale(em, 2, new DateTime(2024, 4, 9), "A1", 2, 5m);
+
+                // Γέφυρα CSV › Δημιουργία αρχείου: the bridge lines, as MainForm.CSVExportData runs it.
+                string text = run(em, report("JournalCSV", true, em.Db, Path.Combine(em.Folder.FilesPath, "temp.txt"), 1), c =>
+                {
+                    c["Journal"] = "ΗΠ";
+                    c["DateValue1"] = c["DateFrom"] = new DateTime(2024, 4, 1);
+                    c["DateValue2"] = c["DateTo"] = new DateTime(2024, 4, 30);
+                });
+                // date, branch, VAT no., type, series, number, cash mode ("1" for terms Ν, else "2")
+                Assert.Contains("02/04/2024\t01\t\t0ΤΙ\t1\t1\t1\t", text);
+                Assert.Contains("09/04/2024\t01\t\t0ΤΙ\t1\t2\t2\t", text);
             }
         }
 
