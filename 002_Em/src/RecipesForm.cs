@@ -114,6 +114,9 @@ namespace Em
 		{
 			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
 				database.Items, "ITEM", text, ownerForm);
+			// A cancelled lookup gives null, and the box is refused as the other forms do.
+			if (primaryKey == null)
+				return false;
 
 			ItemRec itemRec = (ItemRec)database.Items.LoadRec(primaryKey);
 
