@@ -146,6 +146,8 @@ namespace Em
 
 			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
 				database.Items, "DESCRIP", text, ownerForm);
+			if (primaryKey == null)
+				return false;
 
 			ItemRec itemRec = (ItemRec)database.Items.LoadRec(primaryKey);
 
@@ -175,6 +177,8 @@ namespace Em
 
 			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
 				database.Customers, "CUSTNO", text, ownerForm);
+			if (primaryKey == null)
+				return false;
 
 			CustomerRec custRec = (CustomerRec)database.Customers.LoadRec(primaryKey);
 
@@ -207,6 +211,8 @@ namespace Em
 
 			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
 				database.Customers, "COMPANY", text, ownerForm);
+			if (primaryKey == null)
+				return false;
 
 			CustomerRec custRec = (CustomerRec)database.Customers.LoadRec(primaryKey);
 
