@@ -114,6 +114,9 @@ namespace Em
 		{
 			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
 				database.Items, "ITEM", text, ownerForm);
+			// A cancelled lookup gives null, and the box is refused as the other forms do.
+			if (primaryKey == null)
+				return false;
 
 			ItemRec itemRec = (ItemRec)database.Items.LoadRec(primaryKey);
 
@@ -143,6 +146,8 @@ namespace Em
 
 			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
 				database.Items, "DESCRIP", text, ownerForm);
+			if (primaryKey == null)
+				return false;
 
 			ItemRec itemRec = (ItemRec)database.Items.LoadRec(primaryKey);
 
@@ -172,6 +177,8 @@ namespace Em
 
 			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
 				database.Customers, "CUSTNO", text, ownerForm);
+			if (primaryKey == null)
+				return false;
 
 			CustomerRec custRec = (CustomerRec)database.Customers.LoadRec(primaryKey);
 
@@ -204,6 +211,8 @@ namespace Em
 
 			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
 				database.Customers, "COMPANY", text, ownerForm);
+			if (primaryKey == null)
+				return false;
 
 			CustomerRec custRec = (CustomerRec)database.Customers.LoadRec(primaryKey);
 
