@@ -578,8 +578,8 @@ namespace Kepyo
             environment.Company = comp;
             // The user's stored default year is prepared for the chosen company before the year is
             // picked. Its database is created if missing, opened and migrated to the current
-            // scheme, then closed again. If the user has no default year for this company, nothing
-            // is done.
+            // scheme, then closed again. If the user has no default year for this company, the
+            // current year's is prepared.
             createDefaultDatabaseIfNeeded(comp);
 
             // Select year to work on
@@ -635,6 +635,7 @@ namespace Kepyo
         {
             Year defaultYear = environment.RootTables.UserCmps.GetUserDefaultYear(environment.User.UserName, comp.Id, QuarofenProgram.Kepyo);
             if (null == defaultYear) return;
+            if (defaultYear.Empty) defaultYear = EvriRio.Year.Current;
             KepyoDatabase db = new KepyoDatabase(environment, comp.Id, defaultYear);
             try
             {

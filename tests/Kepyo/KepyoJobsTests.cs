@@ -130,6 +130,34 @@ namespace Tests.Kepyo
             }
         }
 
+        /// <summary>
+        /// Kepyo's first start for a user whom Management's users screen gave the company (no year
+        /// stored yet, Em never opened): onStartup's steps after the company is chosen
+        /// (createDefaultDatabaseIfNeeded, YearSelection, openCompanyAndYearDatabase) open the
+        /// company's year, the current one, as Management creates a company.
+        /// </summary>
+        [Fact]
+        public void FirstStartOpensTheCompanysYear()
+        {
+            using (var em = new EmCompany(DateTime.Today.Year))
+            using (var main = new global::Kepyo.MainForm())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var granted = em.Environment.RootTables.UserCmps.LoadRec(em.Environment.User.UserName, em.Company.Id);
+                granted.EmYear = "";
+                granted.Update();
+                var environment = new KepyoEnvironment(em.Environment);
+                var type = typeof(global::Kepyo.MainForm);
+                const BindingFlags inside = BindingFlags.Instance | BindingFlags.NonPublic;
+                type.GetField("environment", inside).SetValue(main, environment);
+                type.GetMethod("createDefaultDatabaseIfNeeded", inside).Invoke(main, new object[] { em.Company });
+                var year = QuarofenUi.YearSelection(environment.RootTables, environment.User, em.Company, "Επιλογή έτους", QuarofenProgram.Kepyo, false, Year.Current, main);
+                Assert.True((bool)type.GetMethod("openCompanyAndYearDatabase", inside).Invoke(main, new object[] { em.Company, year }), string.Join("\n", dialogs.Seen));
+                Assert.Equal(em.Db.Year.ToString(true), environment.Year.ToString(true));
+                environment.KepyoTables.CloseDatabase();
+            }
+        }
+
         [Fact]
         public void KE1_YearlySalesSummaryGoesToTheZipFileAndBack()
         {
