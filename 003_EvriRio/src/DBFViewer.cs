@@ -80,8 +80,7 @@ namespace EvriRio
                 QuarofenLog.Debug(f.Name + " " + f.Type + " (" + f.Len + "," + f.Decimals + ")");
             }
 
-            fs.Read(buffer, 0, 1);
-            fs.Seek(0, SeekOrigin.Current);
+            fs.Seek(bytesInHeader, SeekOrigin.Begin);
         }
 
         public IModel Read()

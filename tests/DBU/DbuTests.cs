@@ -227,6 +227,29 @@ namespace Tests.DBU
         }
 
         /// <summary>
+        /// DB-1 Αρχείο › Ανοιγμα of a .dbf file in dBase III's layout, whose header (32·n+33, as
+        /// its bytes 8-9 say) ends at the 0x0D with no filler byte after it.
+        /// </summary>
+        [Fact]
+        public void DB1_DbaseFileIsReadWithItsFullValues()
+        {
+            using (var dbu = new Dbu())
+            using (var dialogs = new Dialogs())
+            {
+                string file = Path.Combine(dbu.Gl.Folder.FilesPath, "items.dbf");
+                Tests.Management.DosImportTests.Dbf(file, new[] { "CODE:4", "NAME:20" }, new[] { "A1", "Βίδα" });
+                var bytes = File.ReadAllBytes(file).ToList();
+                bytes.RemoveAt(32 + 2 * 32 + 1);
+                bytes[8]--;
+                File.WriteAllBytes(file, bytes.ToArray());
+                var rows = new ModelList();
+                Assert.True((bool)dbu.Call("tryLoadDbf", file, new QuarofenGridColumnCollection(), rows), string.Join("\n", dialogs.Seen));
+                Assert.Equal("A1", rows[0]["CODE"]);
+                Assert.Equal("Βίδα", rows[0]["NAME"]);
+            }
+        }
+
+        /// <summary>
         /// DB-1 Αρχείο › Ανοιγμα of a .db file (DatabaseForm lists its tables), and DB-5 its
         /// version number: accepted as shown, it is written and read back.
         /// </summary>

@@ -49,7 +49,7 @@ namespace Tests.Management
         }
 
         /// <summary>A dBase III file of character fields ("NAME:length"), Greek DOS text (737).</summary>
-        static void Dbf(string path, string[] fields, params string[][] rows)
+        internal static void Dbf(string path, string[] fields, params string[][] rows)
         {
             var names = fields.Select(f => f.Split(':')[0]).ToArray();
             var lengths = fields.Select(f => int.Parse(f.Split(':')[1])).ToArray();
