@@ -161,7 +161,7 @@ namespace DBU
 
 		void mnuSqlSyntax_Click(object sender, System.EventArgs e)
 		{
-			System.Diagnostics.Process.Start("http://www.sqlite.org/lang.html");
+			QuarofenUi.OpenWithDesktop("http://www.sqlite.org/lang.html");
 		}
 
 		void mnuOpenTable_Click(object sender, EventArgs e)

@@ -2153,7 +2153,7 @@ namespace Em
 
 			try
 			{
-				Process.Start(web_url);
+				QuarofenUi.OpenWithDesktop(web_url);
 			}
 			catch (Exception exc)
 			{
@@ -2171,7 +2171,7 @@ namespace Em
 
 			try
 			{
-				Process.Start(email);
+				QuarofenUi.OpenWithDesktop(email);
 			}
 			catch (Exception exc)
 			{

@@ -979,5 +979,16 @@ namespace EvriRio
             // get vies results after validation
             return viesData;
         }
+
+        /// <summary>
+        /// Hands a file or an address to the desktop's program for it. Mono's shell execute finds
+        /// xdg-open but never runs it, so on Linux it is handed to xdg-open directly.
+        /// </summary>
+        public static System.Diagnostics.Process OpenWithDesktop(string fileOrAddress)
+        {
+            if (System.Environment.OSVersion.Platform == PlatformID.Unix)
+                return System.Diagnostics.Process.Start("xdg-open", "\"" + fileOrAddress + "\"");
+            return System.Diagnostics.Process.Start(fileOrAddress);
+        }
 	}
 }

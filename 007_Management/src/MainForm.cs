@@ -766,7 +766,7 @@ namespace Management {
 
         private void mnuShowLogClicked(object sender, EventArgs args) {
             // Opens the file with the program Windows associates with .log.
-            System.Diagnostics.Process.Start((string)((System.Windows.Forms.MenuItem)sender).Tag);
+            QuarofenUi.OpenWithDesktop((string)((System.Windows.Forms.MenuItem)sender).Tag);
         }
 
         private void mnuDeleteLogClicked(object sender, EventArgs args) {

@@ -281,11 +281,11 @@ namespace DBU.Forms
 		}
 		public void onSqliteSyntax()
 		{
-			System.Diagnostics.Process.Start("http://www.sqlite.org/lang.html");
+			QuarofenUi.OpenWithDesktop("http://www.sqlite.org/lang.html");
 		}
 		public void onMysqlSyntax()
 		{
-			System.Diagnostics.Process.Start("http://dev.mysql.com/doc/refman/5.0/en/sql-syntax.html");
+			QuarofenUi.OpenWithDesktop("http://dev.mysql.com/doc/refman/5.0/en/sql-syntax.html");
 		}
 	#endregion
 

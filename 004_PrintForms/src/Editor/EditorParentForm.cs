@@ -911,7 +911,7 @@ namespace PrintForms.Editor
             StreamWriter sw = new StreamWriter(fn, false, Encoding.UTF8);
             sw.Write(txt);
             sw.Close();
-            Process p = Process.Start(fn);
+            Process p = QuarofenUi.OpenWithDesktop(fn);
             // Process.Start may return null when an already-running program handles the file.
             // Exited is raised only when EnableRaisingEvents is set on the process.
             p.Exited += new EventHandler(p_Exited);

@@ -285,14 +285,7 @@ namespace EvriRio.Reports.Executor
             if (execParams.Output.Type == ReportOutputType.TextFile ||
                 execParams.Output.Type == ReportOutputType.ExcelFile ||
                 execParams.Output.Type == ReportOutputType.PdfFile)
-            {
-                // Mono's shell execute finds xdg-open but never runs it, so on Linux the file is
-                // handed to xdg-open directly.
-                if (System.Environment.OSVersion.Platform == PlatformID.Unix)
-                    System.Diagnostics.Process.Start("xdg-open", "\"" + execParams.Output.Filename + "\"");
-                else
-                    System.Diagnostics.Process.Start(execParams.Output.Filename);
-            }
+                QuarofenUi.OpenWithDesktop(execParams.Output.Filename);
         }
 
         private OutputStreamBase getOutputStream(ReportOutputInfo output)
