@@ -149,5 +149,50 @@ namespace Tests.Em
             }
             finally { System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config); }
         }
+
+        /// <summary>
+        /// ALL-13, the text path: a saved sale printed through its type's text print form on a
+        /// printer described as dot-matrix, the CUPS raw queue "RAW" that .ci/run keeps stopped, so
+        /// the job stays in the spool: it holds the form's text in code page 737 (RawPrinter through
+        /// stubs/winspool). Without that queue the test returns at once.
+        /// </summary>
+        [Fact]
+        public void ALL13_SaleIsPrintedThroughATextFormAsARawJob()
+        {
+            if (Array.IndexOf(PrinterManager.GetInstalledPrintersNames(), "RAW") < 0)
+                return;
+            string config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            using (var em = new EmCompany())
+            try
+            {
+                System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", em.Folder.FilesPath);
+                var printers = PrinterManager.LoadPrintersInfos();
+                Array.Find(printers, p => p.PrinterName == "RAW").IsDotMatrix = true;
+                PrinterManager.SavePrintersInfos(printers);
+                var pars = new string[10];
+                pars[5] = "+ N N"; pars[6] = "+ N N"; pars[7] = "+ N";
+                pars[9] = "ΦΤ2  1RAW";
+                em.Param(em.Db.Artabl.SaleTypes, "ΤΙΜ", "Τιμολόγιο", pars);
+                var rec = (PrintFormRec)em.Environment.RootTables.PrintForms.Create();
+                rec.Prefix = "PVL";
+                rec.Code = "ΦΤ2";
+                rec.Title = "Τιμολόγιο";
+                rec.IsDos = true;
+                rec.Content = "ΤΙΜΟΛΟΓΙΟ @minvno";
+                rec.Insert();
+                em.Item("A1", "Βίδα", 2.5m);
+                em.Person(true, "Π001", "Πελάτης Α");
+                sale(em, 4712, new DateTime(2024, 4, 2), "A1", 4, 2.5m);
+
+                Assert.True(em.Db.Sales.LoadRec("ΤΙΜ", 1, 4712).Print(false));
+                var lpstat = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("lpstat", "-o RAW") { UseShellExecute = false, RedirectStandardOutput = true });
+                string printed = "";
+                foreach (System.Text.RegularExpressions.Match job in System.Text.RegularExpressions.Regex.Matches(lpstat.StandardOutput.ReadToEnd(), @"^RAW-(\d+)", System.Text.RegularExpressions.RegexOptions.Multiline))
+                    printed += File.ReadAllText(string.Format("/var/spool/cups/d{0:00000}-001", int.Parse(job.Groups[1].Value)), Encoding.GetEncoding(737));
+                System.Diagnostics.Process.Start("cancel", "-a RAW").WaitForExit();
+                Assert.Contains("ΤΙΜΟΛΟΓΙΟ 4712", printed);
+            }
+            finally { System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config); }
+        }
     }
 }
