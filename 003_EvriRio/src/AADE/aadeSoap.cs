@@ -59,7 +59,7 @@ namespace EvriRio.AADE {
             bool Result = false;
 
             string RequestString = getXMLString(userName, userPass, reqAfm);
-            const string url = "https://www1.gsis.gr/wsaade/RgWsPublic2/RgWsPublic2";
+            string url = LocalStorage.LoadKey("AadeUrl", "https://www1.gsis.gr/wsaade/RgWsPublic2/RgWsPublic2");
 
             HttpWebRequest request = CreateWebRequest(url);
 
