@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using EvriRio;
 using EvriRio.Menus;
@@ -427,6 +428,50 @@ namespace Tests.Em
                 Assert.Equal(12.4m, em.Db.Vendors.LoadRec("Π100").YtdPi);
                 Assert.Equal(-12.4m, em.Db.Vendors.LoadRec("Π100").Ypoloipo);
                 Assert.Equal(8, EmLogic.GetNextInvoiceNum(em.Db, global::Em.Artabl.Pin.PurchTypes, (ArtablRec)em.Db.Artabl.PurchTypes.LoadRec("ΤΙΑ"), 1));
+            }
+        }
+
+        /// <summary>The form's own shortcut key (ProcessCmdKey), as the user presses it.</summary>
+        static void press(Form form, Keys keys)
+        {
+            var msg = new Message();
+            typeof(Control).GetMethod("ProcessCmdKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, new object[] { msg, keys });
+        }
+
+        [Fact]
+        public void ALL14_VatNumberChecksFillThePersonFromViesAndTheRegistry()
+        {
+            using (var em = new EmCompany())
+            using (var services = new TaxServicesStandIn())
+            using (var main = host())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var settings = em.Db.Settings.LoadOrCreate();
+                settings.CheckVatUserName = "quarofen";
+                settings.CheckVatPassword = "quarofen";
+                em.Db.Settings.Save(settings);
+                var form = open(main, new PersonForm(true, em.Db));
+                choose(form, "Νέα εγγραφή");
+                var person = (PersonRec)form.IModel;
+
+                // Alt+V: VIES (GR goes as EL), name and "street number zip - city" split into the fields.
+                person.AfmCountry = "GR";
+                person.Afm = "123123128";
+                press(form, Keys.Alt | Keys.V);
+                Assert.Equal(new[] { "ΑΛΦΑ ΕΜΠΟΡΙΚΗ Α.Ε.", "ΕΡΜΟΥ 12", "10563", "ΑΘΗΝΑ" }, new[] { person.Company, person.Address1, person.Zip, person.City });
+
+                // Alt+W: the registry, with the company's credentials; replaces them, and the tax office.
+                person.Afm = "800123456";
+                press(form, Keys.Alt | Keys.W);
+                Assert.Equal(new[] { "ΒΗΤΑ ΤΕΧΝΙΚΗ Ο.Ε.", "ΤΣΙΜΙΣΚΗ 45", "54623", "ΘΕΣΣΑΛΟΝΙΚΗ", "Δ' ΘΕΣΣΑΛΟΝΙΚΗΣ" }, new[] { person.Company, person.Address1, person.Zip, person.City, person.Doy });
+
+                // A number neither knows: both say so and leave the fields.
+                person.Afm = "999000018";
+                int seen = dialogs.Seen.Count;
+                press(form, Keys.Alt | Keys.V);
+                press(form, Keys.Alt | Keys.W);
+                Assert.Equal(2, dialogs.Seen.Skip(seen).Count(s => s.Contains("Το ΑΦΜ δεν επιβεβαιώνεται")));
+                Assert.Equal("ΒΗΤΑ ΤΕΧΝΙΚΗ Ο.Ε.", person.Company);
             }
         }
     }

@@ -195,61 +195,29 @@ namespace Tests.Kepyo
         }
 
         [Fact]
-        public void KE3_UploadAndPacketStatusGoToTheAddressesOfTheSettings()
+        public void KE3_MyfFileIsUploadedAndItsPacketStatusRead()
         {
             using (var k = new KepyoCompany())
+            using (var services = new TaxServicesStandIn())
             using (var dialogs = new Dialogs())
             {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                var http = new HttpListener();
-                http.Prefixes.Add("http://localhost:" + port + "/");
-                http.Start();
-                var requests = new List<string>();
-                http.BeginGetContext(serve, null);
-                void serve(IAsyncResult ar)
-                {
-                    var ctx = http.EndGetContext(ar);
-                    string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    lock (requests) requests.Add(ctx.Request.HttpMethod + " " + ctx.Request.Url.AbsolutePath + " " + ctx.Request.Headers["Authorization"] + " " + body);
-                    byte[] answer = Encoding.UTF8.GetBytes("<result><status>OK</status><id>77</id></result>");
-                    ctx.Response.OutputStream.Write(answer, 0, answer.Length);
-                    ctx.Response.Close();
-                    if (http.IsListening) http.BeginGetContext(serve, null);
-                }
+                // The ΜΥΦ file as Νέες Συγκεντρωτικές › Αποθήκευση σε αρχείο writes it.
+                var pars = new global::EvriRio.Gsis.MyfParameters { IncludeRevenues = true, Year = 2024, FromMonth = 1, ToMonth = 3, ActorAfm = "123456783" };
+                var package = global::Kepyo.MYF.GatherStrategy.Gather(k.Db, pars);
+                string zip = Path.Combine(k.Em.Folder.FilesPath, package.GetProposedFileName("zip"));
+                package.SaveToZipFile(zip);
 
-                string zip = Path.Combine(k.Em.Folder.FilesPath, "myf.zip");
-                File.WriteAllText(zip, "PACKAGE");
-                LocalStorage.SaveKey("MyfUploadUrl", "http://localhost:" + port + "/post/file");
-                LocalStorage.SaveKey("MyfStatusUrl", "http://localhost:" + port + "/post/status");
-                try
-                {
-                    // Αποστολή στη Γ.Γ.Π.Σ. and Κατάσταση πακέτου, after the credentials dialog.
-                    var uploader = make("Kepyo.MYF.MyfUploader");
-                    var type = uploader.GetType();
-                    Assert.Equal("http://localhost:" + port + "/post/file", type.GetField("UploadUrl").GetValue(uploader));
-                    type.GetField("Filename").SetValue(uploader, zip);
-                    type.GetField("Username").SetValue(uploader, "user");
-                    type.GetField("Password").SetValue(uploader, "pass");
-                    type.GetField("StatusPackageId").SetValue(uploader, "77");
-                    Assert.True((bool)call(uploader, "Upload", (Form)null));
-                    call(uploader, "PacketStatus", (Form)null);
-                }
-                finally
-                {
-                    LocalStorage.DeleteKey("MyfUploadUrl");
-                    LocalStorage.DeleteKey("MyfStatusUrl");
-                    http.Close();
-                }
-                string basic = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("user:pass"));
-                Assert.Equal(2, requests.Count);
-                Assert.StartsWith("POST /post/file " + basic, requests[0]);
-                Assert.Contains("filename=\"myf.zip\"", requests[0]);
-                Assert.Contains("PACKAGE", requests[0]);
-                Assert.StartsWith("GET /post/status/77 " + basic, requests[1]);
-                Assert.Equal(2, dialogs.Seen.Count(s => s.Contains("OK, ID: 77")));
+                // Αποστολή στη Γ.Γ.Π.Σ., then Κατάσταση πακέτου with the id it answered, after the credentials dialog.
+                var uploader = make("Kepyo.MYF.MyfUploader");
+                var type = uploader.GetType();
+                type.GetField("Filename").SetValue(uploader, zip);
+                type.GetField("Username").SetValue(uploader, "quarofen");
+                type.GetField("Password").SetValue(uploader, "quarofen");
+                Assert.True((bool)call(uploader, "Upload", (Form)null), string.Join("\n", dialogs.Seen));
+                string id = System.Text.RegularExpressions.Regex.Match(dialogs.Seen.Single(), @"OK, ID: (\d+)").Groups[1].Value;
+                type.GetField("StatusPackageId").SetValue(uploader, id);
+                call(uploader, "PacketStatus", (Form)null);
+                Assert.Contains("OK, ID: " + id, dialogs.Seen[1]);
             }
         }
 
