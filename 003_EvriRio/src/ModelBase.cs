@@ -249,8 +249,16 @@ namespace EvriRio {
             return ft;
         }
 
+        /// <summary>
+        /// One empty element with an attribute a field, named as the field in lower case, the value
+        /// through Cv.ToString; the records override it with their own names and children.
+        /// </summary>
         public virtual XML.Node ToTabletXmlNode(string tagName) {
-            throw new Exception("must be overriden in child classes");
+            XML.Node node = new XML.Node(tagName);
+            foreach (string name in GetPropertiesNames())
+                node.SetAttribute(name.ToLower(), Cv.ToString(this[name]));
+            node.EmptyElement = true;
+            return node;
         }
 
         public virtual void FromTabletXmlNode(XML.Node node) {

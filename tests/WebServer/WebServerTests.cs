@@ -114,6 +114,8 @@ namespace Tests.WebServer
                     page = get("tablet/getFullSyncData?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234");
                     Assert.True(page.Contains("<company_data") && page.Contains("Βίδα γαλβανιζέ") && page.Contains("Σιδηρικά Παπαδόπουλος"), page);
                     Assert.Contains("Wrong username", get("tablet/query?username=x&password=y&cmp=01&year=2024&query=x"));
+                    Assert.Contains("<row item=\"A1\" descrip=\"Βίδα γαλβανιζέ\" />", get("tablet/query?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234&cmp="
+                        + em.Company.Id + "&year=2024&query=" + Uri.EscapeDataString("SELECT ITEM, DESCRIP FROM arinvt")));
 
                     // The logout ends the session.
                     get("site/logout");
