@@ -209,7 +209,7 @@ namespace EvriRio.XML
 					else
 					{
 						QuarofenLog.Debug("<" + node.Name + ">", null);
-						nodesStack.Push(node);
+						if (!node.EmptyElement) nodesStack.Push(node);
 					}
 				}
 				else if (isSlash())
@@ -317,10 +317,12 @@ namespace EvriRio.XML
 
 		/// <summary>
 		/// Text is kept untrimmed and only up to the first '&lt;', so whitespace before the first
-		/// child lands in Text. After a child only whitespace may come before the next tag.
+		/// child lands in Text. After a child only whitespace may come before the next tag. An
+		/// element closed by "/>" has neither.
 		/// </summary>
 		private void parseContentAndEndTag(Node node)
 		{
+			if (node.EmptyElement) return;
 			node.Text = XmlEncoder.Decode(getUpto('<'), false);
 
 			while (true)
