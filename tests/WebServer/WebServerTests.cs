@@ -113,6 +113,9 @@ namespace Tests.WebServer
                     Assert.Contains("<message>", get("tablet/ping"));
                     page = get("tablet/getFullSyncData?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234");
                     Assert.True(page.Contains("<company_data") && page.Contains("Βίδα γαλβανιζέ") && page.Contains("Σιδηρικά Παπαδόπουλος"), page);
+                    // WS-6 full sync in: the synced customer and sale (elements closed by "/>") posted back.
+                    Assert.Contains("1 customers and 1 sales saved", client.PostAsync("tablet/putFullSyncData?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ")
+                        + "&password=1234", new StringContent(page.Substring(page.IndexOf("<sync_data")))).Result.Content.ReadAsStringAsync().Result);
                     Assert.Contains("Wrong username", get("tablet/query?username=x&password=y&cmp=01&year=2024&query=x"));
                     Assert.Contains("<row item=\"A1\" descrip=\"Βίδα γαλβανιζέ\" />", get("tablet/query?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234&cmp="
                         + em.Company.Id + "&year=2024&query=" + Uri.EscapeDataString("SELECT ITEM, DESCRIP FROM arinvt")));
