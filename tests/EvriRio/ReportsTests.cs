@@ -16,10 +16,10 @@ namespace Tests.EvriRio
         /// <summary>
         /// ALL-8 and ALL-9: a user report saved the way the designer saves it (over the root's
         /// companies) is loaded and run as MainForm.reportGeneratorEntry_Click runs it, to a text
-        /// file, a PDF and an Excel file, and each is read back.
+        /// file, a PDF, an Excel file and the printer, and each is read back.
         /// </summary>
         [Fact]
-        public void SavedUserReportRunsToTextPdfAndExcel()
+        public void SavedUserReportRunsToTextPdfExcelAndPrinter()
         {
             using (var folder = new SqliteFolder())
             {
@@ -28,10 +28,11 @@ namespace Tests.EvriRio
                 var company = (Company)root.Sysdata.Create();
                 company.Id = "07";
                 company.Name = "Δοκιμαστική Α.Ε.";
+                company["EPIBAR"] = "094019245";
                 company.Insert();
 
                 var columns = new FastTextCollection();
-                foreach (var field in new[] { "SYSID:Κωδ.", "COMPANY:Επωνυμία" })
+                foreach (var field in new[] { "SYSID:Κωδ.", "COMPANY:Επωνυμία", "STR1:Α", "STR2:Β", "EPIBAR:ΑΦΜ" })
                 {
                     var column = new FastText();
                     column.Set("FieldName", field.Split(':')[0]);
@@ -79,6 +80,16 @@ namespace Tests.EvriRio
                 var sheet = new XmlDocument();
                 sheet.Load(xls);
                 Assert.Contains("Δοκιμαστική Α.Ε.", sheet.DocumentElement.InnerText);
+
+                // To the printer (CUPS "PDF"): the landscape row, wider than a portrait page, on one page.
+                if (!CupsPdf.Installed)
+                    return;
+                DateTime since = DateTime.Now.AddSeconds(-1);
+                var executor = new Executor(report, environment, null, null);
+                executor.Execute(executor.LetUserSelectCriteria(), new ReportOutputInfo { Type = ReportOutputType.WindowsPrinter, PrinterName = "PDF", PrinterInfo = PrinterManager.GetPrinterInfo("PDF") });
+                string printed = CupsPdf.Printed(since, "094019245");
+                Assert.Contains("07ΔοκιμαστικήΑ.Ε.094019245", printed);
+                Assert.Equal(1, printed.Split('\f').Length - 1);
             }
         }
 

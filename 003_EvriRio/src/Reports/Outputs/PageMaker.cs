@@ -284,7 +284,7 @@ namespace EvriRio.Reports.Outputs
 						using(Font font = new Font(FontName, FontSize)) {
 							StringFormat format = StringFormat.GenericTypographic;
 							format.Alignment = Alignment;
-							format.FormatFlags = StringFormatFlags.FitBlackBox | StringFormatFlags.NoWrap;
+							format.FormatFlags = StringFormatFlags.FitBlackBox | StringFormatFlags.NoWrap | StringFormatFlags.NoClip;
 							g.DrawString(Text, font, pen.Brush, Bounds, format);
 						}
 					}

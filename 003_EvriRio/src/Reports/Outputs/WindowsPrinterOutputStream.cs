@@ -90,9 +90,22 @@ namespace EvriRio.Reports.Outputs
         /// </summary>
         private void doc_PrintPage(object sender, PrintPageEventArgs e)
         {
+            // On a printer page libgdiplus places text in the page's points and sizes its font at
+            // 96 per inch, whatever the page unit that the lines follow; with points scaled by
+            // 0.72, text and lines both come out in hundredths of an inch, as on Windows.
+            if (System.Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                e.Graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
+                e.Graphics.Transform = new System.Drawing.Drawing2D.Matrix(0.72f, 0, 0, 0.72f, 0, 0);
+            }
+
             if (this.pageMetrics == null)
             {
-                this.pageMetrics = new PageMetrics(e.Graphics, e.PageBounds.Size, this.landscape, this.fontName, this.fontSize);
+                // Mono gives the paper's portrait bounds for a landscape page too: laid out on
+                // them, a landscape report spills its right columns onto a second page.
+                System.Drawing.Size pageSize = e.PageBounds.Size;
+                if (this.landscape && pageSize.Width < pageSize.Height) pageSize = new System.Drawing.Size(pageSize.Height, pageSize.Width);
+                this.pageMetrics = new PageMetrics(e.Graphics, pageSize, this.landscape, this.fontName, this.fontSize);
             }
 
             if (this.pageMaker == null)
