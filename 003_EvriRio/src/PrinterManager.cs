@@ -109,36 +109,29 @@ namespace EvriRio
         }
 
         /// <summary>
-        /// The stored description of the printer, or null when the printer was never described
-        /// in the printers form.
+        /// The stored description of the printer, or the defaults (not dot-matrix, 60 lines) when
+        /// the printer was never described in the printers form; null only for an empty name.
         /// </summary>
         public static PrinterInfo GetPrinterInfo(string printerName)
         {
             if (printerName == null || printerName.Length == 0) return null;
             string key = printerInfoKeyPrefix + printerName;
-            if (!LocalStorage.KeyExists(key)) return null;
-            PrinterInfo info = new PrinterInfo();
-            info.FromStorageValue(printerName, LocalStorage.LoadKey(key, string.Empty));
+            PrinterInfo info = (PrinterInfo)PrinterInfo.Factory.Create();
+            info.PrinterName = printerName;
+            if (LocalStorage.KeyExists(key))
+                info.FromStorageValue(printerName, LocalStorage.LoadKey(key, string.Empty));
             return info;
         }
 
         /// <summary>
         /// One PrinterInfo for every installed printer: its stored description, or the defaults
-        /// (not dot-matrix, 60 lines) when it has none.
+        /// when it has none.
         /// </summary>
         public static PrinterInfo[] LoadPrintersInfos()
         {
             List<PrinterInfo> result = new List<PrinterInfo>();
             foreach (string name in GetInstalledPrintersNames())
-            {
-                PrinterInfo info = GetPrinterInfo(name);
-                if (info == null)
-                {
-                    info = (PrinterInfo)PrinterInfo.Factory.Create();
-                    info.PrinterName = name;
-                }
-                result.Add(info);
-            }
+                result.Add(GetPrinterInfo(name));
             return result.ToArray();
         }
 

@@ -88,29 +88,21 @@ namespace Tests.Em
         }
         /// <summary>
         /// EM-9 printing (ALL-13): a saved sale printed through its type's laser print form, as
-        /// SaleForm.print does it (Print, then MarkAsPrinted), on the CUPS PDF printer; the page
-        /// carries the sale's macros. Without that printer the test returns at once.
+        /// SaleForm.print does it (Print, then MarkAsPrinted), on the CUPS PDF printer, which was
+        /// never described in Βοηθητικά › Εκτυπωτές; the page carries the sale's macros. Without
+        /// that printer the test returns at once.
         /// </summary>
-        static string pdftotext(string pdf)
-        {
-            var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
-            string text = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            return text;
-        }
-
         [Fact]
         public void EM9_SaleIsPrintedThroughItsPrintForm()
         {
-            if (Array.IndexOf(PrinterManager.GetInstalledPrintersNames(), "PDF") < 0)
+            if (!CupsPdf.Installed)
                 return;
             string config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             using (var em = new EmCompany())
             try
             {
-                // Βοηθητικά › Εκτυπωτές, F10: the printers are described (plain, no fiscal device).
+                // Local settings of their own, where no printer is described.
                 System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", em.Folder.FilesPath);
-                PrinterManager.SavePrintersInfos(PrinterManager.LoadPrintersInfos());
                 var pars = new string[10];
                 pars[5] = "+ N N"; pars[6] = "+ N N"; pars[7] = "+ N";
                 pars[9] = "ΦΤ1  1PDF"; // form ΦΤ1, 1 copy, printer PDF
@@ -132,18 +124,10 @@ namespace Tests.Em
                 em.Person(true, "Π001", "Πελάτης Α");
                 sale(em, 4711, new DateTime(2024, 4, 2), "A1", 4, 2.5m);
 
-                string pdfs = Path.Combine(System.Environment.GetEnvironmentVariable("HOME") ?? "/root", "PDF");
-                DateTime before = DateTime.Now.AddSeconds(-1);
+                DateTime since = DateTime.Now.AddSeconds(-1);
                 var saved = em.Db.Sales.LoadRec("ΤΙΜ", 1, 4711);
                 Assert.True(saved.Print(false));
-                // cups-pdf writes the job to ~/PDF a moment later: the page shows the number.
-                string printed = "";
-                for (int i = 0; i < 40 && !printed.Contains("4711"); i++, System.Threading.Thread.Sleep(250))
-                    if (Directory.Exists(pdfs))
-                        foreach (string pdf in Directory.GetFiles(pdfs, "*.pdf"))
-                            if (File.GetLastWriteTime(pdf) >= before)
-                                printed += pdftotext(pdf);
-                Assert.Contains("4711", printed);
+                Assert.Contains("4711", CupsPdf.Printed(since, "4711"));
                 saved.MarkAsPrinted();
                 Assert.Equal(1, em.Db.Sales.LoadRec("ΤΙΜ", 1, 4711).PrnFlag);
             }
