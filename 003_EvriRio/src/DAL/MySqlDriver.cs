@@ -295,6 +295,9 @@ namespace EvriRio.DAL
             }
 
             result.Append(")");
+            // MyISAM keeps the 65,535-byte row that the wide tables (settings) need; InnoDB,
+            // MariaDB's default, stops at 8,126 bytes.
+            result.Append(" ENGINE=MyISAM");
             result.Append(" CHARACTER SET utf8");
             result.Append(" COLLATE utf8_unicode_ci");
 
