@@ -14,13 +14,14 @@ namespace Tests.Em
     /// </summary>
     public sealed class EmCompany : IDisposable
     {
-        public readonly SqliteFolder Folder = new SqliteFolder();
+        public readonly SqliteFolder Folder;
         public readonly EmEnvironment Environment;
         public readonly Company Company;
         public EmDatabase Db;
 
         public EmCompany(int year = 2024)
         {
+            Folder = new SqliteFolder();
             Environment = (EmEnvironment)Folder.Prepare(new EmEnvironment());
             Environment.License = new global::EvriRio.License.QuarofenLicense();
             Environment.User = QuarofenUi.UserSelection(Environment.RootTables, null, UserRight.Em, false);
@@ -39,7 +40,20 @@ namespace Tests.Em
                 created.CloseDatabase();
             }
 
-            Db = new EmDatabase(Environment, Company.Id, new Year(year));
+            open(new Year(year));
+        }
+
+        /// <summary>A company that Management created (on either connection), opened the same way.</summary>
+        public EmCompany(EmEnvironment environment, Company company, Year year)
+        {
+            Environment = environment;
+            Company = company;
+            open(year);
+        }
+
+        void open(Year year)
+        {
+            Db = new EmDatabase(Environment, Company.Id, year);
             Db.OpenDatabase(false);
             Environment.EmDatabase = Db;
             Environment.Company = Company;
@@ -90,7 +104,7 @@ namespace Tests.Em
         {
             Db.CloseDatabase();
             Environment.RootTables.CloseDatabase();
-            Folder.Dispose();
+            Folder?.Dispose();
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Tests.Em
     public class EmJobsTests
     {
         /// <summary>MainForm.openQuarofenForm: an MDI child of the main window.</summary>
-        static T open<T>(Form host, T form) where T : QuarofenForm
+        internal static T open<T>(Form host, T form) where T : QuarofenForm
         {
             form.MdiParent = host;
             form.Show();
@@ -21,7 +21,7 @@ namespace Tests.Em
         }
 
         /// <summary>A choice of the form's own menu row (Νέα εγγραφή, Διόρθωση, ...).</summary>
-        static bool choose(Control form, string caption)
+        internal static bool choose(Control form, string caption)
         {
             foreach (Control c in form.Controls)
             {
@@ -31,7 +31,7 @@ namespace Tests.Em
             return false;
         }
 
-        static Form host()
+        internal static Form host()
         {
             var main = new Form { IsMdiContainer = true };
             main.Show();
@@ -43,7 +43,7 @@ namespace Tests.Em
         /// save validates the focused box again once it is unbound and empty; were that PurchForm's
         /// code box, it would open its lookup for "?".)
         /// </summary>
-        static void commit(QuarofenForm form)
+        internal static void commit(QuarofenForm form)
         {
             foreach (Control c in form.Controls)
                 if (c is QuarofenGrid) form.ActiveControl = c;
@@ -340,7 +340,7 @@ namespace Tests.Em
         }
 
         /// <summary>A document line as the grid's item, quantity and price cells fill it.</summary>
-        static void addLine(IModel master, Table lines, string item, decimal qty, decimal price)
+        internal static void addLine(IModel master, Table lines, string item, decimal qty, decimal price)
         {
             var line = (SaleLinePurchLineBaseRec)lines.Create();
             line.Item = item;
