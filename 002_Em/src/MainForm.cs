@@ -1277,8 +1277,8 @@ namespace Em
 		{
 			// Imports and exports are loaded separately, because one design can appear in both
 			// menus under different tags.
-			ModelList impU = this.environment.RootTables.UserImportsExports.LoadMany("`IN_IMP_MENU` = 1 AND `PROGRAM` = 'em'", "CODE", "CODE, CAPTION");
-			ModelList expU = this.environment.RootTables.UserImportsExports.LoadMany("`IN_EXP_MENU` = 1 AND `PROGRAM` = 'em'", "CODE", "CODE, CAPTION");
+			ModelList impU = this.environment.RootTables.UserImportsExports.LoadMany("`IN_IMP_MENU` = 1 AND `PROGRAM` = 'Em'", "CODE", "CODE, CAPTION");
+			ModelList expU = this.environment.RootTables.UserImportsExports.LoadMany("`IN_EXP_MENU` = 1 AND `PROGRAM` = 'Em'", "CODE", "CODE, CAPTION");
 
 			// Καθάρισμα:
 			this.impExpSubmenu.Entries.Clear();

@@ -55,12 +55,17 @@ namespace EvriRio
             // The record is keyed by program, so Program is restored after every clear and load to
             // keep the key pointing at this form's program.
             rec.Program = program.ToString();
+            rec["IN_IMP_MENU_YN"] = "O";
+            rec["IN_EXP_MENU_YN"] = "O";
         }
         protected override void onLoadRec(PrimaryKey idValues)
         {
             rec.LoadRec(idValues);
             // Program is overwritten after loading so saves stay under the current program.
             rec.Program = program.ToString();
+            // The menu flags are numeric fields; their yes/no boxes edit N/O working fields.
+            rec["IN_IMP_MENU_YN"] = rec.InImportsMenu ? "N" : "O";
+            rec["IN_EXP_MENU_YN"] = rec.InExportsMenu ? "N" : "O";
         }
         protected override void onInsertRec()
         {
@@ -79,6 +84,7 @@ namespace EvriRio
                 {
                     throw new Exception("Ο κωδικός υπάρχει ήδη");
                 }
+                setMenuFlags();
                 rec.Insert();
                 userImportExportTable.Database.Driver.CommitTransaction();
             }
@@ -96,6 +102,7 @@ namespace EvriRio
             try
             {
                 // An empty array is passed so no field names are singled out for the update.
+                setMenuFlags();
                 rec.Update(new string[0]);
                 userImportExportTable.Database.Driver.CommitTransaction();
             }
@@ -104,6 +111,11 @@ namespace EvriRio
                 userImportExportTable.Database.Driver.RollbackTransaction();
                 throw ex;
             }
+        }
+        private void setMenuFlags()
+        {
+            rec.InImportsMenu = QuarofenStr.Yes(rec["IN_IMP_MENU_YN"]);
+            rec.InExportsMenu = QuarofenStr.Yes(rec["IN_EXP_MENU_YN"]);
         }
         protected override void onDeleteRec()
         {
@@ -145,8 +157,8 @@ namespace EvriRio
             // The code is part of the key, so it can only be typed while inserting.
             txtCode.AllowEdit = (state == ModelFormState.Inserting);
             PopupMenuButton(1,84,16, "Επιλογές");
-            Get(4,22,1,"IN_IMP_MENU", yesNoHandler);
-            Get(5,22,1,"IN_EXP_MENU", yesNoHandler);
+            Get(4,22,1,"IN_IMP_MENU_YN", yesNoHandler);
+            Get(5,22,1,"IN_EXP_MENU_YN", yesNoHandler);
             Get(6,22,15,"TABLENAME", tableNameHandler);
             Show(7,22,25,"ORDER");
             Show(8,22,25,"FILTER");
@@ -162,8 +174,8 @@ namespace EvriRio
             Show(1,12,10,"CODE");
             Show(2,12,30,"CAPTION");
             PopupMenuButton(1,84,16, "Επιλογές");
-            Show(4,22,1,"IN_IMP_MENU");
-            Show(5,22,1,"IN_EXP_MENU");
+            Show(4,22,1,"IN_IMP_MENU_YN");
+            Show(5,22,1,"IN_EXP_MENU_YN");
             Show(6,22,15,"TABLENAME");
             Show(7,22,25,"ORDER");
             Show(8,22,25,"FILTER");

@@ -12,7 +12,7 @@ namespace Tests.Em
     public class EmJobsTests
     {
         /// <summary>MainForm.openQuarofenForm: an MDI child of the main window.</summary>
-        static T open<T>(Form host, T form) where T : QuarofenForm
+        internal static T open<T>(Form host, T form) where T : QuarofenForm
         {
             form.MdiParent = host;
             form.Show();
@@ -21,7 +21,7 @@ namespace Tests.Em
         }
 
         /// <summary>A choice of the form's own menu row (Νέα εγγραφή, Διόρθωση, ...).</summary>
-        static bool choose(Control form, string caption)
+        internal static bool choose(Control form, string caption)
         {
             foreach (Control c in form.Controls)
             {
@@ -43,7 +43,7 @@ namespace Tests.Em
         /// save validates the focused box again once it is unbound and empty; were that PurchForm's
         /// code box, it would open its lookup for "?".)
         /// </summary>
-        static void commit(QuarofenForm form)
+        internal static void commit(QuarofenForm form)
         {
             foreach (Control c in form.Controls)
                 if (c is QuarofenGrid) form.ActiveControl = c;
@@ -51,7 +51,7 @@ namespace Tests.Em
         }
 
         /// <summary>The user types into a header box and leaves it (its validator runs).</summary>
-        static void type(Form form, string attribute, string text)
+        internal static void type(Form form, string attribute, string text)
         {
             foreach (Control c in form.Controls)
             {

@@ -130,7 +130,8 @@ namespace EvriRio.Reports.UserReport
 		{
 			QuarofenDropDownListOptions ret = new QuarofenDropDownListOptions();
 			foreach(System.Drawing.FontFamily family in System.Drawing.FontFamily.Families) {
-				ret.Add(family.Name, family.Name);
+				if (!ret.ContainsKey(family.Name))
+					ret.Add(family.Name, family.Name);
 			}
 			return ret;
 		}

@@ -1,0 +1,117 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using EvriRio;
+using EvriRio.Menus;
+using EvriRio.Reports.Executor;
+using EvriRio.Reports.UserReport;
+using Tests.Gl;
+using Xunit;
+
+namespace Tests.Em
+{
+    public class DesignersTests
+    {
+        /// <summary>Em's main window behind the licence check: its onStartup is skipped.</summary>
+        class Main : global::Em.MainForm { protected override void OnShown(System.EventArgs e) { } }
+
+        static object member(object target, string name, params object[] args)
+        {
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var field = typeof(global::Em.MainForm).GetField(name, flags);
+            return field != null ? field.GetValue(target) : typeof(global::Em.MainForm).GetMethod(name, flags).Invoke(target, args);
+        }
+
+        /// <summary>Em's main window with its menus, behind the licence check, for the company.</summary>
+        static Main open(EmCompany em)
+        {
+            var main = new Main { IsMdiContainer = true };
+            typeof(global::Em.MainForm).GetField("environment", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, em.Environment);
+            member(main, "prepareMenuEntries");
+            main.Show();
+            return main;
+        }
+
+        /// <summary>
+        /// ALL-9 from Em's menu: Αναφορές › Σχεδιασμός, Νέα εγγραφή (its font list under Mono),
+        /// a report of the items saved with Ν for the menu; closing the designer lists it in the
+        /// menu, and the saved report runs to a text file as reportGeneratorEntry_Click loads it.
+        /// </summary>
+        [Fact]
+        public void UserReportDesignedSavedAndRunFromTheMenu()
+        {
+            using (var em = new EmCompany())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            using (var main = open(em))
+            {
+                em.Item("A1", "Βίδα");
+                ((MenuEntry)member(main, "reportsDesignerMenuEntry")).ClickHandler(null);
+                var form = (StatefulModelForm)main.MdiChildren.Single();
+                EmJobsTests.choose(form, "Νέα εγγραφή");
+                foreach (var typed in new[] { "CODE=R1", "CAPTION=Είδη", "IN_MENU_YN=Ν" })
+                    EmJobsTests.type(form, typed.Split('=')[0], typed.Split('=')[1]);
+                var level = new Level { TableName = "arinvt" }; // as LevelEditor leaves the row
+                level.Columns.Add(new Column { FieldName = "ITEM", Caption = "Κωδ.", Width = 10 });
+                level.Columns.Add(new Column { FieldName = "DESCRIP", Caption = "Περιγραφή", Width = 20 });
+                var row = new ModelBase("TABLENAME", "arinvt");
+                row["#level"] = level;
+                form.IModel.RelatedModelList("levels").Add(row);
+                EmJobsTests.commit(form);
+                form.Close();
+                Assert.Empty(dialogs.Seen);
+
+                var entry = ((MenuEntry)member(main, "reportsSubmenu")).Entries.Cast<MenuEntry>().First();
+                Assert.Equal("R1", entry.Tag);
+                var data = new FastText();
+                data.Unserialize(em.Environment.RootTables.UserReports.LoadRec(QuarofenProgram.Em, "R1").Content);
+                var report = new UserReport(em.Db);
+                report.FromFastText(data);
+                Dialogs.NoOpOpener();
+                string file = Path.Combine(em.Folder.FilesPath, "r1.txt");
+                var executor = new Executor(report, em.Environment, em.Db.PresetCriteria, main);
+                executor.Execute(executor.LetUserSelectCriteria(), new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = System.Text.Encoding.UTF8 });
+                Assert.Contains("A1         Βίδα", File.ReadAllText(file));
+            }
+        }
+
+        /// <summary>
+        /// ALL-10 from Em's menu: Εξωτερικά δεδομένα › Σχεδιασμός, a design typed with Ν in both
+        /// menu boxes and saved with F10; closing the designer lists it under Εισαγωγή and Εξαγωγή,
+        /// whose design exports the items to a file and imports an edited file back.
+        /// </summary>
+        [Fact]
+        public void DesignSavedWithMenuFlagsExportsAndImportsFromTheMenu()
+        {
+            using (var em = new EmCompany())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            using (var main = open(em))
+            {
+                em.Item("A1", "Βίδα");
+                ((MenuEntry)member(main, "impExpDesignerMenuEntry")).ClickHandler(null);
+                var form = (UserImportsExportsForm)main.MdiChildren.Single();
+                EmJobsTests.choose(form, "Νέα εγγραφή");
+                foreach (var typed in new[] { "CODE=ΕΙΔ", "CAPTION=Είδη", "IN_IMP_MENU_YN=Ν", "IN_EXP_MENU_YN=Ν", "TABLENAME=arinvt", "CREATE_REC_IF_NOT_EXIST=Ν", "UPDATE_REC_IF_EXISTS=Ν" })
+                    EmJobsTests.type(form, typed.Split('=')[0], typed.Split('=')[1]);
+                var design = (UserImportsExportsRec)form.IModel;
+                design.Columns.Add(new ImportExportColumn { FieldName = "ITEM", ColumnWidth = 10 });
+                design.Columns.Add(new ImportExportColumn { FieldName = "DESCRIP", ColumnWidth = 20 });
+                EmJobsTests.commit(form);
+                form.Close();
+                Assert.Equal("Πίνακας: ", string.Join("\n", dialogs.Seen));
+
+                var entries = ((MenuEntry)member(main, "impExpSubmenu")).Entries.Cast<MenuEntry>().ToList();
+                Assert.Equal(new[] { "I:ΕΙΔ", "O:ΕΙΔ" }, entries.Where(e => e.Tag != null).Select(e => (string)e.Tag));
+                var saved = em.Environment.RootTables.UserImportsExports.LoadRec(QuarofenProgram.Em, "ΕΙΔ");
+                string file = Path.Combine(em.Folder.FilesPath, "items.txt");
+                saved.PerformExport(em.Db, file, main, new ModelBase());
+                Assert.Equal("A1        Βίδα                ", File.ReadAllLines(file)[0]);
+                File.WriteAllText(file, "A1        Βίδα γαλβανιζέ\nA2        Παξιμάδι\n");
+                if (saved.PerformImportPreview(em.Db, file, false, main))
+                    saved.PerformImport(em.Db, file, main);
+                Assert.Equal("Βίδα γαλβανιζέ", em.Db.Items.LoadRec("A1").Descrip);
+                Assert.Equal("Παξιμάδι", em.Db.Items.LoadRec("A2").Descrip);
+            }
+        }
+    }
+}
