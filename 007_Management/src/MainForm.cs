@@ -355,6 +355,7 @@ namespace Management {
         }
 
         private void mnuDesignImportExport2_Click(System.Object sender, System.EventArgs e) {
+            openQuarofenForm(new ManageImportExport2Form(environment));
         }
 
         private void mnuToolsFindSyggEntriesFromGlEntries_Click(object sender, EventArgs e) {

@@ -10,19 +10,28 @@ namespace EvriRio.ImportExport2
         public int Decimals;
         public string DateFormat;
 
-        /// <summary>
-        /// Returns null, so the stored column list holds no settings for this column.
-        /// </summary>
         public FastText ToFastText()
         {
-            return null;
+            FastText ft = new FastText();
+            ft.Set("Table1FieldName", Table1FieldName);
+            ft.Set("Table2FieldName", Table2FieldName);
+            ft.Set("FixedValue", FixedValue);
+            ft.Set("ExcelColName", ExcelColName);
+            ft.Set("Width", Width);
+            ft.Set("Decimals", Decimals);
+            ft.Set("DateFormat", DateFormat);
+            return ft;
         }
-        /// <summary>
-        /// Reads nothing, so every column loaded from CONTENT keeps its default values.
-        /// </summary>
+
         public void FromFastText(FastText ft)
         {
-
+            Table1FieldName = ft.Get("Table1FieldName", string.Empty);
+            Table2FieldName = ft.Get("Table2FieldName", string.Empty);
+            FixedValue = ft.Get("FixedValue", string.Empty);
+            ExcelColName = ft.Get("ExcelColName", string.Empty);
+            Width = ft.Get("Width", 0);
+            Decimals = ft.Get("Decimals", 0);
+            DateFormat = ft.Get("DateFormat", string.Empty);
         }
     }
 }

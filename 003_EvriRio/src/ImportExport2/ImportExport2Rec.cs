@@ -182,8 +182,6 @@ namespace EvriRio.ImportExport2
             {
                 list.Add(col.ToFastText());
             }
-            // Every entry added from a column's ToFastText is null, so the saved column list holds
-            // no column settings.
             ft.Set("columns", list);
             this.Content = ft.Serialize();
         }

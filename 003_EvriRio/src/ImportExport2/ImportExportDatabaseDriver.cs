@@ -16,8 +16,25 @@ namespace EvriRio.ImportExport2
 			this.importExport = importExport;
 		}
 
+		/// <summary>
+		/// The master row read from the file is looked up by its primary key, then updated or
+		/// inserted as the design's flags allow.
+		/// </summary>
 		public void PersistRecordSet(IModel masterTableValues, ModelList relatedTableRows)
 		{
+			Table table = importExport.Table.Database.GetTable(importExport.MasterTableName);
+			Record rec = (Record)table.Create();
+			foreach (string name in masterTableValues.GetPropertiesNames())
+				rec[name] = masterTableValues[name];
+			Record found = table.LoadRec(rec.GetPrimaryKey());
+			if (found == null && importExport.InsertNotFoundRecords)
+				rec.Insert();
+			else if (found != null && importExport.UpdateFoundRecords)
+			{
+				foreach (string name in masterTableValues.GetPropertiesNames())
+					found[name] = masterTableValues[name];
+				found.Update();
+			}
 		}
 
 		public void RetrieveRecords(Form ownerForm)
@@ -64,14 +81,15 @@ namespace EvriRio.ImportExport2
 			}
 		}
 
+		/// <summary>The master table's records themselves, with the design's filter and order.</summary>
 		private ModelList loadIdsForMasterTable()
 		{
-			return new ModelList();
+			return importExport.Table.Database.GetTable(importExport.MasterTableName).LoadMany(importExport.Table1Filter, importExport.Table1Order);
 		}
 
 		private Record loadMasterRecord(IModel id)
 		{
-			return null;
+			return (Record)id;
 		}
 
 		private ModelList loadRelatedRecords(Record masterRecord)

@@ -94,7 +94,7 @@ namespace EvriRio.ImportExport2
 
 			if (providerEvent && values != null && values.PropertiesCount > 0)
 			{
-				onImportDataAvailable(lastMasterValues, detailRecordsSoFar);
+				onImportDataAvailable(values, detailRecordsSoFar);
 			}
 
 			lastMasterValues = null;

@@ -23,8 +23,14 @@ namespace EvriRio.ImportExport2
 
 		public override void ExrportRow(IModel masterTableValues, IModel relatedTableValues)
 		{
-			StringBuilder sb = new StringBuilder();
-			writer.WriteLine(sb.ToString());
+			// One line a row: each column's fixed value or master field, separated by ';'.
+			string[] values = new string[importExport.Columns.Count];
+			for (int i = 0; i < values.Length; i++)
+			{
+				ImportExport2Column col = importExport.Columns[i];
+				values[i] = string.IsNullOrEmpty(col.FixedValue) ? Cv.ToString(masterTableValues[col.Table1FieldName]) : col.FixedValue;
+			}
+			writer.WriteLine(string.Join(";", values));
 		}
 
 		public override void EndExport()
@@ -57,6 +63,10 @@ namespace EvriRio.ImportExport2
 				}
 
 				IModel tableValues = new ModelBase();
+				string[] values = line.Split(';');
+				for (int i = 0; i < values.Length && i < importExport.Columns.Count; i++)
+					if (!string.IsNullOrEmpty(importExport.Columns[i].Table1FieldName))
+						tableValues[importExport.Columns[i].Table1FieldName] = values[i];
 
 				onSingleRowDataAvailable(tableValues, false);
 			}
