@@ -52,7 +52,7 @@ namespace Tests.Em
         }
 
         /// <summary>The user types into a header box and leaves it (its validator runs).</summary>
-        static void type(Form form, string attribute, string text)
+        internal static void type(Form form, string attribute, string text)
         {
             foreach (Control c in form.Controls)
             {
