@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using EvriRio;
 using EvriRio.Reports.Executor;
@@ -25,11 +26,14 @@ namespace Tests.EvriRio
             {
                 var environment = folder.Prepare(new QuarofenEnvironment());
                 var root = environment.RootTables;
-                var company = (Company)root.Sysdata.Create();
-                company.Id = "07";
-                company.Name = "Δοκιμαστική Α.Ε.";
-                company["EPIBAR"] = "094019245";
-                company.Insert();
+                for (int i = 7; i <= 70; i++) // enough rows for two printed pages
+                {
+                    var company = (Company)root.Sysdata.Create();
+                    company.Id = i.ToString("00");
+                    company.Name = "Δοκιμαστική Α.Ε.";
+                    company["EPIBAR"] = "094019245";
+                    company.Insert();
+                }
 
                 var columns = new FastTextCollection();
                 foreach (var field in new[] { "SYSID:Κωδ.", "COMPANY:Επωνυμία", "STR1:Α", "STR2:Β", "EPIBAR:ΑΦΜ" })
@@ -81,15 +85,18 @@ namespace Tests.EvriRio
                 sheet.Load(xls);
                 Assert.Contains("Δοκιμαστική Α.Ε.", sheet.DocumentElement.InnerText);
 
-                // To the printer (CUPS "PDF"): the landscape row, wider than a portrait page, on one page.
+                // To the printer (CUPS "PDF"): the landscape row, wider than a portrait page, whole,
+                // on two landscape pages, neither turned.
                 if (!CupsPdf.Installed)
                     return;
                 DateTime since = DateTime.Now.AddSeconds(-1);
                 var executor = new Executor(report, environment, null, null);
                 executor.Execute(executor.LetUserSelectCriteria(), new ReportOutputInfo { Type = ReportOutputType.WindowsPrinter, PrinterName = "PDF", PrinterInfo = PrinterManager.GetPrinterInfo("PDF") });
-                string printed = CupsPdf.Printed(since, "094019245");
+                string printed = CupsPdf.Printed(since, "094019245", out string printedPdf);
                 Assert.Contains("07ΔοκιμαστικήΑ.Ε.094019245", printed);
-                Assert.Equal(1, printed.Split('\f').Length - 1);
+                Assert.Contains("70ΔοκιμαστικήΑ.Ε.094019245", printed);
+                Assert.Equal(2, printed.Split('\f').Length - 1);
+                Assert.Equal(2, Regex.Matches(tool("pdfinfo", "-f 1 -l 2 \"" + printedPdf + "\""), @"size:\s+841 x 595 pts.*\n.*rot:\s+0\n").Count);
             }
         }
 

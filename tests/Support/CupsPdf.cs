@@ -19,6 +19,13 @@ namespace Tests
         /// </summary>
         public static string Printed(DateTime since, string expected)
         {
+            return Printed(since, expected, out string pdf);
+        }
+
+        /// <summary>The same, with the PDF's path (null when none came).</summary>
+        public static string Printed(DateTime since, string expected, out string found)
+        {
+            found = null;
             string folder = Path.Combine(Environment.GetEnvironmentVariable("HOME") ?? "/root", "PDF");
             for (int i = 0; i < 80; i++, Thread.Sleep(250))
                 if (Directory.Exists(folder))
@@ -30,7 +37,7 @@ namespace Tests
                             {
                                 string text = process.StandardOutput.ReadToEnd().Replace(" ", "");
                                 process.WaitForExit();
-                                if (text.Contains(expected)) return text;
+                                if (text.Contains(expected)) { found = pdf; return text; }
                             }
                         }
             return string.Empty;

@@ -97,6 +97,10 @@ namespace EvriRio.Reports.Outputs
             {
                 e.Graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
                 e.Graphics.Transform = new System.Drawing.Drawing2D.Matrix(0.72f, 0, 0, 0.72f, 0, 0);
+                // Mono made its PostScript pages landscape when the job began; the "landscape"
+                // option it hands CUPS from these settings when the job ends would turn every page
+                // after the first.
+                ((PrintDocument)sender).DefaultPageSettings.Landscape = false;
             }
 
             if (this.pageMetrics == null)
