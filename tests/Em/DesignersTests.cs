@@ -14,7 +14,7 @@ namespace Tests.Em
     public class DesignersTests
     {
         /// <summary>Em's main window behind the licence check: its onStartup is skipped.</summary>
-        class Main : global::Em.MainForm { protected override void OnShown(System.EventArgs e) { } }
+        internal class Main : global::Em.MainForm { protected override void OnShown(System.EventArgs e) { } }
 
         static object member(object target, string name, params object[] args)
         {
@@ -24,7 +24,7 @@ namespace Tests.Em
         }
 
         /// <summary>Em's main window with its menus, behind the licence check, for the company.</summary>
-        static Main open(EmCompany em)
+        internal static Main open(EmCompany em)
         {
             var main = new Main { IsMdiContainer = true };
             typeof(global::Em.MainForm).GetField("environment", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, em.Environment);
