@@ -162,7 +162,7 @@ namespace EvriRio
             Get(6,22,15,"TABLENAME", tableNameHandler);
             Show(7,22,25,"ORDER");
             Show(8,22,25,"FILTER");
-            Select(4,72,"TEXTFILE_ENCODING", new QuarofenDropDownListOptions(allowedEncodings));
+            Select(4,72,"TEXTFILE_ENCODING", encodingOptions());
             Get(5,72,3,"BLANK_TOP_LINES");
             Get(6,72,1,"FIELD_NAMES_FIRST_LINE", yesNoHandler);
             Get(7,72,1,"CREATE_REC_IF_NOT_EXIST", yesNoHandler);
@@ -181,13 +181,20 @@ namespace EvriRio
             Show(8,22,25,"FILTER");
             // The drop-down is disabled in show mode because Select has no read-only Show
             // counterpart here.
-            Select(4,72,"TEXTFILE_ENCODING", new QuarofenDropDownListOptions(allowedEncodings)).Enabled = false;
+            Select(4,72,"TEXTFILE_ENCODING", encodingOptions()).Enabled = false;
             Show(5,72,3,"BLANK_TOP_LINES");
             Show(6,72,1,"FIELD_NAMES_FIRST_LINE");
             Show(7,72,1,"CREATE_REC_IF_NOT_EXIST");
             Show(8,72,1,"UPDATE_REC_IF_EXISTS");
             // In show mode the columns grid is drawn but locked against edits.
             Grid(11,1,15,100,"columns",prepareColumns(),new ImportExportColumnFactory()).ReadWrite = false;
+        }
+        private QuarofenDropDownListOptions encodingOptions()
+        {
+            // Keyed by name, so TEXTFILE_ENCODING holds the name that Encoding.GetEncoding reads.
+            QuarofenDropDownListOptions ret = new QuarofenDropDownListOptions();
+            foreach (string name in allowedEncodings) ret.Add(name, name);
+            return ret;
         }
         private QuarofenGridColumnCollection prepareColumns()
         {

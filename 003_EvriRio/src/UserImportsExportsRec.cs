@@ -234,7 +234,7 @@ namespace EvriRio
 			}
 			set
 			{
-				setField("FIELD_NAMES_FIRST_LINE", value);
+				setField("FIELD_NAMES_FIRST_LINE", value ? "N" : "O");
 			}
 		}
 
@@ -246,7 +246,7 @@ namespace EvriRio
 			}
 			set
 			{
-				setField("CREATE_REC_IF_NOT_EXIST", value);
+				setField("CREATE_REC_IF_NOT_EXIST", value ? "N" : "O");
 			}
 		}
 
@@ -258,7 +258,7 @@ namespace EvriRio
 			}
 			set
 			{
-				setField("UPDATE_REC_IF_EXISTS", value);
+				setField("UPDATE_REC_IF_EXISTS", value ? "N" : "O");
 			}
 		}
 

@@ -33,10 +33,22 @@ namespace Tests.Em
             return main;
         }
 
+        /// <summary>The designer opened again from its menu entry, Διόρθωση, the saved design picked in the lookup.</summary>
+        static StatefulModelForm edit(Main main, string designer, Dialogs dialogs)
+        {
+            ((MenuEntry)member(main, designer)).ClickHandler(null);
+            var form = (StatefulModelForm)main.MdiChildren.Single();
+            dialogs.Fill = f => (f as LookupForm)?.PerformCommit();
+            EmJobsTests.choose(form, "Διόρθωση");
+            dialogs.Fill = null;
+            return form;
+        }
+
         /// <summary>
         /// ALL-9 from Em's menu: Αναφορές › Σχεδιασμός, Νέα εγγραφή (its font list under Mono),
-        /// a report of the items saved with Ν for the menu; closing the designer lists it in the
-        /// menu, and the saved report runs to a text file as reportGeneratorEntry_Click loads it.
+        /// a report of the items saved with Ν for the menu, then edited (Διόρθωση) and saved again;
+        /// closing the designer lists it in the menu, and the saved report runs to a text file as
+        /// reportGeneratorEntry_Click loads it.
         /// </summary>
         [Fact]
         public void UserReportDesignedSavedAndRunFromTheMenu()
@@ -60,6 +72,10 @@ namespace Tests.Em
                 EmJobsTests.commit(form);
                 form.Close();
                 Assert.Empty(dialogs.Seen);
+                form = edit(main, "reportsDesignerMenuEntry", dialogs);
+                EmJobsTests.type(form, "CAPTION", "Είδη αποθήκης");
+                EmJobsTests.commit(form);
+                form.Close();
 
                 var entry = ((MenuEntry)member(main, "reportsSubmenu")).Entries.Cast<MenuEntry>().First();
                 Assert.Equal("R1", entry.Tag);
@@ -76,9 +92,10 @@ namespace Tests.Em
         }
 
         /// <summary>
-        /// ALL-10 from Em's menu: Εξωτερικά δεδομένα › Σχεδιασμός, a design typed with Ν in both
-        /// menu boxes and saved with F10; closing the designer lists it under Εισαγωγή and Εξαγωγή,
-        /// whose design exports the items to a file and imports an edited file back.
+        /// ALL-10 from Em's menu: Εξωτερικά δεδομένα › Σχεδιασμός, a design typed with Ν in its
+        /// yes/no boxes, ISO-8859-7 picked, saved with F10, then edited (Διόρθωση, the user passing
+        /// through its boxes) and saved again; closing the designer lists it under Εισαγωγή and
+        /// Εξαγωγή, whose design exports the items to a file and imports an edited file back.
         /// </summary>
         [Fact]
         public void DesignSavedWithMenuFlagsExportsAndImportsFromTheMenu()
@@ -96,17 +113,25 @@ namespace Tests.Em
                 var design = (UserImportsExportsRec)form.IModel;
                 design.Columns.Add(new ImportExportColumn { FieldName = "ITEM", ColumnWidth = 10 });
                 design.Columns.Add(new ImportExportColumn { FieldName = "DESCRIP", ColumnWidth = 20 });
+                form.Controls.OfType<QuarofenDropDownList>().Single().SelectedIndex = 8; // ISO-8859-7
                 EmJobsTests.commit(form);
                 form.Close();
                 Assert.Equal("Πίνακας: ", string.Join("\n", dialogs.Seen));
+                form = (UserImportsExportsForm)edit(main, "impExpDesignerMenuEntry", dialogs);
+                foreach (var box in form.Controls.OfType<QuarofenTextBox>().ToList()) // the user passes through every box
+                    EmJobsTests.type(form, box.AttributeName, box.Text);
+                EmJobsTests.commit(form);
+                form.Close();
 
                 var entries = ((MenuEntry)member(main, "impExpSubmenu")).Entries.Cast<MenuEntry>().ToList();
                 Assert.Equal(new[] { "I:ΕΙΔ", "O:ΕΙΔ" }, entries.Where(e => e.Tag != null).Select(e => (string)e.Tag));
                 var saved = em.Environment.RootTables.UserImportsExports.LoadRec(QuarofenProgram.Em, "ΕΙΔ");
+                Assert.Equal(new object[] { true, true, "ISO-8859-7" }, new object[] { saved.CreateRecIfNotExist, saved.UpdateRecIfExists, saved.TextFileEncoding });
+                var greek = System.Text.Encoding.GetEncoding("ISO-8859-7");
                 string file = Path.Combine(em.Folder.FilesPath, "items.txt");
                 saved.PerformExport(em.Db, file, main, new ModelBase());
-                Assert.Equal("A1        Βίδα                ", File.ReadAllLines(file)[0]);
-                File.WriteAllText(file, "A1        Βίδα γαλβανιζέ\nA2        Παξιμάδι\n");
+                Assert.Equal("A1        Βίδα                ", File.ReadAllLines(file, greek)[0]);
+                File.WriteAllText(file, "A1        Βίδα γαλβανιζέ\nA2        Παξιμάδι\n", greek);
                 if (saved.PerformImportPreview(em.Db, file, false, main))
                     saved.PerformImport(em.Db, file, main);
                 Assert.Equal("Βίδα γαλβανιζέ", em.Db.Items.LoadRec("A1").Descrip);

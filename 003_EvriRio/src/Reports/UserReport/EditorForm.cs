@@ -326,7 +326,7 @@ namespace EvriRio.Reports.UserReport
 			UserReport uReport = new UserReport(database);
 			uReport.FromFastText(reportFT);
 			
-			rec["IN_MENU_YN"] = QuarofenStr.Yes(rec.InMenu);
+			rec["IN_MENU_YN"] = rec.InMenu ? "N" : "O";
 			// This is the reverse of packReportData: landscape maps to "O" and portrait to "K".
 			rec["ORIENTATION_OK"] = uReport.Landscape ? "O" : "K";
 			rec["FONT_NAME"] = uReport.FontName;
