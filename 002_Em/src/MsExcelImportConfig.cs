@@ -65,7 +65,7 @@ namespace Em
 			tableName = ini.GetKey("TableName", string.Empty);
 			keyField = ini.GetKey("KeyField", string.Empty);
 			keyColumn = ini.GetKey("KeyColumn", string.Empty);
-			insertNew = QuarofenStr.Yes(ini.GetKey("InsertNew", "N"));
+			insertNew = ini.GetKey("InsertNew", "N") == "Y";
 			columns.Clear();
 			int count = Cv.ToInteger(ini.GetKey("ColumnsCount", "0"));
 			for (int i = 1; i <= count; i++)

@@ -1,21 +1,21 @@
 // STAND-IN for the ExcelLibrary package (ExcelLibrary.SpreadSheet), which is not served on NuGet here.
 // It holds only the members that EvriRio's ExcelFile2OutputStream calls: Workbook, Workbook.Worksheets.Add,
 // Workbook.Save(path), Worksheet(name), Worksheet.Cells[row, col] = new Cell(value, CellFormat.General/Date).
-// File format: the real package writes BIFF8 (.xls in an OLE2 container); this stand-in writes an
-// Excel 2003 XML Spreadsheet (SpreadsheetML, UTF-8) with XmlWriter, which Excel and LibreOffice open
-// (Excel may warn that the content does not match an .xls extension).
+// Like the real package it writes an Excel 97-2003 workbook (BIFF8 .xls), handing the writing on to NPOI:
+// numbers as numbers, dates as dates in the system's short date format, everything else as text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Text;
-using System.Xml;
+using System.IO;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 
 namespace ExcelLibrary.SpreadSheet
 {
     public class CellFormat
     {
         public static readonly CellFormat General = new CellFormat(null);
-        public static readonly CellFormat Date = new CellFormat("Short Date");
+        public static readonly CellFormat Date = new CellFormat("m/d/yy");
 
         internal readonly string NumberFormat;
 
@@ -77,8 +77,6 @@ namespace ExcelLibrary.SpreadSheet
 
     public class Workbook
     {
-        private const string ss = "urn:schemas-microsoft-com:office:spreadsheet";
-
         public Workbook()
         {
             Worksheets = new List<Worksheet>();
@@ -88,89 +86,56 @@ namespace ExcelLibrary.SpreadSheet
 
         public void Save(string file)
         {
-            XmlWriterSettings settings = new XmlWriterSettings();
-            settings.Encoding = new UTF8Encoding(false);
-            settings.Indent = true;
-            using (XmlWriter w = XmlWriter.Create(file, settings))
+            HSSFWorkbook book = new HSSFWorkbook();
+            ICellStyle date = book.CreateCellStyle();
+            date.DataFormat = book.CreateDataFormat().GetFormat(CellFormat.Date.NumberFormat);
+            foreach (Worksheet sheet in Worksheets)
             {
-                w.WriteStartDocument();
-                w.WriteProcessingInstruction("mso-application", "progid=\"Excel.Sheet\"");
-                w.WriteStartElement("", "Workbook", ss);
-                w.WriteAttributeString("xmlns", "ss", null, ss);
-
-                w.WriteStartElement("", "Styles", ss);
-                w.WriteStartElement("", "Style", ss);
-                w.WriteAttributeString("ss", "ID", ss, "Date");
-                w.WriteStartElement("", "NumberFormat", ss);
-                w.WriteAttributeString("ss", "Format", ss, CellFormat.Date.NumberFormat);
-                w.WriteEndElement();
-                w.WriteEndElement();
-                w.WriteEndElement();
-
-                foreach (Worksheet sheet in Worksheets)
+                ISheet target = book.CreateSheet(sheet.Name);
+                foreach (KeyValuePair<int, SortedDictionary<int, Cell>> row in sheet.Cells.Rows)
                 {
-                    w.WriteStartElement("", "Worksheet", ss);
-                    w.WriteAttributeString("ss", "Name", ss, sheet.Name);
-                    w.WriteStartElement("", "Table", ss);
-                    foreach (KeyValuePair<int, SortedDictionary<int, Cell>> row in sheet.Cells.Rows)
+                    IRow targetRow = target.CreateRow(row.Key);
+                    foreach (KeyValuePair<int, Cell> cell in row.Value)
                     {
-                        w.WriteStartElement("", "Row", ss);
-                        w.WriteAttributeString("ss", "Index", ss, (row.Key + 1).ToString(CultureInfo.InvariantCulture));
-                        foreach (KeyValuePair<int, Cell> cell in row.Value)
-                        {
-                            writeCell(w, cell.Key, cell.Value);
-                        }
-                        w.WriteEndElement();
+                        writeCell(targetRow, cell.Key, cell.Value, date);
                     }
-                    w.WriteEndElement();
-                    w.WriteEndElement();
                 }
-
-                w.WriteEndElement();
-                w.WriteEndDocument();
+            }
+            using (FileStream stream = new FileStream(file, FileMode.Create))
+            {
+                book.Write(stream);
             }
         }
 
-        private static void writeCell(XmlWriter w, int col, Cell cell)
+        private static void writeCell(IRow row, int col, Cell cell, ICellStyle date)
         {
-            w.WriteStartElement("", "Cell", ss);
-            w.WriteAttributeString("ss", "Index", ss, (col + 1).ToString(CultureInfo.InvariantCulture));
             object value = cell == null ? null : cell.Value;
-            if (value is DateTime && cell.Format.NumberFormat != null)
+            if (value == null || value is DBNull)
             {
-                w.WriteAttributeString("ss", "StyleID", ss, "Date");
+                return;
             }
-            if (value != null && !(value is DBNull))
+            ICell target = row.CreateCell(col);
+            if (value is DateTime)
             {
-                string type;
-                string text;
-                if (value is DateTime)
+                target.SetCellValue((DateTime)value);
+                if (cell.Format.NumberFormat != null)
                 {
-                    type = "DateTime";
-                    text = ((DateTime)value).ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture);
+                    target.CellStyle = date;
                 }
-                else if (value is bool)
-                {
-                    type = "Boolean";
-                    text = ((bool)value) ? "1" : "0";
-                }
-                else if (value is decimal || value is double || value is float || value is int || value is long
-                    || value is short || value is byte || value is uint || value is ulong || value is ushort || value is sbyte)
-                {
-                    type = "Number";
-                    text = Convert.ToString(value, CultureInfo.InvariantCulture);
-                }
-                else
-                {
-                    type = "String";
-                    text = value.ToString();
-                }
-                w.WriteStartElement("", "Data", ss);
-                w.WriteAttributeString("ss", "Type", ss, type);
-                w.WriteString(text);
-                w.WriteEndElement();
             }
-            w.WriteEndElement();
+            else if (value is bool)
+            {
+                target.SetCellValue((bool)value);
+            }
+            else if (value is decimal || value is double || value is float || value is int || value is long
+                || value is short || value is byte || value is uint || value is ulong || value is ushort || value is sbyte)
+            {
+                target.SetCellValue(Convert.ToDouble(value, CultureInfo.InvariantCulture));
+            }
+            else
+            {
+                target.SetCellValue(value.ToString());
+            }
         }
     }
 }

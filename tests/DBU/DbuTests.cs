@@ -227,6 +227,30 @@ namespace Tests.DBU
         }
 
         /// <summary>
+        /// DB-1 Αρχείο › Ανοιγμα of an .xls file, "the first row holds field names" chosen, then
+        /// its sheet: the grid shows the sheet's rows under its column names.
+        /// </summary>
+        [Fact]
+        public void DB1_ExcelFileShowsItsSheetsRows()
+        {
+            using (var dbu = new Dbu())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                string file = Path.Combine(dbu.Gl.Folder.FilesPath, "persons.xls");
+                var data = new ModelList { new ModelBase { ["CODE"] = "01", ["AMOUNT"] = 12.5m }, new ModelBase { ["CODE"] = "02", ["AMOUNT"] = 3m } };
+                new MsExcelManager().WriteExcelFile(file, true, "Πελάτες", new ArrayList { "CODE", "AMOUNT" }, data, 0);
+                dialogs.Fill = form => { if (dialogs.Seen.Count == 1) grid(form).CurrentRowNo = 1; };
+                var columns = new QuarofenGridColumnCollection();
+                var rows = new ModelList();
+                Assert.True((bool)dbu.Call("tryLoadExcel", file, columns, rows), string.Join("\n", dialogs.Seen));
+                Assert.Equal("AMOUNT", columns[1].Caption);
+                Assert.Equal(2, rows.Count);
+                Assert.Equal("02", rows[1]["CODE"]);
+                Assert.Equal(12.5m, Cv.ToDecimal(rows[0]["AMOUNT"]));
+            }
+        }
+
+        /// <summary>
         /// DB-1 Αρχείο › Ανοιγμα of a .db file (DatabaseForm lists its tables), and DB-5 its
         /// version number: accepted as shown, it is written and read back.
         /// </summary>

@@ -429,5 +429,44 @@ namespace Tests.Em
                 Assert.Equal(8, EmLogic.GetNextInvoiceNum(em.Db, global::Em.Artabl.Pin.PurchTypes, (ArtablRec)em.Db.Artabl.PurchTypes.LoadRec("ΤΙΑ"), 1));
             }
         }
+
+        /// <summary>
+        /// EM-34 Ενημέρωση από Excel: Management's MA-6 screen saves ExcelImportConfig.ini beside
+        /// the program; Em's menu entry reads it and updates (and inserts) items from the sheet.
+        /// </summary>
+        [Fact]
+        public void EM34_UpdateFromExcelChangesItemsAsTheIniSays()
+        {
+            string ini = System.IO.Path.Combine(Application.StartupPath, "ExcelImportConfig.ini");
+            using (var em = new EmCompany())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                em.Item("A1", "Βίδα", 1m);
+                string xls = System.IO.Path.Combine(em.Folder.FilesPath, "τιμές.xls");
+                var rows = new ModelList { new ModelBase { ["ΚΩΔ"] = "A1", ["ΤΙΜΗ"] = 3.5m }, new ModelBase { ["ΚΩΔ"] = "A2", ["ΤΙΜΗ"] = 7m } };
+                new MsExcelManager().WriteExcelFile(xls, true, "Τιμές", new System.Collections.ArrayList { "ΚΩΔ", "ΤΙΜΗ" }, rows, 0);
+                try
+                {
+                    var design = (QuarofenForm)Tests.Management.Install.New("MsExcelImportConfigForm", em.Db);
+                    var config = (MsExcelImportConfig)design.BoundModel;
+                    config.ExcelFilename = xls;
+                    config.SheetName = "Τιμές";
+                    config.TableName = em.Db.Items.Name;
+                    config.KeyField = "ITEM";
+                    config.KeyColumn = "ΚΩΔ";
+                    config.InsertNew = true;
+                    config.Columns.Add(new ModelBase { ["COLUMN"] = "ΤΙΜΗ", ["FIELD"] = "PRICE" });
+                    design.PerformCommit();
+
+                    var main = new global::Em.MainForm();
+                    typeof(global::Em.MainForm).GetField("environment", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(main, em.Environment);
+                    Tests.Management.Install.Call(main, "importFromExcel");
+                    Assert.True(string.Join("\n", dialogs.Seen).Contains("Εισήχθησαν 1 νέες εγγραφές"), string.Join("\n", dialogs.Seen));
+                    Assert.Equal(3.5m, em.Db.Items.LoadRec("A1").Price);
+                    Assert.Equal(7m, em.Db.Items.LoadRec("A2").Price);
+                }
+                finally { System.IO.File.Delete(ini); }
+            }
+        }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using System.Xml;
+using System.Linq;
 using EvriRio;
 using EvriRio.Reports.Executor;
 using EvriRio.Reports.UserReport;
@@ -76,9 +76,8 @@ namespace Tests.EvriRio
                     tool("soffice", "--headless --convert-to csv:\"Text - txt - csv (StarCalc)\":44,34,76 --outdir \"" + folder.FilesPath + "\" \"" + xls + "\"");
                     Assert.Contains("07,Δοκιμαστική Α.Ε.", File.ReadAllText(csv));
                 }
-                var sheet = new XmlDocument();
-                sheet.Load(xls);
-                Assert.Contains("Δοκιμαστική Α.Ε.", sheet.DocumentElement.InnerText);
+                var sheet = new MsExcelManager().ReadExcelFileSheet(xls, "Sheet1", false);
+                Assert.Contains(sheet.Cast<IModel>(), r => Cv.ToString(r["F2"]) == "Δοκιμαστική Α.Ε.");
             }
         }
 
