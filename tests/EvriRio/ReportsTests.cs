@@ -66,8 +66,8 @@ namespace Tests.EvriRio
                 Assert.Contains("Δοκιμαστική Α.Ε.", pdfText);
                 Assert.DoesNotContain("Error", pdfText);
 
-                // The Excel file is one a spreadsheet program opens (LibreOffice where there is
-                // one), with a row per report line.
+                // The Excel file is one a spreadsheet program (LibreOffice where there is one) and
+                // DBU's Excel view open, with a row per report line.
                 string xls = Path.Combine(folder.FilesPath, "r.xls");
                 run(environment, report, ReportOutputType.ExcelFile, xls);
                 string csv = Path.Combine(folder.FilesPath, "r.csv");
