@@ -2,8 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Linq;
 using System.Text.RegularExpressions;
-using System.Xml;
 using EvriRio;
 using EvriRio.Reports.Executor;
 using EvriRio.Reports.UserReport;
@@ -71,8 +71,8 @@ namespace Tests.EvriRio
                 Assert.Contains("Δοκιμαστική Α.Ε.", pdfText);
                 Assert.DoesNotContain("Error", pdfText);
 
-                // The Excel file is one a spreadsheet program opens (LibreOffice where there is
-                // one), with a row per report line.
+                // The Excel file is one a spreadsheet program (LibreOffice where there is one) and
+                // DBU's Excel view open, with a row per report line.
                 string xls = Path.Combine(folder.FilesPath, "r.xls");
                 run(environment, report, ReportOutputType.ExcelFile, xls);
                 string csv = Path.Combine(folder.FilesPath, "r.csv");
@@ -81,9 +81,8 @@ namespace Tests.EvriRio
                     tool("soffice", "--headless --convert-to csv:\"Text - txt - csv (StarCalc)\":44,34,76 --outdir \"" + folder.FilesPath + "\" \"" + xls + "\"");
                     Assert.Contains("07,Δοκιμαστική Α.Ε.", File.ReadAllText(csv));
                 }
-                var sheet = new XmlDocument();
-                sheet.Load(xls);
-                Assert.Contains("Δοκιμαστική Α.Ε.", sheet.DocumentElement.InnerText);
+                var sheet = new MsExcelManager().ReadExcelFileSheet(xls, "Sheet1", false);
+                Assert.Contains(sheet.Cast<IModel>(), r => Cv.ToString(r["F2"]) == "Δοκιμαστική Α.Ε.");
 
                 // To the printer (CUPS "PDF"): the landscape row, wider than a portrait page, whole,
                 // on two landscape pages, neither turned.
