@@ -188,7 +188,7 @@ namespace Em
                     // Only the periodic mode offers a month choice; in yearly mode MonthIndex is
                     // never read.
                     criteria.Add(new GapCriterio());
-                    criteria.Add(new SelectCriterio("Περίοδος", "MonthIndex", QuarofenUi.GetMonthsOptions(), DateTime.Today.Month.ToString()));
+                    criteria.Add(new SelectCriterio("Περίοδος", "MonthIndex", QuarofenUi.GetMonthsOptions(), (DateTime.Today.Month - 1).ToString()));
                 }
 
                 criteria.Add(new GapCriterio());

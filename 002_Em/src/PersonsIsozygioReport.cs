@@ -251,9 +251,8 @@ namespace Em
 				if (isPeriodic)
 				{
 					criteria.Add(new GapCriterio());
-					// By default the period is today's month number. This relies on the option
-					// values for months lining up with the month number.
-					criteria.Add(new SelectCriterio("Περίοδος", "MonthIndex", QuarofenUi.GetMonthsOptions(), DateTime.Today.Month.ToString()));
+					// By default the period is today's month; the option values are zero-based.
+					criteria.Add(new SelectCriterio("Περίοδος", "MonthIndex", QuarofenUi.GetMonthsOptions(), (DateTime.Today.Month - 1).ToString()));
 				}
 				criteria.Add(new GapCriterio());
 				// Both filters default to true, so unless they are turned off, every account is
