@@ -155,6 +155,7 @@ namespace Em {
             paginator.AddEmptyCell(15);
             paginator.AddEmptyCell(7);
             paginator.AddDecimal(profit, 15, valueDecimals);
+            paginator.LineFinished(null);
             paginator.SeparatorLine(false);
          }
       }
