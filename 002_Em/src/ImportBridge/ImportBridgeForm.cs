@@ -427,7 +427,7 @@ namespace Em.ImportBridge
 			}
 			else if (bridgeRec.EntryKey.Length == 14)
 			{
-				pkOld["INVCODE"] = QuarofenStr.SubStr(bridgeRec.EntryKey, 0, 4);
+				pkOld["INVCODE"] = QuarofenStr.SubStr(bridgeRec.EntryKey, 0, 4).Trim();
 				pkOld["SEIRA"] = Cv.ToInteger(QuarofenStr.SubStr(bridgeRec.EntryKey, 4, 2));
 				pkOld["INVNO"] = Cv.ToInteger(QuarofenStr.SubStr(bridgeRec.EntryKey, 6, 8));
 			}
