@@ -13,13 +13,13 @@ namespace Tests.Em
     public class EmReportsTests
     {
         /// <summary>Many report classes are internal to Em; MainForm's menu makes them so.</summary>
-        static ReportBase report(string name, params object[] args)
+        internal static ReportBase report(string name, params object[] args)
         {
             return (ReportBase)Activator.CreateInstance(typeof(EmDatabase).Assembly.GetType("Em." + name, true), args);
         }
 
         /// <summary>MainForm.RunReport with the criteria set and a text-file output.</summary>
-        static string run(EmCompany em, ReportBase report, Action<BaseCriteria> setCriteria = null)
+        internal static string run(EmCompany em, ReportBase report, Action<BaseCriteria> setCriteria = null)
         {
             Dialogs.NoOpOpener();
             string file = Path.Combine(em.Folder.FilesPath, "report.txt");
@@ -36,7 +36,7 @@ namespace Tests.Em
         }
 
         /// <summary>A sale saved and posted as SaleForm.insertBg does it.</summary>
-        static void sale(EmCompany em, int no, DateTime date, string item, decimal qty, decimal price, string terms = "")
+        internal static void sale(EmCompany em, int no, DateTime date, string item, decimal qty, decimal price, string terms = "")
         {
             var sale = (SaleRec)em.Db.Sales.Create();
             sale.ClearLines();
