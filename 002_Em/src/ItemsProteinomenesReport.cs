@@ -120,6 +120,7 @@ namespace Em {
             paginator.AddEmptyCell(15);
             // Only the purchase value is totalled; quantity columns mix units across items.
             paginator.AddDecimal(value, 15, valueDecimals);
+            paginator.LineFinished(null);
             paginator.SeparatorLine(false);
          }
       }
