@@ -181,7 +181,7 @@ namespace Tests.Em
         }
 
         [Fact]
-        public void EM27_StockPriceListCardAndGrossProfit()
+        public void EM27_StockPriceListCardGrossProfitAndSuggestedPurchases()
         {
             using (var em = company())
             {
@@ -196,6 +196,15 @@ namespace Tests.Em
                 text = run(em, report("ItemsMikroKerdosReport", em.Db));
                 Assert.Matches(@"A1\s+Βίδα γαλβανιζέ\s+4\s+2\s+60[.,]00\s+6\s", text);
                 Assert.Matches(@"Σύνολα\s+4\s+6\s", text);
+
+                // Suggested purchases: B2 is at its order point of 5, 30 are ordered at cost 0.80.
+                var b2 = em.Db.Items.LoadRec("B2");
+                b2.OrderPoint = 5; b2.OrderQty = 30; b2.Cost = 0.8m;
+                b2.Update();
+                text = run(em, report("ItemsProteinomenesReport", em.Db));
+                Assert.Matches(@"B2\s+Παξιμάδι\s+0\s+30\s+1\s+24\s", text);
+                Assert.Matches(@"Σύνολα\s+24\s", text);
+                Assert.DoesNotContain("A1", text);
             }
         }
 
