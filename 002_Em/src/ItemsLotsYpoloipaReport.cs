@@ -147,6 +147,8 @@ namespace Em
 		
 		private void workOnLot(IReportPaginator paginator, ItemRec itemRec, ItemLotRec lotRec, ref decimal itemTotalValue)
 		{
+			if (!this.criteria.ZeroBalanceLots && lotRec.YpoloipoQty == 0)
+				return;
 			decimal costing = lotRec.GetUnitCost(this.criteria.CostingMethod, itemRec.Cost, itemRec.Price);
 			
 			paginator.AddString(lotRec.LotId, 18, HorizontalAlignment.Left);
