@@ -181,7 +181,7 @@ namespace Tests.Em
         }
 
         [Fact]
-        public void EM27_StockPriceListCardGrossProfitAndSuggestedPurchases()
+        public void EM27_StockPriceListCardGrossProfitSuggestedPurchasesAndLots()
         {
             using (var em = company())
             {
@@ -205,6 +205,18 @@ namespace Tests.Em
                 Assert.Matches(@"B2\s+Παξιμάδι\s+0\s+30\s+1\s+24\s", text);
                 Assert.Matches(@"Σύνολα\s+24\s", text);
                 Assert.DoesNotContain("A1", text);
+
+                // Lot balances leave out lots at zero unless asked (L001 holds 3 as posted).
+                foreach (var lotId in new[] { "L001", "L002" })
+                {
+                    var lot = (ItemLotRec)em.Db.ItemLots.Create();
+                    lot.Item = "A1"; lot.LotId = lotId;
+                    lot.YtdEisQty = lotId == "L001" ? 3 : 0;
+                    lot.Insert();
+                }
+                text = run(em, report("ItemsLotsYpoloipaReport", em.Db));
+                Assert.Matches(@"L001\s+3\s", text);
+                Assert.DoesNotContain("L002", text);
             }
         }
 
