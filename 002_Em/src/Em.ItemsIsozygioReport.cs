@@ -39,8 +39,8 @@ namespace Em
 
 				if (this.periodic)
 				{
-					// Defaults to the current calendar month's number as stored text.
-					criteria.Add(new SelectCriterio("Περίοδος", "MonthIndex", QuarofenUi.GetMonthsOptions(), DateTime.Today.Month.ToString()));
+					// Defaults to the current month; the option values are zero-based.
+					criteria.Add(new SelectCriterio("Περίοδος", "MonthIndex", QuarofenUi.GetMonthsOptions(), (DateTime.Today.Month - 1).ToString()));
 				}
 			}
 
