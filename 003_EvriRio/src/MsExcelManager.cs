@@ -52,9 +52,8 @@ namespace EvriRio
             Open(filename, withHeadersRows);
 
             sheetName = addDollar(sheetName);
-            // sheetsNames holds names without '$', so the comparison is made against a name that
-            // has just had '$' added.
-            if (Array.IndexOf(sheetsNames, sheetName) != -1)
+            // sheetsNames holds names without '$'.
+            if (Array.IndexOf(sheetsNames, removeDollar(sheetName)) != -1)
             {
                 DropSheet(sheetName);
             }

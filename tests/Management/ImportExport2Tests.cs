@@ -1,3 +1,4 @@
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -12,7 +13,8 @@ namespace Tests.Management
     {
         /// <summary>
         /// MA-7 through Σχεδιασμός › Εισαγωγών-Εξαγωγών Δεδομένων: a CSV design of the print forms
-        /// (printForms) made with Δημιουργία, then run as an export and, on an edited file, as an import.
+        /// (printForms) made with Δημιουργία, then run as an export and, on an edited file, as an import;
+        /// then, changed with Μεταβολή to the Excel driver, the same both ways on an .xls workbook.
         /// </summary>
         [Fact]
         public void CsvDesignIsMadeAndRunAsExportAndImport()
@@ -53,6 +55,25 @@ namespace Tests.Management
                 Install.Call(form, "run", design, false, file);
                 Assert.Equal("Τιμολόγιο πώλησης", ma.Root.PrintForms.LoadRec("PVL", "ΦΤ1").Title);
                 Assert.Equal("Δελτίο αποστολής", ma.Root.PrintForms.LoadRec("PVL", "ΦΤ2").Title);
+
+                dialogs.Fill = f =>
+                {
+                    f.Controls.OfType<QuarofenDropDownList>().Single().SelectedIndex = 0; // Excel
+                    ((IModel)((QuarofenForm)f).BoundModel).RelatedModelList("columns")[2]["ExcelColName"] = "ΤΙΤΛΟΣ";
+                };
+                Install.Call(form, "editClicked", (object)null);
+                dialogs.Fill = null;
+                design = (ImportExport2Rec)Install.Call(form, "currentDesign");
+                Assert.Equal("Excel", design.FileDriverName);
+                string xls = Path.Combine(ma.Folder.FilesPath, "forms.xls");
+                Install.Call(form, "run", design, true, xls);
+                var excel = new MsExcelManager();
+                ModelList rows = excel.ReadExcelFileSheet(xls, "printForms", true);
+                Assert.Equal(new[] { "ΦΤ1 Τιμολόγιο πώλησης", "ΦΤ2 Δελτίο αποστολής" }, rows.Cast<IModel>().Select(r => r["CODE"] + " " + r["ΤΙΤΛΟΣ"]));
+                rows[1]["ΤΙΤΛΟΣ"] = "Δελτίο";
+                excel.WriteExcelFile(xls, true, "printForms", new ArrayList { "PREFIX", "CODE", "ΤΙΤΛΟΣ" }, rows, 0);
+                Install.Call(form, "run", design, false, xls);
+                Assert.Equal("Δελτίο", ma.Root.PrintForms.LoadRec("PVL", "ΦΤ2").Title);
             }
         }
     }

@@ -13,11 +13,18 @@ namespace EvriRio.ImportExport2
 		private ArrayList exportedFieldsNames;
 		private ModelList exportedRecords;
 		private bool withHeadersRow = true;
-		private string sheetName = string.Empty;
+		private string sheetName;
 
 		public ImportExportFileDriverExcel(ImportExport2Rec importExport)
 			: base(importExport)
 		{
+			// The design names no sheet: export and import both use the master table's name.
+			sheetName = importExport.MasterTableName;
+		}
+
+		private static string columnName(ImportExport2Column col)
+		{
+			return string.IsNullOrEmpty(col.ExcelColName) ? col.Table1FieldName : col.ExcelColName;
 		}
 
 		public override void BeginExport(string filename)
@@ -25,10 +32,17 @@ namespace EvriRio.ImportExport2
 			exportedFilename = filename;
 			exportedFieldsNames = new ArrayList();
 			exportedRecords = new ModelList();
+			foreach (ImportExport2Column col in importExport.Columns)
+				exportedFieldsNames.Add(columnName(col));
 		}
 
 		public override void ExrportRow(IModel masterTableValues, IModel relatedTableValues)
 		{
+			// One sheet row a record: each column's fixed value or master field, under its Excel name.
+			IModel row = new ModelBase();
+			foreach (ImportExport2Column col in importExport.Columns)
+				row[columnName(col)] = string.IsNullOrEmpty(col.FixedValue) ? masterTableValues[col.Table1FieldName] : col.FixedValue;
+			exportedRecords.Add(row);
 		}
 
 		public override void EndExport()
@@ -53,7 +67,12 @@ namespace EvriRio.ImportExport2
 			{
 				worker.ReportProgress(i * 100 / data.Count);
 
-				onSingleRowDataAvailable(data[i], false);
+				IModel tableValues = new ModelBase();
+				foreach (ImportExport2Column col in importExport.Columns)
+					if (!string.IsNullOrEmpty(col.Table1FieldName))
+						tableValues[col.Table1FieldName] = data[i][columnName(col)];
+
+				onSingleRowDataAvailable(tableValues, false);
 			}
 
 			// Null values with fileFinished set mark the end of the file.
