@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using EvriRio;
 using EvriRio.DataBinding;
@@ -284,6 +285,76 @@ namespace Tests.Gl
                     Assert.Equal(4, next.Entries.Count("RCODE = '02'"));
                 }
                 finally { next.CloseDatabase(); open.Runtime_NextYearDatabase.CloseDatabase(); }
+            }
+        }
+
+        [Fact]
+        public void GL2_BridgeArticleIsSavedWithItsLinesAndEdited()
+        {
+            using (var gl = new GlCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                // Αρχεία › Αρθρα Γέφυρας, Νέα εγγραφή: a sales article, customer / sales lines.
+                var form = open(main, new BridgeArthaForm(gl.Db));
+                choose(form, "Νέα εγγραφή");
+                var article = (BridgeArthroRec)form.IModel;
+                article["ARCODE"] = "Π1"; article["ARDESC"] = "Πωλήσεις χονδρικής"; article["ARDEFCODE"] = "01";
+                article["DOMAIN"] = "1"; article["MYF_XONDR_PVL"] = "N";
+                var lines = (BindableList<BridgeArthroRec>)article["Lines"];
+                foreach (var l in new[] { new[] { "[Πελάτης]", "[Συνολική αξία]", "" }, new[] { "70.00.000", "", "[Καθαρή αξία]" } })
+                {
+                    var line = (BridgeArthroRec)gl.Db.BridgeArthra.Create();
+                    line.LineAccount = l[0]; line.LineCredit = l[1]; line.LineDebit = l[2];
+                    lines.Add(line);
+                }
+                form.PerformCommit();
+                var saved = gl.Db.BridgeArthra.LoadMany("ARCODE = 'Π1'", "LINENO").Cast<BridgeArthroRec>().ToList();
+                Assert.Equal(2, saved.Count);
+                Assert.True(saved[0].WinFlag && saved[0].Domain == 1 && saved[0].TxnCode == "01" && saved[0].MyfXondrPvl == "N");
+                Assert.Equal("[Καθαρή αξία]", saved[1].LineDebit);
+                Assert.Equal("Πωλήσεις χονδρικής", saved[1].Description);
+
+                // Διόρθωση: new description, the second line dropped.
+                form.EditState(new PrimaryKey("ARCODE", "Π1"));
+                form.IModel["ARDESC"] = "Χονδρική";
+                ((BindableList<BridgeArthroRec>)form.IModel["Lines"]).RemoveAt(1);
+                form.PerformCommit();
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                var edited = (BridgeArthroRec)gl.Db.BridgeArthra.LoadMany("ARCODE = 'Π1'").Cast<BridgeArthroRec>().Single();
+                Assert.Equal("Χονδρική", edited.Description);
+                Assert.Equal(1, edited.Domain);
+            }
+        }
+
+        [Fact]
+        public void GL3_SummaryEntryIsSavedAndCorrected()
+        {
+            using (var gl = new GlCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs())
+            {
+                gl.Account("38.00.000", "Ταμείο");
+                gl.Param(gl.Db.Gltabl.SyggInvoiceTypes, "01", "Τιμολόγιο");
+
+                // Κινήσεις › Εγγραφές συγκεντρωτικών, Νέα εγγραφή, then Διόρθωση of the amount.
+                var form = open(main, new SyggEntriesForm(gl.Db));
+                choose(form, "Νέα εγγραφή");
+                var entry = (SyggRec)form.IModel;
+                entry.InvCode = "01"; entry.InvNo = "123"; entry.AccountCode = "38.00.000"; entry.AccountDescription = "Ταμείο";
+                entry.InvDate = new DateTime(2024, 4, 1); entry.Amount = 2500m;
+                form.PerformCommit();
+                var pk = new PrimaryKey();
+                pk["INVCODE"] = "01"; pk["INVNO"] = "123";
+                form.EditState(pk);
+                Assert.Equal("Τιμολόγιο", form.IModel["INVCODE-DESC"]);
+                form.IModel["VALUE"] = 3000m;
+                form.PerformCommit();
+                Assert.DoesNotContain(dialogs.Seen, s => !s.Contains("Αναζήτηση")); // the code lookup of the empty new record
+                var saved = (SyggRec)gl.Db.Syggentrotikes.LoadMany(null).Cast<SyggRec>().Single();
+                Assert.Equal("38.00.000", saved.AccountCode);
+                Assert.Equal(new DateTime(2024, 4, 1), saved.InvDate);
+                Assert.Equal(3000m, saved.Amount);
             }
         }
     }
