@@ -310,5 +310,73 @@ namespace Tests.Sx
                 finally { next.CloseDatabase(); }
             }
         }
+
+        [Fact]
+        public void SX5_CertifiedBookAndVatOverview()
+        {
+            using (var sx = new SxCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                sx.Param(sx.Db.Sxtabl.FpaCategories, "01", "ΦΠΑ 24%", "24"); // as ListEditingForm keeps the code
+                sx.Customer("Π1", "Πελάτης Α", "094019245");
+                sx.Income("1", new DateTime(SxCompany.ThisYear, 1, 15), "Π1", 40m);
+                sx.Income("2", new DateTime(SxCompany.ThisYear, 12, 5), "Π1", 100m);
+
+                // Εκτυπώσεις › Θεωρημένη Εσόδων for December: criteria form, then the notice of
+                // the certified printout (both OK), to a text file.
+                Dialogs.NoOpOpener();
+                string file = Path.Combine(sx.Em.Folder.FilesPath, "certified.txt");
+                var report = (ReportBase)Activator.CreateInstance(typeof(SxDatabase).Assembly.GetType("Sx.TheorimeniIncomesOrExpensesReport", true), sx.Db, true);
+                var exec = new Executor(report, sx.Environment, sx.Db.PresetCriteria, main);
+                dialogs.Fill = f => ((IModel)((QuarofenForm)f).BoundModel)["period"] = "11";
+                var criteria = exec.LetUserSelectCriteria();
+                dialogs.Fill = null;
+                exec.Execute(criteria, new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = Encoding.UTF8 });
+                string text = File.ReadAllText(file);
+                Assert.Contains("Εσοδα από " + Cv.ToString(new DateTime(SxCompany.ThisYear, 12, 1)), text);
+                Assert.Matches(@"40[,.]00\s+100[,.]00\s+140[,.]00$", text.Split('\n').First(l => l.StartsWith("Καθαρή αξία")).TrimEnd());
+
+                // Εκτυπώσεις › Εικόνα ΦΠΑ, F10 for 01/02 - 31/12: only the December income counts.
+                var vat = open(main, new global::Sx.VatImageForm(sx.Db));
+                dialogs.Fill = f => ((IModel)((QuarofenForm)f).BoundModel)["from_date"] = new DateTime(SxCompany.ThisYear, 2, 1);
+                dialogs.Fill += f => ((IModel)((QuarofenForm)f).BoundModel)["to_date"] = new DateTime(SxCompany.ThisYear, 12, 31);
+                var key = new Message();
+                typeof(global::Sx.VatImageForm).GetMethod("ProcessCmdKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(vat, new object[] { key, Keys.F10 });
+                var lines = ((IModel)vat.BoundModel).RelatedModelList("Lines");
+                Assert.Equal("1: 24%", lines[0]["CAPTION"]);
+                Assert.Equal(100m, Cv.ToDecimal(lines[0]["KAP"]));
+                Assert.Equal(24m, Cv.ToDecimal(lines[8]["GIVE"]));
+                Assert.Equal(100m, Cv.ToDecimal(sx.Db.Sxtabl.FpaCategories.LoadRec("01")["PA_PAR10"])); // kept for the next opening
+            }
+        }
+
+        [Fact]
+        public void SX6_BookFormSavesColumnsAndPrintSettings()
+        {
+            using (var sx = new SxCompany())
+            using (var main = host())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                // Σχ. Βιβλίου › Στήλες Εσόδων: a fourth column, horizontal, font 8, F10.
+                var form = open(main, new BookForm(sx.Db, false));
+                var model = (IModel)form.BoundModel;
+                Assert.Equal(3, model.RelatedModelList("Lines").Count);
+                var column = (BookBaseRec)sx.Db.IncomesBook.Create();
+                column.Count = 4; column.Title = "Μικτή αξία"; column.Pic = "999999999.99"; column.PseudoFD = "[ΜΑ]";
+                model.RelatedModelList("Lines").Add(column);
+                model["ORIENTATION"] = "O";
+                model["FONTSIZE"] = "8";
+                form.PerformCommit();
+                Assert.Contains("Πρέπει να γίνει υπολογισμός συνόλων", dialogs.Seen.Single());
+                var book = sx.Db.IncomesBook.LoadMany(string.Empty, "`COUNT`").Cast<BookBaseRec>().ToList();
+                Assert.Equal(new[] { "[ΗΜ]", "[ΚΑ]", "[ΦΠΑ]", "[ΜΑ]" }, book.Select(b => b.PseudoFD));
+                bool horizontal = false;
+                decimal fontSize = 0;
+                SxLogic.LoadBookSettings(sx.Db, true, ref horizontal, ref fontSize);
+                Assert.True(horizontal);
+                Assert.Equal(8m, fontSize);
+            }
+        }
     }
 }
