@@ -232,5 +232,90 @@ namespace Tests.Retail
                 Assert.Contains("50", zReport);
             }
         }
+
+        /// <summary>
+        /// RE-3: a sale put on hold (F7) while another is paid, then recalled (F8) and paid; cash
+        /// taken out of and put into the drawer (the amount typed on the touch keypad).
+        /// </summary>
+        [Fact]
+        public void RE3_HoldRecallAndCashInOutOfTheDrawer()
+        {
+            using (var pos = new Pos())
+            using (var dialogs = new Dialogs())
+            {
+                pos.Register.OpenShift("0101", 50m);
+                Call(pos.App, "ShowSalesScreen");
+                pos.Key("A1", "EnterItemCode");
+                pos.Key("", "SuspendSale");
+                Assert.Empty(pos.Sale.Lines);
+                pos.Key("B2", "EnterItemCode");
+                pos.Pay("PaymentReceivedExactCash", null);            // 2.48
+                pos.Key("", "ResumeSuspendedSales");
+                Assert.Equal(12.40m, pos.Sale.InvoiceAmount);
+                Assert.False((bool)Get(pos.Screen, "SuspendedSaleExists"));
+                pos.Pay("PaymentReceivedExactCash", null);            // 12.40
+                noDialogs(dialogs);
+                var sales = pos.Em.Db.RetailSales.LoadMany("REGNO = '01'", "INVNO").Cast<RetailSaleRec>().ToList();
+                Assert.Equal(new[] { 2.48m, 12.40m }, sales.Select(x => x.InvoiceAmount));
+
+                string typed = "7.5";
+                EventHandler keypad = delegate
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                        if (f.GetType().Name == "DataEntryForm" && f.Visible && f.DialogResult == DialogResult.None)
+                        {
+                            f.GetType().GetProperty("Entered", BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).SetValue(f, typed);
+                            Call(f, "btnOk_Click", f, EventArgs.Empty);
+                        }
+                };
+                Application.Idle += keypad;
+                try
+                {
+                    pos.Key("", "WithdrawCashFromDrawer");
+                    typed = "20";
+                    pos.Key("", "AddCashToDrawer");
+                }
+                finally { Application.Idle -= keypad; }
+                var register = pos.Em.Db.RetailRegisters.LoadRec("01");
+                Assert.Equal(7.5m, register.ShiftWithdrawals);
+                Assert.Equal(20m, register.ShiftDeposits);
+                Assert.Equal(50m + 14.88m - 7.5m + 20m, register.ShiftExpectedCash);
+            }
+        }
+
+        /// <summary>
+        /// RE-2: Ρυθμίσεις on the home screen: ConfigurationForm edits the cashiers' codes and the
+        /// register's fields; OK saves both, and the register in use takes them.
+        /// </summary>
+        [Fact]
+        public void RE2_SettingsFormSavesConfigurationAndRegister()
+        {
+            using (var pos = new Pos())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var folder = Path.Combine(pos.Em.Folder.FilesPath, "fiscal2");
+                dialogs.Fill = f =>
+                {
+                    var register = (IModel)((QuarofenForm)f).BoundModel;
+                    register["PRICE_CODE"] = "2";
+                    register["FISCAL_SERVER_FOLDER"] = folder;
+                    register["RECEIPT_HEADER_1"] = "ΚΑΦΕΚΟΠΤΕΙΟ";
+                    f.Controls.OfType<TextBox>().First().Text = "0303"; // Κωδικοί ταμιών
+                    f.ValidateChildren();
+                    ((QuarofenForm)f).PerformCommit();
+                };
+                var home = Get(pos.App, "HomeScreen");
+                Call(home, "btnManagement_Click", home, EventArgs.Empty);
+
+                var saved = pos.Em.Db.RetailRegisters.LoadRec("01");
+                Assert.Equal("2", saved.PriceCode);
+                Assert.Equal(folder, saved.FiscalServerFolder);
+                Assert.Equal("ΚΑΦΕΚΟΠΤΕΙΟ", saved["RECEIPT_HEADER_1"]);
+                Assert.Equal("2", pos.Register.PriceCode);
+                Call(pos.App, "LoadConfiguration");
+                Assert.True((bool)Call(pos.App, "CashierCodeValid", "0303"));
+                Assert.False((bool)Call(pos.App, "CashierCodeValid", "0101"));
+            }
+        }
     }
 }
