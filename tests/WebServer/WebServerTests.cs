@@ -131,5 +131,43 @@ namespace Tests.WebServer
                 }
             }
         }
+
+        /// <summary>
+        /// WS-1: the tray's Ρυθμίσεις (trayIcon_Settings): the saved settings shown in
+        /// ServerSettingsForm, changed, OK, saved to the program's ini and read back at the next start.
+        /// </summary>
+        [Fact]
+        public void WS1_SettingsAreSavedAndReadBack()
+        {
+            string ini = System.Windows.Forms.Application.ExecutablePath.Replace(".exe", ".ini").Replace(".EXE", ".ini");
+            using (var em = new EmCompany())
+            using (var dialogs = new Tests.Gl.Dialogs(System.Windows.Forms.DialogResult.OK))
+            {
+                try
+                {
+                    Set(Type(Web, "WebServer.WebServerApp"), "Environment", em.Environment);
+                    var settings = New(Web, "WebServer.ServerSettings");
+                    Call(settings, "Load");
+                    string shown = null;
+                    dialogs.Fill = f =>
+                    {
+                        var m = (IModel)((QuarofenForm)f).BoundModel;
+                        shown = m["PORT"] + " " + m["DURATION"] + " " + m["ORDER_SEIRA"];
+                        m["COMPANY_ID"] = em.Company.Id; m["YEAR"] = "2024"; m["ORDER_INVCODE"] = "ΠΑΡ";
+                        m["ORDER_SEIRA"] = 2; m["PORT"] = 8123; m["DURATION"] = 30;
+                        ((QuarofenForm)f).PerformCommit();
+                    };
+                    Assert.True((bool)Call(settings, "ModifyByUser"));
+                    Assert.Equal("80 60 1", shown); // the defaults of a first start
+                    Call(settings, "Save");
+
+                    var back = New(Web, "WebServer.ServerSettings");
+                    Call(back, "Load");
+                    Assert.Equal(new object[] { em.Company.Id, "2024", "ΠΑΡ", 2, 8123, 30 },
+                        new[] { "CompanyId", "Year", "OrderInvCode", "OrderInvSeira", "Port", "SessionDurationMinutes" }.Select(n => Get(back, n)));
+                }
+                finally { System.IO.File.Delete(ini); }
+            }
+        }
     }
 }
