@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using EvriRio;
 using Tests.Gl;
@@ -86,6 +87,75 @@ namespace Tests.Management
                 Assert.Equal(10m, before);
                 Assert.Equal(before, gl.Db.Accounts.LoadRec("38.00.000").CreditGetYear(true));
                 Assert.Contains(dialogs.Seen, s => s.Contains("Recomp"));
+            }
+        }
+
+        /// <summary>
+        /// MA-11, the Εργαλεία runnables that take other paths, through MainForm.runRunnable on one
+        /// company: MultiplyValues (asks the multiplier), ConvertTxnSeries (series 15 becomes 1),
+        /// EnhmBarcodesInParast (item barcodes into the lines), SumArapoxTotals (warehouses into
+        /// the item) and TransferToBridge (its own options form; the sales into bridge.db).
+        /// </summary>
+        [Fact]
+        public void MultipliesRenumbersSeriesCopiesBarcodesSumsWarehousesAndFillsTheBridge()
+        {
+            using (var ma = new Install())
+            using (var main = Install.Main(ma.Environment))
+            using (var dialogs = new Dialogs(DialogResult.OK) { Fill = Install.Typing("Α") })
+            {
+                Install.Call(ma.Companies(), "newCompanyClicked", (object)null);
+                var right = (UserCmpRec)ma.Root.UserCmps.Create();
+                right.UserName = ma.Environment.User.UserName;
+                right.CompanyId = "01";
+                right.Insert();
+                var em = new global::Em.EmDatabase(new global::Em.EmEnvironment(ma.Environment), "01", Year.Current);
+                em.OpenDatabase(false);
+                var type = (global::Em.ArtablRec)em.Artabl.Create();
+                type.PinCode = "PVL"; type.PaCode = "ΤΔ"; type.PaDescr = "Τιμολόγιο"; type.PaParSet(8, "+ N"); // posts to the bridge
+                type.Insert();
+                var item = (global::Em.ItemRec)em.Items.Create();
+                item["ITEM"] = "Ε1"; item["BARCODE"] = "520111"; item["PRICE"] = 10m;
+                item.Insert();
+                foreach (var warehouse in new[] { "01", "02" })
+                {
+                    var storage = (global::Em.ItemStorageRec)em.ItemStorages.Create();
+                    storage["ITEM"] = "Ε1"; storage["APXCODE"] = warehouse; storage.ApEisQty = 4; storage.YtdExQty = 1;
+                    storage.Insert();
+                }
+                foreach (var seira in new[] { 15, 1 })
+                {
+                    var sale = (global::Em.SaleRec)em.Sales.Create();
+                    sale.InvCode = "ΤΔ"; sale.InvSeira = seira; sale.InvNo = 1; sale.InvDate = System.DateTime.Today;
+                    sale["Lines"] = new ModelList();
+                    var line = (global::Em.SaleLineRec)em.SaleLines.Create();
+                    line["ITEM"] = "Ε1"; line.Qty = 1; line.Price = 100; line.ExtPrice = 100; line.TaxCode = "1";
+                    sale.RelatedModelList("Lines").Add(line);
+                    sale.Insert();
+                    sale.InsertLines();
+                }
+                em.CloseDatabase();
+
+                dialogs.Fill = Install.Typing("2"); // the multiplier
+                Install.Call(main, "runRunnable", Install.New("Runnables.MultiplyValues", ma.Environment));
+                dialogs.Fill = null;
+                foreach (var name in new[] { "ConvertTxnSeries", "EnhmBarcodesInParast", "SumArapoxTotals", "TransferToBridge" })
+                    Install.Call(main, "runRunnable", Install.New("Runnables." + name, ma.Environment));
+
+                Assert.DoesNotContain(dialogs.Seen, s => s.Contains("Σφάλμα"));
+                em.OpenDatabase(false);
+                item = em.Items.LoadRec("Ε1");
+                Assert.Equal(20m, Cv.ToDecimal(item["PRICE"]));
+                Assert.Equal(8m, item.ApEisQty);
+                Assert.Equal(2m, item.YtdExQty);
+                var lines = em.SaleLines.LoadMany(null, "SEIRA").Cast<global::Em.SaleLineRec>().ToList();
+                Assert.Equal(new[] { 1, 2 }, lines.Select(l => Cv.ToInteger(l["SEIRA"])));
+                Assert.All(lines, l => Assert.Equal(200m, l.ExtPrice));
+                Assert.All(lines, l => Assert.Equal("520111", l["BARCODE"]));
+                em.CloseDatabase();
+                var bridge = new BridgeManager(ma.Environment, "01", Year.Current);
+                bridge.Database.OpenDatabase(false);
+                Assert.Equal(2, bridge.Database.BridgeTable.Count(null));
+                bridge.Database.CloseDatabase();
             }
         }
     }
