@@ -318,7 +318,7 @@ namespace Tests.Sx
             using (var main = host())
             using (var dialogs = new Dialogs(DialogResult.OK))
             {
-                sx.Param(sx.Db.Sxtabl.FpaCategories, "01", "ΦΠΑ 24%", "24"); // as ListEditingForm keeps the code
+                sx.Param(sx.Db.Sxtabl.FpaCategories, "01", "ΦΠΑ 24%", "24"); // codes are kept as 01-08 (ReloadVatCategories)
                 sx.Customer("Π1", "Πελάτης Α", "094019245");
                 sx.Income("1", new DateTime(SxCompany.ThisYear, 1, 15), "Π1", 40m);
                 sx.Income("2", new DateTime(SxCompany.ThisYear, 12, 5), "Π1", 100m);
