@@ -85,7 +85,7 @@ namespace Em
 			ini.SetKey("TableName", tableName);
 			ini.SetKey("KeyField", keyField);
 			ini.SetKey("KeyColumn", keyColumn);
-			ini.SetKey("InsertNew", insertNew ? "N" : "O");
+			ini.SetKey("InsertNew", insertNew ? "Y" : "N");
 			// Grid rows left without a column or a field are not kept.
 			int count = 0;
 			foreach (IModel column in columns)
