@@ -84,7 +84,7 @@ namespace Em
         {
             return this.database.Artabl.CashRegisters.UserLookupValidate(
                 enteredText: ref text,
-                model: this.model,
+                model: boundObj,
                 descriptionPropertyName: "CASHREG_DESCR",
                 allowEmpty: false,
                 ownerForm: ownerForm);
@@ -115,8 +115,7 @@ namespace Em
                 return false;
             }
 
-            model["CASHREG_CODE"] = rec.PaCode;
-            model["CASHREG_RESCR"] = rec.PaDescr;
+            ((IModel)boundObj)["CASHREG_CODE"] = rec.PaCode;
 
             text = rec.PaDescr;
             return true;
