@@ -17,13 +17,19 @@ namespace Tests.Em
     public class MasterFilesTests
     {
         /// <summary>The menu entry clicked, behind the licence check with a fresh install's trial licence.</summary>
-        static StatefulModelForm menu(EmCompany em, DesignersTests.Main main, string top, string leaf)
+        internal static StatefulModelForm menu(EmCompany em, DesignersTests.Main main, string top, string leaf)
+        {
+            return (StatefulModelForm)click(em, main, top, leaf);
+        }
+
+        /// <summary>The same for an entry that may open no window; the last window open is returned.</summary>
+        internal static Form click(EmCompany em, DesignersTests.Main main, string top, string leaf)
         {
             typeof(QuarofenUi).GetMethod("checkTrialLicense", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { em.Environment.RootTables, em.Environment.License, main });
             var entries = (MenuEntriesCollection)typeof(global::Em.MainForm).GetField("mainMenuEntries", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(main);
             var entry = entries.Cast<MenuEntry>().First(e => e.Caption == top).Entries.Cast<MenuEntry>().First(e => e.Caption == leaf);
             entry.ClickHandler(entry);
-            return (StatefulModelForm)main.MdiChildren.Last();
+            return main.MdiChildren.LastOrDefault();
         }
 
         /// <summary>Νέα εγγραφή, then each box typed (ATTRIBUTE=text) and validated as the user leaves it.</summary>
@@ -39,7 +45,7 @@ namespace Tests.Em
         }
 
         /// <summary>A grid cell typed: its editor opened, the text typed, Enter.</summary>
-        static void cell(Form form, int column, string text)
+        internal static void cell(Form form, int column, string text)
         {
             var grid = form.Controls.OfType<QuarofenGrid>().First();
             form.ActiveControl = grid;
@@ -52,7 +58,7 @@ namespace Tests.Em
         }
 
         /// <summary>F10: the form validates the box the user is in, then saves.</summary>
-        static void save(Form form)
+        internal static void save(Form form)
         {
             typeof(QuarofenForm).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { Keys.F10 });
         }
@@ -65,7 +71,7 @@ namespace Tests.Em
         }
 
         /// <summary>Messages answered OK; in a search dialog the user takes the row found (Enter), or leaves an empty one (Esc).</summary>
-        static Dialogs answering()
+        internal static Dialogs answering()
         {
             var d = new Dialogs(DialogResult.OK);
             d.Fill = f =>

@@ -16,7 +16,7 @@ namespace Tests.Em
     public class MoreReportsTests
     {
         /// <summary>Items, a customer and a vendor, a purchase of 10 A1 at 1.00 and a sale of 4 at 2.50.</summary>
-        static EmCompany company()
+        internal static EmCompany company()
         {
             var em = new EmCompany();
             // Wholesale, stock and customer/vendor postings; the last flag of the first two puts
