@@ -137,14 +137,11 @@ namespace Tests.Sx
                 // Εγγραφές εσόδων, Νέα εγγραφή, Ctrl+O: the user picks T1 in the lookup.
                 var form = open(main, new EntriesForm(sx.Db, true));
                 newEntry(form);
-                EventHandler pick = delegate
-                {
-                    var lookup = Application.OpenForms.OfType<LookupForm>().FirstOrDefault();
-                    if (lookup != null) lookup.PerformCommit();
-                };
-                Application.Idle += pick; // before Dialogs' timer would cancel the lookup
+                dialogs.Answer = DialogResult.OK;
+                dialogs.Fill = lookup => ((LookupForm)lookup).PerformCommit();
                 typeof(EntriesForm).GetMethod("useTemplate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, null);
-                Application.Idle -= pick;
+                dialogs.Fill = null;
+                dialogs.Seen.Clear();
                 var entry = (IncomesEntryRec)form.IModel;
                 Assert.Equal("01", entry.InvCode);
                 Assert.Equal("Π1", entry.CustNo);
