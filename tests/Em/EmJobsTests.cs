@@ -73,7 +73,7 @@ namespace Tests.Em
         }
 
         /// <summary>Νέα εγγραφή, then the header as the user fills it.</summary>
-        static TransactionMasterRec newDocument(StatefulModelForm form, string code, int no, DateTime date)
+        internal static TransactionMasterRec newDocument(StatefulModelForm form, string code, int no, DateTime date)
         {
             choose(form, "Νέα εγγραφή");
             var rec = (TransactionMasterRec)form.IModel;
@@ -83,7 +83,7 @@ namespace Tests.Em
             return rec;
         }
 
-        static global::EvriRio.Record stockLine(IModel master, Table lines, string item, decimal qty, decimal price, string warehouse = "01")
+        internal static global::EvriRio.Record stockLine(IModel master, Table lines, string item, decimal qty, decimal price, string warehouse = "01")
         {
             var line = (global::EvriRio.Record)lines.Create();
             line["ITEM"] = item;
