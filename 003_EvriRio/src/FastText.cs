@@ -475,7 +475,7 @@ namespace EvriRio
                 else if (value is FastTextCollection)
                 {
                     FastTextCollection collection = (FastTextCollection)value;
-                    sb.Append(indentation + name + "Collection of " + collection.Count + " object:\r\n");
+                    sb.Append(prefix + "Collection of " + collection.Count + " object:\r\n");
 
                     for (int i = 0; i < collection.Count; i++)
                     {
