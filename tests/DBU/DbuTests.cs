@@ -320,5 +320,31 @@ namespace Tests.DBU
                 Assert.True(grid(dbu.Child("ShowModelListForm")).BoundModelList.Count > 0);
             }
         }
+
+        /// <summary>DB-8: Βοηθητικά › Ανάλυση Fast Text, a pasted serialized object shown field by field.</summary>
+        [Fact]
+        public void DB8_FastTextIsShownReadable()
+        {
+            var ft = new FastText();
+            ft.Set("Code", "Α1");
+            ft.Set("Qty", 3);
+            ft.Set("Lines", new FastTextCollection { new FastText() });
+            ft.GetCollection("Lines")[0].Set("Item", "Βίδα");
+            string shown = null;
+            using (var dbu = new Dbu())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                dialogs.Fill = f =>
+                {
+                    var memo = (IModel)((QuarofenForm)f).BoundModel;
+                    if (shown == null) { memo["memo"] = ft.Serialize(); shown = ""; }
+                    else shown = Cv.ToString(memo["memo"]);
+                };
+                dbu.Call("analyzeFastText");
+            }
+            Assert.Contains("Code  = [str ] Α1", shown);
+            Assert.Contains("Lines = Collection of 1", shown);
+            Assert.Contains("\tItem = [str ] Βίδα", shown);
+        }
     }
 }
