@@ -174,5 +174,82 @@ namespace Tests.PrintForms
                 }
             }
         }
+
+        /// <summary>
+        /// The modal dialogs of Αρχείο's jobs answered as a user would: a file dialog given the
+        /// path and its button pressed, a lookup's current row taken, a list's row of that caption chosen.
+        /// </summary>
+        static Action<Form> answer(string path, string choice)
+        {
+            return form =>
+            {
+                if (form is LookupForm) { ((LookupForm)form).PerformCommit(); return; }
+                var name = form.Controls.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name != null)
+                {
+                    name.Text = path;
+                    form.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+                    return;
+                }
+                var grid = form.Controls.OfType<QuarofenGrid>().FirstOrDefault();
+                if (grid != null)
+                    grid.CurrentRowNo = grid.BoundModelList.Cast<IModel>().ToList().FindIndex(r => Cv.ToString(r["s"]) == choice);
+            };
+        }
+
+        /// <summary>
+        /// PF-1: a laser form exported to a .frm file and imported back as a new child; printed
+        /// to the CUPS printer "PDF" (skipped without it); saved, then deleted through the lookup
+        /// and its confirmation.
+        /// </summary>
+        [Fact]
+        public void PF1_LaserFormIsExportedImportedPrintedAndDeleted()
+        {
+            using (var folder = new SqliteFolder())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var env = folder.Prepare(new QuarofenEnvironment());
+                env.User = QuarofenUi.UserSelection(env.RootTables, null, UserRight.None, false);
+                var editor = new BehindTheLicenceCheck();
+                Set(editor, "environment", env);
+                editor.Show();
+                try
+                {
+                    Call(editor, "openNewForm", true);
+                    var laser = (LaserChildForm)editor.MdiChildren.Last();
+                    var canvas = drop(laser, "[canvas]", laser.PrintForm.Plates[0]);
+                    drop(laser, "@page", canvas).Text = "ΔΟΚΙΜΗ";
+                    string file = System.IO.Path.Combine(folder.FilesPath, "Τιμολόγιο.frm");
+                    dialogs.Fill = answer(file, "PDF");
+
+                    Call(editor, "export");
+                    Assert.Equal(laser.FormContent, System.IO.File.ReadAllText(file));
+                    Call(editor, "import");
+                    var imported = (LaserChildForm)editor.MdiChildren.Last();
+                    Assert.NotSame(laser, imported);
+                    Assert.Equal("Τιμολόγιο", imported.FormTitle);
+                    Assert.Equal("ΔΟΚΙΜΗ", imported.PrintForm.Plates[0].Children[0].Children[0].Text);
+
+                    if (CupsPdf.Installed)
+                    {
+                        DateTime since = DateTime.Now.AddSeconds(-1);
+                        Call(editor, "print");
+                        Assert.Contains("ΔΟΚΙΜΗ", CupsPdf.Printed(since, "ΔΟΚΙΜΗ"));
+                    }
+
+                    imported.FormCode = "L01";
+                    Call(editor, "save");
+                    Assert.Single(env.RootTables.PrintForms.LoadMany("CODE = 'L01'"));
+                    Call(editor, "delete");
+                    Assert.Empty(env.RootTables.PrintForms.LoadMany("CODE = 'L01'"));
+                    Assert.True(dialogs.Seen.Count == 6, string.Join("\n", dialogs.Seen));
+                }
+                finally
+                {
+                    foreach (Form child in editor.MdiChildren) child.Dispose();
+                    editor.Dispose();
+                }
+            }
+        }
     }
 }
