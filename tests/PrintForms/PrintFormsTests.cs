@@ -251,5 +251,85 @@ namespace Tests.PrintForms
                 }
             }
         }
+
+        /// <summary>The editor behind the licence check with a new laser form open, as Δημιουργία leaves it.</summary>
+        static LaserChildForm newLaser(SqliteFolder folder, out EditorParentForm editor)
+        {
+            var env = folder.Prepare(new QuarofenEnvironment());
+            env.User = QuarofenUi.UserSelection(env.RootTables, null, UserRight.None, false);
+            editor = new BehindTheLicenceCheck();
+            Set(editor, "environment", env);
+            editor.Show();
+            Call(editor, "openNewForm", true);
+            return (LaserChildForm)editor.MdiChildren.Last();
+        }
+
+        static void menu(EditorParentForm editor, string handler)
+        {
+            Call(editor, handler, null, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// PF-2 Εμφάνιση: zoom in and back to 100%, grid and snap switched on, a canvas dragged by
+        /// 30 pixels moves by the 5 mm grid's 10 mm; 5 repeats give the Lines canvas 5 slots.
+        /// </summary>
+        [Fact]
+        public void PF2_ZoomGridSnapAndRepeats()
+        {
+            using (var folder = new SqliteFolder())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var laser = newLaser(folder, out EditorParentForm editor);
+                try
+                {
+                    var canvas = drop(laser, "[canvas]", laser.PrintForm.Plates[0]);
+                    canvas.Text = "Lines";
+                    ((Canvas)canvas).Replication = Canvas.ReplicationType.Vertical;
+                    canvas.Width = 100;
+                    canvas.Height = 200;
+                    menu(editor, "mnuZoomReset_Click");
+                    menu(editor, "mnuZoomIn_Click");
+                    Assert.Equal(110.0, laser.ZoomPercent, 6);
+                    menu(editor, "mnuZoomReset_Click");
+                    var pos = Printable.HitPosition.None;
+                    Point at = Enumerable.Range(0, 400).Select(i => new Point(i, i)).First(p =>
+                    {
+                        var args = new object[] { p, false, pos };
+                        return Call(laser, "itemAtPoint", args) == canvas && (Printable.HitPosition)args[2] == Printable.HitPosition.ClientArea;
+                    });
+                    at.Offset(5, 5);
+                    // A drag of 30 pixels (7.94 mm at 96 dpi), with snap on as a new form starts,
+                    // then with grid and snap switched off from the menu.
+                    float dragged()
+                    {
+                        float left = canvas.Left;
+                        Call(laser, "mouseDown", new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
+                        Call(laser, "mouseMove", new MouseEventArgs(MouseButtons.Left, 0, at.X + 30, at.Y, 0));
+                        Call(laser, "mouseUp", new MouseEventArgs(MouseButtons.Left, 1, at.X + 30, at.Y, 0));
+                        at.Offset(30, 0);
+                        return canvas.Left - left;
+                    }
+                    Assert.Equal(10f, dragged(), 3);
+                    menu(editor, "mnuShowGrid_Click");
+                    menu(editor, "mnuSnapToGrid_Click");
+                    Assert.False(laser.ShowGrid || laser.SnapToGrid);
+                    Assert.Equal(7.9375f, dragged(), 3);
+
+                    drop(laser, "@page", canvas);
+                    menu(editor, "mnuReplications5_Click");
+                    using (var g = laser.CreateGraphics())
+                    {
+                        var pagination = laser.PrintForm.PreparePagination(g, 96, 100, laser.ContentProvider);
+                        Assert.Equal(5, pagination.Pages[0].ReplicationsPerRelation["Lines"].Count);
+                    }
+                    Assert.Empty(dialogs.Seen);
+                }
+                finally
+                {
+                    foreach (Form child in editor.MdiChildren) child.Dispose();
+                    editor.Dispose();
+                }
+            }
+        }
     }
 }
