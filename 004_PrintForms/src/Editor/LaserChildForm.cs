@@ -1423,7 +1423,7 @@ namespace PrintForms.Editor
 			Plate plate = (Plate)pform.Plates[0];
 			plate.Children.Clear();
 			plate.Left = this.labelWizard.LeftMargin;
-			plate.Top = this.labelWizard.RightMargin;
+			plate.Top = this.labelWizard.TopMargin;
 			// The plate spans all labels plus their gaps, and the +1 adds one more unit. Example:
 			// 3 labels of 70 with gap 2 give 3 × 72 + 1 = 217.
 			plate.Width = this.labelWizard.LabelsOnRow * (this.labelWizard.LabelWidth + this.labelWizard.HorizontalGap) + 1;
