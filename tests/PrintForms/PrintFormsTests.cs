@@ -331,5 +331,65 @@ namespace Tests.PrintForms
                 }
             }
         }
+
+        /// <summary>
+        /// PF-2 Ιδιότητες: with nothing selected the form's panel moves the top margin (undone
+        /// with the editor's undo); a selected canvas gets its replication, a selected element its
+        /// word wrap and left from theirs. Then the label wizard (Εργαλεία › Ετικετομάγος) lays
+        /// 3 labels a row from a 15 mm top margin.
+        /// </summary>
+        [Fact]
+        public void PF2_PropertiesOfFormCanvasAndElementAndLabelWizard()
+        {
+            using (var folder = new SqliteFolder())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var laser = newLaser(folder, out EditorParentForm editor);
+                try
+                {
+                    var plate = laser.PrintForm.Plates[0];
+                    var canvas = (Canvas)drop(laser, "[canvas]", plate);
+                    var element = (Element)drop(laser, "@page", canvas);
+                    float top = plate.Top;
+                    laser.SelectNone();
+                    var form = Get(editor, "printFormProperties");
+                    ((TextBox)Get(form, "txtTopMargin")).Text = "20";
+                    Call(form, "margin_Leave", null, EventArgs.Empty);
+                    Assert.Equal(20f, plate.Top);
+                    laser.Undo();
+                    Assert.Equal(top, plate.Top);
+
+                    laser.SelectOne(canvas);
+                    ((ComboBox)Get(Get(editor, "canvasProperties"), "cmbReplication")).SelectedItem = "Vertical";
+                    Assert.Equal(Canvas.ReplicationType.Vertical, canvas.Replication);
+
+                    laser.SelectOne(element);
+                    var properties = Get(editor, "elementProperties");
+                    ((CheckBox)Get(properties, "chkTextWrap")).Checked = true;
+                    Assert.True(element.WordWrap);
+                    var printable = Get(properties, "printablePropertiesControl1");
+                    ((TextBox)Get(printable, "txtLeft")).Text = "12";
+                    Call(printable, "txtLeft_Leave", null, EventArgs.Empty);
+                    Assert.Equal(12f, element.Left);
+
+                    dialogs.Fill = f =>
+                    {
+                        Set(((QuarofenForm)f).BoundModel, "TopMargin", 15f);
+                        Set(((QuarofenForm)f).BoundModel, "LabelsOnRow", 3f);
+                    };
+                    menu(editor, "mnuLabelWizzard_Click");
+                    Assert.Equal(15f, plate.Top);
+                    Assert.Equal(10f, plate.Left);
+                    var label = plate.Children[0].Children[0];
+                    Assert.Equal((210f - 20f - 5f) / 3f, label.Width, 3);
+                    Assert.Single(dialogs.Seen);
+                }
+                finally
+                {
+                    foreach (Form child in editor.MdiChildren) child.Dispose();
+                    editor.Dispose();
+                }
+            }
+        }
     }
 }
