@@ -153,7 +153,7 @@ namespace Tests.EvriRio
         public void ALL11_ParametersArePrinted()
         {
             string text = EmReportsTests.run(em, EmReportsTests.report("ParametersReport", em.Db), c => c["PinCode"] = em.Db.Artabl.FpaCategories.Code);
-            Assert.Contains("ΦΠΑ 24%", text);
+            Assert.Matches(@"ΦΠΑ 24%\s+24", text); // the rate, its parameter 1
         }
 
         [Fact]

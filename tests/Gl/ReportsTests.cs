@@ -35,6 +35,17 @@ namespace Tests.Gl
             return File.ReadAllText(file);
         }
 
+        /// <summary>ALL-11 from Gl's menu (Εκτύπωση παραμέτρων): the journals table printed with its parameters.</summary>
+        [Fact]
+        public void ParametersArePrinted()
+        {
+            using (var gl = new GlCompany())
+            {
+                string text = run(gl, report("ParametersReport", gl.Db), c => { c.SetDefaultValues(); c["PinCode"] = gl.Db.Gltabl.Journals.Code; });
+                Assert.Matches(@"01\s+Γενικό ημερολόγιο\s+01\s", text); // its entry code, parameter 1
+            }
+        }
+
         [Fact]
         public void TrialBalanceJournalAndChartOfAccountsGoToATextFile()
         {

@@ -256,6 +256,24 @@ namespace Tests.Sx
             }
         }
 
+        /// <summary>ALL-11 from Sx's menu (Εκτύπωση παραμέτρων): the VAT categories printed with their rates.</summary>
+        [Fact]
+        public void ALL11_ParametersArePrinted()
+        {
+            using (var sx = new SxCompany())
+            {
+                Dialogs.NoOpOpener();
+                string file = Path.Combine(sx.Em.Folder.FilesPath, "pars.txt");
+                var report = (ReportBase)Activator.CreateInstance(typeof(SxDatabase).Assembly.GetType("Sx.ParametersReport", true), sx.Db);
+                var exec = new Executor(report, sx.Environment, sx.Db.PresetCriteria, null);
+                var criteria = exec.GetFifoCriteria();
+                criteria.SetDefaultValues(); // as the criteria form shows them
+                criteria["PinCode"] = sx.Db.Sxtabl.FpaCategories.Code;
+                exec.Execute(criteria, new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = Encoding.UTF8 });
+                Assert.Matches(@"ΦΠΑ 24%\s+24", File.ReadAllText(file));
+            }
+        }
+
         [Fact]
         public void SX6_TotalsAndPersonTotalsAreRebuiltFromTheEntries()
         {
