@@ -174,5 +174,222 @@ namespace Tests.PrintForms
                 }
             }
         }
+
+        /// <summary>
+        /// The modal dialogs of Αρχείο's jobs answered as a user would: a file dialog given the
+        /// path and its button pressed, a lookup's current row taken, a list's row of that caption chosen.
+        /// </summary>
+        static Action<Form> answer(string path, string choice)
+        {
+            return form =>
+            {
+                if (form is LookupForm) { ((LookupForm)form).PerformCommit(); return; }
+                var name = form.Controls.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name != null)
+                {
+                    name.Text = path;
+                    form.Controls.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+                    return;
+                }
+                var grid = form.Controls.OfType<QuarofenGrid>().FirstOrDefault();
+                if (grid != null)
+                    grid.CurrentRowNo = grid.BoundModelList.Cast<IModel>().ToList().FindIndex(r => Cv.ToString(r["s"]) == choice);
+            };
+        }
+
+        /// <summary>
+        /// PF-1: a laser form exported to a .frm file and imported back as a new child; printed
+        /// to the CUPS printer "PDF" (skipped without it); saved, then deleted through the lookup
+        /// and its confirmation.
+        /// </summary>
+        [Fact]
+        public void PF1_LaserFormIsExportedImportedPrintedAndDeleted()
+        {
+            using (var folder = new SqliteFolder())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var env = folder.Prepare(new QuarofenEnvironment());
+                env.User = QuarofenUi.UserSelection(env.RootTables, null, UserRight.None, false);
+                var editor = new BehindTheLicenceCheck();
+                Set(editor, "environment", env);
+                editor.Show();
+                try
+                {
+                    Call(editor, "openNewForm", true);
+                    var laser = (LaserChildForm)editor.MdiChildren.Last();
+                    var canvas = drop(laser, "[canvas]", laser.PrintForm.Plates[0]);
+                    drop(laser, "@page", canvas).Text = "ΔΟΚΙΜΗ";
+                    string file = System.IO.Path.Combine(folder.FilesPath, "Τιμολόγιο.frm");
+                    dialogs.Fill = answer(file, "PDF");
+
+                    Call(editor, "export");
+                    Assert.Equal(laser.FormContent, System.IO.File.ReadAllText(file));
+                    Call(editor, "import");
+                    var imported = (LaserChildForm)editor.MdiChildren.Last();
+                    Assert.NotSame(laser, imported);
+                    Assert.Equal("Τιμολόγιο", imported.FormTitle);
+                    Assert.Equal("ΔΟΚΙΜΗ", imported.PrintForm.Plates[0].Children[0].Children[0].Text);
+
+                    if (CupsPdf.Installed)
+                    {
+                        DateTime since = DateTime.Now.AddSeconds(-1);
+                        Call(editor, "print");
+                        Assert.Contains("ΔΟΚΙΜΗ", CupsPdf.Printed(since, "ΔΟΚΙΜΗ"));
+                    }
+
+                    imported.FormCode = "L01";
+                    Call(editor, "save");
+                    Assert.Single(env.RootTables.PrintForms.LoadMany("CODE = 'L01'"));
+                    Call(editor, "delete");
+                    Assert.Empty(env.RootTables.PrintForms.LoadMany("CODE = 'L01'"));
+                    Assert.True(dialogs.Seen.Count == 6, string.Join("\n", dialogs.Seen));
+                }
+                finally
+                {
+                    foreach (Form child in editor.MdiChildren) child.Dispose();
+                    editor.Dispose();
+                }
+            }
+        }
+
+        /// <summary>The editor behind the licence check with a new laser form open, as Δημιουργία leaves it.</summary>
+        static LaserChildForm newLaser(SqliteFolder folder, out EditorParentForm editor)
+        {
+            var env = folder.Prepare(new QuarofenEnvironment());
+            env.User = QuarofenUi.UserSelection(env.RootTables, null, UserRight.None, false);
+            editor = new BehindTheLicenceCheck();
+            Set(editor, "environment", env);
+            editor.Show();
+            Call(editor, "openNewForm", true);
+            return (LaserChildForm)editor.MdiChildren.Last();
+        }
+
+        static void menu(EditorParentForm editor, string handler)
+        {
+            Call(editor, handler, null, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// PF-2 Εμφάνιση: zoom in and back to 100%, grid and snap switched on, a canvas dragged by
+        /// 30 pixels moves by the 5 mm grid's 10 mm; 5 repeats give the Lines canvas 5 slots.
+        /// </summary>
+        [Fact]
+        public void PF2_ZoomGridSnapAndRepeats()
+        {
+            using (var folder = new SqliteFolder())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var laser = newLaser(folder, out EditorParentForm editor);
+                try
+                {
+                    var canvas = drop(laser, "[canvas]", laser.PrintForm.Plates[0]);
+                    canvas.Text = "Lines";
+                    ((Canvas)canvas).Replication = Canvas.ReplicationType.Vertical;
+                    canvas.Width = 100;
+                    canvas.Height = 200;
+                    menu(editor, "mnuZoomReset_Click");
+                    menu(editor, "mnuZoomIn_Click");
+                    Assert.Equal(110.0, laser.ZoomPercent, 6);
+                    menu(editor, "mnuZoomReset_Click");
+                    var pos = Printable.HitPosition.None;
+                    Point at = Enumerable.Range(0, 400).Select(i => new Point(i, i)).First(p =>
+                    {
+                        var args = new object[] { p, false, pos };
+                        return Call(laser, "itemAtPoint", args) == canvas && (Printable.HitPosition)args[2] == Printable.HitPosition.ClientArea;
+                    });
+                    at.Offset(5, 5);
+                    // A drag of 30 pixels (7.94 mm at 96 dpi), with snap on as a new form starts,
+                    // then with grid and snap switched off from the menu.
+                    float dragged()
+                    {
+                        float left = canvas.Left;
+                        Call(laser, "mouseDown", new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0));
+                        Call(laser, "mouseMove", new MouseEventArgs(MouseButtons.Left, 0, at.X + 30, at.Y, 0));
+                        Call(laser, "mouseUp", new MouseEventArgs(MouseButtons.Left, 1, at.X + 30, at.Y, 0));
+                        at.Offset(30, 0);
+                        return canvas.Left - left;
+                    }
+                    Assert.Equal(10f, dragged(), 3);
+                    menu(editor, "mnuShowGrid_Click");
+                    menu(editor, "mnuSnapToGrid_Click");
+                    Assert.False(laser.ShowGrid || laser.SnapToGrid);
+                    Assert.Equal(7.9375f, dragged(), 3);
+
+                    drop(laser, "@page", canvas);
+                    menu(editor, "mnuReplications5_Click");
+                    using (var g = laser.CreateGraphics())
+                    {
+                        var pagination = laser.PrintForm.PreparePagination(g, 96, 100, laser.ContentProvider);
+                        Assert.Equal(5, pagination.Pages[0].ReplicationsPerRelation["Lines"].Count);
+                    }
+                    Assert.Empty(dialogs.Seen);
+                }
+                finally
+                {
+                    foreach (Form child in editor.MdiChildren) child.Dispose();
+                    editor.Dispose();
+                }
+            }
+        }
+
+        /// <summary>
+        /// PF-2 Ιδιότητες: with nothing selected the form's panel moves the top margin (undone
+        /// with the editor's undo); a selected canvas gets its replication, a selected element its
+        /// word wrap and left from theirs. Then the label wizard (Εργαλεία › Ετικετομάγος) lays
+        /// 3 labels a row from a 15 mm top margin.
+        /// </summary>
+        [Fact]
+        public void PF2_PropertiesOfFormCanvasAndElementAndLabelWizard()
+        {
+            using (var folder = new SqliteFolder())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                var laser = newLaser(folder, out EditorParentForm editor);
+                try
+                {
+                    var plate = laser.PrintForm.Plates[0];
+                    var canvas = (Canvas)drop(laser, "[canvas]", plate);
+                    var element = (Element)drop(laser, "@page", canvas);
+                    float top = plate.Top;
+                    laser.SelectNone();
+                    var form = Get(editor, "printFormProperties");
+                    ((TextBox)Get(form, "txtTopMargin")).Text = "20";
+                    Call(form, "margin_Leave", null, EventArgs.Empty);
+                    Assert.Equal(20f, plate.Top);
+                    laser.Undo();
+                    Assert.Equal(top, plate.Top);
+
+                    laser.SelectOne(canvas);
+                    ((ComboBox)Get(Get(editor, "canvasProperties"), "cmbReplication")).SelectedItem = "Vertical";
+                    Assert.Equal(Canvas.ReplicationType.Vertical, canvas.Replication);
+
+                    laser.SelectOne(element);
+                    var properties = Get(editor, "elementProperties");
+                    ((CheckBox)Get(properties, "chkTextWrap")).Checked = true;
+                    Assert.True(element.WordWrap);
+                    var printable = Get(properties, "printablePropertiesControl1");
+                    ((TextBox)Get(printable, "txtLeft")).Text = "12";
+                    Call(printable, "txtLeft_Leave", null, EventArgs.Empty);
+                    Assert.Equal(12f, element.Left);
+
+                    dialogs.Fill = f =>
+                    {
+                        Set(((QuarofenForm)f).BoundModel, "TopMargin", 15f);
+                        Set(((QuarofenForm)f).BoundModel, "LabelsOnRow", 3f);
+                    };
+                    menu(editor, "mnuLabelWizzard_Click");
+                    Assert.Equal(15f, plate.Top);
+                    Assert.Equal(10f, plate.Left);
+                    var label = plate.Children[0].Children[0];
+                    Assert.Equal((210f - 20f - 5f) / 3f, label.Width, 3);
+                    Assert.Single(dialogs.Seen);
+                }
+                finally
+                {
+                    foreach (Form child in editor.MdiChildren) child.Dispose();
+                    editor.Dispose();
+                }
+            }
+        }
     }
 }
