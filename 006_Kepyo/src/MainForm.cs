@@ -579,7 +579,7 @@ namespace Kepyo
             // The user's stored default year is prepared for the chosen company before the year is
             // picked. Its database is created if missing, opened and migrated to the current
             // scheme, then closed again. If the user has no default year for this company, the
-            // current year's is prepared.
+            // company's newest Em year is prepared.
             createDefaultDatabaseIfNeeded(comp);
 
             // Select year to work on
@@ -635,7 +635,13 @@ namespace Kepyo
         {
             Year defaultYear = environment.RootTables.UserCmps.GetUserDefaultYear(environment.User.UserName, comp.Id, QuarofenProgram.Kepyo);
             if (null == defaultYear) return;
-            if (defaultYear.Empty) defaultYear = EvriRio.Year.Current;
+            // No year stored yet (the user has never opened Em): the company's newest Em year.
+            if (defaultYear.Empty)
+            {
+                List<Year> emYears = environment.RootTables.Driver.GetExistingDatabasesYears(comp.Id, QuarofenProgram.Em.ToString());
+                emYears.Sort((a, b) => string.Compare(b.ToString(true), a.ToString(true)));
+                defaultYear = emYears.Count > 0 ? emYears[0] : EvriRio.Year.Current;
+            }
             KepyoDatabase db = new KepyoDatabase(environment, comp.Id, defaultYear);
             try
             {

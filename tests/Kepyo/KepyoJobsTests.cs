@@ -134,12 +134,12 @@ namespace Tests.Kepyo
         /// Kepyo's first start for a user whom Management's users screen gave the company (no year
         /// stored yet, Em never opened): onStartup's steps after the company is chosen
         /// (createDefaultDatabaseIfNeeded, YearSelection, openCompanyAndYearDatabase) open the
-        /// company's year, the current one, as Management creates a company.
+        /// company's year, its newest Em year, not the current one.
         /// </summary>
         [Fact]
         public void FirstStartOpensTheCompanysYear()
         {
-            using (var em = new EmCompany(DateTime.Today.Year))
+            using (var em = new EmCompany(DateTime.Today.Year - 2))
             using (var main = new global::Kepyo.MainForm())
             using (var dialogs = new Dialogs(DialogResult.OK))
             {
