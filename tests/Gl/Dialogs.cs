@@ -22,6 +22,9 @@ namespace Tests.Gl
         public Dialogs(DialogResult answer = DialogResult.Cancel)
         {
             Answer = answer;
+            // Mono's file dialogs start in the desktop folder and refuse Save or Open, with a
+            // message box the timer below can't reach, while that folder does not exist.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
             timer.Tick += delegate
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())

@@ -49,15 +49,9 @@ namespace Tests.PrintForms
             using (var folder = new SqliteFolder())
             using (var dialogs = new Dialogs(DialogResult.OK))
             {
-                var env = folder.Prepare(new QuarofenEnvironment());
-                env.User = QuarofenUi.UserSelection(env.RootTables, null, UserRight.None, false);
-                var editor = new BehindTheLicenceCheck();
-                Set(editor, "environment", env);
-                editor.Show();
+                var laser = newLaser(folder, out EditorParentForm editor);
                 try
                 {
-                    Call(editor, "openNewForm", true);
-                    var laser = (LaserChildForm)editor.MdiChildren.Last();
                     var canvas = drop(laser, "[canvas]", laser.PrintForm.Plates[0]);
                     var a = drop(laser, "@page", canvas);
                     var b = drop(laser, "@date", canvas);
@@ -208,15 +202,9 @@ namespace Tests.PrintForms
             using (var folder = new SqliteFolder())
             using (var dialogs = new Dialogs(DialogResult.OK))
             {
-                var env = folder.Prepare(new QuarofenEnvironment());
-                env.User = QuarofenUi.UserSelection(env.RootTables, null, UserRight.None, false);
-                var editor = new BehindTheLicenceCheck();
-                Set(editor, "environment", env);
-                editor.Show();
+                var laser = newLaser(folder, out EditorParentForm editor);
                 try
                 {
-                    Call(editor, "openNewForm", true);
-                    var laser = (LaserChildForm)editor.MdiChildren.Last();
                     var canvas = drop(laser, "[canvas]", laser.PrintForm.Plates[0]);
                     drop(laser, "@page", canvas).Text = "ΔΟΚΙΜΗ";
                     string file = System.IO.Path.Combine(folder.FilesPath, "Τιμολόγιο.frm");
@@ -239,6 +227,7 @@ namespace Tests.PrintForms
 
                     imported.FormCode = "L01";
                     Call(editor, "save");
+                    var env = (QuarofenEnvironment)Get(editor, "environment");
                     Assert.Single(env.RootTables.PrintForms.LoadMany("CODE = 'L01'"));
                     Call(editor, "delete");
                     Assert.Empty(env.RootTables.PrintForms.LoadMany("CODE = 'L01'"));
