@@ -81,16 +81,18 @@ namespace Tests.Retail
             Call(Screen, "handleCommand", New(Retail, "Retail.AppModel.Command", Enum(Retail, "Retail.AppModel.CommandType", command), null));
         }
 
-        /// <summary>PaymentForm (F10) with the given keys pressed, then Καταχώρηση; the sale is saved and printed as handlePayment does on OK.</summary>
-        public void Pay(params object[] commands)
+        /// <summary>PaymentForm (F10) with the given keys pressed, then Καταχώρηση; the sale is saved and printed as handlePayment does on OK. Returns what Μετρητά, Κάρτα and Ρέστα showed before it.</summary>
+        public decimal[] Pay(params object[] commands)
         {
             var form = (Form)New(Retail, "Retail.Ui.PaymentForm", Sale);
             form.Show();
             for (int i = 0; i < commands.Length; i += 2)
                 Call(form, "handleCommand", New(Retail, "Retail.AppModel.Command", Enum(Retail, "Retail.AppModel.CommandType", (string)commands[i]), commands[i + 1]));
+            var shown = new[] { "lblCash", "lblCard", "lblChange" }.Select(n => decimal.Parse(((Control)Get(form, n)).Text)).ToArray();
             Call(form, "btnSave_Click", form, EventArgs.Empty);
             Assert.Equal(DialogResult.OK, form.DialogResult);
             Call(Screen, "CommitCurrentSale");
+            return shown;
         }
 
         /// <summary>A Retail report through the Executor into a text file, as the general printer would get it.</summary>
@@ -144,8 +146,9 @@ namespace Tests.Retail
                 Assert.Equal(22.84m, Math.Round(pos.Sale.GetSub(1), 2));
 
                 // 10.00 by card, 20 in notes: cash kept 18.32, change 1.68.
-                pos.Pay("NumberPressed", 1, "NumberPressed", 0, "PaymentCard", null, "PaymentReceivedBill", 20m);
+                var shown = pos.Pay("NumberPressed", 1, "NumberPressed", 0, "PaymentCard", null, "PaymentReceivedBill", 20m);
                 noDialogs(dialogs);
+                Assert.Equal(new[] { 20m, 10m, 1.68m }, shown);
                 Assert.Empty(pos.Sale.Lines);
 
                 var sale = (RetailSaleRec)pos.Em.Db.RetailSales.LoadMany("REGNO = '01'").Cast<RetailSaleRec>().Single();

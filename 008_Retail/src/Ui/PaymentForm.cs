@@ -210,6 +210,8 @@ namespace Retail.Ui
                 sale.PaidCard = sale.InvoiceAmount;
                 tempAmount = String.Empty;
             }
+            // The sale's fields send no change notice the bindings take, so the labels read them again.
+            saleBindingSource.ResetBindings(false);
         }
 
         protected override void OnShown(EventArgs e)
