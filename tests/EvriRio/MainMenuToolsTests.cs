@@ -149,6 +149,42 @@ namespace Tests.EvriRio
             }
         }
 
+        /// <summary>
+        /// ALL-8 as RunReport runs a report from its menu entry: the criteria form, the outputs
+        /// screen (Οθόνη), the preview filled by its worker; then F10 in the preview, the outputs
+        /// screen again (Αρχείο κειμένου) and the file dialog, and the text file written.
+        /// </summary>
+        [Fact]
+        public void ALL8_ReportGoesThroughCriteriaOutputsAndPreviewThenToATextFile()
+        {
+            em.Item("A1", "Βίδα γαλβανιζέ", 2.5m);
+            string file = Path.Combine(em.Folder.FilesPath, "ευρετήριο.txt"), output = "Οθόνη";
+            Dialogs.NoOpOpener();
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            using (var main = DesignersTests.open(em))
+            {
+                dialogs.Fill = f =>
+                {
+                    if (f.Text == "Επιλογή εξόδου") choose(output)(f);
+                    var save = f.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "Save");
+                    if (save == null) return;
+                    f.Controls.OfType<ComboBox>().Single(c => c.Text.EndsWith(".txt")).Text = file;
+                    save.PerformClick();
+                };
+                click(main, "Ευρετήρια");
+                var preview = (global::EvriRio.Reports.Executor.ReportViewForm)main.MdiChildren.Single();
+                var body = (ListBox)preview.GetType().GetField("lstReportBody", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(preview);
+                for (var until = DateTime.Now.AddSeconds(20); DateTime.Now < until && !body.Items.Cast<string>().Any(l => l.Contains("Τέλος εκτύπωσης")); )
+                    Application.DoEvents();
+                Assert.Contains(body.Items.Cast<string>(), l => l.Contains("A1") && l.Contains("Βίδα γαλβανιζέ"));
+
+                output = "Αρχείο κειμένου";
+                typeof(Form).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(preview, new object[] { new Message(), Keys.F10 });
+                Assert.True(dialogs.Seen.Count == 4, string.Join("\n", dialogs.Seen));
+                Assert.Matches(@"A1\s+Βίδα γαλβανιζέ", File.ReadAllText(file));
+            }
+        }
+
         [Fact]
         public void ALL11_ParametersArePrinted()
         {
