@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.EvriRio
 {
     /// <summary>
-    /// The tools that every program's main menu offers (ALL-4..ALL-7, ALL-11, ALL-12), clicked in
+    /// The tools that every program's main menu offers (ALL-2..ALL-8, ALL-11, ALL-12), clicked in
     /// Em's main window behind the licence check (DesignersTests.open), with local settings of
     /// their own.
     /// </summary>
@@ -58,6 +58,63 @@ namespace Tests.EvriRio
                 int i = rows.FindIndex(r => Cv.ToString(r["s"]) == caption);
                 if (i >= 0) grid.CurrentRowNo = i;
             };
+        }
+
+        static readonly MethodInfo cmdKey = typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>ALL-3: the calculator (F2) in decimal arithmetic, driven by its buttons.</summary>
+        [Fact]
+        public void ALL3_F2CalculatesInDecimals()
+        {
+            string shown = null;
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            using (var main = DesignersTests.open(em))
+            {
+                dialogs.Fill = f =>
+                {
+                    foreach (string key in new[] { "C", "0", ".", "1", "+", "0", ".", "2", "*", "3", "=" })
+                        f.Controls.OfType<Button>().First(b => b.Text == key).PerformClick();
+                    shown = f.Controls.OfType<Label>().Single().Text.Trim();
+                };
+                click(main, "Αριθμομηχανή");
+                Assert.Single(dialogs.Seen);
+                Assert.Equal("0.9", shown);
+            }
+        }
+
+        /// <summary>
+        /// ALL-2: the calendar (F3, made at start over the root): the day view (F5), the hour's
+        /// stored note opened for editing (Enter), typed over and kept (Enter).
+        /// </summary>
+        [Fact]
+        public void ALL2_F3CalendarShowsAndKeepsTheHoursNote()
+        {
+            int hour = Math.Min(Math.Max(DateTime.Now.Hour, 8), 20); // where the calendar opens
+            var day = (CalendarRec)em.Environment.RootTables.Calendar.Create();
+            day.Date = DateTime.Today;
+            day.NoteSet(hour, "Συνάντηση");
+            day.Insert();
+            string stored = null;
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            using (var main = DesignersTests.open(em))
+            {
+                typeof(global::Em.MainForm).GetField("calendarForm", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, new CalendarForm(em.Environment.RootTables));
+                dialogs.Fill = f =>
+                {
+                    cmdKey.Invoke(f, new object[] { new Message(), Keys.F5 });
+                    var view = (Control)f.GetType().GetField("dayPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                    view.Refresh();
+                    cmdKey.Invoke(view, new object[] { new Message(), Keys.Enter });
+                    var box = view.Controls.OfType<QuarofenTextBox>().Single();
+                    stored = box.Text;
+                    box.Text = "Ταμείο";
+                    cmdKey.Invoke(box, new object[] { new Message(), Keys.Return });
+                };
+                click(main, "Ημερολόγιο");
+                Assert.Single(dialogs.Seen);
+            }
+            Assert.Equal("Συνάντηση", stored);
+            Assert.Equal("Ταμείο", em.Environment.RootTables.Calendar.LoadRec(DateTime.Today).NoteGet(hour));
         }
 
         [Fact]
