@@ -118,44 +118,29 @@ namespace Tests.DBU
         }
 
         /// <summary>
-        /// DB-2: the rows of a table (dates, amounts, text with separators and markup) exported to
-        /// CSV and XML as onExport writes them, read back as onImport reads them into the grid,
-        /// and saved with Καταχώρηση (DELETE + INSERT).
+        /// DB-2: the rows of a table (dates, amounts, text with separators and markup) exported
+        /// (Εξαγωγή) to CSV, imported (Εισαγωγή) over the deleted rows, then the same in XML, the
+        /// format and file chosen in their dialogs; saved with Καταχώρηση (DELETE + INSERT).
         /// </summary>
         [Fact]
         public void DB2_TableDataGoesOutToCsvAndXmlAndBackAndIsSaved()
         {
             using (var dbu = new Dbu())
-            using (var dialogs = new Dialogs())
+            using (var dialogs = new Dialogs(DialogResult.OK))
             {
                 dbu.Call("launchTable", dbu.GlDb, "glentr");
                 var form = dbu.Child("TableDataForm");
                 var rows = grid(form).BoundModelList;
-                var fields = dbu.Gl.Db.Entries.Fields.Cast<Field>().Select(f => f.Name).ToList();
-
-                foreach (ImportExportBase format in new ImportExportBase[] { new ImportExportCsv(), new ImportExportXml() })
+                foreach (var format in new[] { "Comma Separated Values (CSV)", "Extensible Markup Language (XML)" })
                 {
-                    string file = Path.Combine(dbu.Gl.Folder.FilesPath, "glentr." + format.GetType().Name);
-                    format.OpenExport(file, Encoding.UTF8);
-                    foreach (IModel row in rows)
-                        format.Write(fields.ToDictionary(f => f, f => row[f]));
-                    format.Close();
-
-                    rows.Clear();
-                    var reader = (ImportExportBase)Activator.CreateInstance(format.GetType());
-                    reader.OpenImport(file, Encoding.UTF8);
-                    for (var rec = reader.Read(); rec != null; rec = reader.Read())
-                    {
-                        IModel row = new ModelBase();
-                        foreach (var f in fields) if (rec.ContainsKey(f)) row[f] = rec[f];
-                        rows.Add(row);
-                    }
-                    reader.Close();
+                    dialogs.Fill = Tests.PrintForms.PrintFormsTests.answer(Path.Combine(dbu.Gl.Folder.FilesPath, "glentr." + format.Substring(format.Length - 4, 3)), format);
+                    foreach (var handler in new[] { "mnuExport_Click", "mnuImport_Click" })
+                        form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
                     Assert.Equal(2, rows.Count);
                 }
 
                 form.PerformCommit();
-                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                Assert.True(dialogs.Seen.Count == 10 && !dialogs.Seen.Any(s => s.Contains("Σφάλμα")), string.Join("\n", dialogs.Seen));
                 dbu.Gl.Db.OpenDatabase(false);
                 var lines = dbu.Gl.Db.Entries.LoadMany(null, "LINENO", null);
                 Assert.Equal(2, lines.Count);

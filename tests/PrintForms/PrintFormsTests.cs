@@ -173,7 +173,7 @@ namespace Tests.PrintForms
         /// The modal dialogs of Αρχείο's jobs answered as a user would: a file dialog given the
         /// path and its button pressed, a lookup's current row taken, a list's row of that caption chosen.
         /// </summary>
-        static Action<Form> answer(string path, string choice)
+        internal static Action<Form> answer(string path, string choice)
         {
             return form =>
             {
