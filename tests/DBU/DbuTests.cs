@@ -302,7 +302,9 @@ namespace Tests.DBU
             using (var dbu = new Dbu())
             {
                 dbu.Call("showDatabaseInfo", dbu.GlDb);
-                Assert.True(grid(dbu.Child("ShowModelListForm")).BoundModelList.Count > 0);
+                var rows = grid(dbu.Child("ShowModelListForm")).BoundModelList.Cast<IModel>();
+                Assert.Contains(rows, r => Cv.ToString(r["command"]) == "PRAGMA user_version" && Cv.ToString(r["result"]).Contains(GlDatabase.StaticSchemeVersion.ToString()));
+                Assert.Contains(rows, r => Cv.ToString(r["command"]) == "PRAGMA integrity_check" && Cv.ToString(r["result"]).Contains("ok"));
             }
         }
 
