@@ -94,7 +94,8 @@ namespace Tests.Management
         /// MA-11, the Εργαλεία runnables that take other paths, through MainForm.runRunnable on one
         /// company: MultiplyValues (asks the multiplier), ConvertTxnSeries (series 15 becomes 1),
         /// EnhmBarcodesInParast (item barcodes into the lines), SumArapoxTotals (warehouses into
-        /// the item) and TransferToBridge (its own options form; the sales into bridge.db).
+        /// the item), TransferToBridge (its own options form; the sales into bridge.db) and
+        /// FixArapoxRemainings (the item's surplus into its one warehouse).
         /// </summary>
         [Fact]
         public void MultipliesRenumbersSeriesCopiesBarcodesSumsWarehousesAndFillsTheBridge()
@@ -151,6 +152,15 @@ namespace Tests.Management
                 Assert.Equal(new[] { 1, 2 }, lines.Select(l => Cv.ToInteger(l["SEIRA"])));
                 Assert.All(lines, l => Assert.Equal(200m, l.ExtPrice));
                 Assert.All(lines, l => Assert.Equal("520111", l["BARCODE"]));
+                item.ApEisQty = 11m; // 3 more than its warehouses; FixArapoxRemainings puts them in the only one listed
+                item.Update();
+                var xvr = (global::Em.ArtablRec)em.Artabl.Create();
+                xvr.PinCode = "XVR"; xvr.PaCode = "02"; xvr.PaDescr = "Υποκατάστημα";
+                xvr.Insert();
+                em.CloseDatabase();
+                Install.Call(main, "runRunnable", Install.New("Runnables.FixArapoxRemainings", ma.Environment));
+                em.OpenDatabase(false);
+                Assert.Equal(7m, ((global::Em.ItemStorageRec)em.ItemStorages.LoadMany("APXCODE = '02'")[0]).ApEisQty);
                 em.CloseDatabase();
                 var bridge = new BridgeManager(ma.Environment, "01", Year.Current);
                 bridge.Database.OpenDatabase(false);
