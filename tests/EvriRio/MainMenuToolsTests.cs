@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.EvriRio
 {
     /// <summary>
-    /// The tools that every program's main menu offers (ALL-4..ALL-7, ALL-11, ALL-12), clicked in
+    /// The tools that every program's main menu offers (ALL-2..ALL-8, ALL-11, ALL-12), clicked in
     /// Em's main window behind the licence check (DesignersTests.open), with local settings of
     /// their own.
     /// </summary>
@@ -58,6 +58,63 @@ namespace Tests.EvriRio
                 int i = rows.FindIndex(r => Cv.ToString(r["s"]) == caption);
                 if (i >= 0) grid.CurrentRowNo = i;
             };
+        }
+
+        static readonly MethodInfo cmdKey = typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>ALL-3: the calculator (F2) in decimal arithmetic, driven by its buttons.</summary>
+        [Fact]
+        public void ALL3_F2CalculatesInDecimals()
+        {
+            string shown = null;
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            using (var main = DesignersTests.open(em))
+            {
+                dialogs.Fill = f =>
+                {
+                    foreach (string key in new[] { "C", "0", ".", "1", "+", "0", ".", "2", "*", "3", "=" })
+                        f.Controls.OfType<Button>().First(b => b.Text == key).PerformClick();
+                    shown = f.Controls.OfType<Label>().Single().Text.Trim();
+                };
+                click(main, "Αριθμομηχανή");
+                Assert.Single(dialogs.Seen);
+                Assert.Equal("0.9", shown);
+            }
+        }
+
+        /// <summary>
+        /// ALL-2: the calendar (F3, made at start over the root): the day view (F5), the hour's
+        /// stored note opened for editing (Enter), typed over and kept (Enter).
+        /// </summary>
+        [Fact]
+        public void ALL2_F3CalendarShowsAndKeepsTheHoursNote()
+        {
+            int hour = Math.Min(Math.Max(DateTime.Now.Hour, 8), 20); // where the calendar opens
+            var day = (CalendarRec)em.Environment.RootTables.Calendar.Create();
+            day.Date = DateTime.Today;
+            day.NoteSet(hour, "Συνάντηση");
+            day.Insert();
+            string stored = null;
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            using (var main = DesignersTests.open(em))
+            {
+                typeof(global::Em.MainForm).GetField("calendarForm", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, new CalendarForm(em.Environment.RootTables));
+                dialogs.Fill = f =>
+                {
+                    cmdKey.Invoke(f, new object[] { new Message(), Keys.F5 });
+                    var view = (Control)f.GetType().GetField("dayPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                    view.Refresh();
+                    cmdKey.Invoke(view, new object[] { new Message(), Keys.Enter });
+                    var box = view.Controls.OfType<QuarofenTextBox>().Single();
+                    stored = box.Text;
+                    box.Text = "Ταμείο";
+                    cmdKey.Invoke(box, new object[] { new Message(), Keys.Return });
+                };
+                click(main, "Ημερολόγιο");
+                Assert.Single(dialogs.Seen);
+            }
+            Assert.Equal("Συνάντηση", stored);
+            Assert.Equal("Ταμείο", em.Environment.RootTables.Calendar.LoadRec(DateTime.Today).NoteGet(hour));
         }
 
         [Fact]
@@ -146,6 +203,42 @@ namespace Tests.EvriRio
                 Assert.Equal("23", em.Environment.Year.ToString());
                 Assert.Equal("02", em.Environment.RootTables.Users.LoadRec(em.Environment.User.UserName).LastCompany);
                 em.Environment.EmDatabase.CloseDatabase();
+            }
+        }
+
+        /// <summary>
+        /// ALL-8 as RunReport runs a report from its menu entry: the criteria form, the outputs
+        /// screen (Οθόνη), the preview filled by its worker; then F10 in the preview, the outputs
+        /// screen again (Αρχείο κειμένου) and the file dialog, and the text file written.
+        /// </summary>
+        [Fact]
+        public void ALL8_ReportGoesThroughCriteriaOutputsAndPreviewThenToATextFile()
+        {
+            em.Item("A1", "Βίδα γαλβανιζέ", 2.5m);
+            string file = Path.Combine(em.Folder.FilesPath, "ευρετήριο.txt"), output = "Οθόνη";
+            Dialogs.NoOpOpener();
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            using (var main = DesignersTests.open(em))
+            {
+                dialogs.Fill = f =>
+                {
+                    if (f.Text == "Επιλογή εξόδου") choose(output)(f);
+                    var save = f.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "Save");
+                    if (save == null) return;
+                    f.Controls.OfType<ComboBox>().Single(c => c.Text.EndsWith(".txt")).Text = file;
+                    save.PerformClick();
+                };
+                click(main, "Ευρετήρια");
+                var preview = (global::EvriRio.Reports.Executor.ReportViewForm)main.MdiChildren.Single();
+                var body = (ListBox)preview.GetType().GetField("lstReportBody", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(preview);
+                for (var until = DateTime.Now.AddSeconds(20); DateTime.Now < until && !body.Items.Cast<string>().Any(l => l.Contains("Τέλος εκτύπωσης")); )
+                    Application.DoEvents();
+                Assert.Contains(body.Items.Cast<string>(), l => l.Contains("A1") && l.Contains("Βίδα γαλβανιζέ"));
+
+                output = "Αρχείο κειμένου";
+                typeof(Form).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(preview, new object[] { new Message(), Keys.F10 });
+                Assert.True(dialogs.Seen.Count == 4, string.Join("\n", dialogs.Seen));
+                Assert.Matches(@"A1\s+Βίδα γαλβανιζέ", File.ReadAllText(file));
             }
         }
 
