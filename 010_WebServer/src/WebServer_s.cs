@@ -629,7 +629,7 @@ namespace WebServer
                 if (user == null)
                     errors["password"] = "Ο χρήστης δεν βρέθηκε";
                 else if (!user.HasRight(UserRight.WebAccess))
-                    errors["username"] = "Ο χρήστης δεν έχει δικαιώματα πρόσβασης";
+                    errors["password"] = "Ο χρήστης δεν έχει δικαιώματα πρόσβασης";
                 else
                 {
                     string passwd = (string)values["password"];
