@@ -189,6 +189,7 @@ namespace WebServer
 			// gives -0.5.
 			qty += delta;
 			line["QTY"] = Cv.ToString(qty);
+			((SaleLineRec)line).Recalculate(app.Session.CurrentOrder.DiscPerCent);
 			
 			app.Response.Redirect(Html.CreateUrl("orders","editOrderLine", new Hashtable { {"lineNo", lineNo } }));
 		}
@@ -234,6 +235,7 @@ namespace WebServer
 			// The quantity is stored here as a decimal, while IncreaseOrderLineQtyAction stores a
 			// string. Readers convert it with Cv.ToDecimal either way.
 			line["QTY"] = Cv.ToDecimal(hashtable["qty"]);
+			((SaleLineRec)line).Recalculate(app.Session.CurrentOrder.DiscPerCent);
 			
 			app.Response.Redirect(Html.CreateUrl("orders","editOrderLine", new Hashtable { {"lineNo", lineNo } }));
 		}
@@ -543,7 +545,9 @@ namespace WebServer
 			EmLogic.SetLastInvoiceNum(WebServerApp.EmDatabase,Pin.SaleTypes,app.Session.CurrentOrderInvCodeRec,app.Session.CurrentOrder.InvSeira,app.Session.CurrentOrder.InvNo);
 			
 			// The header is inserted before its lines, and the comment and posting follow, all in
-			// one transaction opened by CurrentOrderCommitAction.
+			// one transaction opened by CurrentOrderCommitAction. The lines and totals are
+			// recalculated first, as Em's SaleForm does.
+			app.Session.CurrentOrder.Recalculate();
 			app.Session.CurrentOrder.Insert();
 			app.Session.CurrentOrder.InsertLines();
 			
