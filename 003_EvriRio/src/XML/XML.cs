@@ -161,9 +161,9 @@ namespace EvriRio.XML
 	}
 
 	/// <summary>
-	/// Parser for a small XML subset. After '&lt;' only an identifier character or '/' is accepted,
-	/// so a declaration or comment throws. Attribute values must use double quotes. Errors are
-	/// plain Exceptions that carry lineNo.
+	/// Parser for a small XML subset. After '&lt;' only an identifier character, '/' or the '?' of
+	/// a declaration (skipped) is accepted, so a comment throws. Attribute values must use double
+	/// quotes. Errors are plain Exceptions that carry lineNo.
 	/// </summary>
 	public class XmlParser
 	{
@@ -190,6 +190,7 @@ namespace EvriRio.XML
 				}
 
 				readExpecting('<', "Expected '<', in line " + lineNo);
+				if (skipDeclaration()) continue;
 
 				if (isIdentifierChar())
 				{
@@ -267,6 +268,7 @@ namespace EvriRio.XML
 			if (!haveReadTheOpeningAngleBracket)
 			{
 				readExpecting('<', "Expecting tag start");
+				if (skipDeclaration()) return parseStartTag(false);
 			}
 
 			node.Name = getIdentifier();
@@ -405,6 +407,18 @@ namespace EvriRio.XML
 			{
 				throw new Exception(message + ", in line " + lineNo);
 			}
+		}
+
+		/// <summary>
+		/// Right after a '&lt;': skips a declaration such as the "&lt;?xml ...?&gt;" line the
+		/// server writes first, and says whether there was one.
+		/// </summary>
+		private bool skipDeclaration()
+		{
+			if (reader.Peek() != '?') return false;
+			getUpto('>');
+			reader.Read();
+			return true;
 		}
 
 		private bool isTagStart()
