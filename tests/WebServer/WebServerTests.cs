@@ -37,8 +37,12 @@ namespace Tests.WebServer
             using (var em = new EmCompany())
             {
                 em.Param(em.Db.Artabl.SaleTypes, "ΠΑΡ", "Παραγγελία", null, null, "+ N N N");
-                em.Item("A1", "Βίδα γαλβανιζέ", 2.5m);
-                em.Person(true, "Π001", "Σιδηρικά Παπαδόπουλος");
+                var a1 = em.Item("A1", "Βίδα γαλβανιζέ", 5m);
+                a1.TaxCode1 = "1"; // ΦΠΑ 24%
+                a1.Update();
+                var cust = (CustomerRec)em.Person(true, "Π001", "Σιδηρικά Παπαδόπουλος");
+                cust.PriceCode = "1";
+                cust.Update();
                 // A salesman with the web right and access to the company (Management's users form).
                 var user = (UserRec)em.Environment.RootTables.Users.Create();
                 user.UserName = "ΠΩΛΗΤΗΣ";
@@ -53,6 +57,9 @@ namespace Tests.WebServer
                 ucr.CompanyId = em.Company.Id;
                 ucr.EmYear = "2024";
                 ucr.Insert();
+                var plain = (UserRec)em.Environment.RootTables.Users.Create(); // a user without the web right
+                plain.UserName = "ΑΠΛΟΣ";
+                plain.Insert();
 
                 Set(Type(Web, "WebServer.WebServerApp"), "Environment", em.Environment);
                 var settings = New(Web, "WebServer.ServerSettings");
@@ -81,6 +88,7 @@ namespace Tests.WebServer
                     Assert.Contains("/compass/compass.js", page);
                     var login = new Dictionary<string, string> { { "username", "ΠΩΛΗΤΗΣ" }, { "after", "" }, { "password", "0000" }, { "_submit_", "1" } };
                     Assert.Contains("Ο κωδικός δεν είναι σωστός", post("site/login2", login));
+                    Assert.Contains("Ο χρήστης δεν έχει δικαιώματα πρόσβασης", post("site/login2", new Dictionary<string, string>(login) { ["username"] = "ΑΠΛΟΣ" }));
                     login["password"] = "1234";
                     Assert.Contains("Αρχική σελίδα", post("site/login2", login));
 
@@ -92,8 +100,8 @@ namespace Tests.WebServer
                     // WS-5: the current order: customer, a line of A1, quantity +1 then 3, a comment, commit.
                     Assert.Contains("Σιδηρικά Παπαδόπουλος", get("orders/customerSelected?id=" + Uri.EscapeDataString("Π001")));
                     get("orders/itemSelected?item=A1&lineNo=-1");
-                    get("orders/increaseOrderLineQty?lineNo=0&delta=1");
-                    post("orders/saveOrderLineQty", new Dictionary<string, string> { { "lineNo", "0" }, { "qty", "3" }, { "_submit_", "1" } });
+                    Assert.Contains(">10</td>", get("orders/increaseOrderLineQty?lineNo=0&delta=1")); // the line's value
+                    Assert.Contains(">15</td>", post("orders/saveOrderLineQty", new Dictionary<string, string> { { "lineNo", "0" }, { "qty", "3" }, { "_submit_", "1" } }));
                     post("orders/saveOrderComments", new Dictionary<string, string> { { "comments", "Παράδοση Τρίτη" }, { "_submit_", "1" } });
                     Assert.Contains("Επιβεβαίωση", get("orders/currentOrderCommit"));
                     page = get("orders/currentOrderCommit?confirmed=1");
@@ -106,6 +114,7 @@ namespace Tests.WebServer
                     var line = order.Lines.Cast<SaleLineRec>().Single();
                     Assert.Equal("A1", line.Item);
                     Assert.Equal(3m, line.Qty);
+                    Assert.Equal(new[] { 15m, 15m, 3.6m, 18.6m }, new[] { line.ExtPrice, order.GetSub(1), order.GetTax(1), order.InvoiceAmount });
                     Assert.Contains("Παράδοση Τρίτη", order.LoadComment());
                     Assert.Contains("Βίδα γαλβανιζέ", get("orders/view?invcode=" + Uri.EscapeDataString("ΠΑΡ") + "&seira=1&invno=1"));
 
@@ -113,9 +122,9 @@ namespace Tests.WebServer
                     Assert.Contains("<message>", get("tablet/ping"));
                     page = get("tablet/getFullSyncData?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234");
                     Assert.True(page.Contains("<company_data") && page.Contains("Βίδα γαλβανιζέ") && page.Contains("Σιδηρικά Παπαδόπουλος"), page);
-                    // WS-6 full sync in: the synced customer and sale (elements closed by "/>") posted back.
+                    // WS-6 full sync in: getFullSyncData's whole output (<?xml?> line, elements closed by "/>") posted back.
                     Assert.Contains("1 customers and 1 sales saved", client.PostAsync("tablet/putFullSyncData?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ")
-                        + "&password=1234", new StringContent(page.Substring(page.IndexOf("<sync_data")))).Result.Content.ReadAsStringAsync().Result);
+                        + "&password=1234", new StringContent(page)).Result.Content.ReadAsStringAsync().Result);
                     Assert.Contains("Wrong username", get("tablet/query?username=x&password=y&cmp=01&year=2024&query=x"));
                     Assert.Contains("<row item=\"A1\" descrip=\"Βίδα γαλβανιζέ\" />", get("tablet/query?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234&cmp="
                         + em.Company.Id + "&year=2024&query=" + Uri.EscapeDataString("SELECT ITEM, DESCRIP FROM arinvt")));
