@@ -9,20 +9,28 @@ namespace Tests.Gl
     /// A company "01" with its Gl year database, created and migrated the way Management's
     /// createCompanyTables does it and opened the way Gl does, then given the year parameters that
     /// Gl asks for at start (account picture, 12+1 periods), an entry code "01" in journal "01".
+    /// Given an Em company, the Gl year is made for that company, in its folder.
     /// </summary>
     public sealed class GlCompany : IDisposable
     {
-        public readonly SqliteFolder Folder = new SqliteFolder();
+        public readonly SqliteFolder Folder;
         public readonly GlEnvironment Environment;
         public readonly GlDatabase Db;
+        readonly Tests.Em.EmCompany em;
 
-        public GlCompany(int year = 2024)
+        public GlCompany(int year = 2024, Tests.Em.EmCompany em = null)
         {
-            Environment = (GlEnvironment)Folder.Prepare(new GlEnvironment());
-            var company = (Company)Environment.RootTables.Sysdata.Create();
-            company.Id = Environment.RootTables.Sysdata.GetNextCompanyId();
-            company.Name = "Λογιστική Α.Ε.";
-            company.Insert();
+            this.em = em;
+            Folder = em?.Folder ?? new SqliteFolder();
+            Environment = em != null ? new GlEnvironment(em.Environment) : (GlEnvironment)Folder.Prepare(new GlEnvironment());
+            var company = em?.Company;
+            if (company == null)
+            {
+                company = (Company)Environment.RootTables.Sysdata.Create();
+                company.Id = Environment.RootTables.Sysdata.GetNextCompanyId();
+                company.Name = "Λογιστική Α.Ε.";
+                company.Insert();
+            }
 
             var created = new GlDatabase(new GlEnvironment(Environment), company.Id, new Year(year));
             created.CreateDatabase();
@@ -100,6 +108,7 @@ namespace Tests.Gl
         public void Dispose()
         {
             Db.CloseDatabase();
+            if (em != null) return;
             Environment.RootTables.CloseDatabase();
             Folder.Dispose();
         }

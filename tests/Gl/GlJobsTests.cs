@@ -220,6 +220,63 @@ namespace Tests.Gl
         }
 
         [Fact]
+        public void GL4_BridgeFromEmPostsTheSaleThroughItsArticle()
+        {
+            // This year's: Gl takes entries from the previous month on (CheckTxnEntryAllowed).
+            using (var em = new global::Tests.Em.EmCompany(DateTime.Today.Year))
+            using (var gl = new GlCompany(DateTime.Today.Year, em))
+            using (var main = host())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                // Em: sale type ΤΔ names the bridge article Π1 (PA_PAR11); a sale of 100 + 24 ΦΠΑ to a
+                // customer of bridge code 001, posted to bridge.db as SaleForm does.
+                var pars = new string[11];
+                pars[10] = "Π1";
+                em.Param(em.Db.Artabl.SaleTypes, "ΤΔ", "Τιμολόγιο", pars);
+                var customer = em.Person(true, "Π1", "Πελάτης Α");
+                customer.BridgeCode = "001";
+                customer.Update();
+                var sale = (global::Em.SaleRec)em.Db.Sales.Create();
+                sale.InvCode = "ΤΔ"; sale.InvSeira = 1; sale.InvNo = 5; sale.InvDate = DateTime.Today;
+                sale.PersonCode = "Π1"; sale.Company = "Πελάτης Α"; sale.InvoiceAmount = 124m;
+                sale["Lines"] = new ModelList();
+                var l = (global::Em.SaleLineRec)em.Db.SaleLines.Create();
+                l["ITEM"] = "A1"; l.Qty = 1; l.Price = 100; l.ExtPrice = 100; l.TaxCode = "1"; l["FPITEM"] = 24m;
+                sale.RelatedModelList("Lines").Add(l);
+                sale.Insert();
+                sale.InsertLines();
+                sale.PostToBridge(BridgeChangeType.Inserted);
+
+                // Gl: article Π1 (sales): customer [ΣΥΝΟΛΟ] on Χρέωση, sales and VAT on Πίστωση.
+                gl.Account("30.00.001", "Πελάτης Α");
+                gl.Account("70.00.000", "Πωλήσεις");
+                gl.Account("54.00.000", "ΦΠΑ");
+                foreach (var line in new[] { new[] { "30.00.[ΚΩΔ.ΓΕΦ.ΠΕΛ]", "[ΣΥΝΟΛΟ]", "" }, new[] { "70.00.000", "", "[ΚΑΘΑΡΗ ΑΞΙΑ]" }, new[] { "54.00.000", "", "[ΑΞΙΑ ΦΠΑ]" } })
+                {
+                    var a = (BridgeArthroRec)gl.Db.BridgeArthra.Create();
+                    a.Code = "Π1"; a.Description = "Πωλήσεις"; a.TxnCode = "01"; a.Domain = 1;
+                    a.LineNo = gl.Db.BridgeArthra.Count() + 1; a.WinFlag = a.LineNo == 1;
+                    a.LineAccount = line[0]; a.LineCredit = line[1]; a.LineDebit = line[2];
+                    a.Insert();
+                }
+
+                // Κινήσεις › Γέφυρα με Εμπορική: dates of this month (OK), confirmed.
+                GlLogic.PerformBridge(gl.Db, main);
+                Assert.Contains("Ενημερώθηκαν 1 εγγραφές", dialogs.Seen.Last());
+                var lines = gl.Db.Entries.LoadMany("RCODE = '01' AND RCOUNT = 1", "LINENO", null).Cast<EntryRec>().ToList();
+                Assert.Equal(new[] { "30.00.001", "70.00.000", "54.00.000" }, lines.Select(e => e.AcntCode));
+                Assert.Equal(new[] { 124m, 100m, 24m }, new[] { lines[0].Credit, lines[1].Debit, lines[2].Debit });
+                Assert.Equal(DateTime.Today, lines[0].Date);
+                Assert.Equal(124m, gl.Db.Accounts.LoadRec("30").CreditGet(DateTime.Today.Month));
+
+                // A second run finds nothing new.
+                GlLogic.PerformBridge(gl.Db, main);
+                Assert.Contains("Δεν βρέθηκαν εγγραφές", dialogs.Seen.Last());
+                Assert.Equal(3, gl.Db.Entries.Count("RCODE = '01'"));
+            }
+        }
+
+        [Fact]
         public void GL6_CompanySettingsAreSavedAndHeadTheReports()
         {
             using (var gl = new GlCompany())
