@@ -188,7 +188,7 @@ namespace Tests.Kepyo
         }
 
         [Fact]
-        public void KE2_MyfIsGatheredSavedAndLoadedBack()
+        public void KE2_MyfIsGatheredSavedLoadedBackAndEdited()
         {
             using (var k = new KepyoCompany())
             {
@@ -213,6 +213,22 @@ namespace Tests.Kepyo
                 Assert.Equal(3, loaded.Month);
                 Assert.Equal(new DateTime(2024, 3, 31), loaded.PeriodEnd.Date);
                 Assert.Equal(2300m, loaded.GroupedRevenues.Sum(i => i.AmountWithoutVat));
+
+                // Διόρθωση αρχείου (the warning confirmed): MyfEditForm on the file, Π1's net value
+                // changed, F10, confirmed; the file is written in place.
+                using (var dialogs = new Dialogs(DialogResult.OK))
+                {
+                    var edit = new global::Kepyo.MyfEditForm { Filename = file };
+                    edit.Show();
+                    var row = ((IModel)edit.BoundModel).RelatedModelList("revenues").Cast<IModel>().First(r => (string)r["AFM"] == "123456783");
+                    row["AMOUNT_WITHOUT_VAT"] = 1900m;
+                    edit.PerformCommit();
+                    Assert.Contains("αποθηκεύτηκε με επιτυχία", dialogs.Seen.Last());
+                }
+                loaded = new global::Kepyo.MYF.Package();
+                loaded.LoadFromZipFile(file);
+                Assert.Equal(new[] { 1900m, 300m }, loaded.GroupedRevenues.OrderBy(i => i.Afm == "123456783" ? 0 : 1).Select(i => i.AmountWithoutVat));
+                Assert.Equal(3, loaded.Month);
 
                 // A customer with a wrong ΑΦΜ stops the gathering.
                 var bad = k.Em.Db.Customers.LoadRec("Π2");
