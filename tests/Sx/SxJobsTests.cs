@@ -83,9 +83,28 @@ namespace Tests.Sx
                 persons.PerformCommit();
                 Assert.Contains("Άδεια Χρήσης", string.Join("\n", dialogs.Seen));
                 Assert.Equal(0, sx.Db.Customers.Count(null));
-                persons.Close();
+                // With the 30-day trial that QuarofenUi gives a fresh install, the same save goes through.
                 dialogs.Seen.Clear();
-                sx.Customer("Π1", "Πελάτης Α", "094019245");
+                sx.Environment.License.Expires = DateTime.Today.AddDays(30);
+                persons.PerformCommit();
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                Assert.Equal("Πελάτης Α", sx.Db.Customers.LoadRec(new PrimaryKey("CUSTNO", "Π1"))["COMPANY"]);
+
+                // Νέα εγγραφή with an Em customer's ΑΦΜ, Alt+E (Εισαγωγή από Εμπορική Διαχείριση) on the
+                // company's connection, as the connection choice gives it; then saved.
+                var emCustomer = sx.Em.Person(true, "Ε1", "Εμπορικός πελάτης");
+                emCustomer.Afm = "094019245"; emCustomer["CITY"] = "Πάτρα";
+                emCustomer.Update();
+                choose(persons, "Νέα εγγραφή");
+                persons.IModel["CUSTNO"] = "Π2";
+                persons.IModel["AFM"] = "094019245";
+                typeof(global::Sx.PersonForm).GetMethod("getDataAndFillForm", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(persons,
+                    new object[] { global::EvriRio.DAL.DatabaseDriver.Create(sx.Environment.Connection), new global::EvriRio.DAL.DatabaseName(sx.Em.Company.Id, sx.Db.Year, "em") });
+                persons.PerformCommit();
+                var copied = sx.Db.Customers.LoadRec(new PrimaryKey("CUSTNO", "Π2"));
+                Assert.Equal("Εμπορικός πελάτης", copied["COMPANY"]);
+                Assert.Equal("Πάτρα", copied["CITY"]);
+                persons.Close();
 
                 // Εγγραφές › Εγγραφές εσόδων, Νέα εγγραφή 01-1-1 for Π1, 100 + 24% ΦΠΑ.
                 var form = open(main, new EntriesForm(sx.Db, true));
