@@ -319,10 +319,22 @@ namespace Tests.Sx
         }
 
         [Fact]
-        public void SX7_YearClosingCopiesBookParametersPersonsAndLinks()
+        public void SX7_SettingsHeadTheReportsAndYearClosingCopiesBookParametersPersonsAndLinks()
         {
             using (var sx = new SxCompany())
+            using (var dialogs = new Dialogs())
             {
+                // Βοηθητικά › Εταιρία; closing it reloads the settings (settingsForm_FormClosed).
+                var form = new global::Sx.SettingsForm(sx.Db);
+                form.FormClosed += delegate { sx.Db.ReloadCompanySettings(); };
+                form.Show();
+                ((IModel)form.BoundModel)["COMPANY_NAME"] = "Εμπορική Β.Ε.";
+                ((IModel)form.BoundModel)["REPORTS_HEADER_1"] = "ΕΜΠΟΡΙΚΗ Β.Ε. - ΠΑΤΡΑ";
+                form.PerformCommit();
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                Assert.Contains("ΕΜΠΟΡΙΚΗ Β.Ε. - ΠΑΤΡΑ", sx.Db.CompanySettings.ReportsHeaders);
+                Assert.Equal("Εμπορική Β.Ε.", sx.Environment.RootTables.Sysdata.LoadCompany(sx.Em.Company.Id).Name);
+
                 sx.Customer("Π1", "Πελάτης Α", "094019245");
                 sx.Income("1", new DateTime(SxCompany.ThisYear, 3, 5), "Π1", 100m);
                 var link = (SxBridgeParamsRec)sx.Db.BridgeParams.Create();
