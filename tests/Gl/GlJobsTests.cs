@@ -277,7 +277,7 @@ namespace Tests.Gl
         }
 
         [Fact]
-        public void GL6_CompanySettingsAreSavedAndHeadTheReports()
+        public void GL6_CompanySettingsAndYearParametersAreSaved()
         {
             using (var gl = new GlCompany())
             using (var main = host())
@@ -296,6 +296,25 @@ namespace Tests.Gl
                 Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
                 Assert.Contains("ΛΟΓΙΣΤΙΚΗ Β.Ε. - ΑΘΗΝΑ", gl.Db.CompanySettings.ReportsHeaders);
                 Assert.Equal("Λογιστική Β.Ε.", gl.Environment.RootTables.Sysdata.LoadCompany("01").Name);
+
+                // Κλεισίματα › Παράμετροι χρήσης (no accounts or entries yet): picture and a period's title, OK.
+                var gl6 = new global::Gl.MainForm();
+                typeof(global::Gl.MainForm).GetField("environment", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(gl6, gl.Environment);
+                dialogs.Answer = DialogResult.OK;
+                dialogs.Fill = f =>
+                {
+                    var m = (IModel)((QuarofenForm)f).BoundModel;
+                    m["ACCOUNT-PICTURE"] = "##.####";
+                    m.RelatedModelList("periods")[0]["CAPTION"] = "Πρώτος μήνας";
+                };
+                gl6.editYearParameters();
+                Assert.Single(dialogs.Seen);
+                Assert.Equal("##.####", GlLogic.LoadAccountPicture(gl.Db));
+                var periods = GlLogic.LoadPeriods(gl.Db);
+                Assert.Equal(13, periods.Count);
+                Assert.Equal("Πρώτος μήνας", periods[0].Caption);
+                Assert.Equal(new DateTime(2024, 12, 31), periods[12].Start);
+                gl6.Dispose();
             }
         }
 
