@@ -304,17 +304,32 @@ namespace Tests.Em
             }
         }
 
+        /// <summary>
+        /// OLAP › Σχεδιασμός (the entry MainForm builds), Συλλογή OLAP δεδομένων confirmed, then
+        /// the customers chosen as rows: the April sale's net value under its year.
+        /// </summary>
         [Fact]
-        public void EM31_OlapFormOpens()
+        public void EM31_OlapGathersTheSalesAndShowsThemPerCustomerAndYear()
         {
-            using (var em = new EmCompany())
-            using (var main = host())
-            using (var dialogs = new Dialogs())
+            using (var em = MoreReportsTests.company())
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            using (var main = DesignersTests.open(em))
             {
-                var form = open(main, new global::Em.OLAP.Form(em.Db));
-                Assert.True(form.Visible);
-                form.Close();
-                noDialogs(dialogs);
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                var entry = (MenuEntry)typeof(global::Em.MainForm).GetField("olapDesignerMenuEntry", flags).GetValue(main);
+                entry.ClickHandler(entry);
+                var form = main.MdiChildren.OfType<global::Em.OLAP.Form>().Single();
+                var menu = new ContextMenu();
+                typeof(QuarofenForm).GetMethod("getPopupMenuItems", flags).Invoke(form, new object[] { menu.MenuItems });
+                menu.MenuItems.Cast<MenuItem>().First(m => m.Text == "Συλλογή OLAP δεδομένων").PerformClick();
+                Assert.Contains("Η εργασία ολοκληρώθηκε", string.Join("\n", dialogs.Seen));
+
+                object model = form.BoundModel;
+                model.GetType().GetProperty("RowsDimension").SetValue(model, "PERSON_CODE");
+                var rows = (ModelList)model.GetType().GetProperty("GridData").GetValue(model);
+                Assert.Single(rows);
+                Assert.Equal("Πελάτης Α", rows[0]["CAPTION"]);
+                Assert.Equal(10m, Cv.ToDecimal(rows[0]["VALUE_2024"]));
             }
         }
 

@@ -53,6 +53,18 @@ namespace Tests.Em
             }
         }
 
+        /// <summary>Υπολογισμός FIFO: the 6 A1 left are costed at the purchase's 1.00.</summary>
+        [Fact]
+        public void EM27_FifoCostsTheStockLeftAtThePurchasePrice()
+        {
+            using (var em = MoreReportsTests.company())
+            {
+                string text = run(em, report("FifoReport", em.Db), dates);
+                Assert.Matches(@"01-03-24 ΤΙΑ Α-7\s+10\s+10\s+6\s+6\s+6\s+6\s+1[.,]00", text);
+                Assert.Matches(@"FIFO Τιμή μονάδος\s+6\s+/\s+6\s+=\s+1[.,]00", text);
+            }
+        }
+
         [Fact]
         public void EM27_RecipesLotsSerialNumbersAndDimensions()
         {
