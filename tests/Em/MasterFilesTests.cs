@@ -103,6 +103,17 @@ namespace Tests.Em
                 noDialogs(dialogs);
                 var item = (ItemRec)reopen(form);
                 Assert.Equal(new object[] { "Βίδα", 2.5m }, new object[] { item.Descrip, item.Price });
+
+                // Esc, Διόρθωση, then its customers' price list (the item-person sub-screen): Π001 at 2.20.
+                em.Person(true, "Π001", "Πελάτης Α");
+                typeof(QuarofenForm).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { Keys.Escape });
+                EmJobsTests.choose(form, "Διόρθωση");
+                dialogs.Fill = f => { if (f is ItemPersonForm) { cell(f, 0, "Π001"); cell(f, 2, "2,20"); ((QuarofenForm)f).PerformCommit(); } };
+                var popup = new ContextMenu();
+                typeof(QuarofenForm).GetMethod("getPopupMenuItems", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { popup.MenuItems });
+                popup.MenuItems.Cast<MenuItem>().First(m => m.Text == "Τιμοκατάλογος πελατών").PerformClick();
+                var price = (ItemCustomerRec)em.Db.ItemCustomers.LoadMany("ITEM = 'A1'", null).Cast<object>().Single();
+                Assert.Equal(new object[] { "Π001", "Πελάτης Α", 2.2m }, new[] { price["CUSTNO"], price["COMPANY"], price["PRICE"] });
             }
         }
 
