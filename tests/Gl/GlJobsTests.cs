@@ -76,20 +76,17 @@ namespace Tests.Gl
                 gl.Account("38.00.000", "Ταμείο");
                 gl.Account("70.00.000", "Πωλήσεις");
                 gl.Account("54.00.000", "ΦΠΑ");
-                // Article 01: the given account gets Χρέωση, sales and VAT share Πίστωση 100:24.
-                foreach (var line in new[] { new object[] { "@", 1m, 0m }, new object[] { "70.00.000", 0m, 100m }, new object[] { "54.00.000", 0m, 24m } })
-                {
-                    var a = (ArthroRec)gl.Db.Arthra.Create();
-                    a.Code = "01";
-                    a.Description = "Πώληση";
-                    a.TxnCode = "01";
-                    a.TxnDesc = "Πώληση";
-                    a.AcntCode = (string)line[0];
-                    a.AcntCredit = (decimal)line[1];
-                    a.AcntDebit = (decimal)line[2];
-                    a.LineNo = gl.Db.Arthra.Count() + 1;
-                    a.Insert();
-                }
+                // Αρχεία › Αρθρα, Νέα εγγραφή, typed: the given account "@" gets Χρέωση, sales and
+                // VAT share Πίστωση 100:24; F10.
+                var article = open(main, new ArthaForm(gl.Db));
+                choose(article, "Νέα εγγραφή");
+                foreach (var typed in new[] { "ARCODE=01", "ARDESC=Πώληση", "ARDEFCODE=01" })
+                    global::Tests.Em.EmJobsTests.type(article, typed.Split('=')[0], typed.Split('=')[1]);
+                foreach (var typed in new[] { "0=@", "2=1", "0=70.00.000", "3=100", "0=54.00.000", "3=24" })
+                    global::Tests.Em.MasterFilesTests.cell(article, int.Parse(typed.Split('=')[0]), typed.Split('=')[1]);
+                global::Tests.Em.MasterFilesTests.save(article);
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+                Assert.Equal(3, gl.Db.Arthra.Count("ARCODE = '01'"));
 
                 var form = open(main, new ArthraExecForm(gl.Db));
                 var row = new ModelBase();

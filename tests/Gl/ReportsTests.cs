@@ -142,6 +142,11 @@ namespace Tests.Gl
                 Assert.Matches(@"^Σύνολα 3ου βαθμού\s+50[,.]00\s+50[,.]00\s+0[,.]00\s+124[,.]00\s+124[,.]00", line(text, "Σύνολα 3ου"));
                 text = runWithCriteriaForm(gl, report("BudgetsReport", gl.Db), march);
                 Assert.Matches(@"200[,.]00\s+174[,.]00\s+26[,.]00\s+87[,.]00$", line(text, "38.00.000"));
+                // Συγκεντρωτικό Ημερολόγιο: 1st degree accounts, February carried, the totals.
+                text = runWithCriteriaForm(gl, report("SyggJournalReport", gl.Db), march);
+                Assert.Matches(@"Από μεταφορά\s+50[,.]00\s+50[,.]00$", line(text, "Από μεταφορά"));
+                Assert.Matches(@"^38\s+Ομάδα 38\s+124[,.]00\s+0[,.]00$", line(text, "38 "));
+                Assert.Matches(@"Γενικά σύνολα\s+174[,.]00\s+174[,.]00$", line(text, "Γενικά σύνολα"));
 
                 // Ισοζύγιο ΚΕΠΥΟ: the accounts taking part, the header's ΑΦΜ, the file named after it.
                 gl.Db.Accounts.MassUpdate("ISOKEPYO = 'N'", "GLDEGR = '1'");
@@ -157,6 +162,12 @@ namespace Tests.Gl
                     "TRB38                       Ομάδα 38" + new string(' ', 67) + "+          17400",
                     "TRB70                       Ομάδα 70" + new string(' ', 67) + "-          17400" },
                     File.ReadAllLines(file, Encoding.GetEncoding(737)).Where(l => l.Length > 0));
+
+                // Μη ισοσκελισμένες εγγραφές for March: only 01-3, Χρέωση 7 against nothing.
+                gl.Entry(3, new DateTime(2024, 3, 20), "38.00.000", 7m, 0m);
+                text = runWithCriteriaForm(gl, report("UnbalancedEntriesReport", gl.Db), march);
+                Assert.Matches(@"^20-03-24\s+01\s+3\s+Εγγραφή 3\s+7[,.]00\s+0[,.]00\s+7[,.]00$", line(text, "20-03-24"));
+                Assert.DoesNotContain("12-03-24", text);
             }
         }
     }

@@ -91,6 +91,9 @@ namespace Tests.Kepyo
     {
         static readonly Assembly kepyo = typeof(KepyoDatabase).Assembly;
 
+        /// <summary>Kepyo's main window behind the licence check: its onStartup is skipped.</summary>
+        class Main : global::Kepyo.MainForm { protected override void OnShown(EventArgs e) { } }
+
         /// <summary>Kepyo's helper classes are internal; MainForm makes them so.</summary>
         static object make(string type, params object[] args)
         {
@@ -184,6 +187,22 @@ namespace Tests.Kepyo
 
                 // No credits: Πιστωτικών σε αρχείο finds nothing to write.
                 Assert.Empty((List<string>)call(exec, "GenerateLines", false, "E", "E", header, null));
+
+                // Συγκ. Πωλήσεων σε οθόνη (MainForm.createOneFile): the header form and the
+                // output (Οθόνη) answered OK; the preview shows the lines made readable.
+                using (var main = new Main())
+                using (var dialogs = new Dialogs(DialogResult.OK))
+                {
+                    main.Show();
+                    const BindingFlags inside = BindingFlags.Instance | BindingFlags.NonPublic;
+                    typeof(global::Kepyo.MainForm).GetField("environment", inside).SetValue(main, k.Environment);
+                    typeof(global::Kepyo.MainForm).GetMethod("createOneFile", inside).Invoke(main, new object[] { true, true });
+                    var preview = (global::EvriRio.Reports.Executor.ReportViewForm)main.MdiChildren.Single();
+                    var body = (ListBox)preview.GetType().GetField("lstReportBody", inside).GetValue(preview);
+                    for (var until = DateTime.Now.AddSeconds(20); DateTime.Now < until && !body.Items.Cast<string>().Any(l => l.Contains("Τέλος εκτύπωσης")); )
+                        Application.DoEvents();
+                    Assert.Contains(body.Items.Cast<string>(), l => l.StartsWith("2     1 123456783 Πελάτης Α") && l.TrimEnd().EndsWith(" 2000.00"));
+                }
             }
         }
 

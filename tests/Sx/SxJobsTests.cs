@@ -269,6 +269,14 @@ namespace Tests.Sx
                 // Στήλη, Από μεταφορά, Κίνηση περιόδου, Σε μεταφορά
                 string net = text.Split('\n').First(l => l.StartsWith("Καθαρή αξία"));
                 Assert.Matches(@"40[,.]00\s+100[,.]00\s+140[,.]00$", net.TrimEnd());
+
+                // Εκτυπώσεις › Ευρετήρια Πελατών, to a text file: code and name, then the ΑΦΜ.
+                report = (ReportBase)Activator.CreateInstance(typeof(SxDatabase).Assembly.GetType("Sx.PersonsEvretiriaReport", true), sx.Db, true);
+                exec = new Executor(report, sx.Environment, sx.Db.PresetCriteria, null);
+                exec.Execute(exec.GetFifoCriteria(), new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = Encoding.UTF8 });
+                text = File.ReadAllText(file);
+                Assert.Matches(@"Π1\s+Πελάτης Α", text);
+                Assert.Matches(@"\s094019245\s", text);
             }
         }
 
