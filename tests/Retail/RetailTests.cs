@@ -1,12 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using EvriRio;
-using EvriRio.Reports.Criteria;
-using EvriRio.Reports.Executor;
 using Em;
 using Tests.Em;
 using Tests.Gl;
@@ -95,16 +93,6 @@ namespace Tests.Retail
             return shown;
         }
 
-        /// <summary>A Retail report through the Executor into a text file, as the general printer would get it.</summary>
-        public string Report(string name, params object[] args)
-        {
-            Dialogs.NoOpOpener();
-            string file = Path.Combine(Em.Folder.FilesPath, name + ".txt");
-            var exec = new Executor((ReportBase)New(Retail, "Retail.Reports." + name, args), Em.Environment, null, Window);
-            exec.Execute(new BaseCriteria(Em.Db), new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = Encoding.UTF8 });
-            return File.ReadAllText(file);
-        }
-
         public void Dispose()
         {
             Window.Close();
@@ -182,34 +170,98 @@ namespace Tests.Retail
         }
 
         /// <summary>
-        /// RE-1: a shift with a sale, the X journal of the open batch, the shift's end, then the Z:
-        /// the batch totals become an Em retail document (App.CreateEmSalesRec), posted to the
-        /// item and the customer, and the register moves to the next batch.
+        /// RE-1 on the home screen's buttons, its touch dialogs answered as the cashier does:
+        /// register choice, shift start (a wrong cashier code first), a sale, the X journal, the
+        /// shift's end, the Z (the batch becomes an Em retail document, posted), the Z reprint,
+        /// all printed on the register's general printer (CUPS "PDF"), and the receipt reprint
+        /// into the fiscal-server folder. Without that printer the test returns at once.
         /// </summary>
         [Fact]
-        public void RE1_ShiftXJournalAndZIssueCarryTheBatchIntoEm()
+        public void RE1_HomeScreenShiftXJournalZAndReprints()
         {
+            if (!CupsPdf.Installed)
+                return;
             using (var pos = new Pos())
             using (var dialogs = new Dialogs())
             {
-                pos.Register.OpenShift("0101", 0m);
-                Call(pos.App, "ShowSalesScreen");
-                pos.Key("A1", "EnterItemCode");
-                pos.Key("5", "EnterQty");                       // 5 x 12.40 = 62.00
-                pos.Pay("PaymentReceivedExactCash", null);
-                noDialogs(dialogs);
-                Call(pos.App, "ShowHomeScreen");
+                var other = (RetailRegisterRec)pos.Em.Db.RetailRegisters.Create();
+                other.RegNo = "00";
+                other.Descrip = "Ταμείο 0";
+                other.Insert();
+                var stored = pos.Em.Db.RetailRegisters.LoadRec("01");
+                stored.GeneralPrinterName = "PDF";
+                stored.Update();
 
-                Assert.Equal(1, (int)Call(pos.App, "CountBatchTxns", "01", 1));
-                Assert.False((bool)Call(pos.App, "NeedBatchClose", "01", 1));
-                string x = pos.Report("JournalXReport", pos.App, "01", 1);
-                Assert.Contains("62", x);
-                string shift = pos.Report("CloseShiftReport", pos.Register, 62m);
-                Assert.Contains("62", shift);
-                pos.Register.CloseShift();
+                // The touch dialogs: keypad entries and choices take the next answer; messages and
+                // confirmations are kept in seen and answered OK.
+                var answers = new Queue<string>(new[] { "01 - Ταμείο 1", "9999", "0101", "50", "110", "1", "1" });
+                var seen = new List<string>();
+                EventHandler answer = delegate
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (!f.Modal || !f.Visible || f.DialogResult != DialogResult.None || f.GetType().Namespace != "Retail.Ui") continue;
+                        if (f is global::Retail.Ui.DataEntryForm entry) entry.Entered = answers.Dequeue();
+                        if (f is global::Retail.Ui.ConfirmationForm confirm) seen.Add(confirm.Message);
+                        if (f is global::Retail.Ui.InformationForm inform) seen.Add(inform.Message);
+                        if (f is global::Retail.Ui.SelectionForm select)
+                        {
+                            seen.Add(string.Join("|", select.Captions));
+                            Call(f, "btnClick", select.Captions.IndexOf(answers.Dequeue()));
+                        }
+                        else
+                            Call(f, "btnOk_Click", f, EventArgs.Empty);
+                    }
+                };
+                var home = Get(pos.App, "HomeScreen");
+                Func<string, string, string> click = (button, printed) =>
+                {
+                    DateTime since = DateTime.Now;
+                    Call(home, button + "_Click", home, EventArgs.Empty);
+                    return printed == null ? null : CupsPdf.Printed(since, printed);
+                };
+                Application.Idle += answer;
+                string x, shift, z, reprint;
+                try
+                {
+                    click("btnRegister", null);
+                    Assert.Equal("PDF", pos.Register.GeneralPrinterName);
+                    click("btnShift", null);
+                    var register = pos.Em.Db.RetailRegisters.LoadRec("01");
+                    Assert.True(register.ShiftIsOpen);
+                    Assert.Equal(new object[] { "0101", 50m }, new object[] { register.ShiftCashier, register.ShiftInitialCash });
 
-                Call(pos.App, "CloseBatch", "01", 1, pos.Window);
+                    click("btnPosSales", null);
+                    pos.Key("A1", "EnterItemCode");
+                    pos.Key("5", "EnterQty");                       // 5 x 12.40 = 62.00
+                    pos.Pay("PaymentReceivedExactCash", null);
+                    pos.Key("", "ExitSales");
+                    Assert.True(pos.Window.Controls[0].Controls.Contains((Control)home));
+
+                    x = click("btnPrintJournal", "ΗΜΕΡΟΛΟΓΙΟ");
+                    shift = click("btnShift", "ΚΛΕΙΣΙΜΟ");
+                    Assert.False(pos.Em.Db.RetailRegisters.LoadRec("01").ShiftIsOpen);
+                    z = click("btnCloseBatch", "ΔΕΛΤΙΟ");
+                    reprint = click("btnRepritnZ", "ΔΕΛΤΙΟ");
+                    string receipt = Directory.GetFiles(pos.FiscalFolder, "retail_01_00000001_*.txt").Single();
+                    string[] lines = File.ReadAllLines(receipt);
+                    File.Delete(receipt);
+                    click("btnReprintSale", null);
+                    Assert.Equal(lines, File.ReadAllLines(receipt));
+                }
+                finally { Application.Idle -= answer; }
+                Assert.Empty(answers);
+                Assert.Equal(new[] { "00 - Ταμείο 0|01 - Ταμείο 1", "Ο κωδικός ταμία δεν είναι αποδεκτός", "Εξοδος στην αρχική οθόνη;",
+                    "Να τυπωθούν οι κινήσεις από το τελευταίο Ζ;", "Βρέθηκαν 1 συναλλαγές\r\n\r\nΕίστε σίγουρος για την έκδοση Ζ;" }, seen);
                 noDialogs(dialogs);
+                // The printouts (pdftotext without spaces): the open batch's sale, the shift's cash, the Z's VAT row.
+                Assert.Contains("Συναλλαγές1", x);
+                Assert.Contains("62.00", x);
+                Assert.Contains("Αναμενόμενοταμείο112.00", shift);
+                Assert.Contains("Διαφορά-2.00", shift);
+                Assert.Contains("ΑριθμόςΖ1", z);
+                Assert.Contains("24.0050.0012.0062.00", z);
+                Assert.Equal(z, reprint);
 
                 var batch = pos.Em.Db.RetailBatches.LoadRec("01", 1);
                 Assert.Equal(1, batch.TxnCount);
@@ -218,21 +270,14 @@ namespace Tests.Retail
                 Assert.Equal(1, pos.Em.Db.RetailRegisters.LoadRec("01").LastBatchNo);
                 Assert.Equal(1, pos.Register.LastBatchNo);
 
-                var z = (SaleRec)pos.Em.Db.Sales.LoadMany("INVCODE = 'ΛΙΑ'").Cast<SaleRec>().Single();
-                z.LoadLines();
-                Assert.Equal(1, z.InvNo);
-                Assert.Equal("ΛΙΑΝ", z.CustNo);
-                Assert.Equal(62m, z.InvoiceAmount);
-                Assert.Equal(50m, z.GetSub(1));
-                var line = (SaleLineRec)z.Lines.Cast<SaleLineRec>().Single();
-                Assert.Equal(5m, line.Qty);
-                Assert.Equal(50m, line.ExtPrice);
+                var zSale = (SaleRec)pos.Em.Db.Sales.LoadMany("INVCODE = 'ΛΙΑ'").Cast<SaleRec>().Single();
+                zSale.LoadLines();
+                Assert.Equal(new object[] { 1, "ΛΙΑΝ", 62m, 50m }, new object[] { zSale.InvNo, zSale.CustNo, zSale.InvoiceAmount, zSale.GetSub(1) });
+                var line = (SaleLineRec)zSale.Lines.Cast<SaleLineRec>().Single();
+                Assert.Equal(new[] { 5m, 50m }, new[] { line.Qty, line.ExtPrice });
                 Assert.Equal(5m, pos.Em.Db.Items.LoadRec("A1").YtdExQty);
                 Assert.Equal(62m, pos.Em.Db.Customers.LoadRec("ΛΙΑΝ").Ypoloipo);
                 Assert.Equal(0, (int)Call(pos.App, "CountBatchTxns", "01", 2));
-
-                string zReport = pos.Report("BatchZReport", pos.App, "01", 1);
-                Assert.Contains("50", zReport);
             }
         }
 

@@ -142,40 +142,69 @@ namespace Tests.WebServer
         }
 
         /// <summary>
-        /// WS-1: the tray's Ρυθμίσεις (trayIcon_Settings): the saved settings shown in
-        /// ServerSettingsForm, changed, OK, saved to the program's ini and read back at the next start.
+        /// WS-1: the tray's menu (Program's handlers, on the icon Main sets up): Ρυθμίσεις shows the
+        /// saved settings in ServerSettingsForm, OK saves them to the program's ini and restarts the
+        /// server on the new port; Διακοπή stops it, Εναρξη starts it from the ini again, Εξοδος
+        /// stops it and hides the icon. The server answers over HTTP while started and refuses
+        /// the connection once stopped.
         /// </summary>
         [Fact]
-        public void WS1_SettingsAreSavedAndReadBack()
+        public void WS1_TraySettingsStartStopAndExit()
         {
             string ini = System.Windows.Forms.Application.ExecutablePath.Replace(".exe", ".ini").Replace(".EXE", ".ini");
+            int port = freePort();
+            var program = Type(Web, "WebServer.Program");
+            Action<string> menu = handler => Call(program, handler, null, EventArgs.Empty);
+            Func<bool> answers = () =>
+            {
+                for (int i = 0; ; i++, System.Threading.Thread.Sleep(100)) // the listener's thread binds the port a moment after Start
+                    try { using (var probe = new TcpClient()) probe.Connect(IPAddress.Loopback, port); break; }
+                    catch (SocketException) { if (i == 20) return false; }
+                using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) })
+                    Assert.Contains("Είσοδος", client.GetStringAsync("http://localhost:" + port + "/items/index").Result);
+                return true;
+            };
+            EventHandler exit = null;
+            exit = delegate { System.Windows.Forms.Application.Idle -= exit; menu("trayIcon_Exit"); };
             using (var em = new EmCompany())
             using (var dialogs = new Tests.Gl.Dialogs(System.Windows.Forms.DialogResult.OK))
             {
                 try
                 {
                     Set(Type(Web, "WebServer.WebServerApp"), "Environment", em.Environment);
-                    var settings = New(Web, "WebServer.ServerSettings");
-                    Call(settings, "Load");
+                    Call(program, "initTrayIcon");
                     string shown = null;
                     dialogs.Fill = f =>
                     {
                         var m = (IModel)((QuarofenForm)f).BoundModel;
                         shown = m["PORT"] + " " + m["DURATION"] + " " + m["ORDER_SEIRA"];
                         m["COMPANY_ID"] = em.Company.Id; m["YEAR"] = "2024"; m["ORDER_INVCODE"] = "ΠΑΡ";
-                        m["ORDER_SEIRA"] = 2; m["PORT"] = 8123; m["DURATION"] = 30;
+                        m["ORDER_SEIRA"] = 2; m["PORT"] = port; m["DURATION"] = 30;
                         ((QuarofenForm)f).PerformCommit();
                     };
-                    Assert.True((bool)Call(settings, "ModifyByUser"));
+                    menu("trayIcon_Settings");
                     Assert.Equal("80 60 1", shown); // the defaults of a first start
-                    Call(settings, "Save");
-
                     var back = New(Web, "WebServer.ServerSettings");
                     Call(back, "Load");
-                    Assert.Equal(new object[] { em.Company.Id, "2024", "ΠΑΡ", 2, 8123, 30 },
+                    Assert.Equal(new object[] { em.Company.Id, "2024", "ΠΑΡ", 2, port, 30 },
                         new[] { "CompanyId", "Year", "OrderInvCode", "OrderInvSeira", "Port", "SessionDurationMinutes" }.Select(n => Get(back, n)));
+                    Assert.True(answers());
+
+                    menu("trayIcon_Stop");
+                    Assert.False(answers());
+                    menu("trayIcon_Start");
+                    Assert.True(answers());
+                    // Εξοδος from within the message loop that Main runs (Application.Run), which it ends.
+                    System.Windows.Forms.Application.Idle += exit;
+                    System.Windows.Forms.Application.Run();
+                    Assert.False(answers());
+                    Assert.False(((System.Windows.Forms.NotifyIcon)Get(program, "trayIcon")).Visible);
                 }
-                finally { System.IO.File.Delete(ini); }
+                finally
+                {
+                    Call(Type(Web, "WebServer.ServerListener"), "Stop");
+                    System.IO.File.Delete(ini);
+                }
             }
         }
     }
