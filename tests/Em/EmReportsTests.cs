@@ -148,8 +148,9 @@ namespace Tests.Em
         /// <summary>
         /// EM-9 printing (ALL-13): a saved sale printed through its type's laser print form, as
         /// SaleForm.print does it (Print, then MarkAsPrinted), on the CUPS PDF printer, which was
-        /// never described in Βοηθητικά › Εκτυπωτές; the page carries the sale's macros. Without
-        /// that printer the test returns at once.
+        /// never described in Βοηθητικά › Εκτυπωτές; each of the landscape form's two plates carries
+        /// the sale's macros, right-aligned in their box, on a landscape page, neither turned.
+        /// Without that printer the test returns at once.
         /// </summary>
         [Fact]
         public void EM9_SaleIsPrintedThroughItsPrintForm()
@@ -168,9 +169,14 @@ namespace Tests.Em
                 em.Param(em.Db.Artabl.SaleTypes, "ΤΙΜ", "Τιμολόγιο", pars);
                 var form = new global::EvriRio.PrintForms.PrintForm();
                 form.SetDefaultNewValues();
-                var canvas = new global::EvriRio.PrintForms.Laser.Canvas { Location = new System.Drawing.PointF(0, 0), Size = new System.Drawing.SizeF(200, 50) };
-                canvas.Children.Add(new global::EvriRio.PrintForms.Laser.Element { Text = "@minvno", Location = new System.Drawing.PointF(10, 10), Size = new System.Drawing.SizeF(60, 10) });
-                form.Plates[0].Children.Add(canvas);
+                form.Landscape = true;
+                form.Plates.Add(new global::EvriRio.PrintForms.Laser.Plate());
+                for (int i = 0; i < 2; i++)
+                {
+                    var canvas = new global::EvriRio.PrintForms.Laser.Canvas { Location = new System.Drawing.PointF(0, 0), Size = new System.Drawing.SizeF(200, 50) };
+                    canvas.Children.Add(new global::EvriRio.PrintForms.Laser.Element { Text = "@minvno", Location = new System.Drawing.PointF(10, 10), Size = new System.Drawing.SizeF(60, 10), Alignment = System.Drawing.ContentAlignment.MiddleRight });
+                    form.Plates[i].Children.Add(canvas);
+                }
                 var ft = new FastText();
                 form.ToFastText(ft);
                 var rec = (PrintFormRec)em.Environment.RootTables.PrintForms.Create();
@@ -186,7 +192,9 @@ namespace Tests.Em
                 DateTime since = DateTime.Now.AddSeconds(-1);
                 var saved = em.Db.Sales.LoadRec("ΤΙΜ", 1, 4711);
                 Assert.True(saved.Print(false));
-                Assert.Contains("4711", CupsPdf.Printed(since, "4711"));
+                Assert.Contains("4711", CupsPdf.Printed(since, "4711", out string pdf));
+                var pdfinfo = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdfinfo", "-f 1 -l 2 \"" + pdf + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+                Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(pdfinfo.StandardOutput.ReadToEnd(), @"size:\s+841 x 595 pts.*\n.*rot:\s+0\n").Count);
                 saved.MarkAsPrinted();
                 Assert.Equal(1, em.Db.Sales.LoadRec("ΤΙΜ", 1, 4711).PrnFlag);
             }

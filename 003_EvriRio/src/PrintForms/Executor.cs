@@ -213,8 +213,22 @@ namespace EvriRio.PrintForms
         /// </summary>
         void printDoc_PrintPage(object sender, PrintPageEventArgs e)
         {
-            const int width = 100;
-            const double height = 100;
+            int width = 100;
+            double height = 100;
+
+            // On a printer page libgdiplus places text in the page's points and sizes its font at
+            // 96 per inch, whatever the page unit that the lines follow: under Mono the form is
+            // painted in points, as 96 per inch at 75%, so text sits in its boxes at its size.
+            // Mono made its PostScript pages landscape when the job began; the "landscape" option
+            // it hands CUPS from these settings when the job ends would turn every page after the
+            // first.
+            if (System.Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                e.Graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
+                width = 96;
+                height = 75;
+                ((PrintDocument)sender).DefaultPageSettings.Landscape = false;
+            }
 
             if (!docInfo.Initialized)
             {
