@@ -206,7 +206,9 @@ namespace Tests.PrintForms
                 try
                 {
                     var canvas = drop(laser, "[canvas]", laser.PrintForm.Plates[0]);
-                    drop(laser, "@page", canvas).Text = "ΔΟΚΙΜΗ";
+                    var element = (Element)drop(laser, "@page", canvas);
+                    element.Text = "ΔΟΚΙΜΗ";
+                    element.Alignment = System.Drawing.ContentAlignment.MiddleRight; // printed inside its box, not clipped off
                     string file = System.IO.Path.Combine(folder.FilesPath, "Τιμολόγιο.frm");
                     dialogs.Fill = answer(file, "PDF");
 

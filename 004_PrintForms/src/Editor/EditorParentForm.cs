@@ -967,17 +967,28 @@ namespace PrintForms.Editor
 
     void doc_PrintPage(object sender, System.Drawing.Printing.PrintPageEventArgs e)
     {
+      int width = 100;
+      double height = 100;
+      // Under Mono the form is painted in points, as 96 per inch at 75%, and the landscape option
+      // cleared once the job has begun, as PrintForms.Executor does (see there why).
+      if (System.Environment.OSVersion.Platform == PlatformID.Unix)
+      {
+        e.Graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
+        width = 96;
+        height = 75;
+        ((System.Drawing.Printing.PrintDocument)sender).DefaultPageSettings.Landscape = false;
+      }
       if (doc_pagination == null)
       {
         // The pagination is built only once per print job, on the first PrintPage call, because
         // only that call has the printer's Graphics; print() resets doc_pagination to null and
         // doc_pageNo to 0 before each job, so a second job starts again from page 0.
-        doc_pagination = doc_printForm.PreparePagination(e.Graphics, 100, 100.0, new DummyContentProvider());
+        doc_pagination = doc_printForm.PreparePagination(e.Graphics, width, height, new DummyContentProvider());
         doc_pagesCount = doc_pagination.Pages.Count;
       }
       // The page is painted from doc_printForm, a second PrintForm read from the same FastText,
       // and not from pForm, which is used only to read the Landscape flag before printing starts.
-      doc_printForm.PaintPage(doc_pagination, doc_pageNo, e.Graphics, 100, 100, false, false, 0, new DummyContentProvider());
+      doc_printForm.PaintPage(doc_pagination, doc_pageNo, e.Graphics, width, height, false, false, 0, new DummyContentProvider());
       // HasMorePages stays true while the current index is below the last page index. With 3
       // pages, calls for pages 0 and 1 set it true and the call for page 2 sets it false, so
       // PrintPage runs exactly Pages.Count times.
