@@ -36,7 +36,18 @@ namespace Tests.WebServer
         {
             using (var em = new EmCompany())
             {
-                em.Param(em.Db.Artabl.SaleTypes, "ΠΑΡ", "Παραγγελία", null, null, "+ N N N");
+                em.Param(em.Db.Artabl.SaleTypes, "ΠΑΡ", "Παραγγελία", null, null, "+ N N N", null, null, null, null, null, null, "ΦΤ1  1PDF"); // form ΦΤ1 on the CUPS printer PDF
+                var form = new global::EvriRio.PrintForms.PrintForm();
+                form.SetDefaultNewValues();
+                var canvas = new global::EvriRio.PrintForms.Laser.Canvas { Location = new System.Drawing.PointF(0, 0), Size = new System.Drawing.SizeF(200, 50) };
+                canvas.Children.Add(new global::EvriRio.PrintForms.Laser.Element { Text = "@mcompany1", Location = new System.Drawing.PointF(10, 10), Size = new System.Drawing.SizeF(150, 10) });
+                canvas.Children.Add(new global::EvriRio.PrintForms.Laser.Element { Text = "@mtotal", Decimals = 2, Location = new System.Drawing.PointF(10, 20), Size = new System.Drawing.SizeF(150, 10) });
+                form.Plates[0].Children.Add(canvas);
+                var ft = new FastText();
+                form.ToFastText(ft);
+                var pf = (PrintFormRec)em.Environment.RootTables.PrintForms.Create();
+                pf.Prefix = "PVL"; pf.Code = "ΦΤ1"; pf.Title = "Παραγγελία"; pf.Content = ft.Serialize();
+                pf.Insert();
                 var a1 = em.Item("A1", "Βίδα γαλβανιζέ", 5m);
                 a1.TaxCode1 = "1"; // ΦΠΑ 24%
                 a1.Update();
@@ -126,8 +137,30 @@ namespace Tests.WebServer
                     Assert.Contains("1 customers and 1 sales saved", client.PostAsync("tablet/putFullSyncData?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ")
                         + "&password=1234", new StringContent(page)).Result.Content.ReadAsStringAsync().Result);
                     Assert.Contains("Wrong username", get("tablet/query?username=x&password=y&cmp=01&year=2024&query=x"));
-                    Assert.Contains("<row item=\"A1\" descrip=\"Βίδα γαλβανιζέ\" />", get("tablet/query?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234&cmp="
-                        + em.Company.Id + "&year=2024&query=" + Uri.EscapeDataString("SELECT ITEM, DESCRIP FROM arinvt")));
+                    string tablet = "username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234&cmp=" + em.Company.Id + "&year=2024&query=";
+                    Assert.Contains("<status>OK</status>", get("tablet/execute?" + tablet + Uri.EscapeDataString("UPDATE arinvt SET DESCRIP = 'Βίδα inox' WHERE ITEM = 'A1'")));
+                    Assert.Contains("<row item=\"A1\" descrip=\"Βίδα inox\" />", get("tablet/query?" + tablet + Uri.EscapeDataString("SELECT ITEM, DESCRIP FROM arinvt")));
+
+                    // WS-6 put and print: the order as the tablet sends a new one back (no. 2, 4 pieces), under its company and year.
+                    var posted = new global::EvriRio.XML.Node("sale_data");
+                    posted.SetAttribute("company", em.Company.Id);
+                    posted.SetAttribute("year", "24");
+                    posted.Children.Add(cust.ToTabletXmlNode("customer"));
+                    posted.Children.Add(order.ToTabletXmlNode("sale"));
+                    posted.Children[1].SetAttribute("invno", "2");
+                    posted.Children[1].Children[0].Children[0].SetAttribute("qty", "4");
+                    DateTime since = DateTime.Now.AddSeconds(-1);
+                    page = client.PostAsync("tablet/putAndPrintSale?" + tablet, new StringContent("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n"
+                        + global::EvriRio.XML.XmlFormatter.Format(posted, ""))).Result.Content.ReadAsStringAsync().Result;
+                    var sent = em.Db.Sales.LoadRec("ΠΑΡ", 1, 2);
+                    sent.LoadLines();
+                    line = sent.Lines.Cast<SaleLineRec>().Single();
+                    Assert.Equal(new[] { 4m, 20m, 20m, 4.8m, 24.8m }, new[] { line.Qty, line.ExtPrice, sent.GetSub(1), sent.GetTax(1), sent.InvoiceAmount });
+                    if (CupsPdf.Installed) // printed through ΠΑΡ's form ΦΤ1 on the PDF printer
+                    {
+                        Assert.True(page.Contains("Sale received OK"), page);
+                        Assert.Matches(@"ΣιδηρικάΠαπαδόπουλος\s+24\.80", CupsPdf.Printed(since, "24.80"));
+                    }
 
                     // The logout ends the session.
                     get("site/logout");
