@@ -168,5 +168,157 @@ namespace Tests.Management
                 bridge.Database.CloseDatabase();
             }
         }
+    
+
+        /// <summary>
+        /// MA-11, the ledger runnables through MainForm.runRunnable (dates answered with the whole
+        /// year): FindSyggFromGlEntries makes the ΚΕΠΥΟ summary of the entry with one type-1
+        /// customer; FindMyfDataGl2014 marks the entry with one customer (Α) and one wholesale
+        /// sales account (Γ) as a wholesale sale of 100.
+        /// </summary>
+        [Fact]
+        public void GuessesSummariesAndMyfDataFromLedgerEntries()
+        {
+            int year = Year.Current.ToInteger(true);
+            using (var gl = new GlCompany(year))
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                gl.Account("30.00.000", "Πελάτης Α", "1");
+                gl.Account("70.00.000", "Πωλήσεις", "2");
+                gl.Account("30.01.000", "Πελάτης Β", "Α");
+                gl.Account("70.01.000", "Χονδρικές πωλήσεις", "Γ");
+                gl.Entry(1, new System.DateTime(year, 2, 1), "30.00.000", 124m, 0m, "70.00.000", 0m, 124m);
+                gl.Entry(2, new System.DateTime(year, 2, 1), "30.01.000", 124m, 0m, "70.01.000", 0m, 100m);
+                var environment = new global::Em.EmEnvironment(gl.Environment);
+                environment.User = QuarofenUi.UserSelection(environment.RootTables, null, UserRight.None, true);
+                var right = (UserCmpRec)environment.RootTables.UserCmps.Create();
+                right.UserName = environment.User.UserName;
+                right.CompanyId = "01";
+                right.Insert();
+
+                using (var main = Install.Main(environment))
+                {
+                    Install.Call(main, "runRunnable", Install.New("Runnables.FindSyggFromGlEntries", environment));
+                    Install.Call(main, "runRunnable", Install.New("Runnables.FindMyfDataGl2014", environment));
+                }
+
+                Assert.DoesNotContain(dialogs.Seen, s => s.Contains("Σφάλμα"));
+                var sygg = gl.Db.Syggentrotikes.LoadMany(null).Cast<global::Gl.SyggRec>().Single();
+                Assert.Equal("30.00.000", sygg.AccountCode);
+                Assert.Equal(124m, sygg.Amount);
+                var myf = gl.Db.Entries.LoadMany("RCOUNT = 2 AND WINFLAG = '1'")[0];
+                Assert.Equal("N", myf["MYF_XONDR_PVL"]);
+                Assert.Equal("Πελάτης Β", myf["MYF_COMPANY"]);
+                Assert.Equal(100m, Cv.ToDecimal(myf["MYF_CLEAN_AMOUNT"]));
+            }
+        }
+
+        /// <summary>
+        /// MA-11, the other Εργαλεία runnables through MainForm.runRunnable on one company, their
+        /// reports read from the memo they show: RecalculateTranPrices (the lines' VAT),
+        /// UpdateKenaItemsTxns (the returnable item's line and sale totals), EnhmTotalFifoCost (4 in
+        /// stock: 3 bought for 36, 1 at the opening 5), FixAxLineTxnId (the cheque's lines in date
+        /// order), UndoMultipleArtablMigration (ΩΩ1 back to Ω1), FixArinvtArapoxMixedLangApografi
+        /// (the Greek Δ1 warehouse row merged into D1), CheckMixedLanguage (the Latin A in ΚAΦΕ)
+        /// and CheckUniqueRecords (two customers with no code).
+        /// </summary>
+        [Fact]
+        public void RecalculatesLinesFifoAndChequesAndFixesCodes()
+        {
+            using (var ma = new Install())
+            using (var main = Install.Main(ma.Environment))
+            using (var dialogs = new Dialogs(DialogResult.OK) { Fill = Install.Typing("Α") })
+            {
+                Install.Call(ma.Companies(), "newCompanyClicked", (object)null);
+                var memos = new System.Collections.Generic.List<string>();
+                dialogs.Fill = f => memos.AddRange(f.Controls.OfType<TextBox>().Select(t => t.Text));
+                var right = (UserCmpRec)ma.Root.UserCmps.Create();
+                right.UserName = ma.Environment.User.UserName;
+                right.CompanyId = "01";
+                right.Insert();
+                var em = new global::Em.EmDatabase(new global::Em.EmEnvironment(ma.Environment), "01", Year.Current);
+                em.OpenDatabase(false);
+                System.Action<string, string, string> param = (pin, code, par) =>
+                {
+                    var rec = (global::Em.ArtablRec)em.Artabl.Create();
+                    rec.PinCode = pin; rec.PaCode = code; rec.PaDescr = code; rec.PaParSet(pin == "AGR" ? 7 : 1, par);
+                    rec.Insert();
+                };
+                if (em.Artabl.FpaCategories.LoadRec("1") == null) param(em.Artabl.FpaCategories.Code, "1", "24");
+                param("PVL", "ΤΔ", "");
+                param("AGR", "ΤΑ", "+ N N"); // quantity and value in
+                param("PVL", "ΩΩ1", "");
+                foreach (var code in new[] { "Ε1", "Ε2", "D1" })
+                {
+                    var item = (global::Em.ItemRec)em.Items.Create();
+                    item["ITEM"] = code;
+                    if (code == "Ε1") item["ITEM_TYPE"] = "keno";
+                    if (code == "Ε2") { item["APEISQTY"] = 1m; item["APEISAJ"] = 5m; item["YTDEISQTY"] = 3m; } // 4 in stock
+                    item.Insert();
+                }
+                foreach (var code in new[] { "D1", "Δ1" })
+                {
+                    var storage = (global::Em.ItemStorageRec)em.ItemStorages.Create();
+                    storage["ITEM"] = code; storage["APXCODE"] = "01"; storage.ApEisQty = code == "D1" ? 0 : 5;
+                    storage.Insert();
+                }
+                var sale = (global::Em.SaleRec)em.Sales.Create();
+                sale.InvCode = "ΤΔ"; sale.InvSeira = 1; sale.InvNo = 1; sale.InvDate = System.DateTime.Today;
+                sale["Lines"] = new ModelList();
+                var line = (global::Em.SaleLineRec)em.SaleLines.Create();
+                line["ITEM"] = "Ε1"; line.Qty = 1; line.Price = 100; line.ExtPrice = 100; line.TaxCode = "1";
+                sale.RelatedModelList("Lines").Add(line);
+                sale.Insert();
+                sale.InsertLines();
+                var purch = (global::Em.PurchRec)em.Purchases.Create();
+                purch["INVCODE"] = "ΤΑ"; purch["SEIRA"] = 1; purch["INVNO"] = 1; purch["INVDTE"] = System.DateTime.Today;
+                purch["Lines"] = new ModelList();
+                var pline = (global::Em.PurchLineRec)em.PurchaseLines.Create();
+                pline["ITEM"] = "Ε2"; pline.Qty = 3; pline.Price = 12; pline.ExtPrice = 36; pline.TaxCode = "1";
+                purch.RelatedModelList("Lines").Add(pline);
+                purch.Insert();
+                purch.InsertLines();
+                var cheque = (global::EvriRio.Record)em.Axiogrs.Create();
+                cheque["AX_ID"] = 1;
+                cheque.Insert();
+                foreach (var no in new[] { 1, 2 }) // the later line holds the first TXN_ID
+                {
+                    var ax = (global::Em.AxiogrLineRec)em.AxiogrLines.Create();
+                    ax.AxId = 1; ax.InvNo = no; ax.TxnId = no; ax.InvDate = new System.DateTime(Year.Current.ToInteger(true), 2, 3 - no);
+                    ax.Insert();
+                }
+                var cust = (global::EvriRio.Record)em.Customers.Create();
+                cust["CUSTNO"] = "001"; cust["COMPANY"] = "ΚAΦΕ";
+                cust.Insert();
+                em.CloseDatabase();
+
+                foreach (var name in new[] { "RecalculateTranPrices", "UpdateKenaItemsTxns", "EnhmTotalFifoCost", "FixAxLineTxnId",
+                    "UndoMultipleArtablMigration", "FixArinvtArapoxMixedLangApografi", "CheckMixedLanguage" })
+                    Install.Call(main, "runRunnable", Install.New("Runnables." + name, ma.Environment));
+                em.OpenDatabase(false);
+                em.Driver.ExecuteNonQuery("INSERT INTO arcust (CUSTNO, COMPANY) VALUES (NULL, 'Α'), (NULL, 'Β')");
+                em.CloseDatabase();
+                Install.Call(main, "runRunnable", Install.New("Runnables.CheckUniqueRecords", ma.Environment));
+
+                Assert.DoesNotContain(dialogs.Seen, s => s.Contains("Σφάλμα"));
+                em.OpenDatabase(false);
+                var saleLine = em.SaleLines.LoadMany(null)[0];
+                Assert.Equal(24m, Cv.ToDecimal(saleLine["FPITEM"]));
+                Assert.Equal(8.64m, Cv.ToDecimal(em.PurchaseLines.LoadMany(null)[0]["FPITEM"]));
+                Assert.Equal(1, Cv.ToInteger(saleLine["IS_KENO"]));
+                sale = (global::Em.SaleRec)em.Sales.LoadMany(null)[0];
+                Assert.Equal(new[] { 100m, 24m }, new[] { sale.KenaSub, sale.KenaTax });
+                Assert.Equal(41m, Cv.ToDecimal(em.Items.LoadRec("Ε2")["TOTALCOSTFIFO"]));
+                Assert.Equal(new[] { 2, 1 }, em.AxiogrLines.LoadMany(null, "INVNO").Cast<global::Em.AxiogrLineRec>().Select(l => l.TxnId));
+                Assert.Contains(memos, m => m.Contains("διορθώθηκαν ή επιβεβαιώθηκαν τα 1"));
+                Assert.NotNull(em.Artabl.LoadRec(new PrimaryKey { ["PIN_CODE"] = "PVL", ["PA_CODE"] = "Ω1" }));
+                Assert.Equal(new[] { "D1" }, em.ItemStorages.LoadMany(null).Cast<global::Em.ItemStorageRec>().Select(r => Cv.ToString(r["ITEM"])));
+                Assert.Equal(5m, ((global::Em.ItemStorageRec)em.ItemStorages.LoadMany(null)[0]).ApEisQty);
+                Assert.Contains(memos, m => m.Contains("Βρέθηκαν 1 περιπτώσεις διγλωσσίας"));
+                Assert.Equal("ΚΑΦΕ", em.Customers.LoadRec(new PrimaryKey("CUSTNO", "001"))["COMPANY"]);
+                Assert.Contains(memos, m => m.Contains("Πίνακας arcust"));
+                em.CloseDatabase();
+            }
+        }
     }
 }
