@@ -208,8 +208,8 @@ namespace EvriRio.PrintForms
         }
 
         /// <summary>
-        /// The form is painted on a fixed 100 by 100 surface whatever the paper size; the first
-        /// page of each job builds the pagination.
+        /// The form is painted at 100 dpi and 100% whatever the paper size (under Mono at 96 dpi and
+        /// 75%, in points); the first page of each job builds the pagination.
         /// </summary>
         void printDoc_PrintPage(object sender, PrintPageEventArgs e)
         {
