@@ -35,6 +35,20 @@ namespace Tests.Em
             return File.ReadAllText(file);
         }
 
+        /// <summary>The purchase ΤΙΑ 1/7 of 1-3-2024 from Π100, 10 of A1 at 1.00, saved and posted as PurchForm does it.</summary>
+        internal static void purchase(EmCompany em)
+        {
+            var purch = (PurchRec)em.Db.Purchases.Create();
+            purch.ClearLines();
+            purch.InvCode = "ΤΙΑ"; purch.InvSeira = 1; purch.InvNo = 7;
+            purch.InvDate = new DateTime(2024, 3, 1);
+            purch.VendNo = "Π100";
+            EmJobsTests.addLine(purch, em.Db.PurchaseLines, "A1", 10, 1m);
+            ((PurchLineRec)purch.RelatedModelList("Lines")[0]).Recalculate(0m); // as PurchForm's line cells do
+            purch.Recalculate();
+            purch.Insert(); purch.InsertLines(); purch.Post(true);
+        }
+
         /// <summary>A sale saved and posted as SaleForm.insertBg does it.</summary>
         internal static void sale(EmCompany em, int no, DateTime date, string item, decimal qty, decimal price, string terms = "")
         {

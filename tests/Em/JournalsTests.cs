@@ -97,15 +97,7 @@ namespace Tests.Em
 
                 // A purchase of 10 at 1.00 and a sale of 4 at 2.50 (imports and exports), then
                 // the forms: 3 unfit at 2.00 out, 2 at 1.50 moved to 02, bread from recipe Σ1.
-                var purch = (PurchRec)em.Db.Purchases.Create();
-                purch.ClearLines();
-                purch.InvCode = "ΤΙΑ"; purch.InvSeira = 1; purch.InvNo = 7;
-                purch.InvDate = new DateTime(2024, 3, 1);
-                purch.VendNo = "Π100";
-                EmJobsTests.addLine(purch, em.Db.PurchaseLines, "A1", 10, 1m);
-                ((PurchLineRec)purch.RelatedModelList("Lines")[0]).Recalculate(0m);
-                purch.Recalculate();
-                purch.Insert(); purch.InsertLines(); purch.Post(true);
+                EmReportsTests.purchase(em);
                 sale(em, 1, new DateTime(2024, 4, 2), "A1", 4, 2.5m);
                 StatefulModelForm form = EmJobsTests.open(main, new CorrectionForm(em.Db));
                 EmJobsTests.stockLine(EmJobsTests.newDocument(form, "ΑΚ", 1, new DateTime(2024, 6, 1)), em.Db.CorrectionLines, "A1", 3, 2m);
@@ -271,15 +263,7 @@ namespace Tests.Em
                 em.Item("A1", "Βίδα γαλβανιζέ", 2.5m);
                 em.Person(true, "Π001", "Πελάτης Α");
                 em.Person(false, "Π100", "Προμηθευτής Β");
-                var purch = (PurchRec)em.Db.Purchases.Create();
-                purch.ClearLines();
-                purch.InvCode = "ΤΙΑ"; purch.InvSeira = 1; purch.InvNo = 7;
-                purch.InvDate = new DateTime(2024, 3, 1);
-                purch.VendNo = "Π100";
-                EmJobsTests.addLine(purch, em.Db.PurchaseLines, "A1", 10, 1m);
-                ((PurchLineRec)purch.RelatedModelList("Lines")[0]).Recalculate(0m);
-                purch.Recalculate();
-                purch.Insert(); purch.InsertLines(); purch.Post(true);
+                EmReportsTests.purchase(em);
                 sale(em, 1, new DateTime(2024, 4, 2), "A1", 4, 2.5m);
 
                 string text = journal(em, "ΗΠ", report("JournalForBridgeVerification", true, em.Db));

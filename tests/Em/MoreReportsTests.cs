@@ -27,17 +27,7 @@ namespace Tests.Em
             em.Item("B2", "Παξιμάδι", 1m);
             em.Person(true, "Π001", "Πελάτης Α");
             em.Person(false, "Π100", "Προμηθευτής Β");
-            var purch = (PurchRec)em.Db.Purchases.Create();
-            purch.ClearLines();
-            purch.InvCode = "ΤΙΑ"; purch.InvSeira = 1; purch.InvNo = 7;
-            purch.InvDate = new DateTime(2024, 3, 1);
-            purch.VendNo = "Π100";
-            EmJobsTests.addLine(purch, em.Db.PurchaseLines, "A1", 10, 1m);
-            ((PurchLineRec)purch.RelatedModelList("Lines")[0]).Recalculate(0m); // as PurchForm's line cells do
-            purch.Recalculate();
-            purch.Insert();
-            purch.InsertLines();
-            purch.Post(true);
+            EmReportsTests.purchase(em);
             sale(em, 1, new DateTime(2024, 4, 2), "A1", 4, 2.5m);
             return em;
         }

@@ -8,6 +8,14 @@ namespace Tests.Management
 {
     public class RunnablesTests
     {
+        /// <summary>The user's access to company 01, as Management's users screen grants it.</summary>
+        static void grant(RootDatabase root, string userName)
+        {
+            var right = (UserCmpRec)root.UserCmps.Create();
+            right.UserName = userName;
+            right.CompanyId = "01";
+            right.Insert();
+        }
         /// <summary>
         /// MA-11 through MainForm.runRunnable, every question answered: RecalculateYpoloipa sets the
         /// balances of an item and a customer from their opening and year totals; CopyPersons copies
@@ -22,10 +30,7 @@ namespace Tests.Management
             {
                 Install.Call(ma.Companies(), "newCompanyClicked", (object)null);
                 dialogs.Fill = null;
-                var right = (UserCmpRec)ma.Root.UserCmps.Create();
-                right.UserName = ma.Environment.User.UserName;
-                right.CompanyId = "01";
-                right.Insert();
+                grant(ma.Root, ma.Environment.User.UserName);
                 var em = new global::Em.EmDatabase(new global::Em.EmEnvironment(ma.Environment), "01", Year.Current);
                 em.OpenDatabase(false);
                 var item = (global::Em.ItemRec)em.Items.Create();
@@ -76,10 +81,7 @@ namespace Tests.Management
                 Assert.Equal(0m, gl.Db.Accounts.LoadRec("38.00.000").CreditGetYear(true));
                 var environment = new global::Em.EmEnvironment(gl.Environment);
                 environment.User = QuarofenUi.UserSelection(environment.RootTables, null, UserRight.None, true);
-                var right = (UserCmpRec)environment.RootTables.UserCmps.Create();
-                right.UserName = environment.User.UserName;
-                right.CompanyId = "01";
-                right.Insert();
+                grant(environment.RootTables, environment.User.UserName);
 
                 using (var main = Install.Main(environment))
                     Install.Call(main, "doRecompGl");
@@ -105,10 +107,7 @@ namespace Tests.Management
             using (var dialogs = new Dialogs(DialogResult.OK) { Fill = Install.Typing("Α") })
             {
                 Install.Call(ma.Companies(), "newCompanyClicked", (object)null);
-                var right = (UserCmpRec)ma.Root.UserCmps.Create();
-                right.UserName = ma.Environment.User.UserName;
-                right.CompanyId = "01";
-                right.Insert();
+                grant(ma.Root, ma.Environment.User.UserName);
                 var em = new global::Em.EmDatabase(new global::Em.EmEnvironment(ma.Environment), "01", Year.Current);
                 em.OpenDatabase(false);
                 var type = (global::Em.ArtablRec)em.Artabl.Create();
@@ -191,10 +190,7 @@ namespace Tests.Management
                 gl.Entry(2, new System.DateTime(year, 2, 1), "30.01.000", 124m, 0m, "70.01.000", 0m, 100m);
                 var environment = new global::Em.EmEnvironment(gl.Environment);
                 environment.User = QuarofenUi.UserSelection(environment.RootTables, null, UserRight.None, true);
-                var right = (UserCmpRec)environment.RootTables.UserCmps.Create();
-                right.UserName = environment.User.UserName;
-                right.CompanyId = "01";
-                right.Insert();
+                grant(environment.RootTables, environment.User.UserName);
 
                 using (var main = Install.Main(environment))
                 {
@@ -232,10 +228,7 @@ namespace Tests.Management
                 Install.Call(ma.Companies(), "newCompanyClicked", (object)null);
                 var memos = new System.Collections.Generic.List<string>();
                 dialogs.Fill = f => memos.AddRange(f.Controls.OfType<TextBox>().Select(t => t.Text));
-                var right = (UserCmpRec)ma.Root.UserCmps.Create();
-                right.UserName = ma.Environment.User.UserName;
-                right.CompanyId = "01";
-                right.Insert();
+                grant(ma.Root, ma.Environment.User.UserName);
                 var em = new global::Em.EmDatabase(new global::Em.EmEnvironment(ma.Environment), "01", Year.Current);
                 em.OpenDatabase(false);
                 System.Action<string, string, string> param = (pin, code, par) =>
