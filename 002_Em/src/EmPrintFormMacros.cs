@@ -1956,13 +1956,13 @@ namespace Em
                 macros.Set("% ΦΠΑ " + i.ToString(), "vat" + i.ToString(), ((EmDatabase)table.Database).VatCategories.GetPercentageOrZero(i.ToString()));
 
             for (int i = 1; i <= 8; i++)
-                macros.Set("Μεικτή αξία " + i.ToString(), "mixed" + i.ToString(), "MIXED" + i.ToString());
+                macros.Set("Μεικτή αξία " + i.ToString(), "mixed" + i.ToString(), rec, "MIXED" + i.ToString());
 
             for (int i = 1; i <= 8; i++)
-                macros.Set("Καθ. αξία " + i.ToString(), "sub" + i.ToString(), "SUB" + i.ToString());
+                macros.Set("Καθ. αξία " + i.ToString(), "sub" + i.ToString(), rec, "SUB" + i.ToString());
 
             for (int i = 1; i <= 8; i++)
-                macros.Set("Αξία ΦΠΑ " + i.ToString(), "tax" + i.ToString(), "TAX" + i.ToString());
+                macros.Set("Αξία ΦΠΑ " + i.ToString(), "tax" + i.ToString(), rec, "TAX" + i.ToString());
 
             decimal inv_amt = rec == null ? 0 : rec.InvoiceAmount;
             decimal tot_sub = rec == null ? 0 : rec.TotalSub;
@@ -1971,7 +1971,7 @@ namespace Em
             // receipt's own amount differs from that sum.
             decimal gr_tot = tot_sub + tot_tax;
 
-            macros.Set("Πληρωτέο", "invtime", inv_amt);
+            macros.Set("Πληρωτέο", "invamt", inv_amt);
             macros.Set("Σύνολο καθ.αξίας", "totsub", tot_sub);
             macros.Set("Σύνολο αξίας ΦΠΑ", "tottax", tot_tax);
             macros.Set("Τελικό Σύνολο", "grtotal", gr_tot);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using EvriRio;
+using EvriRio.PrintForms.Laser;
 using Em;
 using Tests.Em;
 using Tests.Gl;
@@ -110,7 +111,8 @@ namespace Tests.Retail
         /// <summary>
         /// RE-3: on the sales screen an item by barcode and one by code, price, quantity and
         /// discount keys, payment in cash and card; the sale is saved for the register with its
-        /// counters, and the receipt goes to the fiscal-server folder.
+        /// counters, and the receipt goes to the fiscal-server folder; then, on the CUPS printer
+        /// "PDF" where there is one, through a laser print form, its time and VAT 1 net value.
         /// </summary>
         [Fact]
         public void RE3_SalesScreenSavesTheSaleAndWritesTheReceiptForTheFiscalServer()
@@ -166,6 +168,28 @@ namespace Tests.Retail
                     "1^S^ΖΑΧΑΡΗ^^2.000^3.00^0^24.00^",
                     "3^10.00^2^^1^^",
                     "3^18.32^1^^1^^" }, File.ReadAllLines(receipt));
+
+                // The same receipt through a laser print form (domain RTL) on the CUPS printer "PDF".
+                if (!CupsPdf.Installed)
+                    return;
+                var form = new global::EvriRio.PrintForms.PrintForm();
+                form.SetDefaultNewValues();
+                var canvas = new Canvas { Location = new System.Drawing.PointF(0, 0), Size = new System.Drawing.SizeF(200, 50) };
+                canvas.Children.Add(new Element { Text = "@invtime", Location = new System.Drawing.PointF(10, 10), Size = new System.Drawing.SizeF(60, 10) });
+                canvas.Children.Add(new Element { Text = "@sub1", Decimals = 2, Location = new System.Drawing.PointF(10, 20), Size = new System.Drawing.SizeF(60, 10) });
+                form.Plates[0].Children.Add(canvas);
+                var ft = new FastText();
+                form.ToFastText(ft);
+                var pf = (PrintFormRec)pos.Em.Environment.RootTables.PrintForms.Create();
+                pf.Prefix = "RTL"; pf.Code = "ΑΠ1"; pf.Title = "Απόδειξη"; pf.Content = ft.Serialize();
+                pf.Insert();
+                register.ReceiptPrintDeviceType_WindowsPrinter = true;
+                register.ReceiptWindowsPrinterName = "PDF";
+                register.ReceiptFormat_PrintForm = true;
+                register.ReceiptPrintForm = "ΑΠ1";
+                DateTime since = DateTime.Now.AddSeconds(-1);
+                Call(pos.App, "PrintRetailSale", register, sale);
+                Assert.Contains(sale.InvTime, CupsPdf.Printed(since, "22.84"));
             }
         }
 
