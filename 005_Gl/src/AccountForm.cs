@@ -249,15 +249,11 @@ namespace Gl {
 
                 if (doit)
                 {
-                    // The name goes into the record. The address parts go through the text boxes
-                    // so that they pass the normal field binding.
+                    // The name and the address parts go into the record; the bound boxes show them.
                     accountRec.Description = vies[0];
-                    if (txtAddr1 != null)
-                    {
-                        txtAddr1.Text = vies[1];
-                        txtZip.Text = vies[2];
-                        txtCity.Text = vies[3];
-                    }
+                    accountRec["ADDR1"] = vies[1];
+                    accountRec["ZIP"] = vies[2];
+                    accountRec["CITY"] = vies[3];
                 }
             }
         }
@@ -341,10 +337,10 @@ namespace Gl {
                     doit = true;
                 if (doit)
                 {
-                    txtAddr1.Text = EvriRio.AADE.aadeSoap.Address;
-                    txtZip.Text = EvriRio.AADE.aadeSoap.Zip;
-                    txtCity.Text = EvriRio.AADE.aadeSoap.City;
-                    txtDoy.Text = EvriRio.AADE.aadeSoap.Doy;
+                    accountRec["ADDR1"] = EvriRio.AADE.aadeSoap.Address;
+                    accountRec["ZIP"] = EvriRio.AADE.aadeSoap.Zip;
+                    accountRec["CITY"] = EvriRio.AADE.aadeSoap.City;
+                    accountRec["DOY"] = EvriRio.AADE.aadeSoap.Doy;
                 }
             }
         }

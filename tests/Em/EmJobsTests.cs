@@ -487,6 +487,28 @@ namespace Tests.Em
                 press(form, Keys.Alt | Keys.W);
                 Assert.Equal(2, dialogs.Seen.Skip(seen).Count(s => s.Contains("Το ΑΦΜ δεν επιβεβαιώνεται")));
                 Assert.Equal("ΒΗΤΑ ΤΕΧΝΙΚΗ Ο.Ε.", person.Company);
+
+                // Gl's account form: Alt+V on one account, Alt+W on another (Gl's company user), F10 saves the address.
+                using (var gl = new GlCompany(em: em))
+                {
+                    var glSettings = gl.Db.Settings.LoadOrCreate();
+                    glSettings.CheckVatUserName = glSettings.CheckVatPassword = "quarofen";
+                    gl.Db.Settings.Save(glSettings);
+                    foreach (var (code, afm, key) in new[] { ("30.00.001", "123123128", Keys.V), ("30.00.002", "800123456", Keys.W) })
+                    {
+                        gl.Account(code, "Πελάτης", "Α");
+                        var accounts = open(main, new global::Gl.AccountForm(gl.Db));
+                        accounts.EditState(gl.Db.Accounts.LoadRec(code).GetPrimaryKey());
+                        accounts.IModel["AFMCNT"] = "GR";
+                        accounts.IModel["AFM"] = afm;
+                        press(accounts, Keys.Alt | key);
+                        accounts.PerformCommit();
+                    }
+                    var vies = gl.Db.Accounts.LoadRec("30.00.001");
+                    var registry = gl.Db.Accounts.LoadRec("30.00.002");
+                    Assert.Equal(new object[] { "ΑΛΦΑ ΕΜΠΟΡΙΚΗ Α.Ε.", "ΕΡΜΟΥ 12", "10563", "ΑΘΗΝΑ" }, new[] { vies.Description, vies["ADDR1"], vies["ZIP"], vies["CITY"] });
+                    Assert.Equal(new object[] { "ΤΣΙΜΙΣΚΗ 45", "54623", "ΘΕΣΣΑΛΟΝΙΚΗ", "Δ' ΘΕΣΣΑΛΟΝΙΚΗΣ" }, new[] { registry["ADDR1"], registry["ZIP"], registry["CITY"], registry["DOY"] });
+                }
             }
         }
 
