@@ -5,6 +5,7 @@ using Sx;
 using Kepyo.MYF;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using EvriRio.DAL;
@@ -1160,7 +1161,9 @@ namespace Kepyo
         {
             // The exempt-transactions report reads its own database for the same company and year.
             // That database is closed after the report, whether it completes, is cancelled or
-            // throws.
+            // throws; on screen, the view runs the report (and its reprints) after runReport
+            // returns, so the database is closed when the view closes.
+            Form[] children = MdiChildren;
             Em.EmDatabase dbEm = new Em.EmDatabase(new Em.EmEnvironment(environment), environment.KepyoTables.Company.Id, environment.KepyoTables.Year);
             try
             {
@@ -1179,7 +1182,11 @@ namespace Kepyo
             }
             finally
             {
-                dbEm.CloseDatabase();
+                Form view = MdiChildren.Except(children).FirstOrDefault();
+                if (view != null)
+                    view.FormClosed += delegate { dbEm.CloseDatabase(); };
+                else
+                    dbEm.CloseDatabase();
             }
         }
 

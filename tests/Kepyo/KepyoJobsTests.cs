@@ -285,7 +285,7 @@ namespace Tests.Kepyo
         }
 
         [Fact]
-        public void KE4_VatExemptTransactionsReportGoesToATextFile()
+        public void KE4_VatExemptTransactionsReportGoesToATextFileAndTheScreen()
         {
             using (var k = new KepyoCompany())
             {
@@ -310,6 +310,28 @@ namespace Tests.Kepyo
                 Assert.Contains("094014298", line);
                 Assert.Contains("Ερμού 12 Αθήνα", line);
                 Assert.Matches(@"\s1\s+300[,.]00\s*$", line);
+
+                // The same menu entry to the screen (Οθόνη): the view runs the report after the
+                // entry returns, over the database the entry opened, which closes with the view.
+                // Closed at once, it either fails mid-read or is reopened by a read and left open.
+                using (var main = new Main())
+                using (var dialogs = new Dialogs(DialogResult.OK))
+                {
+                    main.Show();
+                    const BindingFlags inside = BindingFlags.Instance | BindingFlags.NonPublic;
+                    typeof(global::Kepyo.MainForm).GetField("environment", inside).SetValue(main, k.Environment);
+                    typeof(global::Kepyo.MainForm).GetMethod("mnuVatExemptedTxns_Click", inside).Invoke(main, new object[] { null, EventArgs.Empty });
+                    var preview = (ReportViewForm)main.MdiChildren.Single();
+                    var body = (ListBox)preview.GetType().GetField("lstReportBody", inside).GetValue(preview);
+                    for (var until = DateTime.Now.AddSeconds(20); DateTime.Now < until && !body.Items.Cast<string>().Any(l => l.Contains("Τέλος εκτύπωσης")) && !dialogs.Seen.Any(d => d.Contains("Σφάλμα")); )
+                        Application.DoEvents();
+                    Assert.False(dialogs.Seen.Any(d => d.Contains("Σφάλμα")), string.Join("\n", dialogs.Seen));
+                    Assert.Matches(@"Πελάτης Β\s+094014298\s.*\s1\s+300[,.]00\s*$", body.Items.Cast<string>().Single(l => l.Contains("Πελάτης")));
+                    var db = (EmDatabase)preview.ExecutionParams.Report.GetType().GetField("database", inside).GetValue(preview.ExecutionParams.Report);
+                    Assert.True(db.IsDatabaseOpen());
+                    preview.Close();
+                    Assert.False(db.IsDatabaseOpen());
+                }
             }
         }
     }
