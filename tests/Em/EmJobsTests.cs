@@ -315,6 +315,9 @@ namespace Tests.Em
             using (var dialogs = new Dialogs(DialogResult.OK))
             using (var main = DesignersTests.open(em))
             {
+                var tia = (ArtablRec)em.Db.Artabl.PurchTypes.LoadRec("ΤΙΑ");
+                tia.PaParSet(6, "+ N N N"); // its wholesale purchases post to the vendor, as OLAP gathers them
+                tia.Update();
                 var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
                 var entry = (MenuEntry)typeof(global::Em.MainForm).GetField("olapDesignerMenuEntry", flags).GetValue(main);
                 entry.ClickHandler(entry);
@@ -330,6 +333,15 @@ namespace Tests.Em
                 Assert.Single(rows);
                 Assert.Equal("Πελάτης Α", rows[0]["CAPTION"]);
                 Assert.Equal(10m, Cv.ToDecimal(rows[0]["VALUE_2024"]));
+
+                // Δεδομένα: Αγορές, the purchase's 10 of A1 from the vendor beside the sale's 4.
+                model.GetType().GetProperty("ValueFunction").SetValue(model, "qtySum");
+                Assert.Equal(4m, Cv.ToDecimal(rows[0]["VALUE_2024"]));
+                form.Controls.OfType<QuarofenDropDownList>().Single(c => c.AttributeName == "Domain").SelectedIndex = 1;
+                Assert.Single(rows);
+                Assert.Equal("Προμηθευτής Β", rows[0]["CAPTION"]);
+                Assert.Equal(10m, Cv.ToDecimal(rows[0]["VALUE_2024"]));
+                Assert.Equal("Προμηθευτές", ((QuarofenGridColumnCollection)model.GetType().GetProperty("GridColumns").GetValue(model))[0].Caption);
             }
         }
 

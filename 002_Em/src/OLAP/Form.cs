@@ -106,9 +106,11 @@ namespace Em.OLAP {
             List<Year> yearModels = database.Driver.GetExistingDatabasesYears(database.Company.Id);
 
             DataCollector collector = new DataCollector(database, compIds, yearModels, true);
+            DataCollector purchasesCollector = new DataCollector(database, compIds, yearModels, false);
 
             try {
                 collector.Gather(this);
+                purchasesCollector.Gather(this);
 
                 Quest.Inform("Η εργασία ολοκληρώθηκε", this);
             } catch (Exception e) {
@@ -155,6 +157,7 @@ namespace Em.OLAP {
                 }
                 set {
                     domain = value;
+                    manager = new Manager(database, domain == "PVL");
                     onPropertyChanged("Domain");
                 }
             }
@@ -345,7 +348,8 @@ namespace Em.OLAP {
 
             /// <summary>
             /// This builds a grouped query that returns CODE, CAPTION and VALUE for each distinct
-            /// value of the dimension field. With no cellsType, VALUE is the constant 0.
+            /// value of the dimension field in the facts of the chosen domain. With no cellsType,
+            /// VALUE is the constant 0.
             /// </summary>
             private ModelList getSingleDimension(DimensionType dimType, ValueType cellsType = null, string filter = null) {
                 string sql;
@@ -356,13 +360,13 @@ namespace Em.OLAP {
                     // comes back null.
                     string join = "LEFT JOIN OlapDimensions dims ON dims.DOMAIN = " + database.Driver.FormatString(domain) + " AND dims.TYPE = " + database.Driver.FormatString(dimType.FieldName) + " AND dims.VALUE = facts." + dimType.FieldName;
 
-                    sql = "SELECT facts." + dimType.FieldName + " AS CODE, dims.CAPTION AS CAPTION, " + cells + " AS VALUE FROM OlapFacts facts " + join;
+                    sql = "SELECT facts." + dimType.FieldName + " AS CODE, dims.CAPTION AS CAPTION, " + cells + " AS VALUE FROM OlapFacts facts " + join + " WHERE facts.DOMAIN = " + database.Driver.FormatString(domain);
                 } else {
-                    sql = "SELECT " + dimType.FieldName + " AS CODE, " + dimType.FieldName + " AS CAPTION, " + cells + " AS VALUE FROM OlapFacts";
+                    sql = "SELECT " + dimType.FieldName + " AS CODE, " + dimType.FieldName + " AS CAPTION, " + cells + " AS VALUE FROM OlapFacts WHERE DOMAIN = " + database.Driver.FormatString(domain);
                 }
 
                 if (filter != null) {
-                    sql += " WHERE " + filter;
+                    sql += " AND " + filter;
                 }
 
                 // Grouping is by the field alone. The joined caption and a constant value are not
