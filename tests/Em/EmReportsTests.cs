@@ -219,7 +219,8 @@ namespace Tests.Em
         /// ALL-13, the text path: a saved sale printed through its type's text print form on a
         /// printer described as dot-matrix, the CUPS raw queue "RAW" that .ci/run keeps stopped, so
         /// the job stays in the spool: it holds the form's text in code page 737 (RawPrinter through
-        /// stubs/winspool). Without that queue the test returns at once.
+        /// stubs/winspool), each line ending in CR LF as on Windows, and the newest job is the
+        /// test's own. Without that queue the test returns at once.
         /// </summary>
         [Fact]
         public void ALL13_SaleIsPrintedThroughATextFormAsARawJob()
@@ -253,9 +254,10 @@ namespace Tests.Em
                 var lpstat = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("lpstat", "-o RAW") { UseShellExecute = false, RedirectStandardOutput = true });
                 string printed = "";
                 foreach (System.Text.RegularExpressions.Match job in System.Text.RegularExpressions.Regex.Matches(lpstat.StandardOutput.ReadToEnd(), @"^RAW-(\d+)", System.Text.RegularExpressions.RegexOptions.Multiline))
-                    printed += File.ReadAllText(string.Format("/var/spool/cups/d{0:00000}-001", int.Parse(job.Groups[1].Value)), Encoding.GetEncoding(737));
+                    printed = File.ReadAllText(string.Format("/var/spool/cups/d{0:00000}-001", int.Parse(job.Groups[1].Value)), Encoding.GetEncoding(737));
                 System.Diagnostics.Process.Start("cancel", "-a RAW").WaitForExit();
-                Assert.Contains("ΤΙΜΟΛΟΓΙΟ 4712", printed);
+                Assert.Contains("ΤΙΜΟΛΟΓΙΟ 4712\r\n", printed);
+                Assert.DoesNotMatch("(?<!\r)\n", printed);
             }
             finally { System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config); }
         }

@@ -446,13 +446,13 @@ namespace EvriRio.PrintForms.Text
                 this.handleLine(line, provider, ref outputLine, ref lineContinues);
                 if (!lineContinues)
                 {
-                    result.AppendLine(outputLine);
+                    result.Append(outputLine + RawPrinter.NewLine);
                     outputLine = string.Empty;
                 }
             }
             if (outputLine.Length > 0)
             {
-                result.AppendLine(outputLine);
+                result.Append(outputLine + RawPrinter.NewLine);
                 outputLine = string.Empty;
             }
             return result.ToString();
