@@ -306,7 +306,7 @@ namespace Tests.Em
 
         /// <summary>
         /// OLAP › Σχεδιασμός (the entry MainForm builds), Συλλογή OLAP δεδομένων confirmed, then
-        /// the customers chosen as rows: the April sale's net value under its year.
+        /// the customers chosen as rows: the April sale's net value under its year, on the grid.
         /// </summary>
         [Fact]
         public void EM31_OlapGathersTheSalesAndShowsThemPerCustomerAndYear()
@@ -315,33 +315,40 @@ namespace Tests.Em
             using (var dialogs = new Dialogs(DialogResult.OK))
             using (var main = DesignersTests.open(em))
             {
-                var tia = (ArtablRec)em.Db.Artabl.PurchTypes.LoadRec("ΤΙΑ");
-                tia.PaParSet(6, "+ N N N"); // its wholesale purchases post to the vendor, as OLAP gathers them
-                tia.Update();
                 var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
                 var entry = (MenuEntry)typeof(global::Em.MainForm).GetField("olapDesignerMenuEntry", flags).GetValue(main);
                 entry.ClickHandler(entry);
                 var form = main.MdiChildren.OfType<global::Em.OLAP.Form>().Single();
                 var menu = new ContextMenu();
                 typeof(QuarofenForm).GetMethod("getPopupMenuItems", flags).Invoke(form, new object[] { menu.MenuItems });
-                menu.MenuItems.Cast<MenuItem>().First(m => m.Text == "Συλλογή OLAP δεδομένων").PerformClick();
+                var gather = menu.MenuItems.Cast<MenuItem>().First(m => m.Text == "Συλλογή OLAP δεδομένων");
+                // ΤΙΑ posts to no vendor here: the sales are gathered, no purchase, no error.
+                gather.PerformClick();
+                Assert.DoesNotContain("Σφάλμα", string.Join("\n", dialogs.Seen));
                 Assert.Contains("Η εργασία ολοκληρώθηκε", string.Join("\n", dialogs.Seen));
 
+                var tia = (ArtablRec)em.Db.Artabl.PurchTypes.LoadRec("ΤΙΑ");
+                tia.PaParSet(6, "+ N N N"); // its wholesale purchases post to the vendor, as OLAP gathers them
+                tia.Update();
+                gather.PerformClick();
+                Assert.DoesNotContain("Σφάλμα", string.Join("\n", dialogs.Seen));
+
+                // What the user reads: the grid's column captions and its rows under them.
+                var grid = form.Controls.OfType<QuarofenGrid>().Single();
+                Func<int, string> cell = col => Cv.ToString(grid.BoundModelList.Cast<IModel>().Single()[grid.Columns[col].AttributeName]);
                 object model = form.BoundModel;
                 model.GetType().GetProperty("RowsDimension").SetValue(model, "PERSON_CODE");
-                var rows = (ModelList)model.GetType().GetProperty("GridData").GetValue(model);
-                Assert.Single(rows);
-                Assert.Equal("Πελάτης Α", rows[0]["CAPTION"]);
-                Assert.Equal(10m, Cv.ToDecimal(rows[0]["VALUE_2024"]));
+                Assert.Equal(new[] { "Πελάτες", "2024" }, grid.Columns.Cast<QuarofenGridColumn>().Select(c => c.Caption));
+                Assert.Equal("Πελάτης Α", cell(0));
+                Assert.Equal(10m, Cv.ToDecimal(cell(1)));
 
                 // Δεδομένα: Αγορές, the purchase's 10 of A1 from the vendor beside the sale's 4.
                 model.GetType().GetProperty("ValueFunction").SetValue(model, "qtySum");
-                Assert.Equal(4m, Cv.ToDecimal(rows[0]["VALUE_2024"]));
+                Assert.Equal(4m, Cv.ToDecimal(cell(1)));
                 form.Controls.OfType<QuarofenDropDownList>().Single(c => c.AttributeName == "Domain").SelectedIndex = 1;
-                Assert.Single(rows);
-                Assert.Equal("Προμηθευτής Β", rows[0]["CAPTION"]);
-                Assert.Equal(10m, Cv.ToDecimal(rows[0]["VALUE_2024"]));
-                Assert.Equal("Προμηθευτές", ((QuarofenGridColumnCollection)model.GetType().GetProperty("GridColumns").GetValue(model))[0].Caption);
+                Assert.Equal(new[] { "Προμηθευτές", "2024" }, grid.Columns.Cast<QuarofenGridColumn>().Select(c => c.Caption));
+                Assert.Equal("Προμηθευτής Β", cell(0));
+                Assert.Equal(10m, Cv.ToDecimal(cell(1)));
             }
         }
 

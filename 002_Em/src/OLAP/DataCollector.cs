@@ -75,7 +75,7 @@ namespace Em.OLAP
                 worker.ReportProgress(0, "Φόρτωση συμπεριφορών");
                 // Only document codes that post to a customer or vendor end up here. The lines
                 // loaded below are limited to these codes, so lines of other document types never
-                // become facts.
+                // become facts; with no such code there is nothing to load.
                 Dictionary<string, invCodeBehaviour> invCodeBehaviours = gatherInvCodeBehaviours(otherDatabase);
                 List<string> invCodeConditions = new List<string>();
                 foreach (String invCode in invCodeBehaviours.Keys)
@@ -83,7 +83,7 @@ namespace Em.OLAP
                 
                 worker.ReportProgress(0, "Εύρεση εγγραφών, εταιρία " + compId + ", έτος " + year.Id);
                 Table table = forSales ? (Table) otherDatabase.SaleLines : (Table) otherDatabase.PurchaseLines;
-                List<PrimaryKey> pkeys = table.LoadIdentities(SqlSyntax.Or(invCodeConditions), null);
+                List<PrimaryKey> pkeys = invCodeConditions.Count == 0 ? new List<PrimaryKey>() : table.LoadIdentities(SqlSyntax.Or(invCodeConditions), null);
                 
                 for (int i = 0; i < pkeys.Count; i++)
                 {

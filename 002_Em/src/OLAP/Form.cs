@@ -70,6 +70,8 @@ namespace Em.OLAP {
             grid.AllowMoveRow = false;
             grid.AllowSelectMany = true;
             grid.FullRowNavigation = false;
+            // refreshData rebuilds the model's columns; the grid shows each new set.
+            formModel.GridColumns.ListChanged += columns => { grid.Columns.Clear(); grid.Columns.AddRange(columns); };
 
             // Load initial data
             formModel.Domain = "PVL";
