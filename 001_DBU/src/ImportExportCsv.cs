@@ -28,7 +28,7 @@ namespace DBU
 		// Read one line and separate into key/values pairs in a dictionary
 		protected override Dictionary<string, string> onRead()
 		{
-			string line = reader.ReadLine();
+			string line = readRecord();
 			if (line == null) // eof
 			{
 				return null;
@@ -42,7 +42,7 @@ namespace DBU
 				readFieldsNames(line);
 
 				parsedFieldsNames = true;
-				line = reader.ReadLine();
+				line = readRecord();
 				if (line == null)
 				{
 					return null; // eof
@@ -68,6 +68,31 @@ namespace DBU
 			}
 
 			return values;
+		}
+
+		// Read one record; a line break inside an enclosed value continues it on the next line
+		private string readRecord()
+		{
+			string record = reader.ReadLine();
+			while (record != null)
+			{
+				int count = 0;
+				for (int i = record.IndexOf(fields_enclosed_by); i != -1; i = record.IndexOf(fields_enclosed_by, i + fields_enclosed_by.Length))
+				{
+					count++;
+				}
+				if (count % 2 == 0)
+				{
+					break;
+				}
+				string next = reader.ReadLine();
+				if (next == null)
+				{
+					break;
+				}
+				record += "\r\n" + next;
+			}
+			return record;
 		}
 
 		private string getFieldName(int fieldNo)
