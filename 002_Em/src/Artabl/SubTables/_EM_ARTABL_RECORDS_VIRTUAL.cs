@@ -342,10 +342,9 @@ namespace Em.Artabl.Records
         //--------------------------------------------------------------------
         public void ResetYearToDateAdders()
         {
-            // Clears slots 0..11, one per month; unlike the other records here this loop starts at
-            // slot 0, not 1.
+            // Clears slots 3..14, one per month, where SaleRec posts January to December.
             for (int i = 0; i < 12; i++)
-                PaParSet(i, string.Empty);
+                PaParSet(i + 3, string.Empty);
         } //ResetYearToDateAdders()
     } //class SalesManAltTotalsArtablRec
 
