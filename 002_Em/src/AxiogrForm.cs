@@ -134,7 +134,7 @@ namespace Em
 			{
 				showExtra();
 			});
-			items.Add(new MenuItem("Μερική εξόφληση\tF8", delegate { popupPayments(); }));
+			items.Add(new MenuItem("Μερική εξόφληση\tF8", delegate { if (state == ModelFormState.Editing || state == ModelFormState.Showing) popupPayments(); }));
 			items.Add(new MenuItem("Σχόλια\tAlt+S", delegate { showSxolia(); }));
 			items.Add(new MenuItem("-"));
 			items.Add(new MenuItem("Εμφάνιση κίνησης\tF7", delegate { showTxn(); }));
@@ -162,7 +162,7 @@ namespace Em
 
 			// With an empty history, or with no row selected, the row index is out of range and
 			// nothing opens.
-			if (grid.CurrentRowNo < 0 || grid.CurrentRowNo >= lines.Count) return;
+			if (grid == null || grid.CurrentRowNo < 0 || grid.CurrentRowNo >= lines.Count) return;
 
 			IModel rec = lines[grid.CurrentRowNo];
 
@@ -308,17 +308,27 @@ namespace Em
 
 			// Προσθέτουμε τα πεδία που δε φαίνονται στο popup
 			// και ενημερώνουμε το PAID_SO_FAR
-			database.AxiogrPayments.MassDelete("AX_ID = " + axiogrRec.AxId);
-			foreach (AxiogrPaymentRec rec in lines)
+			database.Driver.BeginTransaction();
+			try
 			{
-				// The grid edits only date, amount and comment, so each row takes the key fields
-				// from the instrument before it is inserted.
-				rec.AxId     = axiogrRec.AxId;
-				rec.TypeCode = axiogrRec.TypeCode;
-				rec.BankCode = axiogrRec.BankCode;
-				rec.Number   = axiogrRec.Number;
+				database.AxiogrPayments.MassDelete("AX_ID = " + axiogrRec.AxId);
+				foreach (AxiogrPaymentRec rec in lines)
+				{
+					// The grid edits only date, amount and comment, so each row takes the key fields
+					// from the instrument before it is inserted.
+					rec.AxId     = axiogrRec.AxId;
+					rec.TypeCode = axiogrRec.TypeCode;
+					rec.BankCode = axiogrRec.BankCode;
+					rec.Number   = axiogrRec.Number;
 
-				rec.Insert();
+					rec.Insert();
+				}
+				database.Driver.CommitTransaction();
+			}
+			catch (Exception ex)
+			{
+				database.Driver.RollbackTransaction();
+				throw ex;
 			}
 			popupPayments_formModel = null;
 			// The total is computed from the saved rows, not from the popup model, so a change to
