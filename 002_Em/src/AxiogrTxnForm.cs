@@ -134,7 +134,9 @@ namespace Em
             recalculateTotals();
             // Re-syncs the account fields after each line edit, so any account note pops up again
             // here.
+            string company = axiogrTxnRec.Company;
             acntRecToAxiogrTxnRec();
+            axiogrTxnRec.Company = company;
 
             return database.AxiogrLines.HandleGridAfterEdit(sender, rowModel, exitMode, ownerForm);
         }
@@ -142,7 +144,9 @@ namespace Em
         private bool grid_AfterDelete(QuarofenGrid sender, Form ownerForm)
         {
             recalculateTotals();
+            string company = axiogrTxnRec.Company;
             acntRecToAxiogrTxnRec();
+            axiogrTxnRec.Company = company;
 
             return true;
         }
@@ -441,6 +445,7 @@ namespace Em
 
         private void showAxiogr()
         {
+            if (grid == null) return;
             ModelList lines = axiogrTxnRec.RelatedModelList("Lines");
             // Guards against no current row and against the grid row index running past the model
             // list.
