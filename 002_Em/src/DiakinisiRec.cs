@@ -262,13 +262,17 @@ namespace Em {
         }
 
         /// <summary>
-        /// Adds qty to every line of the item that is not yet fully converted, not just the first
-        /// one, and does not cap the total at Qty. Example: Qty 5, converted 4, qty 3 gives 7.
+        /// Spreads qty over the lines of the item that are not yet fully converted, in order,
+        /// giving each line at most its remaining quantity. Example: Qty 5, converted 4, qty 3
+        /// gives 5 on that line and the remaining 2 go to the next open line.
         /// </summary>
         public void ConvertQty(string itemCode, decimal qty) {
             foreach (DiakinisiLineRec line in RelatedModelList("Lines"))
-                if (line.Item == itemCode && line.QtyConverted < line.Qty)
-                    line.QtyConverted += qty;
+                if (qty != 0 && line.Item == itemCode && line.QtyConverted < line.Qty) {
+                    decimal add = Math.Min(qty, line.Qty - line.QtyConverted);
+                    line.QtyConverted += add;
+                    qty -= add;
+                }
         }
 
         /// <summary>
