@@ -227,7 +227,11 @@ namespace Em
         return false;
       }
 
-      this.database.Year.Contains(tdt);
+      if (!this.database.Year.Contains(tdt))
+      {
+        Quest.Inform("Ημερομηνία εκτός χρήσης", this);
+        return false;
+      }
 
       // Past or future warnings appear only when the date actually changes, so revisiting the
       // field does not repeat them.
@@ -430,11 +434,15 @@ namespace Em
       // Load child references
       this.ecoTxnRec["CASHDESC"] = this.database.Artabl.EcoTxnTypes.GetDescription(this.ecoTxnRec.InvCode);
       // Reassigns the field from the loader's result; when the account is missing a message is
-      // shown before the copy into the transaction.
+      // shown and an empty account record takes its place without copying into the transaction.
       this.acntRec = database.Accounts.LoadRec(this.ecoTxnRec.AccountNo);
       if (this.acntRec == null)
+      {
         Quest.Inform("Ο λογαριασμός \"" + this.ecoTxnRec.AccountNo + "\" δεν βρέθηκε", this);
-      this.acntRecToEcoTxnRec();
+        this.acntRec = database.Accounts.Create() as AccountRec;
+      }
+      else
+        this.acntRecToEcoTxnRec();
 
       if (this.commentsButton != null)
         this.commentsButton.SetIcon(this.ecoTxnRec.Notes.Length > 0 ? ButtonIcon.PencilWithText : ButtonIcon.Pencil);
