@@ -976,7 +976,7 @@ namespace Em
 				// reused.
 				int nextInvNum = GetNextInvoiceNum(database, (Artabl.Pin)invCodeCashSubTable.PinValue, title_cashFilicbankRec, title_invCodeSeiraNum);
 				if (title_invCodeNumNum == nextInvNum - 1) 
-					SetLastInvoiceNum(database, (Artabl.Pin)invCodeCashSubTable.PinValue, title_cashFilicbankRec, title_invCodeSeiraNum, nextInvNum - 1);
+					SetLastInvoiceNum(database, (Artabl.Pin)invCodeCashSubTable.PinValue, title_cashFilicbankRec, title_invCodeSeiraNum, title_invCodeNumNum - 1);
 
 				if (isSales)
 				{
@@ -1076,7 +1076,7 @@ namespace Em
 			}
 			catch (Exception exc)
 			{
-				message += "\r\nΣφάλμα κατά το recomp:\r\n" + exc.Message;
+				message = recompResults + "\r\nΣφάλμα κατά το recomp:\r\n" + exc.Message;
 				QuarofenLog.Error(message);
 			}
 		}
