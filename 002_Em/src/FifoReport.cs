@@ -396,14 +396,15 @@ namespace Em
 		{
 			bool corrIsTransfer = false;
 			EmDatabase db = (EmDatabase)itemRec.Table.Database;
-			// Behaviour is looked up once per cached entry key. corrIsTransfer is only set on that
-			// first lookup, so a later entry that hits the cache always keeps it false.
+			// Behaviour is looked up once per cached entry key. corrIsTransfer is set for every
+			// correction entry, whether or not its behaviour was already cached.
 			if ( ! behaviourCache.Contains (entry) ) {
 				ArtablRec invRec = (ArtablRec)entry.InvCodeSubTable.LoadRec (entry.InvCode);
 				behaviourCache.Put (entry, new ItemKartellaTxnBehaviour (entry.EntryType, invRec));
-				if ( entry.EntryType == ItemKartellaEntryType.Correction ) {
-					corrIsTransfer = QuarofenStr.Yes (invRec.PaPar01);		// Indicator for transferred compensation value in DiakinSel
-				}
+			}
+			if ( entry.EntryType == ItemKartellaEntryType.Correction ) {
+				ArtablRec corrInvRec = (ArtablRec)entry.InvCodeSubTable.LoadRec (entry.InvCode);
+				corrIsTransfer = QuarofenStr.Yes (corrInvRec.PaPar01);		// Indicator for transferred compensation value in DiakinSel
 			}
 			ItemKartellaTxnBehaviour behaviour = (ItemKartellaTxnBehaviour)behaviourCache.Get (entry);
 			// Only entries shown on kartelles and counted in the imports column can form FIFO
