@@ -409,11 +409,19 @@ namespace Em
 			
 			lineRec["APXVROS-DESCR"] = database.Artabl.Warehouses.GetDescription(lineRec.ApXvros);
 			
-			// Reloading the item also resets Price to the item's cost, replacing the price stored
-			// on the line.
+			// Reloading the item refreshes the item fields; the price stored on the line is kept.
+			decimal storedPrice = lineRec.Price;
 			ItemRec itemRec = database.Items.LoadRec(lineRec.Item);
 			
-			itemRecToImportRec(itemRec);
+			if (itemRec != null)
+			{
+				itemRecToImportRec(itemRec);
+			}
+			else
+			{
+				qtyDecimals = ((ItemRec)database.Items.Create()).Dekadika;
+			}
+			lineRec.Price = storedPrice;
 		}
 
 		protected override void onInsertRec()
