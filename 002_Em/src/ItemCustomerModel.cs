@@ -158,8 +158,8 @@ namespace Em
 			if(value == null || value.Length == 0)
 				return new ModelList();
 
-            // Results are ordered by "CODE", which is not among this table's declared fields.
-            return base.LoadMany (field + " = " + this.database.Driver.FormatString(value), "CODE");
+            // Results are ordered by the customer's own item code.
+            return base.LoadMany (field + " = " + this.database.Driver.FormatString(value), "SPEC_CODE");
 		}
 		
 		/// <summary>
