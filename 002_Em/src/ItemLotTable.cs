@@ -160,9 +160,9 @@ namespace Em
       if (text.Length == 0)
         return false;
 
-      // Unless the typed text equals the item code, it is passed to the next-code strategy scoped
+      // When the typed text ends with a question mark, it is passed to the next-code strategy scoped
       // to this item's lots, which may replace it with a generated lot number.
-      if (text != newLotRec.Item)
+      if (text.EndsWith("?"))
       {
         EvriRio.Strategies.NextCodeStrategy nbs = new EvriRio.Strategies.NextCodeStrategy(
         newLotRec.Table, "LOT_ID", text, "ITEM = " + Database.Driver.FormatString(newLotRec.Item));
