@@ -117,8 +117,8 @@ namespace Em
                 return new ModelList();
 
             string where = field + " = " + database.Driver.FormatString(value);
-            // The rows are ordered by CODE, which is not a field declared on this table.
-            return this.LoadMany(where, "CODE");
+            // The rows are ordered by the table's lookup order.
+            return this.LoadMany(where, this.lookupOrder);
         }
 
         /// <summary>
