@@ -539,7 +539,8 @@ namespace Em
             protected override string onGetSqlFilter()
             {
                 // Throws if the journal was deleted after it was picked. The filter combines the
-                // journal's type codes on INVCODE with the date range on INVDTE.
+                // journal's type codes on INVCODE with the date range on INVDTE and the recipe and
+                // produced item ranges.
                 JournalArtablRec journal = (JournalArtablRec)((EmDatabase)Database).Artabl.ParagogiJournals.LoadRec(JournalCode);
                 if (journal == null)
                     throw new Exception("Το ημερολόγιο δεν βρέθηκε");
@@ -547,7 +548,9 @@ namespace Em
                 return SqlSyntax.And(new List<string>()
                 {
                     journal.GetSqlFilter("INVCODE"),
-                    dateCriterio.GetSqlFilter(Database.Driver, this, "INVDTE")
+                    dateCriterio.GetSqlFilter(Database.Driver, this, "INVDTE"),
+                    recipeCriterio.GetSqlFilter(Database.Driver, this, "COOKNO"),
+                    itemCriterio.GetSqlFilter(Database.Driver, this, "PAR_ITEM")
                 });
             }
         }
