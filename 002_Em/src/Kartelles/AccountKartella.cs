@@ -188,8 +188,9 @@ namespace Em.Kartelles
 			// Pay delay
 
 			DateTime startDate = new DateTime(this.toDate.Year, 1, 1);
-			// This uses the period fields of priorTotals, which updatePriorTotals does not add to.
-			decimal balance = priorTotals.PeriodDebit - priorTotals.PeriodCredit;
+			// This uses the before-period fields of priorTotals: the opening amounts and whole
+			// months before fromDate added above.
+			decimal balance = priorTotals.BeforePeriodBalance;
 			this.pay_delay += balance * (this.toDate - startDate).Days;
 
 			// Entries from the start of fromDate's month up to the day before it complete the
