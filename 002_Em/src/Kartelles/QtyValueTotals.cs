@@ -59,18 +59,22 @@ namespace Em.Kartelles
 		}
 
 		/// <summary>
-		/// This overload adds only to the Progressive fields and leaves the BeforePeriod fields
-		/// unchanged, unlike the overload that takes another QtyValueTotals.
+		/// This overload adds to both the BeforePeriod and Progressive fields, like the overload
+		/// that takes another QtyValueTotals.
 		/// </summary>
 		public void UpdateBeforePeriod(bool isImports, decimal qty, decimal value)
 		{
 			if (isImports)
 			{
+				this.BeforePeriodImportsQty += qty;
+				this.BeforePeriodImportsValue += value;
 				this.ProgressiveImportsQty += qty;
 				this.ProgressiveImportsValue += value;
 			}
 			else
 			{
+				this.BeforePeriodExportsQty += qty;
+				this.BeforePeriodExportsValue += value;
 				this.ProgressiveExportsQty += qty;
 				this.ProgressiveExportsValue += value;
 			}
