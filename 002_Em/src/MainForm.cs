@@ -707,6 +707,8 @@ namespace Em
 				return;
 
 			ReportOutputInfo roid = rgen.selectCSVOutPut(true, null, null);
+			if (roid == null)
+				return;
 
 			rgen.Zoom += new ExecutorZoomHandler(EmLogic.ZoomRecord);
 
@@ -724,6 +726,8 @@ namespace Em
 			// the data come from the saved file chosen in ShowSavedData.
 			EvriRio.Reports.Criteria.BaseCriteria crit = report.CreateCriteria();
 			ReportOutputInfo roid = rgen.ShowSavedData(true, null, null);
+			if (roid == null)
+				return;
 
 			rgen.Zoom += new ExecutorZoomHandler(EmLogic.ZoomRecord);
 
