@@ -496,7 +496,7 @@ namespace Em.OLAP
         void resolveDimensionCaption(string factsFieldName, makeCaption makeCaption)
         {
             List<FactsRec> list = new List<FactsRec>();
-            database.OlapFacts.LoadMany(null, null, "DISTINCT(" + factsFieldName + ")", list, 0);
+            database.OlapFacts.LoadMany("DOMAIN = " + database.Driver.FormatString(forSales ? "PVL" : "AGR"), null, "DISTINCT(" + factsFieldName + ")", list, 0);
 
             foreach (FactsRec rec in list)
             {
