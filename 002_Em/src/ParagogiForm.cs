@@ -1553,6 +1553,9 @@ namespace Em
 				recalculateAllLines();
 				recalculateTotals();
 
+				if (parRec.InvNo == 0)
+					parRec.InvNo = EmLogic.GetNextInvoiceNum(database, Pin.ParagogiTypes, parRec.RelatedInvCode, parRec.InvSeira);
+
 				while (EmLogic.InvoiceExists(database, Pin.ParagogiTypes, parRec.RelatedInvCode, parRec.InvSeira, parRec.InvNo))
 					parRec.InvNo++;
 
