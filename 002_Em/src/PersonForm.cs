@@ -972,7 +972,8 @@ namespace Em
 
 			// On a failed request the message holds only the connection error, and the result
 			// flags are not refreshed by this call.
-			if (!aadeSoap.doRequest(aadeUserName.Trim(), aadePassword.Trim(), personRec.Afm.Trim()))
+			bool requestOk = aadeSoap.doRequest(aadeUserName.Trim(), aadePassword.Trim(), personRec.Afm.Trim());
+			if (!requestOk)
 			{
 				result += "Πρόβλημα στην επικοινωνία/πρόσβαση με τον διακομιστή της ΑΑΔΕ";
 			}
@@ -1000,7 +1001,7 @@ namespace Em
 			Quest.Inform(result, this);
 
 			// Unlike VIES, this also copies the tax office (Doy) field.
-			if (aadeSoap.vatFound)
+			if (requestOk && aadeSoap.vatFound)
 			{
 				bool copyAccepted = false;
 				if (!checkIfFormIsEmpty())
