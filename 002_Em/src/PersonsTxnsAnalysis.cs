@@ -344,6 +344,7 @@ namespace Em
 					paginator.SeparatorLine(false);
 				}
 				printGroupFooter(paginator, groupValues, associatedRec);
+				groupValues = null;
 				if (!innerMost)
 				{
 					paginator.LineFinished(null);
@@ -986,6 +987,7 @@ namespace Em
 				{
 					return Database.Driver.FormatString(Cv.ToString(pk["ITEM"]));
 				});
+				if (forTheES1.Count == 0) return new List<PrimaryKey>();
 				// Each code is quoted through the driver before joining, so codes containing
 				// quotes still form a valid IN list.
 				forTheES = "`ITEM` IN (" + string.Join(", ", forTheES1) + ")";
