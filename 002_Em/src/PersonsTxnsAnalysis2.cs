@@ -463,7 +463,7 @@ namespace Em
 					this.salesmanFieldname + ", ITEM, " + this.personFieldname));
 				// The order starts with ITEM because lot IDs are grouped together with their item.
 				this.Orders.Add(new Order("Παρτίδα & " + this.personGen, "ITEM, LOT_ID, " + this.personFieldname));
-                // This order sorts on DIM_3D, while onGetSqlFilter filters thirdCrit on DIM_THIRD.
+                // This order sorts on DIM_3D, the same column onGetSqlFilter filters thirdCrit on.
                 this.Orders.Add(new Order("Διαστάσεις & " + this.personGen, "ITEM, DIM_COLOR, DIM_SIZE, DIM_3D, " + this.personFieldname));
 
 				// Additional criteria
@@ -536,7 +536,7 @@ namespace Em
 				constraints.Add(this.lotCrit.GetSqlFilter(this.Database.Driver, this, "LOT_ID"));
 				constraints.Add(this.colorCrit.GetSqlFilter(this.Database.Driver, this, "DIM_COLOR"));
 				constraints.Add(this.sizeCrit.GetSqlFilter(this.Database.Driver, this, "DIM_SIZE"));
-				constraints.Add(this.thirdCrit.GetSqlFilter(this.Database.Driver, this, "DIM_THIRD"));
+				constraints.Add(this.thirdCrit.GetSqlFilter(this.Database.Driver, this, "DIM_3D"));
 
 				// Constraints that differ from the control center filter
 				constraints.Add("INVCODE < 'Ω'");
@@ -633,8 +633,9 @@ namespace Em
 			private bool innerMost = false;
 			private Group outerGroup = null;
 			/// <summary>
-			/// A null value means no line has been seen yet since Clear. needGroupHeader then
-			/// reports true, and needGroupFooter with reportFinished reports false.
+			/// A null value means no group is open: no line has been seen yet since Clear, or the
+			/// footer has just closed the group. needGroupHeader then reports true, and
+			/// needGroupFooter with reportFinished reports false.
 			/// </summary>
 			private string[] groupValues = null;
 			private Record associatedRec;
@@ -779,6 +780,7 @@ namespace Em
 				// The footer uses the values stored when the group opened, not the current line's
 				// values.
 				this.printGroupFooter(paginator, this.groupValues, this.associatedRec);
+				this.groupValues = null;
 				if (!this.innerMost)
 					paginator.LineFinished(null);
 			}
