@@ -179,6 +179,7 @@ namespace Em
         foreach(var key in lotItems)
           {
           string itemCode = Cv.ToString(key["ITEM"]);
+          importedRecs.Clear();
           formModel.Table.LoadMany(itemLotsCriteria.GetItemLotsFilter(itemCode), itemLotsCriteria.GetItemLotsOrder(), null, importedRecs, 0);
           foreach(var rec in importedRecs)
             {
@@ -193,6 +194,7 @@ namespace Em
         foreach(var key in serialItems)
           {
           string itemCode = Cv.ToString(key["ITEM"]);
+          importedRecs.Clear();
           formModel.Table.LoadMany(itemSerialsCriteria.GetSerialNumsFilter(itemCode), itemSerialsCriteria.GetSerialNumsOrder(), null, importedRecs, 0);
           foreach(var rec in importedRecs)
             {
@@ -207,6 +209,7 @@ namespace Em
         foreach(var key in dimItems)
           {
           string itemCode = Cv.ToString(key["ITEM"]);
+          importedRecs.Clear();
           formModel.Table.LoadMany(itemDimensionsCriteria.GetDimensionsFilter(itemCode), itemDimensionsCriteria.GetDimensionsOrder(), null, importedRecs, 0);
           foreach(var rec in importedRecs)
             {
