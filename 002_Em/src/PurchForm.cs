@@ -120,8 +120,8 @@ namespace Em
             purchRec["INVCODE-DESCR"] = caption;
             // The series is kept from the source document.
             purchRec.InvSeira = purchRec.InvSeira;
-            // A zero number lets the insert search for the next free number per type and series.
-            purchRec.InvNo = 0;
+            // The next number per type and series is suggested. The insert still skips numbers already taken.
+            purchRec.InvNo = EmLogic.GetNextInvoiceNum( database, Pin.PurchTypes, purchRec.RelatedInvCode, purchRec.InvSeira );
             purchRec.PrnFlag = 0;
             purchRec.PrevBalance = vendRec.Ypoloipo;
         }
@@ -1361,6 +1361,7 @@ namespace Em
                 Quest.Inform( "Το ποσό έκπτωσης πρέπει να είναι τουλάχιστον " + Cv.ToString( currentInvoiceDiscAmt, 2 ), this );
                 return -1;
             }
+            if( sumLines == 0 ) return 0;
             return ( ( target_discount_amount - currentInvoiceDiscAmt ) / sumLines ) * 100;
         }
             
@@ -1379,6 +1380,7 @@ namespace Em
                 return -1;
             }
 
+            if( sumLines == 0 ) return 0;
             return ( ( sumLines  - target_clean_amount) / sumLines ) * 100;
         }
         #endregion
@@ -1906,8 +1908,13 @@ namespace Em
 
         protected override void onSaveConvertedRec()
         {
+            if( checkIsKaysimo( purchRec.InvCode ) && purchRec["FUEL_CODE"].ToString().Trim() == "" ) {
+                throw new Exception( "Στο παραστατικό καυσίμων απαιτείται η εισαγωγή σχετικού παραστατικού κασίμων" );
+            }
+
             recalculateBlanks();
             recalculateTotals( true );
+            calculateEline();
 
             database.Driver.BeginTransaction();
             try {
