@@ -29,17 +29,14 @@ namespace Em
 			r.Links.Add("INVNO");
 			this.relations.Add(r);
 			r = new Relation("apmast", "po_mast", "Σχετικό παραστατικό", "");
-			r.Links.Add("PO_CODE", "INVNO");
+			r.Links.Add("PO_CODE", "INVCODE");
 			r.Links.Add("PO_SEIRA", "SEIRA");
 			r.Links.Add("PO_NUM", "INVNO");
-			r.Links.Add("FUEL_CODE", "INVNO");
-			r.Links.Add("FUEL_SEIRA", "SEIRA");
-			r.Links.Add("FUEL_NUM", "INVNO");
 			this.relations.Add(r);
 			// This relation runs the other way from po_mast. It finds documents whose PO fields
 			// point at this one.
 			r = new Relation("apmast", "po_mast_of", "Σχετικό του", "");
-			r.Links.Add("INVNO", "PO_CODE");
+			r.Links.Add("INVCODE", "PO_CODE");
 			r.Links.Add("SEIRA", "PO_SEIRA");
 			r.Links.Add("INVNO", "PO_NUM");
 			this.relations.Add(r);
