@@ -47,8 +47,8 @@ namespace Em
             lookupColumns.Add(new EvriRio.QuarofenGridColumn("COOKNO", "Κωδικός", 18, - 1, System.Windows.Forms.HorizontalAlignment.Left));
             lookupColumns.Add(new EvriRio.QuarofenGridColumn("LINENO", "Γραμμή", 8, 0, System.Windows.Forms.HorizontalAlignment.Right));
             lookupColumns.Add(new EvriRio.QuarofenGridColumn("ITEM", "Κωδικός", 18, -1, System.Windows.Forms.HorizontalAlignment.Left));
-            // DESCRIP is not among the fields added above, which name the description DESCR.
-            lookupColumns.Add(new EvriRio.QuarofenGridColumn("DESCRIP", "Περιγραφή", 35, -1, System.Windows.Forms.HorizontalAlignment.Left));
+            // The fields added above name the description DESCR.
+            lookupColumns.Add(new EvriRio.QuarofenGridColumn("DESCR", "Περιγραφή", 35, -1, System.Windows.Forms.HorizontalAlignment.Left));
             lookupOrder = "ITEM";
             lookupFilter = "";
         }
