@@ -91,7 +91,7 @@ namespace Em
 			// in Insert mode, just check whether the given Code exists already
 			if (this.state == ModelFormState.Inserting)
 			{
-				if (database.RecipeLines.RecExists(new PrimaryKey("COOKNO", text)))
+				if (database.Recipes.RecExists(new PrimaryKey("COOKNO", text)))
 				{
 					Quest.Inform("Ο κωδικός υπάρχει ήδη", this);
 					return false;
