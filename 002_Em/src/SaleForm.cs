@@ -26,6 +26,8 @@ namespace Em
 
         private bool originalDelete;
 
+        private bool pricesConvertedForDatabase;
+
         public SaleForm(EmDatabase database)
         {
             this.database = database;
@@ -149,6 +151,7 @@ namespace Em
 
                 decimal newQty = originalQty - convertedQty;
                 line["QTY"] = Math.Max(newQty, 0);
+                line["QTY1"] = 0m;
             }
 
             saleRec.InvCode = code;
@@ -2404,7 +2407,12 @@ namespace Em
                 return -1;
             }
 
-            // A zero discounted line sum with a larger target divides by zero.
+            // A zero discounted line sum leaves no base for a percentage, so it gives 0.
+            if (sumL_Discount == 0)
+            {
+                return 0;
+            }
+
             return ((target_discount_amount - maxDiscountAmount) / sumL_Discount * 100);
         }
 
@@ -2420,6 +2428,11 @@ namespace Em
             {
                 Quest.Inform("Το ποσό δεν μπορεί να ξεπερνά το " + EvriRio.Cv.ToString(sumL_Discount, 2), this);
                 return -1;
+            }
+
+            if (sumL_Discount == 0)
+            {
+                return 0;
             }
 
             return ((sumL_Discount - target_clean_amount) / sumL_Discount * 100);
@@ -2773,12 +2786,17 @@ namespace Em
 
             try
             {
+                pricesConvertedForDatabase = false;
                 Quest.Progress("Καταχώρηση...", new DoWorkEventHandler(insertBg), null, this);
                 database.Driver.CommitTransaction();
             }
             catch (Exception ex)
             {
                 database.Driver.RollbackTransaction();
+                if (pricesConvertedForDatabase)
+                {
+                    saleRec.ConvertPricesForScreen();
+                }
                 // The exception is rethrown so the base form does not treat the insert as done.
                 // Rethrowing this way resets the stack trace to this line.
                 throw ex;
@@ -2814,12 +2832,17 @@ namespace Em
 
             try
             {
+                pricesConvertedForDatabase = false;
                 Quest.Progress("Καταχώρηση...", new DoWorkEventHandler(saveConvertedBg), null, this);
                 database.Driver.CommitTransaction();
             }
             catch (Exception ex)
             {
                 database.Driver.RollbackTransaction();
+                if (pricesConvertedForDatabase)
+                {
+                    saleRec.ConvertPricesForScreen();
+                }
                 throw ex;
             }
 
@@ -2861,12 +2884,17 @@ namespace Em
 
             try
             {
+                pricesConvertedForDatabase = false;
                 Quest.Progress("Καταχώρηση...", new DoWorkEventHandler(updateBg), null, this);
                 database.Driver.CommitTransaction();
             }
             catch (Exception ex)
             {
                 database.Driver.RollbackTransaction();
+                if (pricesConvertedForDatabase)
+                {
+                    saleRec.ConvertPricesForScreen();
+                }
                 throw ex;
             }
         }
@@ -2904,6 +2932,7 @@ namespace Em
             recalculateBlanks();
             recalculateTotals();
             saleRec.ConvertPricesForDatabase();
+            pricesConvertedForDatabase = true;
 
             // Skip forward past any number that already exists for this code and series, so a
             // number taken by another save since the form filled InvNo does not fail the insert.
@@ -3066,6 +3095,7 @@ namespace Em
             // From here saleRec holds prices in database form. Calling ConvertPricesForDatabase a
             // second time before reloading would convert them twice.
             saleRec.ConvertPricesForDatabase();
+            pricesConvertedForDatabase = true;
 
             worker.ReportProgress((step * 100) / totalSteps, "Εισαγωγή παραστατικού"); step++;
 
