@@ -29,20 +29,16 @@ namespace Em
             relations.Add(r);
             // Σχετικό παραστατικό
             r = new Relation("armast", "po_mast", "Σχετικό παραστατικό", "");
-            // Both the PO_* and the FUEL_* fields are joined to another sale's SEIRA and INVNO
-            // within this one relation.
-            r.Links.Add("PO_CODE", "INVNO");
+            // The PO_* fields are joined to another sale's INVCODE, SEIRA and INVNO.
+            r.Links.Add("PO_CODE", "INVCODE");
             r.Links.Add("PO_SEIRA", "SEIRA");
             r.Links.Add("PO_NUM", "INVNO");
-            r.Links.Add("FUEL_CODE", "INVNO");
-            r.Links.Add("FUEL_SEIRA", "SEIRA");
-            r.Links.Add("FUEL_NUM", "INVNO");
             relations.Add(r);
             // Σχετικό του παραστατικού
             r = new Relation("armast", "po_mast_of", "Σχετικό του παραστατικού", "");
             // This is the reverse direction of po_mast. It finds the sales whose PO_* fields point
             // back at this one.
-            r.Links.Add("INVNO", "PO_CODE");
+            r.Links.Add("INVCODE", "PO_CODE");
             r.Links.Add("SEIRA", "PO_SEIRA");
             r.Links.Add("INVNO", "PO_NUM");
             relations.Add(r);
