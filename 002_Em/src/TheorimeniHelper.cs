@@ -197,6 +197,7 @@ namespace Em
 				if (pageHeaderLen == 0)
 					break;
 				paginator.AddString(database.CompanySettings.ReportsHeaders[i], pageHeaderLen, HorizontalAlignment.Left);
+				paginator.LineFinished(null);
 			}
 
 			// The page number is raised here, once per header, so after the report it holds the
