@@ -1675,6 +1675,10 @@ namespace Em
 			}
 			else
 			{
+				if (sumDiscountIncluded == 0)
+				{
+					return 0;
+				}
 				return ((target_discount_amount - orgDiscount) / sumDiscountIncluded * 100);
 			}
 		}
@@ -1952,6 +1956,11 @@ namespace Em
 			{
 				recalculateAllLines();
 				recalculateTotals();
+
+				if (workNoteRec.InvNo == 0)
+				{
+					workNoteRec.InvNo = EmLogic.GetNextInvoiceNum(database, Em.Artabl.Pin.WorkNoteTypes, invCodeRec, workNoteRec.InvSeira);
+				}
 
 				// Initial invoice number - check for existance, loop as required
 				while (EmLogic.InvoiceExists(database, Em.Artabl.Pin.WorkNoteTypes, invCodeRec, workNoteRec.InvSeira, workNoteRec.InvNo))
