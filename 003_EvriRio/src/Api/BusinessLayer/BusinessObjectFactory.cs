@@ -77,6 +77,8 @@ namespace EvriRio.Api.BusinessLayer
                                 // list.
                                 obj.MarkClean();
 
+                                onAfterLoad(obj);
+
                                 target.Add(obj);
                             }
                          );
@@ -125,8 +127,10 @@ namespace EvriRio.Api.BusinessLayer
                 throw new Exception("Cannot delete a non-saved object");
 
             validateObject(obj, ValidationScenario.Delete);
-            // The onBeforeDelete and onAfterDelete hooks are not called from here.
+            // The onBeforeDelete and onAfterDelete hooks run around the database delete.
+            onBeforeDelete(obj);
             deleteFromDatabase(obj);
+            onAfterDelete(obj);
         }
 
         // =================
