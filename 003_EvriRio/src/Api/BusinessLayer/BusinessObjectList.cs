@@ -13,6 +13,14 @@ namespace EvriRio.Api.BusinessLayer
     {
         public delegate void ItemPropertyChangedEventHandler(BusinessObjectList<BO> sender, BO item, int index, string propertyName);
 
+        protected override void ClearItems()
+        {
+            // Unsubscribes all items, since the reset notification carries no old items.
+            foreach (BusinessObject item in this)
+                item.PropertyChanged -= new PropertyChangedEventHandler(item_PropertyChanged);
+            base.ClearItems();
+        }
+
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             // Subscribes to added items so their property changes reach ItemPropertyChanged.
