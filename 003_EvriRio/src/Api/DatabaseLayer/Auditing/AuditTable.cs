@@ -22,11 +22,11 @@ namespace EvriRio.Api.DatabaseLayer.Auditing {
             Fields.Add(new DbSchema.Field("new_value", "Νέα τιμή", DbSchema.FieldType.String, 40));
 
             Indexes.Add(new DbSchema.Index("pk", "Α/Α", new[] { "id" }, true));
-            // These indexes are passed true for the primary parameter, so every one of them is
-            // flagged as primary, just like pk.
-            Indexes.Add(new DbSchema.Index("username", "Χρήστης", new[] { "username" }, true));
-            Indexes.Add(new DbSchema.Index("date_time", "Ημ/νία & ώρα", new[] { "date_time" }, true));
-            Indexes.Add(new DbSchema.Index("tablename", "Πίνακας", new[] { "tablename" }, true));
+            // These indexes are passed false for the primary parameter, so none of them is
+            // flagged as primary; only pk is.
+            Indexes.Add(new DbSchema.Index("username", "Χρήστης", new[] { "username" }, false));
+            Indexes.Add(new DbSchema.Index("date_time", "Ημ/νία & ώρα", new[] { "date_time" }, false));
+            Indexes.Add(new DbSchema.Index("tablename", "Πίνακας", new[] { "tablename" }, false));
         }
     }
 }
