@@ -20,7 +20,7 @@ namespace EvriRio.Api {
 	/// </summary>
 	internal class SampleUsage {
 		public SampleUsage() {
-			SQLiteConnection connection = new SQLiteConnection("data=C:\\Temp\\temp.db");
+			SQLiteConnection connection = new SQLiteConnection("Data Source=C:\\Temp\\temp.db");
 			connection.Open();
 
 			// The second argument is the user name the factory is given.
