@@ -63,11 +63,12 @@ namespace EvriRio.Backup
         private bool validateType(QuarofenListBox sender, object boundObj, ref string text, Form ownerForm)
         {
             BackupType backupType = (BackupType)UiInfoManager.StringToEnum(typeof(BackupType), text, BackupType.Full);
-            // OneYearEmproriki is not in either list, so both pickers stay disabled for that type.
+            // OneYearEmproriki is in both lists, so both pickers are enabled for that type.
             companyDropDown.Enabled = backupType == BackupType.OneCompanyFull ||
-                backupType == BackupType.OneYearAccounting || backupType == BackupType.OneYearBridge || backupType == BackupType.OneYearFull;
+                backupType == BackupType.OneYearAccounting || backupType == BackupType.OneYearBridge || backupType == BackupType.OneYearFull ||
+                backupType == BackupType.OneYearEmproriki;
             yearDropDown.Enabled = backupType == BackupType.OneYearAccounting || backupType == BackupType.OneYearBridge ||
-                backupType == BackupType.OneYearFull;
+                backupType == BackupType.OneYearFull || backupType == BackupType.OneYearEmproriki;
             return true;
         }
 
