@@ -38,7 +38,8 @@ namespace EvriRio.Backup
         {
             // Opens the backup zip named by filename; a missing or corrupt file makes the ZipFile
             // constructor throw before any entry is searched.
-            var zf = new ZipFile(filename); 
+            using (var zf = new ZipFile(filename))
+            {
 
             // find info file
             var entry = zf.Entries.FirstOrDefault(delegate(ZipEntry _entry)
@@ -61,6 +62,7 @@ namespace EvriRio.Backup
             File.Delete(dir + "\\" + BackupInfoFilename);
 
             return br;
+            }
         }
 
         public void CompressFiles(string sourceDirectory)
@@ -78,7 +80,8 @@ namespace EvriRio.Backup
 
         public void DecompressFiles(string targetDirectory)
         {
-            var f = new ZipFile(filename);
+            using (var f = new ZipFile(filename))
+            {
 
             // An empty target means the current directory; the trailing separator stops a sibling
             // folder such as "C:\data2" from passing the prefix test against "C:\data".
@@ -95,6 +98,7 @@ namespace EvriRio.Backup
             }
 
             f.ExtractAll(targetDirectory, ExtractExistingFileAction.OverwriteSilently);
+            }
         }
 
     } // class
