@@ -163,7 +163,7 @@ namespace EvriRio.Backup
         {
             StringBuilder numStr = new StringBuilder(100);
             // Accepts any run of digits, '-' and '.', unchecked; "1-2" passes and is inserted as
-            // it is.
+            // Cv.ToDecimal reads it, 1.
             while (pos < line.Length && (char.IsDigit(line, pos) || line[pos] == '-' || line[pos] == '.'))
             {
                 numStr.Append(line[pos]);
@@ -264,7 +264,7 @@ namespace EvriRio.Backup
                     if (importedValues[i] == null)
                         sb.Append("null");
                     else if (field.Type == FieldType.Numeric)
-                        sb.Append(importedValues[i]);
+                        sb.Append(sql.FormatDecimal(Cv.ToDecimal(importedValues[i])));
                     else if (field.Type == FieldType.Date)
                     {
                         DateTime imported = Cv.FromSqlDate(importedValues[i]);
