@@ -89,8 +89,8 @@ namespace EvriRio.Controls2
 				else
 					totalRowVariable += ci.WidthPixels;
 
-				// The tallest child plus vertical padding sets the minimum panel height.
-				maxChildHeight = Math.Max(maxChildHeight, ci.Control.Height + Padding.Vertical);
+				// The largest child minimum height plus vertical padding sets the minimum panel height.
+				maxChildHeight = Math.Max(maxChildHeight, ci.Control.MinimumSize.Height + Padding.Vertical);
 			}
 			// Space left for proportional columns after padding, gaps and fixed widths. Example:
 			// width 500, padding 0, 3 columns, gap 8, one fixed 100: 500-16-100 = 384.
