@@ -42,6 +42,8 @@ namespace EvriRio.Controls2
 		protected override void OnLayout (LayoutEventArgs levent)
 		{
 			base.OnLayout (levent);
+			if (header == null || footer == null || grid == null)
+				return;
 			var x = Padding.Left;
 			var y = Padding.Top;
 			var w = ClientSize.Width - Padding.Horizontal;
