@@ -241,6 +241,7 @@ namespace EvriRio.Controls2
 		private void addControl (Control control)
 		{
 			var coordinates = new Coordinates (control);
+			coordinates.Unscale (multiplierX, multiplierY);
 			// Inserting at the control's own index keeps this list in the same order as Controls.
 			var i = Controls.IndexOf (control);
 			coordinatesList.Insert (i, coordinates);
@@ -327,6 +328,20 @@ namespace EvriRio.Controls2
 				originalLeft = control.Left;
 				originalWidth = control.Width;
 				originalHeight = control.Height;
+			}
+
+			public void Unscale (float multiplierX, float multiplierY)
+			{
+				if (multiplierX != 0)
+				{
+					originalLeft = (int) Math.Round (originalLeft / multiplierX);
+					originalWidth = (int) Math.Round (originalWidth / multiplierX);
+				}
+				if (multiplierY != 0)
+				{
+					originalTop = (int) Math.Round (originalTop / multiplierY);
+					originalHeight = (int) Math.Round (originalHeight / multiplierY);
+				}
 			}
 
 			public void StretchHorizontal (float multiplier)
