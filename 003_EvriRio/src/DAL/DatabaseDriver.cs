@@ -273,6 +273,9 @@ public class DatabaseDriver : DbCriteria.IValueFormatter
 						foreach ( FieldStructure field in structure.Fields )
 						{
 							fieldNames.Add(field.Name);
+							if ( result2[0][field.Name] == null )
+								fieldValues.Add( "null" );
+							else
 							if ( field.Type == FieldType.Date )
 								fieldValues.Add( FormatDate( Cv.ToDateTime(result2[0][field.Name]) ) );
 							else
@@ -295,6 +298,7 @@ public class DatabaseDriver : DbCriteria.IValueFormatter
 		catch
 		{
 			RollbackTransaction();
+			throw;
 		}
 	}
 
