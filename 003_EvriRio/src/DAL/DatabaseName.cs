@@ -91,6 +91,12 @@ public class DatabaseName
 			Year = new Year( path.Substring(9, 2) );
 			path = path.Substring(11);
 		}
+		else if ( QuarofenStr.SubStr(path, 0, 4).ToUpper() == "\\CMP" && QuarofenStr.SubStr(path, 6, 1) == "\\" )
+		{
+			CompanyId = path.Substring(4, 2);
+			Year = new Year(null);
+			path = path.Substring(6);
+		}
 		else
 		{
 			// Paths without the company/year folders become plain names with an empty company and
@@ -142,6 +148,12 @@ public class DatabaseName
 			CompanyId = name.Substring(1, 2);
 			Year = new Year(name.Substring(5, 2));
 			name = name.Substring(8);
+		}
+		else if (QuarofenStr.SubStr(name, 0, 1).ToLower() == "c" && QuarofenStr.SubStr(name, 3, 1) == "_")
+		{
+			CompanyId = name.Substring(1, 2);
+			Year = new Year(null);
+			name = name.Substring(4);
 		}
 		else
 		{
