@@ -112,6 +112,8 @@ namespace EvriRio.DAL.DbCriteria
 			StringBuilder result = new StringBuilder();
 
 			result.Append("SELECT ");
+			if (distinct)
+				result.Append("DISTINCT ");
 			// An empty field list selects every column.
 			if (selectFields.Count==0)
 				result.Append("*");
