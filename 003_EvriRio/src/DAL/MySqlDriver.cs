@@ -354,10 +354,12 @@ namespace EvriRio.DAL
             if (fieldStruct == null)
                 throw new Exception("Field '" + colName + "' not found in table '" + tableName + "'");
 
-            // CHANGE COLUMN needs the full column type, which is rebuilt from the current
-            // structure. Any attribute that getDbColumnType does not produce, such as defaults or
-            // nullability, is not carried over.
-            string sql = "ALTER TABLE `" + tableName + "` CHANGE COLUMN `" + colName + "` `" + newName + "` " + getDbColumnType(fieldStruct.Type, fieldStruct.Len, fieldStruct.Decimals);
+            // CHANGE COLUMN needs the full column type, which is read as reported by the server.
+            // Other attributes, such as defaults or nullability, are not carried over.
+            var typeRows = new ModelList();
+            ExecuteQuery("SHOW COLUMNS FROM " + quoteName(tableName) + " LIKE " + EscapeLike(colName, false, false, false), ModelBase.DefaultFactory, typeRows);
+            string columnType = typeRows.Count > 0 ? ((ModelBase)typeRows[0])["Type"].ToString() : getDbColumnType(fieldStruct.Type, fieldStruct.Len, fieldStruct.Decimals);
+            string sql = "ALTER TABLE `" + tableName + "` CHANGE COLUMN `" + colName + "` `" + newName + "` " + columnType;
             ExecuteNonQuery(sql);
         }
 
@@ -398,12 +400,11 @@ namespace EvriRio.DAL
             if (dbColumnType == null || dbColumnType.Length == 0)
                 return;
 
-            dbColumnType = dbColumnType.ToLower();
+            dbColumnType = dbColumnType.ToLower().Replace(" unsigned", "");
 
             int pos = dbColumnType.IndexOf('(');
             if (pos != -1) {
-                // Only the trailing ) is stripped. Anything after it, such as " unsigned", stays
-                // in clenstr and is passed to Cv.ToInteger.
+                // Only the trailing ) is stripped. The " unsigned" attribute was removed above.
                 string clenstr = dbColumnType.Substring(pos + 1).TrimEnd(new char[] { ')' });
                 dbColumnType = dbColumnType.Substring(0, pos);
                 int posc = clenstr.IndexOf(',');
