@@ -395,7 +395,8 @@ public class SqliteDriver : DatabaseDriver, DbCriteria.IValueFormatter
         // Get fields
         ExecuteQuery( "PRAGMA table_info(" + tableName + ")", ModelBase.DefaultFactory, rows );
 
-        List<string> primaryFieldNames = new List<string>();
+        // Primary key fields with their key position, so they can be compared in key order.
+        List<KeyValuePair<int, string>> primaryFieldNames = new List<KeyValuePair<int, string>>();
 
         foreach( ModelBase row in rows )
         {
@@ -412,7 +413,7 @@ public class SqliteDriver : DatabaseDriver, DbCriteria.IValueFormatter
             res.Fields.Add( fieldStruct );
 
             if( fieldIsPrimary )
-                primaryFieldNames.Add( fieldStruct.Name );
+                primaryFieldNames.Add( new KeyValuePair<int, string>( Cv.ToInteger( row[ "pk" ] ), fieldStruct.Name ) );
         }
 
         // Get indexes
@@ -431,7 +432,7 @@ public class SqliteDriver : DatabaseDriver, DbCriteria.IValueFormatter
 
             // Is it primary?
             if( indexStruct.FieldNames.Count == primaryFieldNames.Count )
-                indexStruct.Primary = primaryFieldNames.SequenceEqual( indexStruct.FieldNames );
+                indexStruct.Primary = primaryFieldNames.OrderBy( p => p.Key ).Select( p => p.Value ).SequenceEqual( indexStruct.FieldNames );
 
             // Add it
             res.Indexes.Add( indexStruct );
