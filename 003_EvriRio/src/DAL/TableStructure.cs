@@ -160,7 +160,10 @@ public class TableStructure : BindableBase
 			// Characters that cannot start a keyword are skipped; SkipWhitespace is called again
 			// on the next pass.
 			if ( ! parser.IsKeyword(ch) )
+			{
+				parser.Read();
 				continue;
+			}
 
 			string kword = parser.ReadKeyword();
 			parser.SkipWhitespace(ref lineNo);
