@@ -51,6 +51,7 @@ namespace EvriRio.DataBinding
     {
         private System.Collections.IList dataSource;
         private PropertyInfo indexerProperty;
+        private List<INotifyPropertyChanged> subscribedItems = new List<INotifyPropertyChanged>();
 
         public System.Collections.IList DataSource
         {
@@ -64,7 +65,10 @@ namespace EvriRio.DataBinding
             onBeforeBind();
             dataSource = target;
             if (dataSource is INotifyCollectionChanged)
+            {
                 ((INotifyCollectionChanged)dataSource).CollectionChanged += notifyCollectionChanged_CollectionChanged;
+                subscribeAllItems();
+            }
             else if (dataSource is ModelList)
             {
                 ((ModelList)dataSource).ListChanged += modelList_ListChanged;
@@ -78,16 +82,52 @@ namespace EvriRio.DataBinding
             if (e.OldItems != null)
                 foreach (object o in e.OldItems)
                 {
-                    if (o is INotifyPropertyChanged)
-                        ((INotifyPropertyChanged)o).PropertyChanged -= notifyCollectionChanged_ItemPropertyChanged;
+                    unsubscribeItem(o);
                 }
             if (e.NewItems != null)
                 foreach (object o in e.NewItems)
                 {
-                    if (o is INotifyPropertyChanged)
-                        ((INotifyPropertyChanged)o).PropertyChanged += notifyCollectionChanged_ItemPropertyChanged;
+                    subscribeItem(o);
                 }
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                unsubscribeAllItems();
+                subscribeAllItems();
+            }
             onCollectionChanged(e);
+        }
+
+        private void subscribeItem(object o)
+        {
+            var n = o as INotifyPropertyChanged;
+            if (n == null)
+                return;
+            n.PropertyChanged += notifyCollectionChanged_ItemPropertyChanged;
+            subscribedItems.Add(n);
+        }
+
+        private void unsubscribeItem(object o)
+        {
+            var n = o as INotifyPropertyChanged;
+            if (n == null)
+                return;
+            n.PropertyChanged -= notifyCollectionChanged_ItemPropertyChanged;
+            subscribedItems.Remove(n);
+        }
+
+        private void subscribeAllItems()
+        {
+            if (dataSource == null)
+                return;
+            foreach (object o in dataSource)
+                subscribeItem(o);
+        }
+
+        private void unsubscribeAllItems()
+        {
+            foreach (var n in subscribedItems)
+                n.PropertyChanged -= notifyCollectionChanged_ItemPropertyChanged;
+            subscribedItems.Clear();
         }
 
         private void notifyCollectionChanged_ItemPropertyChanged(Object sender, PropertyChangedEventArgs e)
@@ -112,7 +152,10 @@ namespace EvriRio.DataBinding
         {
             onBeforeUnbind();
             if (dataSource is INotifyCollectionChanged)
+            {
                 ((INotifyCollectionChanged)dataSource).CollectionChanged -= notifyCollectionChanged_CollectionChanged;
+                unsubscribeAllItems();
+            }
             else if (dataSource is ModelList)
             {
                 ((ModelList)dataSource).ListChanged -= modelList_ListChanged;
