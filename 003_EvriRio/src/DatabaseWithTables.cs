@@ -356,6 +356,12 @@ namespace EvriRio
 			// version the data actually has.
 			int storedVersion = driver.GetUserVersion();
 			int targetVersion = schemeVersion;
+			if (storedVersion > targetVersion)
+			{
+				throw new Exception("Η βάση δεδομένων \"" + DbName.Caption
+					+ "\" έχει μεταγενέστερη έκδοση από το εκτελέσιμο πρόγραμμα.\r\nΠαρακαλούμε αναβαθμίσετε την εφαρμογή."
+				);
+			}
 			migrateScheme(worker, storedVersion, targetVersion);
 			// The stored version is written only after migrateScheme returns without an exception.
 			// A rolled-back migration leaves the old number, so the next start tries again.
