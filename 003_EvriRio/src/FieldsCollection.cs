@@ -37,6 +37,24 @@ namespace EvriRio
       Add(new Field(name, caption, type, len, decimals));
     }
 
+    protected override void OnClearComplete()
+    {
+      byName.Clear();
+    }
+
+    protected override void OnRemoveComplete(int index, object value)
+    {
+      string key = ((Field)value).Name.ToUpper();
+      if (byName[key] == value)
+      {
+        byName.Remove(key);
+        foreach (Field field in List)
+        {
+          if (field.Name.ToUpper() == key) { byName[key] = field; }
+        }
+      }
+    }
+
     //-------- Indexer by integer
     public Field this[int index]
     {
