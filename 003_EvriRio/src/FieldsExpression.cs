@@ -361,12 +361,13 @@ namespace EvriRio
             List<string> fieldCompareStrings = new List<string>();
 
             // Each field with a non-empty expression gives one condition; the caller decides how
-            // to combine them. A name not in table.Fields gives a null field to
-            // createFilterCondition.
+            // to combine them. A name not in table.Fields is skipped.
             foreach (string name in perName.Keys)
             {
                 string fieldName = name;
                 Field field = table.Fields[fieldName];
+                if (field == null)
+                    continue;
                 string filter = (string)perName[name];
               
                 if (filter.Length == 0)
