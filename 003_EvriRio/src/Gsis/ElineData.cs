@@ -187,7 +187,7 @@ namespace EvriRio.Gsis
                 amount = Math.Abs(amount);
             else if (sign == InvoiceSign.Minus)
                 amount = Math.Abs(amount) * -1;
-            return amount.ToString(this.numberFormat);
+            return amount.ToString("F", this.numberFormat);
         }
     }
 }
