@@ -61,12 +61,12 @@ namespace EvriRio.ImportExport2
             set { setField("IN_IMP_MENU", value?1:0); } 
         }
         /// <summary>
-        /// IN_IMP_MENU  (01,B) IN IMPORTS MENU
+        /// IN_EXP_MENU  (01,B) IN EXPORTS MENU
         /// </summary>
         public bool InExportsMenu 
         { 
-            get { return intField("IN_IMP_MENU") != 0; } 
-            set { setField("IN_IMP_MENU", value?1:0); } 
+            get { return intField("IN_EXP_MENU") != 0; } 
+            set { setField("IN_EXP_MENU", value?1:0); } 
         }
         /// <summary>
         /// CONTENT (5000,X) 
