@@ -76,8 +76,9 @@ namespace EvriRio.ImportExport2
 		}
 
 		/// <summary>
-		/// Raises ImportDataAvailable only when values holds properties and either the file has
-		/// finished or no master is pending. Both pending fields are cleared after every call.
+		/// Raises ImportDataAvailable with the pending master when the file has finished with one
+		/// pending, or with values when it holds properties and either the file has finished or no
+		/// master is pending. Both pending fields are cleared after every call.
 		/// </summary>
 		protected void onSingleRowDataAvailable(IModel values, bool fileFinished)
 		{
@@ -92,9 +93,9 @@ namespace EvriRio.ImportExport2
 				providerEvent = true;
 			}
 
-			if (providerEvent && values != null && values.PropertiesCount > 0)
+			if (providerEvent && ((fileFinished && lastMasterValues != null) || (values != null && values.PropertiesCount > 0)))
 			{
-				onImportDataAvailable(values, detailRecordsSoFar);
+				onImportDataAvailable(values ?? lastMasterValues, detailRecordsSoFar);
 			}
 
 			lastMasterValues = null;
