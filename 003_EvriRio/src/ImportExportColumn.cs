@@ -265,7 +265,7 @@ namespace EvriRio
 				try
 				{
 					System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.CurrentCulture; 
-					date = DateTime.ParseExact( thisToken, this.DateFormat, ci);
+					date = DateTime.ParseExact( thisToken.Trim(), this.DateFormat, ci);
 				}
 				catch
 				{
