@@ -316,7 +316,10 @@ namespace EvriRio
                 {
                     elements.PaintOn(g, pageOffset, baseFont, printOffset, null, macrosValues, zoomFactor, form, this, designMode, testMode);
                                      
+                    PointF previousOffset = printOffset;
                     incrementOffset(ref printOffset, printElementsSize, ref printRowHeight);
+                    if (printOffset == previousOffset)
+                        break;
                 }
 
                 return;
