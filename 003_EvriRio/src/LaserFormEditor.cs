@@ -2234,8 +2234,9 @@ namespace EvriRio
 				foreach (LaserFormElement e in selectedElements)
 				{
 					// Each selected element is moved to index 0 in turn, so the selection ends up
-					// in reverse of its earlier order at the back. All of them are moved within
-					// the canvas of the TopMost element.
+					// in reverse of its earlier order at the back. Each one is moved within
+					// its own canvas.
+					c =  getCanvasOfElement(e);
 					c.Elements.Remove(e);
 					c.Elements.Insert(0, e);
 				}
@@ -2270,6 +2271,7 @@ namespace EvriRio
 				{
 					// List order is drawing order: the end of the list is drawn last and appears
 					// in front.
+					c =  getCanvasOfElement(e);
 					c.Elements.Remove(e);
 					c.Elements.Add(e);
 				}
