@@ -262,8 +262,11 @@ namespace EvriRio
             //Image
             if (this.Content.StartsWith("["))
             {
-                Image img=Image.FromStream(new System.IO.MemoryStream(Cv.HexStringToBytes(this.Content.Substring(1))));
-                g.DrawImage(img, rectf);
+                using (System.IO.MemoryStream ms = new System.IO.MemoryStream(Cv.HexStringToBytes(this.Content.Substring(1))))
+                using (Image img = Image.FromStream(ms))
+                {
+                    g.DrawImage(img, rectf);
+                }
             }
 
             //background color
@@ -389,7 +392,7 @@ namespace EvriRio
                     if (macrosValues.PropertyExists(this.Content))
                     {
                         text = Cv.ToString(macrosValues[this.Content]);
-                        is_zero = Cv.ToInteger(macrosValues[this.Content]) == 0;
+                        is_zero = Cv.ToDecimal(macrosValues[this.Content]) == 0;
                     }
                 }
             }
