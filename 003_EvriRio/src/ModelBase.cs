@@ -26,13 +26,13 @@ namespace EvriRio {
 				return innerValues[key];
 			}
 			set {
-                // Replacing one ModelList with another is only warned about; the old list keeps
-                // its handlers and stays in relatedValuesKeys, so it can still raise changes under
-                // this key.
+                // Replacing one ModelList with another is only warned about; the old list is
+                // detached from this key before the new one is stored.
                 if (innerValues.ContainsKey(key) && innerValues[key] != null && innerValues[key] is ModelList && value is ModelList) {
                     QuarofenLog.Warning("Warning: setting a model list on top of another in model property " + key, null);
                     Quest.Inform("Warning: setting a model list on top of another in model property " + key, (System.Windows.Forms.Form)null, (string)null);
                 }
+                if (innerValues.ContainsKey(key)) detachRelated(innerValues[key], key);
 				innerValues[key] = value;
                 if (value is IModel) {
                     // Maps the child object back to the key it sits under so forwarded events know
@@ -52,10 +52,22 @@ namespace EvriRio {
 		}
 
         /// <summary>
-        /// Keyed by object reference. Entries are never removed here, so replaced children stay
-        /// referenced.
+        /// Keyed by object reference. Entries are removed when the child is replaced under the key
+        /// it is mapped to.
         /// </summary>
         private Dictionary<object, string> relatedValuesKeys = new Dictionary<object, string>();
+
+        private void detachRelated(object old, string key) {
+            string mapped;
+            if (old == null || !relatedValuesKeys.TryGetValue(old, out mapped) || mapped != key) return;
+            if (old is IModel) {
+                ((IModel)old).AttributeChanged -= new ModelAttributeChangedEventHandler(relatedModel_PropertyChanged);
+            } else if (old is ModelList) {
+                ((ModelList)old).ListChanged -= new ModelListChangedEventHandler(relatedModelList_ListChanged);
+                ((ModelList)old).ListItemPropertyChanged -= new ModelListItemPropertyChangedEventHandler(relatedModelList_ListItemPropertyChanged);
+            }
+            relatedValuesKeys.Remove(old);
+        }
 
         private void relatedModel_PropertyChanged(IModel sender, string attributeName) {
             string key = relatedValuesKeys[sender];
