@@ -106,8 +106,10 @@ namespace EvriRio
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (int)this[fieldName]));
 				else if (this[fieldName] is Int16 || this[fieldName] is short)
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (int)(Int16)this[fieldName]));
-				else if (this[fieldName] is Int64 || this[fieldName] is long)
+				else if ((this[fieldName] is Int64 || this[fieldName] is long) && (Int64)this[fieldName] >= int.MinValue && (Int64)this[fieldName] <= int.MaxValue)
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (int)(Int64)this[fieldName]));
+				else if (this[fieldName] is Int64 || this[fieldName] is long)
+					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (decimal)(Int64)this[fieldName]));
 				else if (this[fieldName] is decimal || this[fieldName] is decimal)
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (decimal)this[fieldName]));
 				else if (this[fieldName] is DateTime)
