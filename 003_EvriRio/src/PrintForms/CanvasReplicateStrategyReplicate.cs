@@ -40,8 +40,9 @@ namespace EvriRio.PrintForms
 
         public override void LocateElement(SizeF elementSize, out PointF elementLocation, out bool ejectPageFirst)
         {
-            //if the width fits, print it
-            if (currentLocation.X + elementSize.Width <= availableSpace.Width)
+            //if the width fits and, after the row start, the height fits too, print it
+            if (currentLocation.X + elementSize.Width <= availableSpace.Width
+                && (currentLocation.X == 0 || currentLocation.Y + elementSize.Height <= availableSpace.Height))
             {
                 ejectPageFirst = false;
                 elementLocation = new PointF(currentLocation.X, currentLocation.Y);
