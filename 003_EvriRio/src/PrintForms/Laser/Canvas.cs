@@ -91,13 +91,23 @@ namespace EvriRio.PrintForms.Laser {
     private class ReplicateRightThenDown : ReplicationStrategy {
       public ReplicateRightThenDown(SizeF availableSpace) : base(availableSpace) { }
 
+      /// <summary>Height of the tallest item placed in the current row.</summary>
+      private float rowHeight;
+
       public override void AdvanceCurrentLocation(SizeF size) {
+        // A new row (or page) starts at the left border
+        if (currentLocation.X == 0) rowHeight = 0;
+        // Only items placed in the current row count towards its height
+        if (currentLocation.X == 0 || currentLocation.X + size.Width <= availableSpace.Width) {
+          rowHeight = System.Math.Max(rowHeight, size.Height);
+        }
+
         currentLocation.X += size.Width;
 
         // Do not exceed the right border of slot
         if (CurrentLocation.X > availableSpace.Width) {
           currentLocation.X = 0;
-          currentLocation.Y += size.Height;
+          currentLocation.Y += rowHeight;
         }
       }
     }
