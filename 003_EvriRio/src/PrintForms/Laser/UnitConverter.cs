@@ -49,7 +49,7 @@ namespace EvriRio.PrintForms.Laser {
     public System.Drawing.Point MillimetersToDots(System.Drawing.Point mm) {
       return new Point(
         MillimetersToDots(mm.X),
-        MillimetersToDots(mm.Y));
+        MillimetersToDots(InvertYAxis ? YAxisHeightMm - mm.Y : mm.Y));
     }
 
     /// <summary>Converts millimeters to dots.</summary>
