@@ -349,7 +349,7 @@ namespace EvriRio.PrintForms.Text
                     detailCounter++;
                     // With linesCount 0 this is true after every slot, so each detail line gets
                     // its own page.
-                    if (detailCounter >= linesCount)
+                    if (detailCounter >= linesCount && i < detailProvider.SlotCount - 1)
                     {
                         result += RawPrinter.FormFeed;
                         provider.PageNo++;
