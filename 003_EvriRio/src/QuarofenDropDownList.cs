@@ -105,6 +105,7 @@ namespace EvriRio
 				{
 					Items.Add(listOptions[key]);
 				}
+				refreshData();
 			}
 
 			base.OnLayout(levent);
@@ -368,7 +369,7 @@ namespace EvriRio
 
 		protected virtual void onValidateSucceeded()
 		{
-			if (BoundModel == null) return;
+			if (BoundModel == null || SelectedIndex < 0) return;
 
 			Type propType = binder.GetPropertyType(AttributeName);
 
