@@ -182,13 +182,13 @@ namespace EvriRio
 				// A button is either the commit or the escape button, never both; if both indexes
 				// are equal, only the commit role is assigned.
 				if (i == commitButton) {
-					button.DialogResult = DialogResult.OK;
+					button.DialogResult = DialogResult.None;
 					AcceptButton = button;
 					this.commitButton = button;
 				}
 				else if (i == escapeButton) {
-					button.DialogResult = DialogResult.Cancel;
 					CancelButton = button;
+					button.DialogResult = DialogResult.None;
 					this.escapeButton = button;
 				}
 				
