@@ -127,12 +127,12 @@ namespace EvriRio
 		{
 			linesInserted = 0;
             System.Windows.Forms.IDataObject data = System.Windows.Forms.Clipboard.GetDataObject();
-			// The typed-list branch only runs if the clipboard holds List<object>; otherwise text
-			// is pasted.
-			if (data.GetDataPresent(typeof(List<object>)))
+			// The typed-list branch only runs if the clipboard holds models under the ModelList type;
+			// otherwise text is pasted.
+			if (data.GetDataPresent(typeof(ModelList)))
 			{ 
 				//Grid Copy/Paste
-				List<object> importeds = (List<object>) data.GetData(typeof(List<object>));
+				List<object> importeds = (List<object>) data.GetData(typeof(ModelList));
 				linesInserted = 0;
 				foreach (object importedModel in importeds)
 				{					
@@ -194,6 +194,16 @@ namespace EvriRio
 
 		public override void Forwards()
 		{
+			if (deletedModels.Count > 0)
+			{
+				// Redo removes the same rows again, using the stored indexes in their original order.
+				for (int i = 0; i < deletedIndexes.Count; i++)
+				{
+					grid.BoundModelList.RemoveAt(deletedIndexes[i]);
+				}
+				grid.SelectedModels.Clear();
+				return;
+			}
 			if (grid.SelectedModels.Count > 0)
 			{
 				foreach (object orgModel in grid.SelectedModels)
