@@ -179,11 +179,10 @@ namespace EvriRio {
             onDataChanged();
         }
         private void onDataChanged() {
-            // Clamps the current row up to at least the row count (plus one for the append line);
-            // for 5 rows with AllowAppend the target is 6, which the CurrentRowNo setter refuses
-            // because it is above Count, so the row stays where it was.
+            // A current row past the last valid row (the append line when AllowAppend is on) is
+            // moved back to it; for 5 rows with AllowAppend that is row 5.
             if (listBinder.DataSource == null) CurrentRowNo = 0;
-            else CurrentRowNo = Math.Max(CurrentRowNo, listBinder.Count + (AllowAppend ? 1 : 0));
+            else if (CurrentRowNo > listBinder.Count - (AllowAppend ? 0 : 1)) CurrentRowNo = listBinder.Count - (AllowAppend ? 0 : 1);
             PerformLayout();
         }
         #endregion
@@ -1334,7 +1333,7 @@ namespace EvriRio {
         public Rectangle CurrentCellBounds {
             get {
                 int y = 1+columnsHeadersHeight + (CurrentRowNo - TopVisibleRow) * rowHeight;
-                int x = 1 + rowsHeadersWidth - ViewportLeftOffset + Columns[CurrentColNo].RunTime_OffsetPixels;
+                int x = 1 + rowsHeadersWidth - (CurrentColNo < frozenColumns ? 0 : ViewportLeftOffset) + Columns[CurrentColNo].RunTime_OffsetPixels;
                 // The cell rectangle is never wider than the viewport, so an editor for a very
                 // wide column fits on screen.
                 int w = Math.Min(Columns[CurrentColNo].RunTime_WidthPixels, ViewportWidth);
