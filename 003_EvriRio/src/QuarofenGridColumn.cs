@@ -201,7 +201,13 @@ namespace EvriRio
 				decimal v = Cv.ToDecimal(text);
 				text = Cv.ToString(v);
 			}
-			else if (valType == typeof(int) || valType == typeof(Int32) || valType == typeof(int) || valType == typeof(short) || valType == typeof(Int64))
+			else if (valType == typeof(Int64))
+			{
+				long v;
+				if (!long.TryParse(text, out v)) v = Cv.ToInteger(text);
+				text = Cv.ToString((object)v);
+			}
+			else if (valType == typeof(int) || valType == typeof(Int32) || valType == typeof(int) || valType == typeof(short))
 			{
 				int v = Cv.ToInteger(text);
 				text = Cv.ToString(v);
