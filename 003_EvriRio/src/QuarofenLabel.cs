@@ -25,6 +25,8 @@ namespace EvriRio
 			Text = text;
 			TextAlign = ContentAlignment.MiddleLeft;
 			AutoEllipsis = true;
+			if (bold)
+				Bold = true;
 		}
 
 		public bool Bold
