@@ -97,10 +97,9 @@ namespace EvriRio
             public Listener(bool debug) { this.debug = debug; }
             public override void Write(string message) { if (debug) { QuarofenLog.Debug(message); } else { QuarofenLog.Info(message); } }
             /// <summary>
-            /// Left empty so that WriteLine is not logged twice, since the base class writes
-            /// through Write as well.
+            /// Logs the message through Write, since WriteLine is called directly on listeners.
             /// </summary>
-            public override void WriteLine(string message) { }
+            public override void WriteLine(string message) { Write(message); }
         }
     }
 }
