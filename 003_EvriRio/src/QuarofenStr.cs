@@ -205,13 +205,13 @@ namespace EvriRio
             n = Cv.ToInteger(triplets[0]);
             if (n != 0)
             {
-                res += ologr_Get3DigitsString(triplets[0], female);
+                res += ologr_Get3DigitsString(triplets[0], false);
                 res += (n == 1) ? "Δισεκατομμύριο " : "Δισεκατομμύρια ";
             }
             n = Cv.ToInteger(triplets[1]);
             if (n != 0) 
             { 
-                res += ologr_Get3DigitsString(triplets[1], female);
+                res += ologr_Get3DigitsString(triplets[1], false);
                 res += (n == 1) ? "Εκατομμύριο " : "Εκατομμύρια ";
             }
             n = Cv.ToInteger(triplets[2]);
@@ -222,7 +222,7 @@ namespace EvriRio
                 if (n == 1) { res += female ? "Χίλιες " : "Χίλια "; }
                 else 
                 {
-                    res += ologr_Get3DigitsString(triplets[2], female);
+                    res += ologr_Get3DigitsString(triplets[2], true);
                     res += "Χιλιάδες ";
                 }
             }
