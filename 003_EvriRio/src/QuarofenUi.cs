@@ -950,8 +950,13 @@ namespace EvriRio
 
                         row4[0] = row4[0].Trim();
                         int lspace = row4[0].LastIndexOf(" ");
-                        tk = row4[0].Substring(lspace).Trim();
-                        comp_address = row4[0].Substring(0, lspace);
+                        if (lspace > -1)
+                        {
+                            tk = row4[0].Substring(lspace).Trim();
+                            comp_address = row4[0].Substring(0, lspace);
+                        }
+                        else
+                            comp_address = row4[0];
 
                     }
 
