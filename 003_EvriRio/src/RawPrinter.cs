@@ -197,7 +197,7 @@ namespace EvriRio
         {
             get
             {
-                return Convert.ToChar(0x1BE).ToString();
+                return Convert.ToChar(0x1B).ToString() + "E";
             }
         }
 
@@ -205,7 +205,7 @@ namespace EvriRio
         {
             get
             {
-                return Convert.ToChar(0x1BF).ToString();
+                return Convert.ToChar(0x1B).ToString() + "F";
             }
         }
 
