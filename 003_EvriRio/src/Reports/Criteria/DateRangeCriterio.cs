@@ -254,9 +254,9 @@ namespace EvriRio.Reports.Criteria
                 case DateRangeOperator.NextTrimester:
                     // Three months starting with the current month. With today in May, it runs
                     // from 1 May to 31 July.
-                    return from ? QuarofenDate.StartOfMonth(today) : QuarofenDate.EndOfMonth(today).AddMonths(2);
+                    return from ? QuarofenDate.StartOfMonth(today) : QuarofenDate.EndOfMonth(today.AddMonths(2));
                 case DateRangeOperator.NextSemester:
-                    return from ? QuarofenDate.StartOfMonth(today) : QuarofenDate.EndOfMonth(today).AddMonths(5);
+                    return from ? QuarofenDate.StartOfMonth(today) : QuarofenDate.EndOfMonth(today.AddMonths(5));
                 // Unknown operators resolve to today's date instead of throwing, unlike in
                 // onGetSqlFilter.
                 default:
