@@ -199,6 +199,9 @@ namespace EvriRio.Reports.Executor {
 		}
 
 		private void background_lineAvailable(CellsLine lineData) {
+			if (lineData.IsHeader && firstHeaderFinished)
+				return;
+
 			if (lineData.Type == CellsLineType.HorizontalLine) {
 				string line = new string('-', lineWidth);
 				background_addLine(line, lineData.IsHeader, lineData.RelatedRecord);
