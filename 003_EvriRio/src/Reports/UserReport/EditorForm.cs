@@ -212,6 +212,9 @@ namespace EvriRio.Reports.UserReport
 				}
 				Relation r = sourceTable.Relations[relationKeyword];
 				Table rt = database.GetTable(r.RemoteTableName);
+				if (rt == null) {
+					return false;
+				}
 				boundModel["TABLENAME"] = rt.Name;
 				boundModel["CAPTION"] = rt.Caption;
 				boundModel["REL_KEYWORD"] = r.Keyword;
