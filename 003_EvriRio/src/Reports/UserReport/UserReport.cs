@@ -288,7 +288,8 @@ namespace EvriRio.Reports.UserReport
 			if(runtimeStringCriterio != null)
 			{
 				userEnteredFilter = runtimeStringCriterio.GetSqlFilter(
-					table.Database.Driver, criteria, FieldName);
+					table.Database.Driver, criteria,
+					runtimeWantSubtableDescription ? FieldName.Substring(7, FieldName.Length - 8) : FieldName);
 
 				return;
 			}
@@ -816,6 +817,7 @@ namespace EvriRio.Reports.UserReport
 			if(finished)
 			{
 				printGroupFooter(paginator);
+				runTimeGroupLastValues.Clear();
 				return;
 			}
 
