@@ -65,7 +65,8 @@ namespace EvriRio.SerialPrinters {
 		public static List<ComboBoxBindableData> GetStopBitsOptions() {
 			List<ComboBoxBindableData> options = new List<ComboBoxBindableData>();
 			foreach (StopBits sop in Enum.GetValues(typeof(StopBits)))
-				options.Add(new ComboBoxBindableData(sop));
+				if (sop != StopBits.None)
+					options.Add(new ComboBoxBindableData(sop));
 			return options;
 		}
 
