@@ -67,8 +67,8 @@ namespace EvriRio
 
 		/// <summary>
 		/// Null and empty entries are dropped first, so And("", "x") yields "(x)" and an all-empty
-		/// list yields an empty string. With parenthesis set, every entry not already starting with
-		/// "(" and ending with ")" is wrapped, and the whole is wrapped once more when two or more
+		/// list yields an empty string. With parenthesis set, every entry not already enclosed in
+		/// one outer pair of parentheses is wrapped, and the whole is wrapped once more when two or more
 		/// remain: And("a=1","b=2") gives "((a=1) AND (b=2))".
 		/// </summary>
 		static private string implode(List<string> conditions, string glue, bool parenthesis)
@@ -95,9 +95,9 @@ namespace EvriRio
 
 			for (int i = 0; i < conditions.Count; i++)
 			{
-				// This only checks the outer characters, so "(a) OR (b)" counts as already
-				// wrapped.
-				bool alreadyInParenthesis = conditions[i].StartsWith("(") && conditions[i].EndsWith(")");
+				// An entry counts as wrapped only when its first "(" closes at its last character,
+				// so "(a) OR (b)" is wrapped again.
+				bool alreadyInParenthesis = isWrapped(conditions[i]);
 					
 				if (parenthesis && !alreadyInParenthesis )
 					sb.Append("(");
@@ -115,6 +115,23 @@ namespace EvriRio
 				sb.Append(')');
 			
 			return sb.ToString();
+		}
+
+		static private bool isWrapped(string s)
+		{
+			if (!s.StartsWith("(") || !s.EndsWith(")"))
+				return false;
+			int depth = 0;
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] == '(')
+					depth++;
+				else if (s[i] == ')')
+					depth--;
+				if (depth <= 0 && i < s.Length - 1)
+					return false;
+			}
+			return depth == 0;
 		}
 
 
@@ -200,12 +217,12 @@ namespace EvriRio
                 else if (o is MySqlDateTime)
                 {
                     MySqlDateTime dt = (MySqlDateTime)o;
-                    // An all-zero MySQL date maps to DateTime.MinValue. The time part is dropped
-                    // for other dates.
+                    // An all-zero MySQL date maps to DateTime.MinValue. Other dates keep their
+                    // time of day.
                     if (dt.Year == 0 && dt.Month == 0 && dt.Day == 0)
                         return DateTime.MinValue;
                     else
-                        return new DateTime(dt.Year, dt.Month, dt.Day);
+                        return new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second);
                 }
             }
             else
