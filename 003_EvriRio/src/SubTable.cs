@@ -143,8 +143,8 @@ namespace EvriRio {
             if (model != null && !string.IsNullOrEmpty(descriptionPropertyName) && EvriRio.DataBinding.ReflectionBinder.PropertyExists(model, descriptionPropertyName)) {
                 EvriRio.DataBinding.ReflectionBinder.SetPropertyValue(model, descriptionPropertyName, Cv.ToString(rec["PA_DESCR"]));
             }
-            if (this.Code == "FPA" && enteredText.Length == 2) {
-                enteredText = enteredText.Substring(1); // two-digit vats are converted back to one-digit vat codes.
+            if (this.Code == "FPA" && enteredText.Length == 2 && enteredText[0] == '0') {
+                enteredText = enteredText.Substring(1); // zero-padded two-digit vats are converted back to one-digit vat codes.
             }
             return true;
         }
