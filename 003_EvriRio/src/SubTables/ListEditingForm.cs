@@ -81,10 +81,11 @@ namespace EvriRio.SubTables
 
             // Έλεγχος ύπαρξης
             ModelList lines = (ModelList)formModel["Lines"];
-            // Every line is compared, including the row being edited, so re-entering the same code
-            // on that row is refused too.
+            // Every line is compared except the row being edited, so re-entering the same code
+            // on that row is accepted.
             for (int n = 0; n < lines.Count; n++)
             {
+                if (n == grid.CurrentRowNo) continue;
                 string paCode          = Cv.ToString(lines[n]["PA_CODE"]).Trim().ToUpper();
                 if (text.CompareTo(paCode) == 0)
                 {
