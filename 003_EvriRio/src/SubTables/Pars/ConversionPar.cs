@@ -14,7 +14,7 @@ namespace EvriRio.SubTables.Pars
         public ConversionPar(int paparNo, string targetPinCode)
             : base (paparNo, "Μετασχηματισμός")
         {
-            dataLength = 11;
+            dataLength = 17;
             this.targetPinCode = targetPinCode;
         }    
         
