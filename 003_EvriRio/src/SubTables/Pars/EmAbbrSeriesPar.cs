@@ -5,14 +5,14 @@ using PDF = PdfSharp.Pdf;
 namespace EvriRio.SubTables.Pars
 {
     /// <summary>
-    /// dataLength is 8, but onGather writes sixteen characters: abbreviation 4, series 2, code 4,
+    /// dataLength is 16, matching the sixteen characters onGather writes: abbreviation 4, series 2, code 4,
     /// series 4, and two flags.
     /// </summary>
     public class EmAbbrSeriesPar : BasePar
     {
         public EmAbbrSeriesPar(int paparNo) : base(paparNo, "Συντομογραφία")
         {
-            dataLength = 8;
+            dataLength = 16;
         }
 
         protected override void onScatter(string value, IModel formModel)
