@@ -7,7 +7,7 @@ namespace EvriRio.SubTables.Pars {
 		bool extraYesNoAllowEdit;
 
 		public EmGenericItemPar(int paparNo, string caption, bool isSales, bool extraYesNoAllowEdit = false) : base(paparNo, caption) {
-			dataLength = 7;
+			dataLength = extraYesNoAllowEdit ? 9 : 7;
 			personCaption = isSales ? "Πελάτης" : "Προμηθευτής";
 			this.extraYesNoAllowEdit = extraYesNoAllowEdit;
 		}
