@@ -16,7 +16,7 @@ namespace EvriRio.SubTables.Pars
             this.options = options;
 
             dataLength = 0;
-            foreach (string option in options.Values)
+            foreach (string option in options.Keys)
                 dataLength = Math.Max(dataLength, option.Length);
         }
 
