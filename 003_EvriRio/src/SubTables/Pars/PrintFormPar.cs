@@ -10,7 +10,7 @@ namespace EvriRio.SubTables.Pars {
 		string printFormDomain;
 
 		public PrintFormPar(int paparNo, string printFormDomain) : base(paparNo, "Φόρμα εκτύπωσης") {
-			dataLength = 20;
+			dataLength = 22;
 			this.printFormDomain = printFormDomain;
 		}
 
