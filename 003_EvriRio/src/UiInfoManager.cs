@@ -27,6 +27,9 @@ namespace EvriRio
 				? string.Empty
 				: value.Substring(0, 1);
 
+			if (value == null)
+				return defaultValue;
+
 			// firstChar was taken before lowering, so the AcceptableChars test sees the input's
 			// original case.
 			value = value.ToLower();
