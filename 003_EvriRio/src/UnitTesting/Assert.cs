@@ -69,9 +69,16 @@ namespace EvriRio.UnitTesting {
 
 		public static Exception Catch(TestDelegate code, string message = null, params object[] args) {
 			CallsCounter++;
-			// This delegates to Throws with typeof(Exception) and the exact-type rule, so it
-			// passes only for a plain Exception. It also counts two calls.
-			return Throws(typeof(Exception), code, message, args);
+			// Unlike Throws, any exception type passes here, including derived types.
+			Exception exception = null;
+			try {
+				code();
+			} catch (Exception ex) {
+				exception = ex;
+			}
+			if (exception == null)
+				assertionFailed("Code did not throw exception of type " + typeof(Exception).ToString(), message, args);
+			return exception;
 		}
 
 		public static void DoesNotThrow(TestDelegate code, string message = null, params object[] args) {
