@@ -532,13 +532,15 @@ namespace EvriRio
             }
             
             // Clearing first drops any previous layout; the code and program come from the file
-            // only when the cleared record has no code of its own.
+            // only when the record had no code of its own before the import.
+            string oldCode = rec.Code;
             onClearRec();
-            if (rec.Code.Length == 0)
+            if (oldCode.Length == 0)
             {
 				rec.Program = contents.Get("PROGRAM", string.Empty);
 				rec.Code = contents.Get("CODE", string.Empty);
             }
+            else rec.Code = oldCode;
 			rec.Caption = contents.Get("CAPTION", string.Empty);
 			rec.Content = contents.Get("CONTENT", string.Empty);
         }
