@@ -328,7 +328,7 @@ namespace EvriRio
         [UserRightMetadata(171, "Εμπορικό, Προμηθευτές, Ετικέττες")]
         Em_Vendors_Etikettografos = 107,
 
-        [UserRightMetadata(172, "Εμπορικό, Προμηθευτές, Ευρετήρια")]
+        [UserRightMetadata(172, "Εμπορικό, Προμηθευτές, Ελεγχος ΑΦΜ")]
         Em_Vendors_ElegxosAFM = 108,
         
         /// <summary>
