@@ -230,8 +230,12 @@ internal class EditorSendToCommand : EditorCommand
 
     public override void Forwards()
     {
-        foreach (var selected in form.SelectedPrintables)
-            this.selected.Add(selected);
+        // Redo moves again what the first run moved; the selection may have changed since.
+        if (this.selected.Count == 0)
+            foreach (var selected in form.SelectedPrintables)
+                this.selected.Add(selected);
+        parents.Clear();
+        parentIndexes.Clear();
 
         // Indexes are taken one by one as items are removed. With two selected siblings at 1 and
         // 3, the second is recorded as 2.
