@@ -914,7 +914,8 @@ namespace PrintForms.Editor
             Process p = QuarofenUi.OpenWithDesktop(fn);
             // Process.Start may return null when an already-running program handles the file.
             // Exited is raised only when EnableRaisingEvents is set on the process.
-            p.Exited += new EventHandler(p_Exited);
+            if (p != null)
+              p.Exited += new EventHandler(p_Exited);
           }
           else if (i == 1)
           {
