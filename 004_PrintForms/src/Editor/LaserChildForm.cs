@@ -439,6 +439,8 @@ namespace PrintForms.Editor
 				this.SelectNone();
 				this.mouseOriginalHitPos = Printable.HitPosition.None;
 				this.mouseOriginalPrintable = null;
+				this.mouseMovedWhileDown = false;
+				this.mouseDraggedWhileDown = false;
 			}
 			else
 			{
@@ -1211,9 +1213,10 @@ namespace PrintForms.Editor
 		{
 			UnitConverter simpleConverter = new UnitConverter(ScreenDpi, 100.0, false, 0);
 			Size pageInDots = simpleConverter.MillimetersToDots(this.printForm.PageSize);
+			if (this.printForm.Landscape) pageInDots = new Size(pageInDots.Height, pageInDots.Width);
 			// Zoom is chosen so the page plus both margins fits the panel width. Example: a page
-			// 794 dots wide in a 690-dot panel gives 690 / 811, about 85%. Landscape is not
-			// swapped here.
+			// 794 dots wide in a 690-dot panel gives 690 / 811, about 85%. Landscape swaps width
+			// and height as in layout.
 			double horzPercent = (double)this.pnlBackground.Width / (double)(pageInDots.Width + PageMargin * 2 + 1); // +1 to account for BorderStyle.FixedSingle
 		    this.ZoomPercent = horzPercent * 100.0;
 		}
@@ -1222,6 +1225,7 @@ namespace PrintForms.Editor
 		{
 			UnitConverter simpleConverter = new UnitConverter(ScreenDpi, 100.0, false, 0);
 			Size pageInDots = simpleConverter.MillimetersToDots(this.printForm.PageSize);
+			if (this.printForm.Landscape) pageInDots = new Size(pageInDots.Height, pageInDots.Width);
 			double vertPercent = (double)this.pnlBackground.Height / (double)(pageInDots.Height + PageMargin * 2 + 1); // +1 to account for BorderStyle.FixedSingle
 			this.ZoomPercent = vertPercent * 100.0;
 		}
