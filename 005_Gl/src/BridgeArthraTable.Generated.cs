@@ -121,6 +121,7 @@ indexes.Add( "k1", new String[]{"ARCODE"}, false );
 			database.Driver.CommitTransaction();
 		} catch {
 			database.Driver.RollbackTransaction();
+			throw;
 		}
 	}
 
