@@ -150,6 +150,7 @@ namespace Gl
 			catch
 			{
 				database.Driver.RollbackTransaction();
+				throw;
 			}
 		}
 	}
