@@ -138,10 +138,8 @@ namespace Kepyo.MYF
                 GroupedRevenue grp = null;
                 foreach (GroupedRevenue grouped in this.groupedRevenues)
                 {
-                    // Lookup matches on the invoice's own IsCredit, while a new group for a void
-                    // invoice stores the inverted flag. A void debit invoice therefore creates a
-                    // credit group, and the next void debit invoice for the same tax number finds
-                    // no match and creates another one.
+                    // Lookup matches on the invoice's own IsCredit, and a new group stores the
+                    // same flag, so a void invoice lands in the group of the invoices it cancels.
                     if (grouped.Afm == invoice.Afm && grouped.IsCredit == invoice.IsCredit)
                     {
                         grp = grouped;
@@ -154,7 +152,7 @@ namespace Kepyo.MYF
                     grp = new GroupedRevenue();
                     grp.Afm = invoice.Afm;
                     grp.Company = invoice.Company;
-                    grp.IsCredit = invoice.IsVoid ? !invoice.IsCredit : invoice.IsCredit;    // void credit invoices become debit
+                    grp.IsCredit = invoice.IsCredit;    // void invoices share the group of their originals
                     grp.InvoicesCount = 0;
                     grp.AmountWithoutVat = 0m;
                     grp.VatAmount = 0m;
@@ -682,21 +680,20 @@ namespace Kepyo.MYF
 		}
 
 		/// <summary>
-		/// Writes the XML beside the target file under the same base name, zips it with no folder
-		/// path inside the archive, and always deletes the XML afterwards. An existing .xml with
-		/// that name in the folder is overwritten and then deleted.
+		/// Writes the XML to a temporary file, zips it with no folder path inside the archive under
+		/// the target's base name, and always deletes the temporary file afterwards.
 		/// </summary>
 		public void SaveToZipFile(string filename)
 		{
-			string tempDirectory = Path.GetDirectoryName(filename) + @"\";
-			string tempXmlFile = tempDirectory + Path.GetFileNameWithoutExtension(filename) + ".xml";
+			string tempXmlFile = Path.GetTempFileName();
 			
 			try
 			{
 				this.SaveToXmlFile(tempXmlFile);
                 using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
                 {
-                    zip.AddFile(tempXmlFile, string.Empty);
+                    ZipEntry xmlEntry = zip.AddFile(tempXmlFile, string.Empty);
+                    xmlEntry.FileName = Path.GetFileNameWithoutExtension(filename) + ".xml";
                     zip.Save(filename);
                 }
 			}
