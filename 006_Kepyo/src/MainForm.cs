@@ -581,7 +581,15 @@ namespace Kepyo
             // picked. Its database is created if missing, opened and migrated to the current
             // scheme, then closed again. If the user has no default year for this company, the
             // company's newest Em year is prepared.
-            createDefaultDatabaseIfNeeded(comp);
+            try
+            {
+                createDefaultDatabaseIfNeeded(comp);
+            }
+            catch (Exception ex)
+            {
+                Quest.Inform(ex.Message, this);
+                return false;
+            }
 
             // Select year to work on
             Year year = QuarofenUi.YearSelection(environment.RootTables, environment.User,
@@ -815,7 +823,7 @@ namespace Kepyo
             if (null == environment.RootTables)
                 return;
 
-            if (null == calendarForm)
+            if (null == calendarForm || calendarForm.IsDisposed)
             {
                 calendarForm = new CalendarForm(environment.RootTables);
                 calendarForm.MdiParent = this;
