@@ -266,8 +266,8 @@ namespace Kepyo
             {
                 return;
             }
-            // The package is created before loading, so a failed load still leaves originalPackage
-            // non-null, and a later commit can save the current bound model over this file.
+            // The package is created before loading, and a failed load resets originalPackage to
+            // null so that a later commit cannot save the current bound model over this file.
             originalPackage = new MYF.Package();
             try
             {
@@ -275,6 +275,7 @@ namespace Kepyo
             }
             catch (Exception e)
             {
+                originalPackage = null;
                 Quest.Inform("Σφάλμα: " + e.Message, this);
                 return;
             }
