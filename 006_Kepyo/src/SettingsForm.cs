@@ -88,7 +88,7 @@ namespace Kepyo
         {
             // COMPANY_NAME is not a settings table field. It is shown here and written back to the
             // company record on commit.
-            settingsRec["COMPANY_NAME"] = database.Company.Name;
+            settingsRec["COMPANY_NAME"] = database.Company != null ? database.Company.Name : "";
             // Maps legacy single-letter codes (Latin or Greek, either case) to one canonical code.
             // Values outside these sets are left unchanged.
             if (QuarofenStr.CharClass(settingsRec.CustsSygkentrotikesSource, "EeΕε")) settingsRec.CustsSygkentrotikesSource = "E";
