@@ -146,11 +146,10 @@ namespace Kepyo
             {
                 SyggPersonData personData = persons[k];
                 // Qualification depends on the report kind, and partners that fail it are skipped.
-                // Numbering uses k + 1, the position in the sorted collection, so skipped partners
-                // leave gaps in the sequence.
+                // Numbering counts only the partners written out, so the sequence has no gaps.
                 if (info.is_tim ? personData.IsTimMore() : personData.IsPisMore())
                 {
-                    info.output.PrintDetailEntry(personData, k + 1, is_custs, info.is_tim);
+                    info.output.PrintDetailEntry(personData, linesIncluded + 1, is_custs, info.is_tim);
                     totalCount += personData.GetTotalCount();
                     totalAmount += personData.GetBalancedAmount();
                     linesIncluded++;
