@@ -185,6 +185,8 @@ namespace Management.DosQuarofen
       }
       catch
       {
+        importInfo.emDb.Driver.RollbackTransaction();
+        throw;
       }
       importInfo.emDb.Driver.CommitTransaction();
     }
@@ -280,6 +282,9 @@ namespace Management.DosQuarofen
       }
       catch
       {
+        importInfo.sxDb.Driver.RollbackTransaction();
+        dbfReader.Close();
+        throw;
       }
       dbfReader.Close();
       importInfo.sxDb.Driver.CommitTransaction();
