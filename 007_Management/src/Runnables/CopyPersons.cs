@@ -68,8 +68,8 @@ namespace Management.Runnables {
                 return;
             }
 
-            // All copying shares one target transaction. A failure rolls everything back and is
-            // swallowed, so the counters shown afterwards can count rows that were rolled back.
+            // All copying shares one target transaction. A failure rolls everything back, closes
+            // both databases and is rethrown.
             try {
                 sxDatabase.Driver.BeginTransaction();
                 foreach(PrimaryKey custId in emDatabase.Customers.LoadIdentities(string.Empty,"CUSTNO")) {
@@ -110,6 +110,9 @@ namespace Management.Runnables {
                 sxDatabase.Driver.CommitTransaction();
             } catch {
                 sxDatabase.Driver.RollbackTransaction();
+                emDatabase.CloseDatabase();
+                sxDatabase.CloseDatabase();
+                throw;
             }
 
             emDatabase.CloseDatabase();
