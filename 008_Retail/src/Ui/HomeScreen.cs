@@ -157,7 +157,14 @@ namespace Retail.Ui
                 }
                 else
                 {
-                    app.PrintShiftInfo(app.CurrentRegister.RegNo, cash, this);
+                    try
+                    {
+                        app.PrintShiftInfo(app.CurrentRegister.RegNo, cash, this);
+                    }
+                    catch (Exception ex)
+                    {
+                        InformationForm.Inform("Παρουσιάστηκε σφάλμα κατά την εκτύπωση:\r\n" + ex.Message, this);
+                    }
                 }
 
                 // Closing comes after printing, so the shift info is printed while the shift is
