@@ -924,10 +924,11 @@ namespace Retail.Ui
             {
                 if (currentSaleLine.MixedExtPrice != 0)
                 {
-                    // An amount is turned into a percentage of the line's current extended price.
+                    // An amount is turned into a percentage of the line's undiscounted price,
+                    // derived from the current extended price and discount.
                     // With an extended price of 50, an amount of 5 gives 5 * (100/50) = 10%. With
                     // an extended price of 0 the discount becomes 0.
-                    discPerCent = value * (100 / currentSaleLine.MixedExtPrice);
+                    discPerCent = value * ((100 - currentSaleLine.DiscountPerCent) / currentSaleLine.MixedExtPrice);
                 }
             }
             else
@@ -1268,6 +1269,7 @@ namespace Retail.Ui
 
             currentSale.Clear();
             currentSale.ClearLines();
+            currentSaleLine = null;
             currentSale.Recalculate();
 
             PresentSaleInfo();
