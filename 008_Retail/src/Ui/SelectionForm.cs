@@ -19,13 +19,15 @@ namespace Retail.Ui
     /// </summary>
     public static int SelectOne(string title, IList<string> captions, Control owner)
     {
-      SelectionForm f = new SelectionForm();
-      f.Title = title;
-      f.Captions = captions;
-      if (f.ShowDialog(owner) != DialogResult.OK)
-        return (-1);
-      else
-        return (f.SelectionNo);
+      using (SelectionForm f = new SelectionForm())
+      {
+        f.Title = title;
+        f.Captions = captions;
+        if (f.ShowDialog(owner) != DialogResult.OK)
+          return (-1);
+        else
+          return (f.SelectionNo);
+      }
     }
 
     public SelectionForm()
