@@ -33,12 +33,17 @@ namespace Retail.UiLib
         while (rows.Count <= row) rows.Add(new ButtonRow());
         ButtonRow BtnRow = rows[row];
         while (BtnRow.Count <= col) BtnRow.Add(null);
-        if (BtnRow[col] != null) BtnRow[col].Click -= button_Click;   //Evitar codigos repetidos
+        if (BtnRow[col] != null && BtnRow[col] != value)   //Evitar codigos repetidos
+        {
+          BtnRow[col].Click -= button_Click;
+          BtnRow[col].MouseClick -= button_MouseClick;
+          Controls.Remove(BtnRow[col]);
+        }
         BtnRow[col] = value;
 
         // Handlers are attached only when the control is new to the panel, so putting the same
         // button back does not make its taps fire twice.
-        if (!Controls.Contains(value))  //Evitar codigos repetidos
+        if (value != null && !Controls.Contains(value))  //Evitar codigos repetidos
         {
           Controls.Add(value);
           value.MouseClick += button_MouseClick;
@@ -85,8 +90,10 @@ namespace Retail.UiLib
       foreach (ButtonRow row in rows)
       {
         left = 0;
+        int r = 0;
         foreach (TouchButton button in row)
         {
+          r = Math.Max(r, button == null ? 1 : button.RowSpan);
           // An empty slot still takes up one cell, so the buttons after it stay in their columns.
           if (button == null) { left += w + gap; continue; }
           button.Top = (int)Math.Round(top);
@@ -96,7 +103,7 @@ namespace Retail.UiLib
           // The next button starts from this button's rounded width.
           left += button.Width + gap;
         }
-        top += h + gap;
+        top += (h + gap) * r;
       }
     }
 
