@@ -518,6 +518,7 @@ namespace Sx
 
         protected override void onClearRec()
         {
+            if (invCodeRec == null) invCodeRec = (SxtablRec)database.Sxtabl.Create();
             invCodeRec.Clear();
             templateRec.Clear();
             personRec.Clear();
