@@ -248,7 +248,8 @@ namespace WebServer
 			control_part = string.Empty;
 
 			control_part += RenderError();
-			control_part += "<input type=\"checkbox\" name=\"" + Name + "\"  id=\"" + Name + "\" value=\"on\" />";
+			string chk = (Value == "on" || string.Compare(Value, "true", true) == 0) ? " checked" : string.Empty;
+			control_part += "<input type=\"checkbox\" name=\"" + Name + "\"  id=\"" + Name + "\" value=\"on\"" + chk + " />";
 			control_part += RenderLabel();
 		}
 	}
