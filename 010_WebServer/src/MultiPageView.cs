@@ -46,7 +46,7 @@ namespace WebServer
             // switching between pages.
             sb.Append("<div data-role=\"header\" data-id=\"multiPage\" data-theme=\"b\">\r\n");
                 sb.Append("<a href=\"/\" data-role=\"button\" data-icon=\"home\">Αρχική</a>");
-                sb.Append("<h1>" + mainTitle + "</h1>\r\n");
+                sb.Append("<h1>" + Html.Encode(mainTitle) + "</h1>\r\n");
                 renderJQueryMobilePageNavigator(sb, mainTitle, pages, pageNo);
             sb.Append("</div><!-- /header -->\r\n");
 
