@@ -467,8 +467,9 @@ namespace WebServer
 
             tab.NewRow();
             tab.Add("&nbsp;");
-            // The balance is the period debit minus the period credit.
-            tab.Add("Υπόλοιπο: " + Cv.ToString(curTotals.PeriodDebit - curTotals.PeriodCredit, 2), true);
+            // The balance is the progressive debit minus the progressive credit, including the
+            // carried-forward totals.
+            tab.Add("Υπόλοιπο: " + Cv.ToString(curTotals.ProgressiveDebit - curTotals.ProgressiveCredit, 2), true);
             tab.Add("&nbsp;");
             tab.Add("&nbsp;");
 
