@@ -229,7 +229,7 @@ namespace WebServer
 				app.Response.WriteLine ("<html><body>");
 				app.Response.WriteLine ("<h1>Exception in request handler!</h1>");
 				app.Response.WriteLine ("<pre>");
-				app.Response.WriteLine (e.ToString ());
+				app.Response.WriteLine (HttpUtility.HtmlEncode (e.Message));
 				app.Response.WriteLine ("</pre>");
 				app.Response.WriteLine ("</body></html>");
 			}
