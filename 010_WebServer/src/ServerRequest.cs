@@ -73,6 +73,8 @@ namespace WebServer
 			}
 			
 			foreach(string key in request.QueryString.Keys) {
+				if (key == null)
+					continue;
 				variables[key] = SBCS_to_utf8((string)request.QueryString[key], request.ContentEncoding);
 			}
 
@@ -126,6 +128,8 @@ namespace WebServer
                 NameValueCollection posts = HttpUtility.ParseQueryString(originalPOSTData, encoding);
                 foreach (string key in posts.Keys)
                 {
+                    if (key == null)
+                        continue;
                     variables[key] = SBCS_to_utf8(posts[key], encoding);
                 }
             }
