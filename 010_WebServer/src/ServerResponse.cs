@@ -148,7 +148,7 @@ namespace WebServer
             // Adding all our cookies - IF we have any
             foreach (string key in cookies.Keys)
             {
-				DateTime expires = DateTime.Now.AddMinutes (cookiesDurationMinutes);
+				DateTime expires = DateTime.UtcNow.AddMinutes (cookiesDurationMinutes);
 				string value = key + "=" + (string)cookies [key] + "; Path=/; Expires=" + expires.ToString ("r");
 				listenerResponse.AppendHeader ("Set-Cookie", value);
             }
