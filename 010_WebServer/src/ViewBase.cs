@@ -1,5 +1,6 @@
 using EvriRio;
 using System;
+using System.Net;
 using System.Text;
 
 namespace WebServer
@@ -76,10 +77,10 @@ namespace WebServer
 
         protected string renderKeyword(string templateKeyword, IModel formModel)
         {
-            // Unknown keywords become empty text. Values are inserted without HTML encoding.
+            // Unknown keywords become empty text. Values are inserted HTML encoded.
             if (!formModel.PropertyExists(templateKeyword))
                 return string.Empty; // prevent an exception from being thrown
-            return formModel[templateKeyword].ToString();
+            return WebUtility.HtmlEncode(formModel[templateKeyword].ToString());
         }
 
         /// <summary>
