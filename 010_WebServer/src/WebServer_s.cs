@@ -231,6 +231,7 @@ namespace WebServer
                     XmlParser parser = new XmlParser(stream, Encoding.UTF8);
                     string[] interestingNodes = { "customer", "sale" };
 
+                    putDataUsername = username;
                     putDataDatabase = null;
                     try
                     {
@@ -318,15 +319,15 @@ namespace WebServer
             }
         }
         EmDatabase putDataDatabase;
+        string putDataUsername;
+        string putDataCompId;
+        string putDataYear;
         int putDataCustomersCount;
         int putDataSalesCount;
 
         private void verifyExecEnv(Node node, Stack<Node> nodesStack)
         {
-            // Check if we are ok
-            if (putDataDatabase != null) return;
-
-            // Nope, extract env from the node we've got
+            // Extract env from the node we've got
             if (nodesStack.Count < 2) throw new Exception("Was expecting stack length >= 2");
             Node companyDataNode = nodesStack.ElementAt(1);
             if (companyDataNode.Name != "company_data") throw new Exception("Was expecting company_data node");
@@ -335,6 +336,17 @@ namespace WebServer
             string year = companyDataNode.GetAttribute("year", string.Empty);
             if (compId.Length != 2 || year.Length != 2) throw new Exception("Company_data should provide company and year");
 
+            // Check if we are ok
+            if (putDataDatabase != null && compId == putDataCompId && year == putDataYear) return;
+            if (!userHasCompany(putDataUsername, compId)) throw new Exception("User has no access to company " + compId);
+
+            if (putDataDatabase != null)
+            {
+                putDataDatabase.CloseDatabase();
+                putDataDatabase = null;
+            }
+            putDataCompId = compId;
+            putDataYear = year;
             putDataDatabase = new EmDatabase(new Em.EmEnvironment(WebServerApp.Environment), compId, new Year(year));
             putDataDatabase.OpenDatabase(false);
         }
@@ -365,6 +377,8 @@ namespace WebServer
 
                 // D. Put and Print
                 if (rootNodes.Count < 1) throw new Exception("No XML nodes found");
+                string saleCompany = rootNodes[0].GetAttribute("company", string.Empty);
+                if (!userHasCompany(username, saleCompany)) throw new Exception("User has no access to company " + saleCompany);
                 putAndPrintSale(rootNodes[0]);
 
                 // E. Fin
@@ -477,7 +491,19 @@ namespace WebServer
         bool validateUser(string username, string password)
         {
             UserRec userRec = WebServerApp.Environment.RootTables.Users.LoadRec(username);
-            return userRec != null && userRec.Password == password;
+            return userRec != null && userRec.Password == password && userRec.AllowTablet;
+        }
+
+        private bool userHasCompany(string username, string compId)
+        {
+            foreach (UserCmpRec userCmpRec in WebServerApp.Environment.RootTables.UserCmps.LoadMany(
+                                "username = " + WebServerApp.Environment.RootTables.Driver.FormatString(username)))
+            {
+                string id = userCmpRec.CompanyId;
+                if (id.Length == 4) id = id.Substring(2);
+                if (id == compId) return true;
+            }
+            return false;
         }
 
         bool validateCompany(string username, string cmp)
