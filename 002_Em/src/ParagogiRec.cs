@@ -333,11 +333,13 @@ namespace Em
         //-----------------------------------------------------
         public void ConvertQty(String itemCode,decimal qty) {
             foreach (ParagogiLineRec line in this.RelatedModelList("Lines")) {
-                // Only lines that are not yet complete receive qty. Every such line with a
-                // matching item receives the full amount, and the total can go past Qty. For
-                // example, Qty 10, converted 8, plus 5 gives 13.
-                if (line.Item == itemCode && line.QtyConverted < line.Qty) {
-                    line.QtyConverted += qty;
+                // Only lines that are not yet complete receive qty, in order, each at most its
+                // remaining quantity. For example, Qty 10, converted 8, plus 5 gives 10 and the
+                // remaining 3 go to the next open line of the item.
+                if (qty != 0 && line.Item == itemCode && line.QtyConverted < line.Qty) {
+                    decimal add = Math.Min(qty, line.Qty - line.QtyConverted);
+                    line.QtyConverted += add;
+                    qty -= add;
                 }
             }
         }
