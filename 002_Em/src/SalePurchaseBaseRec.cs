@@ -348,11 +348,13 @@ namespace Em {
 		/// are calulated from SIVALIN table.
 		/// </summary>
 		public void ConvertQty(string itemCode, decimal qty) {
-			// The qty is added to every line with this item that still has quantity left, not just
-			// the first one. The added amount is not capped at Qty.
+			// The qty is spread over the lines with this item that still have quantity left, in
+			// order, each taking at most its remaining quantity.
 			foreach (SaleLinePurchLineBaseRec line in RelatedModelList("Lines")) {
-				if (line.Item == itemCode && line.QtyConverted < line.Qty) {
-					line.QtyConverted += qty;
+				if (qty != 0 && line.Item == itemCode && line.QtyConverted < line.Qty) {
+					decimal add = Math.Min(qty, line.Qty - line.QtyConverted);
+					line.QtyConverted += add;
+					qty -= add;
 				}
 			}
 		}
