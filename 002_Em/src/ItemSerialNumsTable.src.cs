@@ -161,9 +161,9 @@ namespace Em
             {
                 return false;
             }
-            // Input different from the item code goes through NextCodeStrategy, limited to this
-            // item's serials, which may replace the text with a generated next code.
-            if (text != newSerialNumRec.Item)
+            // Input ending with a question mark goes through NextCodeStrategy, limited to this
+            // item's serials, which replaces the text with a generated next code.
+            if (text.EndsWith("?"))
             {
                 NextCodeStrategy ncs = new NextCodeStrategy(newSerialNumRec.Table, "SN", text, "ITEM = " + database.Driver.FormatString(newSerialNumRec.Item));
                 text = ncs.GetNextCode();
