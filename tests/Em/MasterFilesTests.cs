@@ -286,6 +286,10 @@ namespace Tests.Em
                 var item = em.Db.Items.LoadRec("A1");
                 Assert.Equal(new[] { 10m, 15m }, new[] { item.YtdEisQty, item.YtdEisAj });
                 Assert.Equal(10m, em.Db.ItemStorages.LoadRec("01", "A1").YtdEisQty);
+                // The item's cost changes later, as a purchase changes it; the line keeps its price.
+                item.Cost = 4m;
+                item.Update();
+                Assert.Equal(1.5m, reopen(form)["PRICE"]);
             }
         }
     }
