@@ -136,6 +136,16 @@ namespace Tests.Em
                 Assert.Matches(@"ΔΠ Α-1\s+03-06-24 P1\s+Ψωμί\s+4[.,]50", text);
                 Assert.Matches(@"A1\s+Αλεύρι\s+3[.,]000", text);
                 Assert.Matches(@"Σύνολα συνταγής\s+Σ1 Ψωμί χωριάτικο\s+4[.,]50", text);
+                // A recipe range that leaves Σ1 out leaves its document out.
+                text = run(em, report("JournalParagogi", em.Db), c =>
+                {
+                    c["Journal"] = "ΗΡ";
+                    c["DateValue1"] = c["DateFrom"] = new DateTime(2024, 1, 1);
+                    c["DateValue2"] = c["DateTo"] = new DateTime(2024, 12, 31);
+                    c["RecipeOperator"] = "IsEqual";
+                    c["RecipeValue1"] = "Σ2";
+                });
+                Assert.DoesNotContain("ΔΠ Α-1", text);
             }
         }
 
