@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using EvriRio;
 using EvriRio.Menus;
@@ -150,11 +151,11 @@ namespace Tests.Em
         {
             using (var em = new EmCompany())
             using (var main = host())
-            using (var dialogs = new Dialogs())
+            using (var dialogs = MasterFilesTests.answering())
             {
                 em.Param(em.Db.Artabl.Warehouses, "02", "Υποκατάστημα");
                 // From the line's warehouse out, into the header's counterpart warehouse.
-                em.Param(em.Db.Artabl.DiakinisiTypes, "ΔΑ", "Δελτίο διακίνησης", "", "O + N N", "I + N N");
+                em.Param(em.Db.Artabl.DiakinisiTypes, "ΔΑ", "Δελτίο διακίνησης", "", "O + N N", "I + N N", "ΔΑ  O"); // converts into ΔΑ
                 em.Item("A1", "Βίδα", 2.5m);
 
                 var form = open(main, new DiakinisiForm(em.Db));
@@ -167,6 +168,21 @@ namespace Tests.Em
                 Assert.Equal(5m, em.Db.ItemStorages.LoadRec("01", "A1").YtdExQty);
                 Assert.Equal(5m, em.Db.ItemStorages.LoadRec("02", "A1").YtdEisQty);
                 Assert.Equal(5m, em.Db.Items.LoadRec("A1").YtdEisQty);
+
+                // Transfer 2 of A1 2 + 3, converted (Μετασχηματισμός) into one that takes only
+                // the first line: the source stays partly converted.
+                var source = (DiakinisiRec)newDocument(form, "ΔΑ", 2, new DateTime(2024, 6, 3));
+                source.ApXvros = "01";
+                source.DiakApXvros = "02";
+                stockLine(source, em.Db.DiakinisiLines, "A1", 2, 1m);
+                stockLine(source, em.Db.DiakinisiLines, "A1", 3, 1m);
+                commit(form);
+                choose(form, "Μετασχηματισμός");
+                typeof(StatefulModelForm).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new Message(), Keys.Enter });
+                ((DiakinisiRec)form.IModel).InvNo = 3; // as the series box numbers it
+                form.IModel.RelatedModelList("Lines").RemoveAt(1);
+                commit(form);
+                Assert.Equal(new[] { 2m, 0m }, em.Db.DiakinisiLines.LoadMany("INVNO = 2", "LINENO").Cast<DiakinisiLineRec>().Select(l => l.QtyConverted));
             }
         }
 
