@@ -184,6 +184,9 @@ namespace Tests.Em
                 noDialogs(dialogs);
                 var account = reopen(accounts);
                 Assert.Equal(new object[] { "Ταμείο", 300m }, new[] { account["COMPANY"], account["YPOLOIPO"] });
+                // A date of last year is refused.
+                create(form, "CASHCODE=ΕΞ", "NUMBER=2", "CASHDATE=" + DateTime.Today.AddYears(-1).ToString("dd-MM-yy"), "ACNTNO=Λ01");
+                Assert.Contains(dialogs.Seen, s => s.Contains("Ημερομηνία εκτός χρήσης"));
             }
         }
 
