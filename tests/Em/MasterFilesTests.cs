@@ -156,13 +156,14 @@ namespace Tests.Em
                 create(form, "TYPE_CODE=ΕΠΙ", "BANK_CODE=ΕΤΕ", "NUMBER=1234567", "AMOUNT=150", "EXPIRATION=30-06-24", "STATUS=ΧΑΡ");
                 save(form);
                 var txn = menu(em, main, "Κινήσεις", "Κινήσεις αξιογράφων");
-                create(txn, "INVCODE=ΚΑ", "INVNO=1", "ACNTNO=Λ01");
+                create(txn, "INVCODE=ΚΑ", "INVNO=1", "ACNTNO=Λ01", "COMPANY=Κατάθεση Παπαδόπουλου");
                 cell(txn, 2, "1234567");
                 save(txn);
                 noDialogs(dialogs);
                 Assert.Equal(150m, em.Db.Accounts.LoadRec("Λ01").Ypoloipo);
                 var cheque = reopen(form);
                 Assert.Equal(new object[] { 150m, "ΚΑΤ" }, new[] { cheque["AMOUNT"], cheque["STATUS"] });
+                Assert.Equal("Κατάθεση Παπαδόπουλου", reopen(txn)["COMPANY"]); // as typed after the account
             }
         }
 
