@@ -144,7 +144,8 @@ void validateAfmAade() {
 	
 	string msg = String.Empty;
 	//check acquired connection and get company name etc...
-	if( ! aadeSoap.doRequest( userName.Trim(), pwd.Trim(), personRec.Afm.Trim() ) ) {
+	bool requestOk = aadeSoap.doRequest( userName.Trim(), pwd.Trim(), personRec.Afm.Trim() );
+	if( ! requestOk ) {
 		msg += "Πρόβλημα στην επικοινωνία/πρόσβαση με τον διακομιστή της ΑΑΔΕ";
 	}
 	else {
@@ -166,9 +167,8 @@ void validateAfmAade() {
 	}
 	
 	Quest.Inform( msg, this );
-	// vatFound is read even when doRequest failed, so the form is filled only if aadeSoap reports
-	// a found VAT number after the failure message is shown.
-	if( aadeSoap.vatFound ) {
+	// The form is filled only when this request succeeded and found the VAT number.
+	if( requestOk && aadeSoap.vatFound ) {
 		bool updateFields = false;
 		if( !checkIfFormIsEmpty() ) {
 			if( Quest.Confirm( "Η φόρμα περιέχει στοιχεία. Αντικατάσταση δεδομένων;", this ) ) {
