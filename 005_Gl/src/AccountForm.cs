@@ -295,7 +295,8 @@ namespace Gl {
             string report = string.Empty;
             // The request returning false means a communication or access failure. Only the
             // failure message is shown in that case.
-            if (!EvriRio.AADE.aadeSoap.doRequest(userName.Trim(), password.Trim(), accountRec.Afm.Trim()))
+            bool requestOk = EvriRio.AADE.aadeSoap.doRequest(userName.Trim(), password.Trim(), accountRec.Afm.Trim());
+            if (!requestOk)
             {
                 report += "Πρόβλημα στην επικοινωνία/πρόσβαση με τον διακομιστή της ΑΑΔΕ";
             }
@@ -325,7 +326,7 @@ namespace Gl {
             Quest.Inform(report, this);
 
             // offer to substitute data with what vatwebservice sent
-            if (EvriRio.AADE.aadeSoap.vatFound)
+            if (requestOk && EvriRio.AADE.aadeSoap.vatFound)
             {
                 bool doit = false;
                 if (! checkIfFormIsEmpty())
