@@ -126,6 +126,7 @@ namespace Em
 				decimal qty1 = Cv.ToDecimal(lineRec["QTY1"]);
 				decimal untransferred = qty - qty1;
 				lineRec["QTY"] = Math.Max(untransferred, decimal.Zero);
+				lineRec["QTY1"] = decimal.Zero;
 			}
 
 			parRec.InvCode = code;
