@@ -141,6 +141,7 @@ namespace Em
 				decimal deliveredQty = Cv.ToDecimal(invLine["QTY1"]);
 				decimal remainingQty = invQty - deliveredQty;
 				invLine["QTY"] = Math.Max(remainingQty, 0);
+				invLine["QTY1"] = 0m;
 			}
 
 			// invCodeRec must be reloaded for the new code, because numbering and tax rules are
@@ -1698,6 +1699,10 @@ namespace Em
 			}
 			else
 			{
+				if (sumDiscountIncluded == 0)
+				{
+					return 0;
+				}
 				return ((sumDiscountIncluded - target_clean_amount) / sumDiscountIncluded * 100);
 			}
 		}
