@@ -181,6 +181,7 @@ public class DiakinisiForm : StatefulModelForm {
 
             // Safe guard
             lineRec["QTY"] = Math.Max(newQty, 0);
+            lineRec["QTY1"] = 0m;
         }
 
         diakRec.InvCode = code;
