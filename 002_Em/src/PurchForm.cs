@@ -22,6 +22,8 @@ namespace Em
 
         bool originalDelete = false;
 
+        bool pricesConvertedForDatabase = false;
+
         IModel popupPrices_Variables;
 
         public PurchForm( EmDatabase database )
@@ -108,6 +110,7 @@ namespace Em
                 // Remaining quantity = QTY - QTY1, floored at 0. For example, 10 with 4 already
                 // converted leaves 6. If 12 were converted, the result is 0, not -2.
                 line["QTY"] = Math.Max( nonConvQty, 0 );
+                line["QTY1"] = 0m;
             }
 
             //### setup
@@ -1877,10 +1880,12 @@ namespace Em
             // everything back and is rethrown to the caller.
             database.Driver.BeginTransaction();
             try {
+                pricesConvertedForDatabase = false;
                 Quest.Progress( "Καταχώρηση...", insertBg, null, this );
                 database.Driver.CommitTransaction();
             } catch( Exception ex ) {
                 database.Driver.RollbackTransaction();
+                if( pricesConvertedForDatabase ) purchRec.ConvertPricesForScreen();
                 throw ex;
             }
 
@@ -1918,10 +1923,12 @@ namespace Em
 
             database.Driver.BeginTransaction();
             try {
+                pricesConvertedForDatabase = false;
                 Quest.Progress( "Καταχώρηση...", saveConvertedBg, null, this );
                 database.Driver.CommitTransaction();
             } catch( Exception ex ) {
                 database.Driver.RollbackTransaction();
+                if( pricesConvertedForDatabase ) purchRec.ConvertPricesForScreen();
                 throw ex;
             }
 
@@ -1954,10 +1961,12 @@ namespace Em
             calculateEline();
             database.Driver.BeginTransaction();
             try {
+                pricesConvertedForDatabase = false;
                 Quest.Progress( "Καταχώρηση...", updateBg, null, this );
                 database.Driver.CommitTransaction();
             } catch( Exception ex ) {
                 database.Driver.RollbackTransaction();
+                if( pricesConvertedForDatabase ) purchRec.ConvertPricesForScreen();
                 throw ex;
             }
             if( database.CompanySettings.MarkupAfterPurchase ) {
@@ -1993,6 +2002,7 @@ namespace Em
             // Prices are turned into their stored form before the insert. onLoadRec reverses this
             // with ConvertPricesForScreen.
             purchRec.ConvertPricesForDatabase();
+            pricesConvertedForDatabase = true;
             while( EmLogic.InvoiceExists( database, Pin.PurchTypes, purchRec.RelatedInvCode, purchRec.InvSeira, purchRec.InvNo ) ) purchRec.InvNo++;
             EmLogic.SetLastInvoiceNum( database, Pin.PurchTypes, purchRec.RelatedInvCode, purchRec.InvSeira, purchRec.InvNo );
             purchRec.Insert();
@@ -2030,6 +2040,7 @@ namespace Em
             worker.ReportProgress( step++ * 100 / stepCount, "Αποθήκευση" );
 
             purchRec.ConvertPricesForDatabase();
+            pricesConvertedForDatabase = true;
             while( EmLogic.InvoiceExists( database, Pin.PurchTypes, purchRec.RelatedInvCode, purchRec.InvSeira, purchRec.InvNo ) ) purchRec.InvNo++;
             EmLogic.SetLastInvoiceNum( database, Pin.PurchTypes, purchRec.RelatedInvCode, purchRec.InvSeira, purchRec.InvNo );
             purchRec.Insert();
@@ -2093,6 +2104,7 @@ namespace Em
 
             //### ...and insert new
             purchRec.ConvertPricesForDatabase();
+            pricesConvertedForDatabase = true;
             worker.ReportProgress( step++ * 100 / stepCount, "Αποθήκευση" );
             purchRec.Insert();
             purchRec.InsertLines();
