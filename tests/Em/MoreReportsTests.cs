@@ -182,6 +182,9 @@ namespace Tests.Em
                 text = run(em, report("ItemsKartellesReport", em.Db), c => dates(c));
                 Assert.Matches(@"01-03-24 ΤΙΑ Α-7\s+Τιμολόγιο αγοράς\s+10\s+10\s+0\s+10\s", text);
                 Assert.Matches(@"02-04-24 ΤΙΜ Α-1\s+Τιμολόγιο\s+4\s+10\s+4\s+6\s", text);
+                // From April: the March purchase is carried in, into the grand totals too.
+                text = run(em, report("ItemsKartellesReport", em.Db), c => { dates(c); c["DateValue1"] = c["DateFrom"] = new DateTime(2024, 4, 1); });
+                Assert.Matches(@"Γενικά Σύνολα\s+0\s+0\s+4\s+10\s+4\s", text);
 
                 text = run(em, report("ItemsMikroKerdosReport", em.Db));
                 Assert.Matches(@"A1\s+Βίδα γαλβανιζέ\s+4\s+2\s+60[.,]00\s+6\s", text);
