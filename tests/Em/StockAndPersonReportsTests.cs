@@ -150,6 +150,15 @@ namespace Tests.Em
                 // Inactive since June: the customer's last sale was in April; he owes 12.40.
                 text = run(em, report("PersonsInactive", true, em.Db), c => c["LastDate"] = new DateTime(2024, 6, 1));
                 Assert.Matches(@"Π001\s+Πελάτης Α\s+02-04-24\s+12[.,]40", text);
+
+                // A second customer buys A1 too: the analyses show only his own 2 pieces for 10.00.
+                em.Person(true, "Π002", "Πελάτης Β");
+                sale(em, 2, new DateTime(2024, 4, 9), "A1", 2, 5m);
+                var line = (SaleLineRec)em.Db.SaleLines.LoadMany("INVNO = 2", null)[0];
+                line["CUSTNO"] = "Π002";
+                line.Update();
+                foreach (var analysis in new[] { "PersonsTxnsAnalysis", "PersonsTxnsAnalysis2" })
+                    Assert.Matches(@"Π002\s+Πελάτης Β\s+-+\s+A1\s+Βίδα γαλβανιζέ\s+2[.,]00\s+10[.,]00", run(em, report(analysis, true, em.Db), dates));
             }
         }
 
