@@ -515,6 +515,15 @@ namespace Tests.Em
                 press(form, Keys.Alt | Keys.W);
                 Assert.Equal(new[] { "ΒΗΤΑ ΤΕΧΝΙΚΗ Ο.Ε.", "ΤΣΙΜΙΣΚΗ 45", "54623", "ΘΕΣΣΑΛΟΝΙΚΗ", "Δ' ΘΕΣΣΑΛΟΝΙΚΗΣ" }, new[] { person.Company, person.Address1, person.Zip, person.City, person.Doy });
 
+                // The registry out of reach right after: the failure is told, the tax office stays.
+                person.Doy = "Α' ΑΘΗΝΩΝ";
+                string aadeUrl = LocalStorage.LoadKey("AadeUrl", "");
+                LocalStorage.SaveKey("AadeUrl", aadeUrl + "-off");
+                press(form, Keys.Alt | Keys.W);
+                LocalStorage.SaveKey("AadeUrl", aadeUrl);
+                Assert.Contains(dialogs.Seen, s => s.Contains("Πρόβλημα στην επικοινωνία"));
+                Assert.Equal("Α' ΑΘΗΝΩΝ", person.Doy);
+
                 // A number neither knows: both say so and leave the fields.
                 person.Afm = "999000018";
                 int seen = dialogs.Seen.Count;
