@@ -382,6 +382,7 @@ namespace EvriRio.Backup
                 string tempPath = Path.GetTempPath().TrimEnd('\\');
                 // Browse zip's files to find the info one and extract only that to get the
                 // options used to the backup
+                using (zip)
                 foreach (ZipEntry ent in zip.Entries)
                 {
                     // The match is exact and case-sensitive on the entry path, so the file must
@@ -471,6 +472,7 @@ namespace EvriRio.Backup
             QuarofenLog.Debug("Using temp folder " + tempPath);
             if (!Directory.Exists(tempPath))
                 Directory.CreateDirectory(tempPath);
+            using (zip)
             foreach (ZipEntry ent in zip.Entries)
             {
                 QuarofenLog.Debug("Extracting \"" + ent.FileName + "\"");
