@@ -13,7 +13,7 @@ namespace Tests.Management
         /// MA-3 through ManageDbVersionsForm (Upgrader.GatherEntries): a Gl database left behind the
         /// program's version, a table missing, is listed as needing an upgrade; Αναβάθμιση όλων
         /// migrates it (UpgradeEntry.Upgrade) and the table is back; left behind again, the /upgrade
-        /// start (MainForm.performAutomaticUpgrade) brings it up.
+        /// start (MainForm.performAutomaticUpgrade) brings it up, and leaves a newer one as it is.
         /// </summary>
         [Fact]
         public void ListsAnOldDatabaseAndUpgradesIt()
@@ -47,6 +47,17 @@ namespace Tests.Management
                 Install.Call(form, "refreshData");
                 Assert.Equal(new[] { "gl OK", "root OK" }, Statuses(form));
                 Assert.Empty(dialogs.Seen.Where(s => s.Contains("Σφάλμα")));
+
+                // A database of a newer program is left at its version by the /upgrade start.
+                gl.OpenDatabase(true);
+                gl.Driver.SetUserVersion(global::Gl.GlDatabase.StaticSchemeVersion + 1);
+                gl.CloseDatabase();
+                using (var main = Install.Main(ma.Environment))
+                {
+                    Install.Call(main, "performAutomaticUpgrade");
+                }
+                Install.Call(form, "refreshData");
+                Assert.Equal(new[] { "gl Υπάρχει ήδη μεταγενέστερη έκδοση!!!", "root OK" }, Statuses(form));
             }
         }
 
