@@ -1,14 +1,14 @@
 namespace EvriRio.SubTables.Pars
 {
     /// <summary>
-    /// dataLength is 2, yet the code is read and written as ten characters: type 2, replacement
+    /// dataLength is 10, matching the ten characters read and written: type 2, replacement
     /// code 4, replacement series 4.
     /// </summary>
     public class IntrastatTransactionTypePar : BasePar
     {
         public IntrastatTransactionTypePar(int paparNo) : base(paparNo, "Intrastat")
         {
-            dataLength = 2;
+            dataLength = 10;
         }
 
 
