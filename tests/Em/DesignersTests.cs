@@ -88,6 +88,51 @@ namespace Tests.Em
                 var executor = new Executor(report, em.Environment, em.Db.PresetCriteria, main);
                 executor.Execute(executor.LetUserSelectCriteria(), new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = System.Text.Encoding.UTF8 });
                 Assert.Contains("A1         Βίδα", File.ReadAllText(file));
+
+                // A report of item classes with their items under each (a level grouped by
+                // category, its price totalled), criteria asked on the class title column: each
+                // class opens its own group, whose total is its own.
+                em.Param(em.Db.Artabl.ItemClasses, "Κ1", "Βίδες");
+                em.Param(em.Db.Artabl.ItemClasses, "Κ2", "Παξιμάδια");
+                foreach (var (code, cls, price) in new[] { ("B1", "Κ1", 10m), ("B2", "Κ2", 5m) })
+                {
+                    var item = em.Item(code, "Είδος", price);
+                    item["CLASS"] = cls;
+                    item["CATEGORY"] = "ΓΕΝ";
+                    item.Update();
+                }
+                FastText column(string field, int width, string flag = null)
+                {
+                    var c = new FastText();
+                    c.Set("FieldName", field);
+                    c.Set("Caption", field);
+                    c.Set("Width", width);
+                    c.Set("Decimals", 2);
+                    if (flag != null) c.Set(flag, true);
+                    return c;
+                }
+                var classes = new FastText();
+                classes.Set("TableName", "artabl");
+                classes.Set("SkipIfNoLowerLevelRecords", true);
+                classes.Set("columns", new FastTextCollection { column("PA_CODE", 4) });
+                var items = new FastText();
+                items.Set("TableName", "arinvt");
+                items.Set("UpperLevelRelation", "items_cls");
+                items.Set("GroupByFieldNames", "CATEGORY");
+                items.Set("columns", new FastTextCollection { column("ITEM", 10), column("ARDESC(CLASS)", 20, "AskCriteria"), column("PRICE", 10, "KeepTotals") });
+                data = new UserReport(em.Db) { Caption = "Ομάδες" }.ToFastText();
+                data.Set("Levels", new FastTextCollection { classes, items });
+                report = new UserReport(em.Db);
+                report.FromFastText(data);
+                executor = new Executor(report, em.Environment, em.Db.PresetCriteria, main);
+                var criteria = executor.LetUserSelectCriteria();
+                criteria["arinvtARDESC(CLASS)Operator"] = "FromTo";
+                criteria["arinvtARDESC(CLASS)Value1"] = "Κ1";
+                criteria["arinvtARDESC(CLASS)Value2"] = "Κ2";
+                executor.Execute(criteria, new ReportOutputInfo { Type = ReportOutputType.TextFile, Filename = file, FileEncoding = System.Text.Encoding.UTF8 });
+                string text = File.ReadAllText(file);
+                Assert.Equal(2, text.Split('\n').Count(l => l.TrimStart().StartsWith("ΓΕΝ")));
+                Assert.Contains(text.Split('\n'), l => l.Trim() == "5.00");
             }
         }
 
