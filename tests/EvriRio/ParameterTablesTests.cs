@@ -23,6 +23,7 @@ namespace Tests.EvriRio
                 form.Show();
                 var lines = ((IModel)form.BoundModel).RelatedModelList("Lines");
                 Assert.Equal("Γενικό ημερολόγιο", Cv.ToString(lines[0]["PA_DESCR"]));
+                Em.MasterFilesTests.cell(form, 0, "01"); // the user passes through the line's code, unchanged
 
                 lines[0]["PA_DESCR"] = "Ημερολόγιο πωλήσεων";
                 var added = (IModel)subTable.Create();
