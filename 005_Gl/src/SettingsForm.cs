@@ -127,7 +127,7 @@ namespace Gl
 		{
 			// Company is loaded on demand, so this reads the company table even before anything is
 			// saved.
-			settingsRec["COMPANY_NAME"] = database.Company.Name;
+			settingsRec["COMPANY_NAME"] = database.Company != null ? database.Company.Name : "";
 		}
 		//=========================================
 		protected override void onCommit()
