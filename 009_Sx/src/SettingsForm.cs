@@ -144,7 +144,7 @@ namespace Sx
         /// </summary>
         void afterLoad()
         {
-            settingsRec["COMPANY_NAME"] = database.Company.Name;
+            settingsRec["COMPANY_NAME"] = database.Company != null ? database.Company.Name : "";
         }
 
         /// <summary>
