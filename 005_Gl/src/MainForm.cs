@@ -1132,7 +1132,7 @@ namespace Gl
 			// The calendar is skipped until the root tables exist. It is kept as a single MDI
 			// child.
 			if (environment.RootTables == null) return;
-			if (calendarForm == null) 
+			if (calendarForm == null || calendarForm.IsDisposed) 
 			{
 				calendarForm = new CalendarForm(environment.RootTables);
 				calendarForm.MdiParent = this;
