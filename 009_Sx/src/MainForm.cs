@@ -970,7 +970,7 @@ namespace Sx
 
 		private void mnuShowCalendar_Click(object sender, EventArgs e) {
 			if (environment.RootTables == null) { return; }
-			if (calendarForm == null) {
+			if (calendarForm == null || calendarForm.IsDisposed) {
 				calendarForm = new CalendarForm(environment.RootTables);
 				calendarForm.MdiParent = this;
 			}
