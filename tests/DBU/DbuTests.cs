@@ -128,6 +128,10 @@ namespace Tests.DBU
             using (var dbu = new Dbu())
             using (var dialogs = new Dialogs(DialogResult.OK))
             {
+                // A remark of two lines: CSV keeps it as one enclosed value over two lines.
+                dbu.Gl.Db.OpenDatabase(false);
+                dbu.Gl.Db.Entries.MassUpdate("RREM = " + dbu.Gl.Db.Driver.FormatString("Είσπραξη\r\nΜαρτίου"), "LINENO = 1");
+                dbu.Gl.Db.CloseDatabase();
                 dbu.Call("launchTable", dbu.GlDb, "glentr");
                 var form = dbu.Child("TableDataForm");
                 var rows = grid(form).BoundModelList;
@@ -149,6 +153,7 @@ namespace Tests.DBU
                 Assert.Equal(12.5m, first.Credit);
                 Assert.True(first.WinFlag);
                 Assert.Equal("Ταμείο; \"κεντρικό\" & <Α>", first.AcntDescription);
+                Assert.Equal("Είσπραξη\nΜαρτίου", first.Remark.Replace("\r\n", "\n"));
                 dbu.Gl.Db.CloseDatabase();
             }
         }
