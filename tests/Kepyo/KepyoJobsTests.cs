@@ -188,6 +188,18 @@ namespace Tests.Kepyo
                 // No credits: Πιστωτικών σε αρχείο finds nothing to write.
                 Assert.Empty((List<string>)call(exec, "GenerateLines", false, "E", "E", header, null));
 
+                // A customer sorted first with a credit of 1500 only: listed among the credits, so
+                // Π1 is still the first sale below.
+                var pars = new string[8];
+                pars[7] = "+ N+   N"; // PA_PAR08: ΚΕΠΥΟ sign +, credit
+                k.Em.Param(k.Em.Db.Artabl.SaleTypes, "ΠΤ", "Πιστωτικό", pars);
+                var first = k.Em.Person(true, "Π0", "Αγοραστής");
+                first.Afm = "094019245"; first.KepyoStatus = "N"; first.Update();
+                var credit = (SaleRec)k.Em.Db.Sales.Create();
+                credit.InvCode = "ΠΤ"; credit.InvSeira = 1; credit.InvNo = 1; credit.InvDate = new DateTime(2024, 3, 5);
+                credit.PersonCode = "Π0"; credit.Company = "Αγοραστής"; credit.SetSub(1, 1500m);
+                credit.Insert();
+
                 // Συγκ. Πωλήσεων σε οθόνη (MainForm.createOneFile): the header form and the
                 // output (Οθόνη) answered OK; the preview shows the lines made readable.
                 using (var main = new Main())
@@ -224,8 +236,20 @@ namespace Tests.Kepyo
                 Assert.Equal(2000m, inv.AmountWithoutVat);
                 Assert.Equal(480m, inv.VatAmount);
 
+                // A void invoice before the two it cancels from: one group, 1 invoice of 300.
+                var voided = new global::Kepyo.MYF.Package();
+                foreach (var amount in new[] { -100m, 100m, 300m })
+                    voided.RevenueInvoices.Add(new global::Kepyo.MYF.RevenueInvoice { Afm = "123456783", AmountWithoutVat = Math.Abs(amount), IsVoid = amount < 0 });
+                voided.GroupRevenueInvoices();
+                Assert.Equal(300m, voided.GroupedRevenues.Single().AmountWithoutVat);
+                Assert.Equal(1, voided.GroupedRevenues.Single().InvoicesCount);
+
+                // The XML saved earlier under the proposed name stays beside the zip.
                 string file = Path.Combine(k.Em.Folder.FilesPath, package.GetProposedFileName("zip"));
+                string xml = Path.Combine(k.Em.Folder.FilesPath, package.GetProposedFileName("xml"));
+                package.SaveToXmlFile(xml);
                 package.SaveToZipFile(file);
+                Assert.True(File.Exists(xml));
                 var loaded = new global::Kepyo.MYF.Package();
                 loaded.LoadFromZipFile(file);
                 Assert.Equal("123456783", loaded.ActorAfm);
@@ -243,6 +267,14 @@ namespace Tests.Kepyo
                     row["AMOUNT_WITHOUT_VAT"] = 1900m;
                     edit.PerformCommit();
                     Assert.Contains("αποθηκεύτηκε με επιτυχία", dialogs.Seen.Last());
+
+                    // A file that is no zip: the error is shown, and F10 leaves the file as it was.
+                    string broken = Path.Combine(k.Em.Folder.FilesPath, "broken.zip");
+                    File.WriteAllText(broken, "όχι zip");
+                    var none = new global::Kepyo.MyfEditForm { Filename = broken };
+                    none.Show();
+                    none.PerformCommit();
+                    Assert.Equal("όχι zip", File.ReadAllText(broken));
                 }
                 loaded = new global::Kepyo.MYF.Package();
                 loaded.LoadFromZipFile(file);
