@@ -153,6 +153,17 @@ namespace Tests.Sx
                 Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
                 Assert.Equal(1, sx.Db.EntryTemplates.Count("DOMAIN = 'ESO'"));
 
+                // Νέα εγγραφή T2, its document code typed and emptied, Esc (confirmed), Νέα εγγραφή again.
+                choose(templates, "Νέα εγγραφή");
+                global::Tests.Em.EmJobsTests.type(templates, "CODE", "T2");
+                global::Tests.Em.EmJobsTests.type(templates, "INVCODE", "01");
+                global::Tests.Em.EmJobsTests.type(templates, "INVCODE", "");
+                dialogs.Answer = DialogResult.OK;
+                typeof(QuarofenForm).GetMethod("ProcessDialogKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(templates, new object[] { Keys.Escape });
+                choose(templates, "Νέα εγγραφή");
+                Assert.Single(dialogs.Seen); // the confirmation
+                dialogs.Seen.Clear();
+
                 // Εγγραφές εσόδων, Νέα εγγραφή, Ctrl+O: the user picks T1 in the lookup.
                 var form = open(main, new EntriesForm(sx.Db, true));
                 newEntry(form);
