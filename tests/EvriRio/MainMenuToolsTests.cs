@@ -115,6 +115,19 @@ namespace Tests.EvriRio
             }
             Assert.Equal("Συνάντηση", stored);
             Assert.Equal("Ταμείο", em.Environment.RootTables.Calendar.LoadRec(DateTime.Today).NoteGet(hour));
+
+            // Gl, Sx and Kepyo: Λοιπά › Ημερολόγιο, its window closed, then opened again.
+            foreach (var program in new Form[] { new global::Gl.MainForm(), new global::Sx.MainForm(), new global::Kepyo.MainForm() })
+                using (program)
+                {
+                    var environment = program.GetType().GetField("environment", BindingFlags.Instance | BindingFlags.NonPublic);
+                    environment.SetValue(program, Activator.CreateInstance(environment.FieldType, em.Environment));
+                    var show = program.GetType().GetMethod("mnuShowCalendar_Click", BindingFlags.Instance | BindingFlags.NonPublic);
+                    show.Invoke(program, new object[] { null, EventArgs.Empty });
+                    program.MdiChildren.Single().Close();
+                    show.Invoke(program, new object[] { null, EventArgs.Empty });
+                    Assert.Single(program.MdiChildren);
+                }
         }
 
         [Fact]
