@@ -128,6 +128,7 @@ namespace Tests.Retail
                 pos.Key("5200000000017", "EnterItemCode");      // barcode: A1 at price 1, 12.40
                 pos.Key("2", "EnterQty");                       // 2 x 12.40 = 24.80
                 pos.Key("10", "EnterDiscPercent");              // -2.48 = 22.32
+                pos.Key("2.48", "EnterDiscAmount");             // the same 2.48 as an amount: still 22.32
                 pos.Key("B2", "EnterItemCode");                 // code: B2 at 2.48
                 pos.Key("3", "EnterUnitPrice");                 // price 3.00
                 pos.Key("", "EnterQtyPlus");                    // 2 x 3.00 = 6.00
@@ -320,6 +321,7 @@ namespace Tests.Retail
                 pos.Key("A1", "EnterItemCode");
                 pos.Key("", "SuspendSale");
                 Assert.Empty(pos.Sale.Lines);
+                pos.Key("3", "EnterQty");                             // no line open: the held A1 stays 1
                 pos.Key("B2", "EnterItemCode");
                 pos.Pay("PaymentReceivedExactCash", null);            // 2.48
                 pos.Key("", "ResumeSuspendedSales");
