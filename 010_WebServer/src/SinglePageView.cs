@@ -38,7 +38,7 @@ namespace WebServer {
             // The link comes before the h1 so that jQuery Mobile places it as the header's left
             // button.
             buf.Append("<a href=\"/\" data-role=\"button\" data-icon=\"home\">Αρχική</a>");
-            buf.Append("<h1>" + title + "</h1>\r\n");
+            buf.Append("<h1>" + Html.Encode(title) + "</h1>\r\n");
             buf.Append("</div><!-- /header -->\r\n");
 
             buf.Append("<div data-role=\"content\">\r\n");
