@@ -342,8 +342,8 @@ namespace WebServer
 		// Sale	Rec rendering
 		protected string renderSaleCaption(SaleRec saleRec)
 		{
-			// The caption is encoded as a whole because it contains the company name.
-			return Html.Encode(EvriRio.Cv.ToString(saleRec.InvDate) + " " + saleRec.Company + " (" + saleRec.InvCode + " " + EmLogic.GetSeiraStr(saleRec.InvSeira) + " " + saleRec.InvNo + ")");
+			// The caption is plain text; the menu and the page encode it where they show it.
+			return EvriRio.Cv.ToString(saleRec.InvDate) + " " + saleRec.Company + " (" + saleRec.InvCode + " " + EmLogic.GetSeiraStr(saleRec.InvSeira) + " " + saleRec.InvNo + ")";
 		}
 		
 		protected string renderSale(SaleRec saleRec,bool showEditControls)
