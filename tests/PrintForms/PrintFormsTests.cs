@@ -77,6 +77,8 @@ namespace Tests.PrintForms
                     cycle(a, laser.Duplicate, 3);
                     cycle(a, laser.Delete, 1);
                     cycle(b, laser.Cut, 1);
+                    cycle(b, laser.SendToBack, 2);
+                    cycle(a, laser.BringToFront, 2);
                     Assert.Equal(new[] { a, b }, canvas.Children.Cast<Printable>());
                     Assert.Empty(dialogs.Seen);
                 }
