@@ -53,6 +53,7 @@ namespace Tests.WebServer
                 a1.Update();
                 var cust = (CustomerRec)em.Person(true, "Π001", "Σιδηρικά Παπαδόπουλος");
                 cust.PriceCode = "1";
+                cust.ApXrevsh = 100m; // carried forward from earlier years
                 cust.Update();
                 // A salesman with the web right and access to the company (Management's users form).
                 var user = (UserRec)em.Environment.RootTables.Users.Create();
@@ -107,6 +108,7 @@ namespace Tests.WebServer
                     Assert.Contains("Βίδα γαλβανιζέ", get("items/view?item=A1"));
                     Assert.Contains("Βίδα γαλβανιζέ", get("items/search?q=Βίδα"));
                     Assert.Contains("Σιδηρικά Παπαδόπουλος", get("persons/view?type=c&id=" + Uri.EscapeDataString("Π001")));
+                    Assert.Contains("Υπόλοιπο: 100.00", get("persons/kartella?type=c&id=" + Uri.EscapeDataString("Π001")));
 
                     // WS-5: the current order: customer, a line of A1, quantity +1 then 3, a comment, commit.
                     Assert.Contains("Σιδηρικά Παπαδόπουλος", get("orders/customerSelected?id=" + Uri.EscapeDataString("Π001")));
@@ -136,6 +138,29 @@ namespace Tests.WebServer
                     // WS-6 full sync in: getFullSyncData's whole output (<?xml?> line, elements closed by "/>") posted back.
                     Assert.Contains("1 customers and 1 sales saved", client.PostAsync("tablet/putFullSyncData?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ")
                         + "&password=1234", new StringContent(page)).Result.Content.ReadAsStringAsync().Result);
+                    // A second company of the salesman: its section of the sync goes into its own log.
+                    var second = (Company)em.Environment.RootTables.Sysdata.Create();
+                    second.Id = em.Environment.RootTables.Sysdata.GetNextCompanyId();
+                    second.Name = "Δεύτερη Ε.Π.Ε.";
+                    second.Insert();
+                    var db2 = new EmDatabase(new EmEnvironment(em.Environment), second.Id, new Year(2024));
+                    db2.CreateDatabase();
+                    db2.OpenDatabase(true);
+                    db2.MigrateScheme(null);
+                    var cust2 = (CustomerRec)db2.Customers.Create();
+                    cust2.CustNo = "Π900";
+                    cust2.Company = "Πελάτης δεύτερης";
+                    cust2.Insert();
+                    ucr = (UserCmpRec)em.Environment.RootTables.UserCmps.Create();
+                    ucr.UserName = "ΠΩΛΗΤΗΣ";
+                    ucr.CompanyId = second.Id;
+                    ucr.EmYear = "2024";
+                    ucr.Insert();
+                    page = get("tablet/getFullSyncData?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234");
+                    client.PostAsync("tablet/putFullSyncData?username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234", new StringContent(page)).Result.Content.ReadAsStringAsync().Wait();
+                    Assert.NotNull(db2.ImportBridge.LoadRec("arcust", "Π900"));
+                    Assert.Null(em.Db.ImportBridge.LoadRec("arcust", "Π900"));
+                    db2.CloseDatabase();
                     Assert.Contains("Wrong username", get("tablet/query?username=x&password=y&cmp=01&year=2024&query=x"));
                     string tablet = "username=" + Uri.EscapeDataString("ΠΩΛΗΤΗΣ") + "&password=1234&cmp=" + em.Company.Id + "&year=2024&query=";
                     Assert.Contains("<status>OK</status>", get("tablet/execute?" + tablet + Uri.EscapeDataString("UPDATE arinvt SET DESCRIP = 'Βίδα inox' WHERE ITEM = 'A1'")));
