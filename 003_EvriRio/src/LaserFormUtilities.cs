@@ -424,7 +424,7 @@ namespace EvriRio
                     {
                         // With Decimals greater than 0 the value is formatted as a decimal, so 3
                         // with Decimals 2 gives "3.00". Otherwise it is printed as given, and zero
-                        // is tested on its integer value.
+                        // is tested on its value.
                         if (this.Decimals > 0)
                         {
                             decimal val=Cv.ToDecimal(dec.Value);
@@ -433,7 +433,7 @@ namespace EvriRio
                         }
                         else
                         {
-                            is_zero = Cv.ToInteger(dec.Value) == 0;
+                            is_zero = Cv.ToDecimal(dec.Value) == 0;
                             return Cv.ToString(dec.Value);
                         }
                     }
