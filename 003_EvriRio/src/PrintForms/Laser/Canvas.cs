@@ -116,13 +116,23 @@ namespace EvriRio.PrintForms.Laser {
     private class ReplicateDownThenRight : ReplicationStrategy {
       public ReplicateDownThenRight(SizeF availableSpace) : base(availableSpace) { }
 
+      /// <summary>Width of the widest item placed in the current column.</summary>
+      private float columnWidth;
+
       public override void AdvanceCurrentLocation(SizeF size) {
+        // A new column (or page) starts at the top border
+        if (currentLocation.Y == 0) columnWidth = 0;
+        // Only items placed in the current column count towards its width
+        if (currentLocation.Y == 0 || currentLocation.Y + size.Height <= availableSpace.Height) {
+          columnWidth = System.Math.Max(columnWidth, size.Width);
+        }
+
         currentLocation.Y += size.Height;
 
         // Do not exceed the bottom of slot
         if (CurrentLocation.Y > availableSpace.Height) {
           currentLocation.Y = 0;
-          currentLocation.X += size.Width;
+          currentLocation.X += columnWidth;
         }
       }
     }
