@@ -225,7 +225,13 @@ namespace EvriRio
 				val = this.Text;
 			else if (propType == typeof(DateTime))
 				val = Cv.ToDateTime(this.Text);
-			else if (propType == typeof(int) || propType == typeof(short) || propType == typeof(int) || propType == typeof(Int64))
+			else if (propType == typeof(Int64))
+			{
+				long v;
+				if (!long.TryParse(this.Text, out v)) v = Cv.ToInteger(this.Text);
+				val = v;
+			}
+			else if (propType == typeof(int) || propType == typeof(short) || propType == typeof(int))
 				val = Cv.ToInteger(this.Text);
 			else if (propType == typeof(decimal) || propType == typeof(decimal))
 				val = Cv.ToDecimal(this.Text);
