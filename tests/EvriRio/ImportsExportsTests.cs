@@ -56,6 +56,13 @@ namespace Tests.EvriRio
                 }
                 Assert.Equal("Ταμείο", root.Calendar.LoadRec(new System.DateTime(2024, 3, 5)).NoteGet(9));
                 Assert.Equal("Τράπεζα", root.Calendar.LoadRec(new System.DateTime(2024, 3, 6)).NoteGet(9));
+
+                // A date column wider than its format, space-padded as its export writes it.
+                ((ImportExportColumn)saved.Columns[0]).DateFormat = "dd/MM/yy";
+                File.WriteAllLines(file, new[] { lines[0], "07/03/24  Ταμείο" }, Encoding.UTF8);
+                using (new Dialogs(DialogResult.OK))
+                    saved.PerformImport(root, file, null);
+                Assert.Equal("Ταμείο", root.Calendar.LoadRec(new System.DateTime(2024, 3, 7))?.NoteGet(9));
             }
         }
     }
