@@ -1606,9 +1606,8 @@ namespace Em
 		private void updateConvertedRec()
 		{
 			// Each new line's quantity is subtracted from the matching item on the source
-			// document, so the source keeps only what is still left to convert. The lines are cast
-			// to SaleLineRec here, not ParagogiLineRec.
-			foreach (SaleLineRec recLine in parRec.RelatedModelList("Lines"))
+			// document, so the source keeps only what is still left to convert.
+			foreach (ParagogiLineRec recLine in parRec.RelatedModelList("Lines"))
 			{
 				originalParRec.ConvertQty(recLine.Item, recLine.Qty);
 			}
