@@ -191,9 +191,9 @@ namespace Tests.Em
         {
             using (var em = new EmCompany())
             using (var main = host())
-            using (var dialogs = new Dialogs())
+            using (var dialogs = MasterFilesTests.answering())
             {
-                em.Param(em.Db.Artabl.ParagogiTypes, "ΔΠ", "Δελτίο παραγωγής", "", "I + N N", "O + N N");
+                em.Param(em.Db.Artabl.ParagogiTypes, "ΔΠ", "Δελτίο παραγωγής", "", "I + N N", "O + N N", "ΔΠ  O"); // converts into ΔΠ
                 em.Item("A1", "Αλεύρι");
                 em.Item("P1", "Ψωμί");
                 var recipe = (RecipeRec)em.Db.Recipes.Create();
@@ -220,6 +220,14 @@ namespace Tests.Em
                 noDialogs(dialogs);
                 Assert.Equal(2m, em.Db.Items.LoadRec("P1").YtdEisQty);
                 Assert.Equal(3m, em.Db.Items.LoadRec("A1").YtdExQty);
+
+                // The document converted (Μετασχηματισμός) into a second one: the source's line
+                // is marked converted.
+                choose(form, "Μετασχηματισμός");
+                typeof(StatefulModelForm).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new Message(), Keys.Enter });
+                ((ParagogiRec)form.IModel).InvNo = 2; // as the series box numbers it
+                commit(form);
+                Assert.Equal(3m, ((ParagogiLineRec)em.Db.ParagogiLines.LoadMany("INVNO = 1")[0]).QtyConverted);
             }
         }
 
