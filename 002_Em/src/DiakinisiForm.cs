@@ -399,8 +399,7 @@ public class DiakinisiForm : StatefulModelForm {
 
             int invNo = Cv.ToInteger(text);
 
-            // The invoice number can be zero meaning that
-            // we are going to use the auto-increment feature.
+            // Zero is rejected because it marks a number not yet chosen.
             if (invNo == 0) return false;
 
             // Check if the specified invoice no exists
