@@ -1658,8 +1658,8 @@ namespace Em
 			// ModifyPrintedInvoice right.
 			if (originalParRec.PrnFlag == 0) return;
 
-			DiakinisiTypeArtablRec typeRec =
-				(DiakinisiTypeArtablRec)database.Artabl.ParagogiTypes.LoadRec(originalParRec.InvCode);
+			ParagogiTypeArtablRec typeRec =
+				(ParagogiTypeArtablRec)database.Artabl.ParagogiTypes.LoadRec(originalParRec.InvCode);
 			if (typeRec == null)
 				throw new Exception("Δεν βρέθηκε ο κωδικός παραστατικού " + originalParRec.InvCode);
 
