@@ -221,6 +221,16 @@ namespace Tests.Em
                 Assert.Equal(2m, em.Db.Items.LoadRec("P1").YtdEisQty);
                 Assert.Equal(3m, em.Db.Items.LoadRec("A1").YtdExQty);
 
+                // Once printed, the document is corrected (Διόρθωση) and saved again, as its type
+                // allows.
+                var printed = (ParagogiRec)em.Db.Paragogi.LoadMany("INVNO = 1")[0];
+                printed.PrnFlag = 1;
+                printed.Update(new[] { "PRNFLAG" });
+                choose(form, "Διόρθωση");
+                commit(form);
+                noDialogs(dialogs);
+                Assert.Equal(2m, em.Db.Items.LoadRec("P1").YtdEisQty);
+
                 // The document converted (Μετασχηματισμός) into a second one: the source's line
                 // is marked converted.
                 choose(form, "Μετασχηματισμός");
