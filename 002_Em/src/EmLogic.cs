@@ -866,7 +866,7 @@ namespace Em
 				cashRec["CASHDATE"] = Cv.ToDateTime(masterRec["INVDTE"]);
 				cashRec[personField] = Cv.ToString(masterRec[personField]);
 				cashRec["COMPANY"] = Cv.ToString(masterRec["COMPANY"]);
-				cashRec["ACNTNO"] = (cashAccountRec == null) ? (string)string.Empty : cashAccountRec.AccountNo;
+				cashRec["ACNTNO"] = (cashAccountRec == null) ? string.Empty : cashAccountRec.AccountNo;
 				cashRec["REFERENCE"] = "Τοις μετρητοίς";
 				cashRec["REFERENCE2"] = cashInvCode + " " + GetSeiraStr(title_seira) + " " + Cv.ToString(title_invno);
 				cashRec["CASH_AMOUNT"] = title_total;
