@@ -26,7 +26,7 @@ namespace Em.Kartelles
 				// Sign is taken from position 2 of PaPar01, and the on-card flag from position 4.
 				sign = artablRec.PaPar01.Sign(2, 1);
 				onKartelles = artablRec.PaPar01.Yes(4);
-				invAbbr = ((string)artablRec.PaPar04).SubStr(0, 3);
+				invAbbr = artablRec.PaPar04.SubStr(0, 3);
 			}
 
 			else if (type == AccountKartellaEntryType.AxiogrTxn)
@@ -44,7 +44,7 @@ namespace Em.Kartelles
 				inXreColumn = artablRec.PaPar07.CharClass("XxΧχ");
 				sign = artablRec.PaPar07.Sign(2, 1);
 				onKartelles = artablRec.PaPar07.Yes(4);
-				invAbbr = ((string)artablRec.PaPar04).SubStr(0, 3);
+				invAbbr = artablRec.PaPar04.SubStr(0, 3);
 			}
 		}
 
