@@ -24,7 +24,7 @@ namespace Em.Kartelles
 			{
 				// Inside this branch type is never Sale, so this is always false here.
 				inXreColumn = type == PersonKartellaEntryType.Sale;
-				invAbbr = ((string)artablRec.PaPar13).SubStr(0, 3);
+				invAbbr = artablRec.PaPar13.SubStr(0, 3);
 				sign = artablRec.PaPar08.Sign(0, 1);
 				onKartelles = artablRec.PaPar08.Yes(2);
 			}
@@ -33,7 +33,7 @@ namespace Em.Kartelles
 			{
 				// Payments go to the Xre column; income does not.
 				inXreColumn = type == PersonKartellaEntryType.Payment;
-				invAbbr = ((string)artablRec.PaPar04).SubStr(0, 3);
+				invAbbr = artablRec.PaPar04.SubStr(0, 3);
 				sign = artablRec.PaPar01.Sign(0, 1);
 				onKartelles = artablRec.PaPar01.Yes(2);
 			}
