@@ -32,7 +32,7 @@ namespace Em.Kartelles
 								||
 								type == ItemKartellaEntryType.Import;
 
-				invAbbr = ((string)artablRec.PaPar13).SubStr(0, 3);
+				invAbbr = artablRec.PaPar13.SubStr(0, 3);
 
 				int default_sign = artablRec.PaPar07.Sign(0, 1);
 				bool default_on = artablRec.PaPar07.Yes(2);
