@@ -548,7 +548,7 @@ namespace Em
       }
 
       // Serial numbers open read-only when viewing; they are copied back only on OK.
-      ItemLineSerialNumbersForm form = new ItemLineSerialNumbersForm(database, (string)lineRec.Item, this.state == ModelFormState.Showing);
+      ItemLineSerialNumbersForm form = new ItemLineSerialNumbersForm(database, lineRec.Item, this.state == ModelFormState.Showing);
       form.SerialNumbersList = lineRec.SerialNumsList;
       if (form.ShowDialog(this) != DialogResult.OK)
         return;
