@@ -291,7 +291,7 @@ namespace Em
 
 			// Σ' ένα popup, υπάρχει bound formModel. Το συμπληρώνουμε
 			ModelList lines = database.AxiogrPayments.LoadMany("AX_ID = " + axiogrRec.AxId, "DATE");
-			decimal paidSoFar = (decimal)lines.SumOf("AMOUNT");
+			decimal paidSoFar = lines.SumOf("AMOUNT");
 
 			popupPayments_formModel = new ModelBase();
 
@@ -347,7 +347,7 @@ namespace Em
 				// This recomputes the totals on every change to the Lines list, so the two totals
 				// under the grid follow the edits. The remaining amount uses the instrument amount
 				// as it stands on the main screen.
-				decimal value = (decimal)sender.RelatedModelList("Lines").SumOf("AMOUNT");
+				decimal value = sender.RelatedModelList("Lines").SumOf("AMOUNT");
 				sender["PAID_SO_FAR"] = value;
 				sender["PAID_REMAINS"] = axiogrRec.Amount - value;
 			}
