@@ -520,7 +520,7 @@ namespace Em
 
       // The dialog binds to the live record, so edits here change itemRec directly with no
       // separate save step.
-      form.Bind((object)this.itemRec);
+      form.Bind(this.itemRec);
       form.ShowDialog(this);
     }
 
@@ -886,7 +886,7 @@ namespace Em
       form.Show(7, 20, 15, "APOSVESI", -1, HorizontalAlignment.Right);
       form.Show(7, 61, 15, "SPEED", -1, HorizontalAlignment.Right);
 
-      form.Bind((object)m);
+      form.Bind(m);
       form.CloseOnEscape = true;
       form.ShowDialog(this);
     }
@@ -1262,7 +1262,7 @@ namespace Em
       form.Say(13, 40, "Μέση τιμή πώλησης");
       form.Show(13, 60, 15, "KATANOMI_MEAN_SALE", -1, HorizontalAlignment.Right);
 
-      form.Bind((object)this.itemRec);
+      form.Bind(this.itemRec);
       form.CloseOnEscape = true;
       form.ShowDialog(this);
     }
