@@ -171,7 +171,7 @@ namespace Em
 			paginator.AddString(database.Artabl.Warehouses.GetDescription(rec.DiakApXvros), 30, HorizontalAlignment.Left);
 			paginator.AddString(rec.Reference, 30, HorizontalAlignment.Left);
 			// The amount is printed with its type's sign, so it matches the signed group totals.
-			paginator.AddDecimal((decimal)sign * rec.InvoiceAmount, 12, 2);
+			paginator.AddDecimal(sign * rec.InvoiceAmount, 12, 2);
 			paginator.LineFinished(rec);
 		}
 
