@@ -92,7 +92,7 @@ namespace Em.Artabl.Records
       // The filter is limited to warehouse rows, so other reference records with the same PA_CODE
       // are not touched. Both codes go through FormatString before being added to the SQL.
       Table.MassUpdate("PA_CODE = " + table.Database.Driver.FormatString(newCode),
-        ((EmDatabase)(object)table.Database).Artabl.Warehouses.GetSqlFilter() +
+        ((EmDatabase)table.Database).Artabl.Warehouses.GetSqlFilter() +
         " AND PA_CODE = " + table.Database.Driver.FormatString(oldCode));
       // Τρέχουσα αποθήκη
       PaCode = newCode;
