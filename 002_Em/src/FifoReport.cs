@@ -246,7 +246,7 @@ namespace Em
 				}
 				// Progress is the share of entities already handled, e.g. 3 of 12 gives 25.
 				paginator.NotifyProgress (i * 100 / entityCodes.Count);
-				workOnEntityCode (paginator, (string)entityCodes[i]);
+				workOnEntityCode (paginator, entityCodes[i]);
 				if ( criteria.NewPagePerItem ) {
 					paginator.PageFinished();
 				}
