@@ -22,7 +22,7 @@ namespace Em.Kartelles
 
 			if (type == PersonKartellaEntryType.Sale || type == PersonKartellaEntryType.Purchase)
 			{
-				// Inside this branch type is never Sale, so this is always false here.
+				// Sales go to the Xre column; purchases do not.
 				inXreColumn = type == PersonKartellaEntryType.Sale;
 				invAbbr = artablRec.PaPar13.SubStr(0, 3);
 				sign = artablRec.PaPar08.Sign(0, 1);
