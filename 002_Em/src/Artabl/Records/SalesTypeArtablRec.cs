@@ -185,7 +185,7 @@ namespace Em.Artabl.Records
     /// </summary>
     public string ModificationAllowed { get { return QuarofenStr.SubStr(PaParGet(17), 0, 1); } }
     /// <summary>
-    /// The three checks read the same character. Y means always, D means by user right, O means
+    /// The three checks read the same character. N means always, D means by user right, O means
     /// never, each in Latin or Greek.
     /// </summary>
     public bool ModificationAllowed_Always { get { return QuarofenStr.Yes(ModificationAllowed); } }
