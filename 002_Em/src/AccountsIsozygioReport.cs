@@ -93,14 +93,14 @@ namespace Em
         }
         void printMainRec(IReportPaginator paginator, AccountRec rec)
         {
-            decimal prevbal = 0;
-            decimal prevrch = 0;
-            decimal update = 0;
-            decimal newbal = 0;
+            decimal prevDebit = 0;
+            decimal prevCredit = 0;
+            decimal debit = 0;
+            decimal credit = 0;
 
             // The opening balance starts from the inventory debit and credit.
-            prevbal = rec.ApXrevsh;
-            prevrch = rec.ApPistvsh;
+            prevDebit = rec.ApXrevsh;
+            prevCredit = rec.ApPistvsh;
 
             if (isPeriodic)
             {
@@ -110,29 +110,28 @@ namespace Em
                 // 100+30-40-10 = 80.
                 for (int m=0; m<criteria.MonthIndex; m++)
                 {
-                    prevbal += QuarofenStr.GetMonthlySum(rec.Ypoloipa, m);
-                    prevrch += QuarofenStr.GetMonthlySum(rec.Ypoloipa, m+12);
+                    prevDebit += QuarofenStr.GetMonthlySum(rec.Ypoloipa, m);
+                    prevCredit += QuarofenStr.GetMonthlySum(rec.Ypoloipa, m+12);
                 }
-                // Despite their names, update is the debit of the chosen month and newbal is its
-                // credit. Continuing the example, a debit of 15 and a credit of 25 give a closing
-                // balance of 80+15-25 = 70.
-                update = QuarofenStr.GetMonthlySum(rec.Ypoloipa, criteria.MonthIndex);
-                newbal = QuarofenStr.GetMonthlySum(rec.Ypoloipa, criteria.MonthIndex+12);
+                // Continuing the example, the chosen month's debit of 15 and credit of 25 give a
+                // closing balance of 80+15-25 = 70.
+                debit = QuarofenStr.GetMonthlySum(rec.Ypoloipa, criteria.MonthIndex);
+                credit = QuarofenStr.GetMonthlySum(rec.Ypoloipa, criteria.MonthIndex+12);
             }
             else
             {
                 // In yearly mode the opening balance is the inventory alone, and the movements are
                 // the year-to-date debit and credit.
-                update = rec.YtdXr;
-                newbal = rec.YtdPi;
+                debit = rec.YtdXr;
+                credit = rec.YtdPi;
             }
 
-            decimal openingBalance = prevbal-prevrch;
-            decimal closingBalance = openingBalance+update-newbal;
+            decimal openingBalance = prevDebit-prevCredit;
+            decimal closingBalance = openingBalance+debit-credit;
 
             // Both filters run after the amounts are computed, because the zero-balance test uses
             // the closing balance rather than the opening one.
-            if (criteria.AccountsWithoutTxns==false && newbal==0 && update==0) return;
+            if (criteria.AccountsWithoutTxns==false && credit==0 && debit==0) return;
             if (criteria.AccountsWithZeroBalance==false && closingBalance==0) return;
 
             paginator.AddString(rec.AccountNo,  10,  HorizontalAlignment.Left);
@@ -144,14 +143,13 @@ namespace Em
             paginator.AddString(rec.Contact2,   20,  HorizontalAlignment.Left);
             paginator.AddString(rec.Phone2,     15,  HorizontalAlignment.Left);
             paginator.AddDecimal(openingBalance,14,  2);
-            paginator.AddDecimal(update,        14,  2);
-            paginator.AddDecimal(newbal,        14,  2);
+            paginator.AddDecimal(debit,         14,  2);
+            paginator.AddDecimal(credit,        14,  2);
             paginator.AddDecimal(closingBalance,14,  2);
             paginator.LineFinished(rec);
 
-            // The argument order is (opening, credit, debit), so newbal goes to Credit and update
-            // to Debit; swapping them would swap the total columns.
-            totals.Update(openingBalance, newbal, update);
+            // The argument order is (opening, credit, debit).
+            totals.Update(openingBalance, credit, debit);
         }
         void printTotals(IReportPaginator paginator)
         {
