@@ -263,7 +263,7 @@ namespace Em
 
 		public override EvriRio.Reports.Criteria.BaseCriteria CreateCriteria()
 		{
-			return new AxiogrListReport.Criteria((EmDatabase)database);
+			return new AxiogrListReport.Criteria(database);
 		}
 
 		public override bool Prepare(EvriRio.Reports.Criteria.BaseCriteria criteria, EvriRio.ReportOutputInfo output, Form ownerForm)
