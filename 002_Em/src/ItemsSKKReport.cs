@@ -47,7 +47,7 @@ namespace Em
 
 		public override EvriRio.Reports.Criteria.BaseCriteria CreateCriteria()
 		{
-			return new Criteria((EmDatabase)database, Caption);
+			return new Criteria(database, Caption);
 		}
 
 		public override bool Prepare(EvriRio.Reports.Criteria.BaseCriteria criteria, EvriRio.ReportOutputInfo output, Form ownerForm)
