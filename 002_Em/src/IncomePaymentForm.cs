@@ -354,7 +354,7 @@ namespace Em
             // Totals are always rebuilt from the lines now in the working record, so every path
             // that adds, edits or deletes a line must call this. TotalAmount is cash plus the sum
             // of the cheque lines.
-            ModelList lineList = (ModelList)txnRec.RelatedModelList("Lines");
+            ModelList lineList = txnRec.RelatedModelList("Lines");
             decimal axiogrAmount = database.AxiogrLines.SumLinesAmounts(lineList);
             txnRec.AxiogrAmount = axiogrAmount;
             txnRec.TotalAmount = txnRec.CashAmount + txnRec.AxiogrAmount;
@@ -481,7 +481,7 @@ namespace Em
 
         private void showAxiogr()
         {
-            ModelList lineList = (ModelList)txnRec.RelatedModelList("Lines");
+            ModelList lineList = txnRec.RelatedModelList("Lines");
             // The grid row must point inside the current line list, or nothing is shown.
             if (grid.CurrentRowNo < 0 || grid.CurrentRowNo >= lineList.Count)
                 return;
