@@ -170,7 +170,7 @@ namespace Em
             // The month comes from the drop-down at save time, so rows are stored under whatever
             // month is shown now.
             int month = this.select.SelectedIndex + 1;
-            ModelList all = (ModelList)this.model.RelatedModelList("Lines");
+            ModelList all = this.model.RelatedModelList("Lines");
             // Replace-all save: every stored row of the month is deleted and each grid row is
             // inserted again. Rows removed in the grid disappear from storage, and an empty grid
             // leaves the month with no rows.
