@@ -400,8 +400,7 @@ namespace Em {
 			return ((EmDatabase)database).Artabl.AxiogrTypes.UserLookupValidate(ref text, newAxiogrRec, "TYPE_DESCR", false, sender.FindForm());
 		}
 		private bool newAxiogrPopup_bankCodeHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm) {
-			// For the bank lookup the fourth argument is true, unlike the type lookup, which the
-			// number handler's check also relies on for non-empty input.
+			// Unlike the type, the bank may be left empty (allowEmpty is true).
 			return ((EmDatabase)database).Artabl.Banks.UserLookupValidate(ref text, newAxiogrRec, "BANK_DESCR", true, sender.FindForm());
 		}
 		private bool newAxiogrPopup_numberHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm) {
