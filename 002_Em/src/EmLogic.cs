@@ -1003,7 +1003,7 @@ namespace Em
 
 			bool isSales = (masterRec is SaleRec);
 			SubTable invCodeSubTable = !isSales ? database.Artabl.PurchTypes : database.Artabl.SaleTypes;
-			Table cashTable = ((EmDatabase)masterRec.Table.Database).GetTable(isSales ? "arcasr" : "apcass");
+			Table cashTable = masterRec.Table.Database.GetTable(isSales ? "arcasr" : "apcass");
 
 			string invCode = Cv.ToString(masterRec["INVCODE"]);
 
