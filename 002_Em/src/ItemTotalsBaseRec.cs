@@ -184,7 +184,7 @@ namespace Em {
 		/// while the extra filter is appended as raw SQL when it is not empty.
 		/// </summary>
 		protected bool checkRecordExists(string tableName, string fieldName, string content, string extra_filter) {
-			Table table = ((EmDatabase)this.table.Database).GetTable(tableName);
+			Table table = this.table.Database.GetTable(tableName);
 
 			string filter = fieldName + " = " + table.Database.Driver.FormatString(content);
 			if (extra_filter != null && extra_filter.Length > 0)
@@ -196,7 +196,7 @@ namespace Em {
 		/// Rewrites every row whose field equals the old content, in one mass update.
 		/// </summary>
 		protected void changeFieldContent(string tableName, string fieldName, string old_content, string new_content) {
-			Table table = ((EmDatabase)this.table.Database).GetTable(tableName);
+			Table table = this.table.Database.GetTable(tableName);
 
 			string on = fieldName + " = " + table.Database.Driver.FormatString(new_content);
 			string filter = fieldName + " = " + table.Database.Driver.FormatString(old_content);
