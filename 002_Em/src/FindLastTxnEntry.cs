@@ -49,7 +49,7 @@ namespace Em
       // Sales lines take their header from armast and purchase lines from apmast; the key is the
       // line's INVCODE, SEIRA and INVNO.
       string tableName = (isSales) ? "armast" : "apmast";
-      Table invTable = ((EmDatabase)record.Table.Database).GetTable(tableName);
+      Table invTable = record.Table.Database.GetTable(tableName);
       PrimaryKey invPk = new PrimaryKey();
       invPk["INVCODE"] = record["INVCODE"];
       invPk["SEIRA"] = record["SEIRA"];
