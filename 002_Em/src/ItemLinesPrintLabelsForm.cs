@@ -82,9 +82,9 @@ namespace Em
         {
             // Non-numeric text goes through Cv.ToInteger and the converted number is written back
             // into the box. Negative counts are rejected, while zero is accepted.
-            int excess = Cv.ToInteger(text);
-            text = Cv.ToString(excess);
-            return excess >= 0;
+            int copies = Cv.ToInteger(text);
+            text = Cv.ToString(copies);
+            return copies >= 0;
         }
 
         /// <summary>
