@@ -69,8 +69,7 @@ namespace Em.Artabl.Records {
 		/// "PA_PAR010", which do not match the two-digit field names used elsewhere.
 		/// </summary>
 		public decimal DiscountPercentage(int pos_one_based) {
-			string kolpo = "PA_PAR0" + pos_one_based;
-			return decField(kolpo);
+			return decField("PA_PAR0" + pos_one_based);
 		}
 	}
 
