@@ -119,7 +119,7 @@ namespace Em
             bool toEditOrShowRecord = ((state == ModelFormState.Editing) || (state == ModelFormState.Showing));
 
             // Shift+F2 is accepted in every state; changeCode itself returns unless the form is in
-            // SHOW or LEGACY_DELETE.
+            // Showing or DeleteViewing.
             if (keyData == (Keys.F2 | Keys.Shift))
             {
                 changeCode();
