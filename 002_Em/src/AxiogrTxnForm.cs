@@ -85,7 +85,7 @@ namespace Em
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            // ApproveCopy counts as both modifying and viewing, so F8 and Ctrl+P both work in that
+            // Editing counts as both modifying and viewing, so F8 and Ctrl+P both work in that
             // state.
             bool modifying = state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing || state == ModelFormState.Editing;
             bool viewing = state == ModelFormState.Editing || state == ModelFormState.Showing;
@@ -181,7 +181,7 @@ namespace Em
         }
 
         /// <summary>
-        /// Empty input becomes series 1. Values outside 1..15 are rejected. In Append or Modify a
+        /// Empty input becomes series 1. Values outside 1..15 are rejected. In Inserting or ConvertEditing a
         /// valid series also fetches the next number for that type and series.
         /// </summary>
         private bool seiraHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
@@ -204,7 +204,7 @@ namespace Em
         }
 
         /// <summary>
-        /// Only editable in Append. With no valid two-character type it informs and returns true,
+        /// Only editable in Inserting. With no valid two-character type it informs and returns true,
         /// so focus can still leave the field. Zero and duplicate numbers are rejected. A number
         /// other than the expected next one needs confirmation, but number 1 is accepted without
         /// that check.
@@ -470,7 +470,7 @@ namespace Em
             string caption = "Σχόλια - " + axiogrTxnRec.GetCaption();
             string s = axiogrTxnRec.Notes;
 
-            // Notes can only be edited in Append, ApproveCopy or Modify.
+            // Notes can only be edited in Inserting, Editing or ConvertEditing.
             bool readOnly = !(state == ModelFormState.Inserting || state == ModelFormState.Editing || state == ModelFormState.ConvertEditing);
 
             if (!Quest.MemoEdit(caption, ref s, this, readOnly)) return;
@@ -721,7 +721,7 @@ namespace Em
 
             PopupMenuButton(1, 79, 12, "Επιλογές");
 
-            // The type, series and number form the key, so they can only be edited in Append.
+            // The type, series and number form the key, so they can only be edited in Inserting.
             tbInvoiceCode.AllowEdit = state == ModelFormState.Inserting;
             tbInvoiceSeira.AllowEdit = state == ModelFormState.Inserting;
             tbInvoiceNo.AllowEdit = state == ModelFormState.Inserting;
@@ -732,7 +732,7 @@ namespace Em
             Get(6, 12, 35, "REFERENCE");
 
             grid = Grid(8, 1, 16, 100, "Lines", gridColumns, database.AxiogrLines);
-            // Lines can only be edited in Append and ApproveCopy. In Modify the grid stays
+            // Lines can only be edited in Inserting and Editing. In ConvertEditing the grid stays
             // read-only while header fields stay editable.
             grid.ReadWrite = (state == ModelFormState.Inserting || state == ModelFormState.Editing);
             grid.BeforeEdit += this.grid_BeforeEdit;
