@@ -180,7 +180,7 @@ namespace WebServer
                 app.Response.WriteLine(XmlFormatter.FormatStartTag(nodeTrans, indent0));
                 foreach (EvriRio.PrimaryKey pk in db.Sales.LoadIdentities(string.Empty, null))
                 {
-                    SaleRec tran = (SaleRec)(object)db.Sales.LoadRec(pk);
+                    SaleRec tran = (SaleRec)db.Sales.LoadRec(pk);
                     tran.LoadLines();
                     app.Response.WriteLine(XmlFormatter.Format(tran.ToTabletXmlNode("sale"), indent1));
                 }
@@ -191,7 +191,7 @@ namespace WebServer
                 app.Response.WriteLine(XmlFormatter.FormatStartTag(nodeIncomes, indent0));
                 foreach (EvriRio.PrimaryKey pk in db.Incomes.LoadIdentities(string.Empty, null))
                 {
-                    IncomeRec income = (IncomeRec)(object)db.Incomes.LoadRec(pk);
+                    IncomeRec income = (IncomeRec)db.Incomes.LoadRec(pk);
                     app.Response.WriteLine(XmlFormatter.Format(income.ToTabletXmlNode("income"), indent1));
                 }
                 app.Response.WriteLine(XmlFormatter.FormatEndTag(nodeIncomes, indent0));
