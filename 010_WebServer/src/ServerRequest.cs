@@ -75,7 +75,7 @@ namespace WebServer
 			foreach(string key in request.QueryString.Keys) {
 				if (key == null)
 					continue;
-				variables[key] = SBCS_to_utf8((string)request.QueryString[key], request.ContentEncoding);
+				variables[key] = SBCS_to_utf8(request.QueryString[key], request.ContentEncoding);
 			}
 
 			foreach(Cookie ac in request.Cookies) {
