@@ -1508,15 +1508,15 @@ namespace Em
 				}
 			}
 
-			SaveFileDialog laxnara = new SaveFileDialog();
-			laxnara.InitialDirectory = path;
-			laxnara.Filter = "Αρχεία TXT|*.txt|Ολα τα αρχεία|*.*";
+			SaveFileDialog fd = new SaveFileDialog();
+			fd.InitialDirectory = path;
+			fd.Filter = "Αρχεία TXT|*.txt|Ολα τα αρχεία|*.*";
 			if (isSales)
-				laxnara.FileName = "PWLHSEISCSV_" + environment.Company.Id + environment.Year.ToString();
+				fd.FileName = "PWLHSEISCSV_" + environment.Company.Id + environment.Year.ToString();
 			else
-				laxnara.FileName = "AGORESCSV_" + environment.Company.Id + environment.Year.ToString();
-			laxnara.DefaultExt = "txt";
-			laxnara.ShowDialog();
+				fd.FileName = "AGORESCSV_" + environment.Company.Id + environment.Year.ToString();
+			fd.DefaultExt = "txt";
+			fd.ShowDialog();
 		}
 
 		#endregion CSV management
