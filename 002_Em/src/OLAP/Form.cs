@@ -304,10 +304,10 @@ namespace Em.OLAP {
                     GridColumns.Add(new QuarofenGridColumn("VALUE", valueType.Caption, 12, valueType.DecimalDigits, HorizontalAlignment.Right));
 
                     GridData.Clear();
-                    foreach (ModelBase malisia in rowsModelData) {
+                    foreach (ModelBase model in rowsModelData) {
                         ModelBase row = new ModelBase();
-                        row["CAPTION"] = malisia["CAPTION"];
-                        row["VALUE"] = malisia["VALUE"];
+                        row["CAPTION"] = model["CAPTION"];
+                        row["VALUE"] = model["VALUE"];
 
                         GridData.Add(row);
                     }
