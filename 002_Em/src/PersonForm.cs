@@ -558,14 +558,14 @@ namespace Em
 			// Ypoloipa also holds 24 slots, one half for debits and one for credits. Which half is
 			// debit depends on the side: customers use 0-11 as debit and 12-23 as credit, vendors
 			// the reverse. Example for a vendor in March: debit slot 14, credit slot 2.
-			int revisionofs = isCustomers ? 0 : 12;
-			int revisionofs2 = isCustomers ? 12 : 0;
+			int xreOffset = isCustomers ? 0 : 12;
+			int pisOffset = isCustomers ? 12 : 0;
 
 
 			for (int month = 0; month < 12; month++)
 			{
-				decimal amountXre = QuarofenStr.GetMonthlySum(personRec.Ypoloipa, month + revisionofs);
-				decimal amountPis = QuarofenStr.GetMonthlySum(personRec.Ypoloipa, month + revisionofs2);
+				decimal amountXre = QuarofenStr.GetMonthlySum(personRec.Ypoloipa, month + xreOffset);
+				decimal amountPis = QuarofenStr.GetMonthlySum(personRec.Ypoloipa, month + pisOffset);
 				sumXre += amountXre;
 				sumPis += amountPis;
 				// Ypol is cumulative: it is the running balance at the end of that month, not the
