@@ -528,11 +528,11 @@ namespace Em
 
 		private void theorisiXartiou()
 		{
-			TheorisiXartiou lhpsh = new TheorisiXartiou(this.environment, this.environment.EmDatabase.CompanySettings.GetCompanyData());
-			if (!lhpsh.GetParametersFromUser(this)) return;
-			if (lhpsh.PagesCount <= 0) return;
-			if (!Quest.Confirm(String.Format("Θα τυπωθούν {0} σελίδες στον εκτυπωτή\r\n{1}\r\n\r\nΕίστε σίγουρος;", lhpsh.PagesCount, lhpsh.PrinterName), this)) return;
-			lhpsh.DoPrint(this);
+			TheorisiXartiou process = new TheorisiXartiou(this.environment, this.environment.EmDatabase.CompanySettings.GetCompanyData());
+			if (!process.GetParametersFromUser(this)) return;
+			if (process.PagesCount <= 0) return;
+			if (!Quest.Confirm(String.Format("Θα τυπωθούν {0} σελίδες στον εκτυπωτή\r\n{1}\r\n\r\nΕίστε σίγουρος;", process.PagesCount, process.PrinterName), this)) return;
+			process.DoPrint(this);
 		}
 
 		private void checkBridge()
@@ -1332,8 +1332,8 @@ namespace Em
 			// least two characters, as built in updateImportsExportsMenuEntries.
 			code = code.Substring(2);
 
-			UserImportsExportsRec ufulex = this.environment.RootTables.UserImportsExports.LoadRec(QuarofenProgram.Em, code);
-			if (ufulex == null)
+			UserImportsExportsRec ie = this.environment.RootTables.UserImportsExports.LoadRec(QuarofenProgram.Em, code);
+			if (ie == null)
 			{
 				Quest.Inform("Ο σχεδιασμός δεν βρέθηκε", this);
 				return;
@@ -1342,7 +1342,7 @@ namespace Em
 			// Εκτέλεση:
 			try
 			{
-				this.executeImportExport(ufulex, asExport);
+				this.executeImportExport(ie, asExport);
 			}
 			catch (Exception ex)
 			{
