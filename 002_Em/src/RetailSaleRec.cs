@@ -81,8 +81,7 @@ namespace Em {
         protected override string onGetLinesFilter() {
             // The register code goes through the driver's string formatting, while the invoice
             // number is an int and is appended as is.
-            var result = "REGNO = " + table.Database.Driver.FormatString(RegNo) + " AND INVNO = " + InvNo.ToString();
-            return result;
+            return "REGNO = " + table.Database.Driver.FormatString(RegNo) + " AND INVNO = " + InvNo.ToString();
         }
 
         /// <summary>
