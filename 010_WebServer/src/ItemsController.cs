@@ -376,12 +376,12 @@ private string renderKartella(Em.ItemRec itemRec) {
             if (txnBehaviour.inImportsColumn) {
                 // The signs come from the document type, so returns and similar documents can
                 // reduce the column. For example, Qty 5 with qtySign -1 gives -5.
-                qtyImports              = entry.Qty * (decimal) txnBehaviour.qtySign;
-                valImports              = entry.ExtPrice * (decimal) txnBehaviour.valueSign;
+                qtyImports              = entry.Qty * txnBehaviour.qtySign;
+                valImports              = entry.ExtPrice * txnBehaviour.valueSign;
                 totals.UpdateInPeriod(true, qtyImports, valImports);
             } else {
-                qtyExports              = entry.Qty * (decimal) txnBehaviour.qtySign;
-                valExports              = entry.ExtPrice * (decimal) txnBehaviour.valueSign;
+                qtyExports              = entry.Qty * txnBehaviour.qtySign;
+                valExports              = entry.ExtPrice * txnBehaviour.valueSign;
                 totals.UpdateInPeriod(false, qtyExports, valExports);
             }
             // Other company
