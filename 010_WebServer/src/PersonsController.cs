@@ -425,13 +425,13 @@ namespace WebServer
                     // The behaviour's sign is applied to the stored amount, so an entry can show
                     // as a negative debit or a negative credit instead of moving to the other
                     // column.
-                    amtXre = entry.Amount * (decimal)kartellaTxnBeh.sign;
+                    amtXre = entry.Amount * kartellaTxnBeh.sign;
                 }
                 else
                 {
                     //pst
                     txnType = 'p';
-                    amtPst = entry.Amount * (decimal)kartellaTxnBeh.sign;
+                    amtPst = entry.Amount * kartellaTxnBeh.sign;
                 }
 
                 curTotals.UpdateInPeriod(amtXre, amtPst);
