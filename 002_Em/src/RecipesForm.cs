@@ -112,7 +112,7 @@ namespace Em
 
 		private bool itemCodeHandler(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
 		{
-			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
+			PrimaryKey primaryKey = SearchStrategy.SearchingFor(
 				database.Items, "ITEM", text, ownerForm);
 			// A cancelled lookup gives null, and the box is refused as the other forms do.
 			if (primaryKey == null)
@@ -144,7 +144,7 @@ namespace Em
 				return true;
 			}
 
-			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
+			PrimaryKey primaryKey = SearchStrategy.SearchingFor(
 				database.Items, "DESCRIP", text, ownerForm);
 			if (primaryKey == null)
 				return false;
@@ -175,7 +175,7 @@ namespace Em
 				return true;
 			}
 
-			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
+			PrimaryKey primaryKey = SearchStrategy.SearchingFor(
 				database.Customers, "CUSTNO", text, ownerForm);
 			if (primaryKey == null)
 				return false;
@@ -209,7 +209,7 @@ namespace Em
 				return true;
 			}
 
-			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
+			PrimaryKey primaryKey = SearchStrategy.SearchingFor(
 				database.Customers, "COMPANY", text, ownerForm);
 			if (primaryKey == null)
 				return false;
@@ -234,8 +234,8 @@ namespace Em
 		private bool subItemValid(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
 		{
 			IModel line = boundObj as IModel;
-			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
-				database.Items, "ITEM", text, (Form)this);
+			PrimaryKey primaryKey = SearchStrategy.SearchingFor(
+				database.Items, "ITEM", text, this);
 
 			// A null key means the search produced no item, and the line is then left unchanged.
 			if (primaryKey == null)
@@ -256,8 +256,8 @@ namespace Em
 		private bool subDescrValid(QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm)
 		{
 			IModel line = boundObj as IModel;
-			PrimaryKey primaryKey = (PrimaryKey)SearchStrategy.SearchingFor(
-				database.Items, "DESCRIP", text, (Form)this);
+			PrimaryKey primaryKey = SearchStrategy.SearchingFor(
+				database.Items, "DESCRIP", text, this);
 
 			if (primaryKey == null)
 			{
