@@ -773,7 +773,7 @@ namespace Em
 
             string code = string.Empty, dimColor = string.Empty, dimSize = string.Empty, dim3D = string.Empty;
 
-            ItemCodeSearchStrategy strat = new ItemCodeSearchStrategy((EmDatabase)database);
+            ItemCodeSearchStrategy strat = new ItemCodeSearchStrategy(database);
 
             if (!strat.SearchWithPopup(text, ref code, ref dimColor, ref dimSize, ref dim3D, this))
             {
