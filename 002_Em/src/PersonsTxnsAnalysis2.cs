@@ -470,32 +470,32 @@ namespace Em
 				this.personCrit = new LookupRangeCriterio(this.personOnom, "PersonCode", 
 					this.personsTable, this.personFieldname, 10, "COMPANY", 20);
 				this.salesmanCrit = new LookupRangeCriterio(this.salesmanOnom, "SalesMan", 
-					(Table)((EmDatabase)this.Database).Artabl, "PA_CODE", 4, "PA_DESCR", 20,
+					((EmDatabase)this.Database).Artabl, "PA_CODE", 4, "PA_DESCR", 20,
 					this.salesmanSubtable.GetSqlFilter());
 				this.terrCrit = new LookupRangeCriterio("Περιοχή", "Terr",
-					(Table)((EmDatabase)this.Database).Artabl, "PA_CODE", 4, "PA_DESCR", 20,
+					((EmDatabase)this.Database).Artabl, "PA_CODE", 4, "PA_DESCR", 20,
 					((EmDatabase)this.Database).Artabl.Territories.GetSqlFilter());
-				this.itemCrit = new LookupRangeCriterio("Είδος", "ItemCode", (Table)((EmDatabase)this.Database).Items, 
+				this.itemCrit = new LookupRangeCriterio("Είδος", "ItemCode", ((EmDatabase)this.Database).Items, 
 					"ITEM", 15, "DESCRIP", 20);
 				this.itemCommonCodeCrit = new LookupRangeCriterio("Κωδ. Ομαδοποίησης", "CommonCode", 
-					(Table)((EmDatabase)this.Database).Items,
+					((EmDatabase)this.Database).Items,
 					"COMMON_CODE", 18, null, 0, "COMMON_CODE <> ''");
 				this.itemSupplierCrit = new LookupRangeCriterio("Προμηθευτής", "Supplier", 
-					(Table)((EmDatabase)this.Database).Vendors,
+					((EmDatabase)this.Database).Vendors,
 					"VENDNO", 10, "COMPANY", 20);
 				this.itemClassCrit = new LookupRangeCriterio("Ομάδα είδους", "Class", 
-					(Table)((EmDatabase)this.Database).Artabl,
+					((EmDatabase)this.Database).Artabl,
 					"PA_CODE", 4, "PA_DESCR", 20, ((EmDatabase)this.Database).Artabl.ItemClasses.GetSqlFilter());
 				this.itemCategoryCrit = new LookupRangeCriterio("Κατηγορία είδους", "Category", 
-					(Table)((EmDatabase)this.Database).Artabl,
+					((EmDatabase)this.Database).Artabl,
 					"PA_CODE", 4, "PA_DESCR", 20, ((EmDatabase)this.Database).Artabl.ItemCategories.GetSqlFilter());
-				this.lotCrit = new LookupRangeCriterio("Παρτίδα", "Lot", (Table)((EmDatabase)this.Database).ItemLots, 
+				this.lotCrit = new LookupRangeCriterio("Παρτίδα", "Lot", ((EmDatabase)this.Database).ItemLots, 
 					"LOT_ID", 18, null, 0, null);
-				this.colorCrit = new LookupRangeCriterio("Χρώμα", "Color", (Table)((EmDatabase)this.Database).Artabl,
+				this.colorCrit = new LookupRangeCriterio("Χρώμα", "Color", ((EmDatabase)this.Database).Artabl,
 					"PA_CODE", 4, "PA_DESCR", 20, ((EmDatabase)this.Database).Artabl.ItemColors.GetSqlFilter());
-				this.sizeCrit = new LookupRangeCriterio("Μέγεθος", "Size", (Table)((EmDatabase)this.Database).Artabl,
+				this.sizeCrit = new LookupRangeCriterio("Μέγεθος", "Size", ((EmDatabase)this.Database).Artabl,
 					"PA_CODE", 4, "PA_DESCR", 20, ((EmDatabase)this.Database).Artabl.ItemSizes.GetSqlFilter());
-				this.thirdCrit = new LookupRangeCriterio("Διαστ. 3", "Third", (Table)((EmDatabase)this.Database).Artabl,
+				this.thirdCrit = new LookupRangeCriterio("Διαστ. 3", "Third", ((EmDatabase)this.Database).Artabl,
 					"PA_CODE", 4, "PA_DESCR", 20, ((EmDatabase)this.Database).Artabl.Item3dDim.GetSqlFilter());
 				this.dateCrit = new DateRangeCriterio("Ημερομηνία", "Date",
 					QuarofenDate.StartOfMonth(DateTime.Today), DateTime.Today);
