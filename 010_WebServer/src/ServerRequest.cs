@@ -100,8 +100,6 @@ namespace WebServer
 
         /// <summary>
         /// Call when needing to parse POST data - some sort of might be provided with the HTTP request.
-        /// You need to call this method even if request is **not** a HTTP POST, but for instance an ordinary
-        /// HTTP GET, for initiation of this object, if you need to parse any variables, regardless.
         /// </summary>
         public void ParsePostFormData()
         {
