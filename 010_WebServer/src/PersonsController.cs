@@ -141,8 +141,8 @@ namespace WebServer
                         {"orderCommand", orderCommand}
                     });
 
-                    // The query is HTML-encoded here because it is user text placed inside the
-                    // button label.
+                    // The query is encoded here and again by JQueryButtons, so characters such
+                    // as & show up in escaped form.
                     links2.Add(url, "Αναζήτηση \"" + Html.Encode(s) + "\"");
                 }
 
