@@ -355,8 +355,7 @@ namespace WebServer
 		}
 
 		/// <summary>
-		/// Gathers values from the HTTP request. This assumes you're asking for a POST form, for GET based forms
-		/// you have to get values yourself, since this function only collect POST form values.
+		/// Gathers values from the HTTP request, from a GET query or a POST form alike.
 		///
 		/// Only gathers values from non-empty named controls.
 		/// </summary> 
