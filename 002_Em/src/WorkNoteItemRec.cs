@@ -77,7 +77,7 @@ namespace Em
     }
 
     /// <summary>
-    /// Stored in column QTY1; this is the quantity after unit conversion, kept separately from QTY.
+    /// Stored in column QTY1; this is the part of QTY already converted into another document.
     /// </summary>
     public Decimal ConvertedQty
     {
