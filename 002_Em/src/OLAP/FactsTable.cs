@@ -57,7 +57,7 @@ namespace Em.OLAP {
             fields.Add("PRAKTOREIO", "Πρακτορείο", FieldType.String, 4);
             fields.Add("SALESMN", "Πωλητής", FieldType.String, 4);
 
-            // These measures are declared Integer but carry six decimal places, so they can hold
+            // These measures are declared Numeric with six decimal places, so they can hold
             // fractional prices and quantities.
             fields.Add("UNIT_PRICE", "Τιμή μονάδας", FieldType.Numeric, 15, 6);
             fields.Add("QTY", "Ποσότητα", FieldType.Numeric, 15, 6);
