@@ -134,8 +134,8 @@ namespace Em
 		{
 			decimal pi = 0;
 			decimal xr = 0;
-			decimal debit = 0;
 			decimal credit = 0;
+			decimal debit = 0;
 
 			// Starts from the record's opening amounts before any monthly movement is added.
 			pi = personRec.ApPistvsh;
@@ -145,32 +145,32 @@ namespace Em
 			{
 				// Ypoloipa holds two blocks of twelve monthly sums, at offsets 0 and 12. Customers
 				// and suppliers read the blocks with their roles swapped.
-				int idxDebit = isCustomers ? 12 : 0;
-				int idxCredit = isCustomers ? 0 : 12;
+				int idxCredit = isCustomers ? 12 : 0;
+				int idxDebit = isCustomers ? 0 : 12;
 				string ypoloipa = personRec.Ypoloipa;
 
 				// Months before the selected one are folded into the opening amounts. For example,
 				// MonthIndex 3 adds months 0, 1 and 2, and month 3 becomes the period's movement.
 				for (int monthIdx = 0; monthIdx < criteria.MonthIndex; ++monthIdx)
 				{
-					pi += QuarofenStr.GetMonthlySum(ypoloipa, monthIdx + idxDebit);
-					xr += QuarofenStr.GetMonthlySum(ypoloipa, monthIdx + idxCredit);
+					pi += QuarofenStr.GetMonthlySum(ypoloipa, monthIdx + idxCredit);
+					xr += QuarofenStr.GetMonthlySum(ypoloipa, monthIdx + idxDebit);
 				}
 
-				debit = QuarofenStr.GetMonthlySum(ypoloipa, criteria.MonthIndex + idxDebit);
 				credit = QuarofenStr.GetMonthlySum(ypoloipa, criteria.MonthIndex + idxCredit);
+				debit = QuarofenStr.GetMonthlySum(ypoloipa, criteria.MonthIndex + idxDebit);
 			}
 			else
 			{
-				debit = personRec.YtdPi;
-				credit = personRec.YtdXr;
+				credit = personRec.YtdPi;
+				debit = personRec.YtdXr;
 			}
 
 			decimal prevBalance = xr - pi;
-			decimal newBalance = prevBalance + credit - debit;
+			decimal newBalance = prevBalance + debit - credit;
 			// Both filters run after the balances are computed, so a skipped account never reaches
 			// the totals.
-			if (!criteria.PersonsWithoutTxns && debit == 0 && credit == 0)
+			if (!criteria.PersonsWithoutTxns && credit == 0 && debit == 0)
 			{
 				return;
 			}
@@ -204,8 +204,8 @@ namespace Em
 			paginator.AddString(personRec.Contact2, 20, HorizontalAlignment.Left);
 			paginator.AddString(personRec.Phone2, 15, HorizontalAlignment.Left);
 			paginator.AddDecimal(xr - pi, 14, 2);
-			paginator.AddDecimal(credit, 14, 2);
 			paginator.AddDecimal(debit, 14, 2);
+			paginator.AddDecimal(credit, 14, 2);
 			paginator.AddDecimal(newBalance, 14, 2);
 			if (!isPeriodic)
 			{
@@ -213,7 +213,7 @@ namespace Em
 			}
 			paginator.LineFinished(personRec);
 
-			totals.Update(prevBalance, debit, credit);
+			totals.Update(prevBalance, credit, debit);
 		}
 
 		void printTotals(IReportPaginator paginator)
