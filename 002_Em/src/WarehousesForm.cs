@@ -171,8 +171,7 @@ namespace Em
 
       ItemsIsozygioReport report = new ItemsIsozygioReport(periodic, this.database);
       ItemsIsozygioReport.Criteria criteria = report.CreateCriteria() as ItemsIsozygioReport.Criteria;
-      // Month - 1 gives the previous month's index, e.g. 0 in January, 5 in June; the meaning of
-      // that index rests with the report criteria.
+      // Month - 1 gives the current month's zero-based index, e.g. 0 in January, 5 in June.
       criteria.SetForSpecificWarehouseCode(this.warehouseRec.PaCode, DateTime.Today.Month - 1, ItemCostingMethod.Last);
 
       Executor executor = new Executor(report, this.database.Environment, this.database.PresetCriteria, this);
