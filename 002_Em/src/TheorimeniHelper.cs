@@ -269,9 +269,6 @@ namespace Em
 
 		private void loadFromArtabl()
 		{
-			// Κάνε πρώτα lock το Artabl απλά για να είσαι σίγουρος
-			Table artabl = database.Artabl;
-
 			ArtablRec rec = (ArtablRec)saveSubTable.LoadRec(savePaCode);
 			// A missing record is replaced by a new empty one that is never saved here, so a first
 			// run reads page 0 and zero totals.
@@ -295,9 +292,6 @@ namespace Em
 		
 		private void saveToArtabl()
 		{
-			// Κάνε πρώτα lock το Artabl απλά για να είσαι σίγουρος
-			Table artabl = database.Artabl;
-
 			bool isNew = false;
 
             ArtablRec rec = (ArtablRec)saveSubTable.LoadRec(savePaCode);
