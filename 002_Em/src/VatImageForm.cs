@@ -270,12 +270,11 @@ namespace Em
 
 				if(rec!=null)
 				{
-					FpaArtablRec record = rec;
-					record.SalesCleanValue     = salesSub[i-1];
-					record.SalesFpaValue       = salesTax[i-1];
-					record.PurchasesCleanValue = purchasesSub[i-1];
-					record.PurchasesFpaValue   = purchasesTax[i-1];
-					record.Update();
+					rec.SalesCleanValue     = salesSub[i-1];
+					rec.SalesFpaValue       = salesTax[i-1];
+					rec.PurchasesCleanValue = purchasesSub[i-1];
+					rec.PurchasesFpaValue   = purchasesTax[i-1];
+					rec.Update();
 				}
 			}
 		}
