@@ -950,7 +950,7 @@ namespace Em
         private bool vendorPopup_FobAfmHandler( QuarofenTextBox sender, object boundObj, ref string text, Form ownerForm )
         {
             if( purchRec.Fob.Length > 0 ) return true;
-            Control me = (Control) sender;
+            Control me = sender;
             return vendorPopup_SearchFOB( ref text, "AFM", me.FindForm() );
         }
 
