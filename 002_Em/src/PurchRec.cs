@@ -514,7 +514,7 @@ namespace Em {
                // Fpa Categories
                foreach( FpaArtablRec rfpa in ((EmDatabase)this.Table.Database).Artabl.FpaCategories.LoadRecords() ) {
                     if( rfpa.GsisCategory != 0 ) {
-                         // The first character of PaCode gives the internal VAT category 1..8
+                         // The second character of PaCode gives the internal VAT category 1..8
                          // whose totals feed this tax authority category.
                          int n = Cv.ToInteger( QuarofenStr.SubStr( rfpa.PaCode, 1, 1 ) );
                          if( rfpa.GsisCategory <= 5 ) {

@@ -549,7 +549,7 @@ namespace Em
             {
                 if (fpa.GsisCategory != 0)
                 {
-                    // The category digit is taken from the first character of the VAT code; only
+                    // The category digit is taken from the second character of the VAT code; only
                     // reporting categories 1 to 5 carry values and 1 to 4 carry VAT.
                     int n = Cv.ToInteger(QuarofenStr.SubStr(fpa.PaCode, 1, 1));
                     if (fpa.GsisCategory >= 1 && fpa.GsisCategory <= 5)
