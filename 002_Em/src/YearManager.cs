@@ -119,8 +119,8 @@ namespace Em
         private void transferPersons()
         {
             string keyField = (isCusts ? "CUSTNO" : "VENDNO");
-            // These flags only matter when a year is closed, and only for records that do not yet
-            // exist in the next year.
+            // ignoreNotFound only matters when a year is closed, and only for records that do not
+            // yet exist in the next year.
             bool ignoreNotFound = isCusts ? info.IgnoreNotFoundCustomers : info.IgnoreNotFoundVendors;
             bool overwriteApografi = isCusts ? info.TransferCustomersApografi : info.TransferVendorsApografi;
             // The customer and vendor tables share one loop, so the records are cast to the base
