@@ -1238,8 +1238,7 @@ namespace Em
 				else
 					form.StartPosition = FormStartPosition.CenterParent;
 
-				if (form is StatefulModelForm)
-					((StatefulModelForm)form).InteractiveMode();
+				((StatefulModelForm)form).InteractiveMode();
 			}
 			else
 			{
