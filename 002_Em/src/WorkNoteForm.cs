@@ -215,7 +215,7 @@ namespace Em
 		/// <summary>
 		/// Form shortcuts. "cancelable" means an insert or modify is in progress, and "selecting"
 		/// means browsing. F8 (new lot) works only while editing, and Ctrl+P only on a saved ticket
-		/// (Modify1 or SelectB). The notes keys work in any state, and the memo opens read-only
+		/// (Editing or Showing). The notes keys work in any state, and the memo opens read-only
 		/// outside editing.
 		/// </summary>
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
@@ -1152,7 +1152,7 @@ namespace Em
 		}
 
 		/// <summary>
-		/// In InsertA1 only column index 3 (QTY, as the columns are added first in
+		/// In ConvertEditing only column index 3 (QTY, as the columns are added first in
 		/// prepareGridColumns) can be edited. Reordering those first columns would change which one
 		/// this is.
 		/// </summary>
@@ -1205,7 +1205,7 @@ namespace Em
 		#region Popup Windows (custom key routine) 
 
 		/// <summary>
-		/// Popup bound to workNoteRec. The fields are read-only while browsing (SelectB). The
+		/// Popup bound to workNoteRec. The fields are read-only while browsing (Showing). The
 		/// descriptions are refreshed before Bind, so they show the current codes.
 		/// </summary>
 		private void showExtraData()
@@ -2037,7 +2037,7 @@ namespace Em
 				recalculateTotals();
 
 				// The new copy keeps the key shown on screen. The series and number cannot be
-				// edited in Modify1, so it takes the place of the deleted one.
+				// edited in Editing, so it takes the place of the deleted one.
 				workNoteRec.Insert();
 				workNoteRec.InsertLines();
 				workNoteRec.Post(true);
@@ -2131,8 +2131,8 @@ namespace Em
 
 		/// <summary>
 		/// Builds the edit layout. Which fields can be edited depends on the state: the code and
-		/// number only on InsertB1, the series also on InsertA1, and customer, company and
-		/// installation on InsertB1 and Modify1.
+		/// number only on Inserting, the series also on ConvertEditing, and customer, company and
+		/// installation on Inserting and Editing.
 		/// </summary>
 		protected override void onDoRecordGets(ModelFormState state)
 		{
@@ -2177,7 +2177,7 @@ namespace Em
 			Get(13, 71, 10, "DATE_COMPLETED", new QuarofenTextBoxValidateHandler(dateHandler));
 
 
-			// Rows can be appended or moved only in Modify1 and InsertB1. In InsertA1 existing
+			// Rows can be appended or moved only in Editing and Inserting. In ConvertEditing existing
 			// rows stay editable, but grid_BeforeEdit limits them to a single column.
 			grid = Grid(15, 1, 9, 100, "Lines", gridColumns, database.WorkNoteItems);
 			grid.AllowAppend = (state == ModelFormState.Editing || state == ModelFormState.Inserting);
