@@ -185,8 +185,8 @@ namespace Em
 
         protected override bool ProcessCmdKey( ref Message msg, Keys keyData )
         {
-            // Editing keys work only in Screening, Converting and Updating. Viewing keys also work
-            // in Reading. Printing works only in Updating or Reading.
+            // Editing keys work only in Inserting, ConvertEditing and Editing. Viewing keys also work
+            // in Showing. Printing works only in Editing or Showing.
             bool state1or4or5 = (state == ModelFormState.Inserting || state == ModelFormState.ConvertEditing || state == ModelFormState.Editing);
             bool state2 =  (state == ModelFormState.Showing);
             bool state5or2 = (state == ModelFormState.Editing || state == ModelFormState.Showing);
@@ -724,8 +724,8 @@ namespace Em
         //### Επιπλέον στοιχεία
         private void showExtraData()
         {
-            // Intrastat fields are locked in Reading, Deleting and Printing. The other popup
-            // fields are locked only in Reading.
+            // Intrastat fields are locked in Showing, DeleteViewing and ConvertViewing. The other popup
+            // fields are locked only in Showing.
             bool readTime = state == ModelFormState.Showing || state == ModelFormState.DeleteViewing || state == ModelFormState.ConvertViewing;
             QuarofenForm form = new QuarofenForm();
             form.SetSize( 27, 130 );
@@ -1153,7 +1153,7 @@ namespace Em
             }
             var form = new ItemLineSerialNumbersForm( database, lineRec.Item, state == ModelFormState.Showing );
             form.SerialNumbersList = lineRec.SerialNumsList;
-            // Serial numbers are kept only on OK. In Reading the form opens read-only.
+            // Serial numbers are kept only on OK. In Showing the form opens read-only.
             if( form.ShowDialog( this ) != DialogResult.OK ) return;
             lineRec.SerialNumsList = form.SerialNumbersList;
         }

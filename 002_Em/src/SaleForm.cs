@@ -1239,7 +1239,7 @@ namespace Em
         /// <summary>
         /// This opens the extra data form: billing and delivery address, routing, related
         /// documents, Intrastat, comments, fuel reference and custom fields. Fields are read-only
-        /// in View, Delete and Search.
+        /// in Showing, DeleteViewing and ConvertViewing.
         /// </summary>
         private void showExtraData()
         {
