@@ -1655,7 +1655,7 @@ namespace Em
 		{
 			// Documents that were never printed can always be changed. For printed ones, the
 			// type's setting decides: never, always, or only for administrators or users with the
-			// ModifyPrintedInvoice right.
+			// Em_Txns_Production_Update_Printed right.
 			if (originalParRec.PrnFlag == 0) return;
 
 			ParagogiTypeArtablRec typeRec =

@@ -2159,7 +2159,7 @@ namespace Em
         /// <summary>
         /// Printed documents may be changed unless the document type forbids it. Types that allow
         /// it always pass. Otherwise the user must be an administrator or hold the
-        /// ModifyPrintedDocuments right. Unprinted documents always pass. The exception aborts the
+        /// Em_Txns_Purchases_Update_Printed right. Unprinted documents always pass. The exception aborts the
         /// transaction.
         /// </summary>
         private void verifyModificationAllowed()
