@@ -453,7 +453,7 @@ namespace Em {
           public override void PostToBridge(BridgeChangeType changeType) {
                EmDatabase emdb = (EmDatabase)this.Table.Database;
                EvriRio.BridgeManager.PostChange
-                    (changeType, (QuarofenEnvironment)emdb.Environment, emdb.Company.Id, emdb.Year, 
+                    (changeType, emdb.Environment, emdb.Company.Id, emdb.Year, 
                     this.Table.Name,
                     // recId
                     this.InvCode + "-" + this.InvSeira.ToString() + "-" + this.InvNo.ToString(),
