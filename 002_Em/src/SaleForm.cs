@@ -3171,8 +3171,8 @@ namespace Em
 
         /// <summary>
         /// An unprinted original (PrnFlag 0) may always be changed. A printed one follows the
-        /// document type's setting: never, always, or only for administrators and superusers. A
-        /// missing document type blocks the change.
+        /// document type's setting: never, always, or only for administrators and users with the
+        /// Em_Txns_Sales_Update_Printed right. A missing document type blocks the change.
         /// </summary>
         private void verifyModificationAllowed()
         {
