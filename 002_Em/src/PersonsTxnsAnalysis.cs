@@ -976,23 +976,23 @@ namespace Em
 
 		protected List<PrimaryKey> loadIdentities()
 		{
-			string forTheES = string.Empty;
+			string sqlItemsFilter = string.Empty;
 			// Item-level criteria (common code, supplier, class, category) live on the items
 			// table, so they are resolved to a list of item codes before the lines are queried.
 			// With no item criteria the filter is empty and all items pass.
-			string forTheES2 = criteria.GetItemsSqlFilter();
-			if (forTheES2 != null && forTheES2.Length > 0)
+			string sqlItemFilter = criteria.GetItemsSqlFilter();
+			if (sqlItemFilter != null && sqlItemFilter.Length > 0)
 			{
-				List<string> forTheES1 = Database.Items.LoadIdentities(forTheES2, null).ConvertAll<string>(delegate(PrimaryKey pk)
+				List<string> itemCodes = Database.Items.LoadIdentities(sqlItemFilter, null).ConvertAll<string>(delegate(PrimaryKey pk)
 				{
 					return Database.Driver.FormatString(Cv.ToString(pk["ITEM"]));
 				});
-				if (forTheES1.Count == 0) return new List<PrimaryKey>();
+				if (itemCodes.Count == 0) return new List<PrimaryKey>();
 				// Each code is quoted through the driver before joining, so codes containing
 				// quotes still form a valid IN list.
-				forTheES = "`ITEM` IN (" + string.Join(", ", forTheES1) + ")";
+				sqlItemsFilter = "`ITEM` IN (" + string.Join(", ", itemCodes) + ")";
 			}
-			string sqlFilter = SqlSyntax.And(criteria.GetSqlFilter(), forTheES);
+			string sqlFilter = SqlSyntax.And(criteria.GetSqlFilter(), sqlItemsFilter);
 			return txnLinesTable.LoadIdentities(sqlFilter, criteria.GetSqlOrder());
 		}
 
