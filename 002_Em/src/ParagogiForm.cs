@@ -1157,15 +1157,15 @@ namespace Em
 
 		private void recalculateTotals()
 		{
-			decimal txna = 0;
-			decimal tota = 0;
-			decimal toto = 0;
+			decimal subtotal = 0;
+			decimal totalWeight = 0;
+			decimal totalVolume = 0;
 
 			foreach (ParagogiLineRec lineRec in parRec.RelatedModelList("Lines"))
 			{
 				decimal extPrice = Cv.ToDecimal(lineRec["EXTPRICE"]);
 
-				txna += extPrice;
+				subtotal += extPrice;
 
 				if (lineRec.RelatedItem != null)
 				{
@@ -1175,17 +1175,17 @@ namespace Em
 					lineRec.Volume = lineRec.RelatedItem.Volume * lineRec.Qty;
 				}
 
-				tota += lineRec.Weight;
-				toto += lineRec.Volume;
+				totalWeight += lineRec.Weight;
+				totalVolume += lineRec.Volume;
 			}
 
 			// The same sum feeds the subtotal, the product's value and the document amount. The
 			// product is valued at the total cost of its ingredients.
-			parRec["SUB-TOTAL"] = txna;
-			parRec.ParExtPrice = txna;
-			parRec.InvoiceAmount = txna;
-			parRec.TotalWeight = tota;
-			parRec.TotalVolume = toto;
+			parRec["SUB-TOTAL"] = subtotal;
+			parRec.ParExtPrice = subtotal;
+			parRec.InvoiceAmount = subtotal;
+			parRec.TotalWeight = totalWeight;
+			parRec.TotalVolume = totalVolume;
 		}
 
 		//--------------------------------------------------------------
