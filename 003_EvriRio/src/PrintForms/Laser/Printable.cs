@@ -1344,10 +1344,10 @@ namespace EvriRio.PrintForms.Laser
             {
             // Newer files store "Top", older ones "TopMM". The newer key wins, and 0 is used when
             // neither is present. The same pattern follows for Left, Width and Height.
-            this.Top = (float)(float)ft.Get("Top", ft.Get("TopMM", (decimal)0));
-            this.Left = (float)(float)ft.Get("Left", ft.Get("LeftMM", (decimal)0));
-            this.Width = (float)(float)ft.Get("Width", ft.Get("WidthMM", (decimal)0));
-            this.Height = (float)(float)ft.Get("Height", ft.Get("HeightMM", (decimal)0));
+            this.Top = (float)ft.Get("Top", ft.Get("TopMM", (decimal)0));
+            this.Left = (float)ft.Get("Left", ft.Get("LeftMM", (decimal)0));
+            this.Width = (float)ft.Get("Width", ft.Get("WidthMM", (decimal)0));
+            this.Height = (float)ft.Get("Height", ft.Get("HeightMM", (decimal)0));
 
             string align = ft.Get("Alignment", string.Empty);
             // Older files stored a horizontal-only alignment as "Left", "Right" or "Center". These
