@@ -149,18 +149,18 @@ namespace EvriRio
         /// </summary>
         public void FromFastText(FastText s)
         {
-            this.TopMM = (double)(decimal)s.Get("TopMM", decimal.Zero);
-            this.LeftMM = (double)(decimal)s.Get("LeftMM", decimal.Zero);
-            this.WidthMM = (double)(decimal)s.Get("WidthMM", 20M);
-            this.HeightMM = (double)(decimal)s.Get("HeightMM", 20M);
-            this.Content = (string)s.Get("Content", String.Empty);
-            this.RelativeFontSize = (double)(decimal)s.Get("RelativeFontSize", decimal.Zero);
-            this.Border = (bool)s.Get("Border", false);
-            this.GrayBg = (bool)s.Get("GrayBg", false);
+            this.TopMM = (double)s.Get("TopMM", decimal.Zero);
+            this.LeftMM = (double)s.Get("LeftMM", decimal.Zero);
+            this.WidthMM = (double)s.Get("WidthMM", 20M);
+            this.HeightMM = (double)s.Get("HeightMM", 20M);
+            this.Content = s.Get("Content", String.Empty);
+            this.RelativeFontSize = (double)s.Get("RelativeFontSize", decimal.Zero);
+            this.Border = s.Get("Border", false);
+            this.GrayBg = s.Get("GrayBg", false);
 
-            this.ReplicateVertical = (bool)s.Get("ReplicateVertical", false);
-            this.ReplicateHorizontal = (bool)s.Get("ReplicateHorizontal", false);
-            this.LastPageOnly = (bool)s.Get("LastPageOnly", false);
+            this.ReplicateVertical = s.Get("ReplicateVertical", false);
+            this.ReplicateHorizontal = s.Get("ReplicateHorizontal", false);
+            this.LastPageOnly = s.Get("LastPageOnly", false);
 
             // Replaces the whole element list. The cast assumes GetCollection returns a
             // FastTextCollection for "Elements".
