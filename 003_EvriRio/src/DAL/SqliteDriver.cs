@@ -901,8 +901,7 @@ public class SqliteDriver : DatabaseDriver, DbCriteria.IValueFormatter
     public override string GenerateConcatenationExpression( params string[] expressions )
     {
         // SQLite concatenates with ||, e.g. ("a","b") gives "a || b".
-        string resultExpression = string.Join( " || ", expressions );
-        return resultExpression;
+        return string.Join( " || ", expressions );
     }
 
     #endregion
