@@ -188,8 +188,7 @@ namespace EvriRio.DAL
             }
 
             // Get as integer
-            int retVal = Cv.ToInteger(builder.ToString());
-            return retVal;
+            return Cv.ToInteger(builder.ToString());
         }
 
         /// <summary>
