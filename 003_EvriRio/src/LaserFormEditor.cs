@@ -2660,8 +2660,7 @@ namespace EvriRio
 			LaserFormEditor.linesAreaKeywords =  linesAreaKeywords;
 			LaserFormEditor.linesAreaCaptions =  linesAreaCaptions;
 			ed.LaserForm =  laserForm;
-			bool ok =  ed.ShowDialog(ownerForm) == DialogResult.OK;
-			return ok;
+			return ed.ShowDialog(ownerForm) == DialogResult.OK;
 		}
 
 		static bool ed_FormContentAssist
