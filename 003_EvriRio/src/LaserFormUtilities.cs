@@ -494,8 +494,7 @@ namespace EvriRio
                 fs = fs | FontStyle.Bold;
             }
 
-            Font f = new Font(baseFont.FontFamily, (float)(s * zoomFactor), fs);
-            return f;
+            return new Font(baseFont.FontFamily, (float)(s * zoomFactor), fs);
         }
 
         /// <summary>
