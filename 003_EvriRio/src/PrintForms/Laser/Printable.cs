@@ -1075,8 +1075,7 @@ namespace EvriRio.PrintForms.Laser
             // Measuring is limited to the element's width in dots, so wrapped lines count toward
             // the height. The result is then converted back to millimetres.
             SizeF dotsF = g.MeasureString(text, font, widthInDots);
-            SizeF mmF = unitConverter.DotsToMillimeters(dotsF);
-            return mmF;
+            return unitConverter.DotsToMillimeters(dotsF);
             }
 
         /// <summary>
@@ -1226,8 +1225,7 @@ namespace EvriRio.PrintForms.Laser
             {
             int radius = handlerSquareSizeInPixels / 2;
             Rectangle rect = new Rectangle(squareXInPixels - radius, squareYInPixels - radius, handlerSquareSizeInPixels, handlerSquareSizeInPixels);
-            bool contains = rect.Contains(mousePointInPixels);
-            return contains;
+            return rect.Contains(mousePointInPixels);
             }
 
         protected Font generateFont(UnitConverter converter)
@@ -1276,8 +1274,7 @@ namespace EvriRio.PrintForms.Laser
             // 13.5.
             relsize *= (float)((double)converter.ScalePercent / 100d);
 
-            Font font = new Font(name, relsize, fs);
-            return font;
+            return new Font(name, relsize, fs);
             }
 
         protected Color generateColor(string hex, bool defaultToBlack)
