@@ -59,8 +59,7 @@ namespace EvriRio
 			QuarofenForm questForm = prepareQuestForm(ownerForm, title2, message, true);
 			finalizeQuestForm(questForm, null, true, true);
 			SystemSounds.Question.Play();
-			bool confirmed = questForm.ShowDialog(ownerForm) == DialogResult.OK;
-			return confirmed;
+			return questForm.ShowDialog(ownerForm) == DialogResult.OK;
 		}
 
 		#endregion
