@@ -93,8 +93,7 @@ namespace EvriRio.Strategies
                     incrementedfragment = "1" + string.Empty.PadRight(codeFragment.Length, '0');
                 }
                 
-                string result = enteredText + incrementedfragment;
-                return result;
+                return enteredText + incrementedfragment;
             }
             else
             {
