@@ -67,8 +67,7 @@ namespace EvriRio
             int t = Cv.ToInteger(Cv.ToString(rows[0]["mid"]));
             ++t;
             // For example "07" becomes 7, then 8, then "08"; ids past 99 grow to three characters.
-            string mid = t.ToString().PadLeft(2, '0');
-            return mid;
+            return t.ToString().PadLeft(2, '0');
         }
 
         public void GetCompaniesIdsAndNames(List<string> ids, List<string> names)
