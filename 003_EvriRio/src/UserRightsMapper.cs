@@ -42,8 +42,7 @@ namespace EvriRio {
         public static UserRightMetadata GetRightMetadata(UserRight right) {
             System.Reflection.MemberInfo[] info = right.GetType().GetMember(right.ToString());
             if (info == null || info.Length == 0) return null;
-            UserRightMetadata att = (UserRightMetadata)(Attribute.GetCustomAttribute(info[0], typeof(UserRightMetadata)));
-            return att;
+            return (UserRightMetadata)(Attribute.GetCustomAttribute(info[0], typeof(UserRightMetadata)));
         }
 
 		/// <summary>
