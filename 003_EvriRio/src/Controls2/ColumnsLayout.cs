@@ -19,7 +19,7 @@ namespace EvriRio.Controls2
 		/// <summary>
 		/// Default 8 pixel gap between adjacent columns, none at the outer edges.
 		/// </summary>
-		private int gap = 8;
+		private int gap = Metrics.ColumnsLayoutHorizontalGap;
 		private List<ColumnInfo> columns = new List<ColumnInfo>();
 
 		public ColumnsLayout()

@@ -25,7 +25,7 @@ namespace EvriRio.Controls2
 		/// <summary>
 		/// The gap goes only between rows, never before the first or after the last.
 		/// </summary>
-		private int gap = 8;
+		private int gap = Metrics.RowsLayoutVerticalGap;
 		private bool debugLayout;
 
 		struct RowInfo { public Control Control; public int HeightPixels; public bool FixedHeight; }
