@@ -312,7 +312,7 @@ namespace EvriRio {
             int lines = listBinder.DataSource == null ? 0 : listBinder.Count;
             // Row header width is set during paint, not layout, so the first layout after a change
             // of row count or ShowRowNumbers uses the width from the previous paint.
-            rowsHeadersWidth = 20;
+            rowsHeadersWidth = rowsHeadersWidthWithoutRowNums;
             // One, two or three digit widths are reserved for counts below 10, below 100, and 100
             // or more; with charWidth 9 and 250 rows the header is 20+27 = 47 pixels.
             if (showRowNumbers && lines < 10) rowsHeadersWidth += charWidth;
