@@ -21,15 +21,15 @@ namespace EvriRio
 		public object FromString (string value)
 		{
 			// Types not listed here fall through and come back as the unchanged string.
-			if (Type == typeof(string) || Type == typeof(string))
+			if (Type == typeof(string))
 				return value;
-			else if (Type == typeof(int) || Type == typeof(int) || Type == typeof(long))
+			else if (Type == typeof(int) || Type == typeof(long))
 				return Cv.ToInteger(value);
-			else if (Type == typeof(decimal) || Type == typeof(decimal))
+			else if (Type == typeof(decimal))
 				return Cv.ToDecimal(value);
 			else if (Type == typeof(DateTime))
 				return Cv.ToDateTime(value);
-			else if (Type == typeof(bool) || Type == typeof(bool))
+			else if (Type == typeof(bool))
 				return Cv.ToBool(value);
 
 			return value;
@@ -37,11 +37,11 @@ namespace EvriRio
 
 		public string ToString (object value)
 		{
-			if (Type == typeof(string) || Type == typeof(string))
+			if (Type == typeof(string))
 				return Cv.ToString(value);
-			else if (Type == typeof(int) || Type == typeof(int) || Type == typeof(long))
+			else if (Type == typeof(int) || Type == typeof(long))
 				return Cv.ToString(value);
-			else if (Type == typeof(decimal) || Type == typeof(decimal))
+			else if (Type == typeof(decimal))
 			{
 				// A Decimals value of -1 means no fixed scale, so the value is formatted as it is;
 				// otherwise it is converted to decimal and formatted with that many decimals.
@@ -52,7 +52,7 @@ namespace EvriRio
 			}
 			else if (Type == typeof(DateTime))
 				return Cv.ToString(value);
-			else if (Type == typeof(bool) || Type == typeof(bool))
+			else if (Type == typeof(bool))
 				return Cv.ToString(value);
 
 			return Cv.ToString(value);
