@@ -207,7 +207,7 @@ namespace EvriRio
 				if (!long.TryParse(text, out v)) v = Cv.ToInteger(text);
 				text = Cv.ToString((object)v);
 			}
-			else if (valType == typeof(int) || valType == typeof(Int32) || valType == typeof(int) || valType == typeof(short))
+			else if (valType == typeof(int) || valType == typeof(Int32) || valType == typeof(short))
 			{
 				int v = Cv.ToInteger(text);
 				text = Cv.ToString(v);
