@@ -65,15 +65,15 @@ namespace EvriRio
 					string val = string.Empty;
 					// Only string, short, int, long, decimal and DateTime are handled; any other
 					// type throws.
-					if (this[fieldName] is string || this[fieldName] is string)
+					if (this[fieldName] is string)
 						val = driver.FormatString((string)this[fieldName]);
-					else if (this[fieldName] is int || this[fieldName] is int)
+					else if (this[fieldName] is int)
 						val = ((int)this[fieldName]).ToString();
 					else if (this[fieldName] is Int16 || this[fieldName] is short)
 						val = ((Int16)this[fieldName]).ToString();
 					else if (this[fieldName] is Int64 || this[fieldName] is long)
 						val = ((Int64)this[fieldName]).ToString();
-					else if (this[fieldName] is decimal || this[fieldName] is decimal)
+					else if (this[fieldName] is decimal)
 						val = driver.FormatDecimal((decimal)this[fieldName]);
 					else if (this[fieldName] is DateTime)
 						val = driver.FormatDate((DateTime)this[fieldName]);
@@ -100,9 +100,9 @@ namespace EvriRio
 			{
 				if (this[fieldName] == null)
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (string)null));
-				else if (this[fieldName] is string || this[fieldName] is string)
+				else if (this[fieldName] is string)
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (string)this[fieldName]));
-				else if (this[fieldName] is int || this[fieldName] is int)
+				else if (this[fieldName] is int)
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (int)this[fieldName]));
 				else if (this[fieldName] is Int16 || this[fieldName] is short)
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (int)(Int16)this[fieldName]));
@@ -110,7 +110,7 @@ namespace EvriRio
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (int)(Int64)this[fieldName]));
 				else if (this[fieldName] is Int64 || this[fieldName] is long)
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (decimal)(Int64)this[fieldName]));
-				else if (this[fieldName] is decimal || this[fieldName] is decimal)
+				else if (this[fieldName] is decimal)
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (decimal)this[fieldName]));
 				else if (this[fieldName] is DateTime)
 					criteria.Add(new DAL.DbCriteria.SimpleCondition(fieldName, (DateTime)this[fieldName]));
