@@ -221,7 +221,7 @@ namespace EvriRio
 			if (this.BoundModel == null) return;
 			Type propType = binder.GetPropertyType(this.AttributeName);
 			object val = null;
-			if (propType == typeof(string) || propType == typeof(string))
+			if (propType == typeof(string))
 				val = this.Text;
 			else if (propType == typeof(DateTime))
 				val = Cv.ToDateTime(this.Text);
@@ -231,15 +231,15 @@ namespace EvriRio
 				if (!long.TryParse(this.Text, out v)) v = Cv.ToInteger(this.Text);
 				val = v;
 			}
-			else if (propType == typeof(int) || propType == typeof(short) || propType == typeof(int))
+			else if (propType == typeof(int) || propType == typeof(short))
 				val = Cv.ToInteger(this.Text);
-			else if (propType == typeof(decimal) || propType == typeof(decimal))
+			else if (propType == typeof(decimal))
 				val = Cv.ToDecimal(this.Text);
 			else if (propType == typeof(float))
 				val = (float)Cv.ToDecimal(this.Text);
 			else if (propType == typeof(double))
 				val = (double)Cv.ToDecimal(this.Text);
-			else if (propType == typeof(bool) || propType == typeof(bool))
+			else if (propType == typeof(bool))
 				val = Cv.ToBool(this.Text);
 			else if (propType != null && propType.BaseType == typeof(Enum))
 			{
