@@ -636,8 +636,8 @@ namespace EvriRio.UnitTesting {
 			else if (double.IsNaN(a))
 				areEqual = double.IsNaN(b);
 			else {
-				var deltaClipping = (double)Math.Abs(a - b);
-				var clippingError = (double)Math.Max(Math.Abs(a), Math.Abs(b)) * 1e-15;
+				var deltaClipping = Math.Abs(a - b);
+				var clippingError = Math.Max(Math.Abs(a), Math.Abs(b)) * 1e-15;
 				areEqual = deltaClipping <= clippingError;
 			}
 			return areEqual;
