@@ -114,21 +114,21 @@ namespace EvriRio
         {
             foreach (IModel model in this)
             {
-                model[propertyName] = (object)value;
+                model[propertyName] = value;
             }
         }
 		public void AssignAll(string propertyName, decimal value)
 		{
 			foreach (IModel model in this)
 			{
-				model[propertyName] = (object)value;
+				model[propertyName] = value;
 			}
 		}
 		public void AssignAll(string propertyName, int value)
 		{
 			foreach (IModel model in this)
 			{
-				model[propertyName] = (object)value;
+				model[propertyName] = value;
 			}
 		}
 
