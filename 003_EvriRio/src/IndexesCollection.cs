@@ -40,7 +40,7 @@ namespace EvriRio
 			get 
 			{ 
 				name = name.ToUpper(); 
-				return byName.ContainsKey(name) ? (Index)byName[(object)name] : null;
+				return byName.ContainsKey(name) ? (Index)byName[name] : null;
 			}
 		}
 
