@@ -162,9 +162,8 @@ namespace EvriRio
             this.ReplicateHorizontal = s.Get("ReplicateHorizontal", false);
             this.LastPageOnly = s.Get("LastPageOnly", false);
 
-            // Replaces the whole element list. The cast assumes GetCollection returns a
-            // FastTextCollection for "Elements".
-            this.elements.FromFastTextCollection((FastTextCollection)s.GetCollection("Elements"));
+            // Replaces the whole element list.
+            this.elements.FromFastTextCollection(s.GetCollection("Elements"));
         }
 
         #endregion
