@@ -760,7 +760,7 @@ namespace EvriRio
       }
       else
       {
-        return loadedRecords[0] as Record;
+        return loadedRecords[0];
       }
     }
 
