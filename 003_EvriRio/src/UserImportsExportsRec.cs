@@ -278,7 +278,7 @@ namespace EvriRio
 		{
 			get
 			{
-				return (ModelList)RelatedModelList("columns");
+				return RelatedModelList("columns");
 			}
 			set
 			{
