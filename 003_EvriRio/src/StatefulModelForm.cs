@@ -435,9 +435,9 @@ namespace EvriRio
                     Quest.Inform("Ο Μετασχηματισμός δεν υποστηρίζεται", this);
                     return true;
 				}
-				int lamda = Quest.SelectOne(captions, "Μετασχηματισμός σε", 0, this);
-				if (lamda >= 0) {
-					onStartConversion(codes[lamda], captions[lamda]);
+				int selected = Quest.SelectOne(captions, "Μετασχηματισμός σε", 0, this);
+				if (selected >= 0) {
+					onStartConversion(codes[selected], captions[selected]);
 					// Unbind and clear the fields before the state change, so ConvertEditing
 					// builds a fresh set of edit fields against the converted model.
 					Unbind();
