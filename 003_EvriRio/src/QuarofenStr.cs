@@ -157,8 +157,7 @@ namespace EvriRio
         {
             // The sign is handled separately; digits come from the absolute value.
             string str_val = Cv.ToString(Math.Abs(amount));
-            // Either separator is accepted, since the text comes from Cv.ToString, which may use
-            // either.
+            // Either separator is accepted, though Cv.ToString writes ".".
             int dot_idx = str_val.IndexOfAny(new char[] { '.', ',' });
             string int_part, dec_part;
             if (dot_idx == -1) { int_part = str_val; dec_part = String.Empty; }
@@ -235,7 +234,6 @@ namespace EvriRio
         /// dec_part should have is a true string of decimal digits
         /// dec_part = 015     means .015 == 15 thousands == Χιλιοστά
         /// dec_part = 5       means .5   == 5 tenths      == Δέκατα
-        /// dec_part = 50      means .50  == 50 hundredths == Εκατοστά
         /// </summary>
         private static string ologr_GetDecimalString(string dec_part, bool female)
         {
