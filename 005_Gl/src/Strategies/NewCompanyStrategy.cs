@@ -20,8 +20,7 @@ namespace Gl.Strategies {
 
         /// <summary>
         /// Meant to be the DoWork handler of a BackgroundWorker with progress reporting enabled.
-        /// Seven steps are reported against maxStep 6, so the percentage starts at 0 and stops near
-        /// 100.
+        /// Six steps are reported against maxStep 6, so the percentage runs from 0 to 83.
         /// </summary>
         public void RunBackground(object sender, DoWorkEventArgs args) {
 
