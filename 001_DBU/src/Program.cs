@@ -12,8 +12,8 @@ namespace DBU
         static void Main()
         {
             Application.EnableVisualStyles();
-            // Must run before any window is created; GDI+ text rendering stays the default for
-            // controls that check it.
+            // Must run before any window is created; false makes GDI, not GDI+, the default for
+            // controls' text.
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new MainForm());
         }
