@@ -139,7 +139,7 @@ namespace PrintForms.Editor
             // undo.
             takeSnapshot();
 
-            // REPEAT is used only if no item is selected.
+            // Vertical is used only if no item is selected.
             Canvas.ReplicationType replication = Canvas.ReplicationType.Vertical;
             if (cmbReplication.SelectedItem != null) replication = (Canvas.ReplicationType)Enum.Parse(typeof(Canvas.ReplicationType), cmbReplication.SelectedItem.ToString());
 
