@@ -94,7 +94,7 @@ indexes.Add( "k1", new String[]{"ARCODE"}, false );
 
 	/// <summary>
 	/// Gives every existing line a LINENO of 1..n within its code. It does nothing when the table
-	/// or the column already exists, so it is safe to run again.
+	/// is missing or already has the column, so it is safe to run again.
 	/// </summary>
 	private void migrateLineNo() {
 		if (!this.TableExists()) {
