@@ -41,8 +41,8 @@ namespace Gl
         public override bool Prepare(EvriRio.Reports.Criteria.BaseCriteria criteria, ReportOutputInfo output, Form ownerForm)
         {
             this.criteria = criteria;
-            // CSV output switches to the fixed-format export lines; every other output type gets
-            // the readable layout.
+            // The binary .TRB file output switches to the fixed-format export lines; every other
+            // output type gets the readable layout.
             this.readableFormat = output.Type != ReportOutputType.BinaryFile;
             return true;
         }
