@@ -54,7 +54,7 @@ namespace Gl
 
       bool limit_margin = this.criteria.Theorimeni;
       // Stamped prints always limit the margin, but the stamped header and footer are left out
-      // when the output goes to the host.
+      // when the output goes to the screen.
       bool header_footer = this.criteria.Theorimeni && output.Type != ReportOutputType.Screen;
       TheorimeniColumnCollection columns = new TheorimeniColumnCollection();
 
