@@ -63,7 +63,7 @@ namespace Gl
             executor.Execute( criteria, outputInfo );
 
             bool printAddendum = false;
-            // No cover sheet is offered after a clipboard export, only after file or print output.
+            // No cover sheet is offered after screen output, only after file or print output.
             if( outputInfo.Type != ReportOutputType.Screen )
                 printAddendum = Quest.Confirm( "Εκτύπωση συνοδευτικού;", ownerForm );
 
