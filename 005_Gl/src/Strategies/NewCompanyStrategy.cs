@@ -54,8 +54,8 @@ namespace Gl.Strategies {
 
             worker.ReportProgress((step++ * 100) / maxStep, "Αντιγραφή λογαριασμών");
             if (fromDatabase.Driver.TableExists(fromDatabase.Accounts.Name) && copyGlAccounts) {
-                // Accounts keep their structure, but every opening, period and year-to-date
-                // balance column is zeroed. Periods run from 1 to 25.
+                // Accounts keep their structure, but the opening, period 1 to 25 and year-to-date
+                // balance columns are zeroed; period 26 is not.
                 string additionalSql = "apogpis = 0, apogxre = 0, apogppis = 0, apogpxre = 0";
                 for (int cnt = 1; cnt <= 25; cnt++) {
                     additionalSql += ", credit" + cnt + " = 0, debit" + cnt + " = 0, pro" + cnt + " = 0";
