@@ -60,8 +60,8 @@ namespace Gl
 				return false;
 			}
 
-			// Batch scroll headers are repeated only for certified printing to printer, file or
-			// CSV output.
+			// Batch scroll headers are repeated only for certified printing to a dot-matrix
+			// printer, a text file or an Excel file.
 			bool bottomLess = output.Type == ReportOutputType.DotMatrix
 				|| output.Type == ReportOutputType.TextFile
 				|| output.Type == ReportOutputType.ExcelFile;
