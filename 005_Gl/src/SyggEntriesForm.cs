@@ -38,7 +38,7 @@ public class SyggEntriesForm : StatefulModelForm {
 
     private bool invNoHandler(EvriRio.QuarofenTextBox sender, object boundObj, ref string text, System.Windows.Forms.Form ownerForm) {
         // The invoice number is validated only while adding a record; in other states the handler
-        // returns false. During increment it is accepted only when non-empty.
+        // returns false. Once a type is chosen, it is accepted only when non-empty.
         if (state == ModelFormState.Inserting) {
             if (syggRec.InvCode.Length == 0) {
                 Quest.Inform("Πρέπει πρώτα να συμπληρώσετε κωδικό παραστατικού.", this);
