@@ -380,7 +380,7 @@ namespace Sx
             }
 
             // A single digit from 1 to 8 is taken directly as the VAT category. Anything else
-            // opens the lookup, and only the first character of the chosen code is kept.
+            // opens the lookup, and only the second character of the chosen code is kept.
             if (text.Length != 1 || !QuarofenStr.CharClass(text, "12345678"))
             {
                 SxtablRec foundCodeRec = (SxtablRec)this.database.Sxtabl.FpaCategories.UserLookup(text, this);
