@@ -265,7 +265,7 @@ namespace Sx
             }
 
             // A single digit 1 to 8 is taken as a VAT category directly; anything else opens the
-            // lookup and keeps only the first character of the chosen code.
+            // lookup and keeps only the second character of the chosen code.
             if (text.Length != 1 || !QuarofenStr.CharClass(text, "12345678"))
             {
                 SxtablRec taxRec = (SxtablRec)database.Sxtabl.FpaCategories.UserLookup(text, this);
