@@ -723,7 +723,7 @@ namespace Sx
 		/// <summary> MAIN STARTUP. </summary>
 		private bool onStartup() {
 			LoggingLevel ll;
-			// An unreadable stored log level falls back to All rather than to the "Error" default,
+			// An unreadable stored log level falls back to Verbose rather than to the "Error" default,
 			// so a corrupt setting turns on full logging.
 			if (!Enum.TryParse(LocalStorage.LoadKey("LogLevel", "Error"), true, out ll)) {
 				ll = LoggingLevel.Verbose;
