@@ -198,10 +198,9 @@ namespace Sx
 
         object value = GetBookColumnValue (isRevenue, i + 1, entryRec, invCodeDescr, column);
 
-        // A boxed decimal zero makes all three tests true, so zero amounts are skipped and leave
-        // the month untouched; non-decimal values such as codes, text and dates fall through and
-        // are never posted.
-        if ((value as decimal? == decimal.Zero) && (value is decimal) && ((decimal) value == decimal.Zero))
+        // Zero amounts are skipped and leave the month untouched; non-decimal values such as
+        // codes, text and dates fall through and are never posted.
+        if ((value is decimal) && ((decimal) value == decimal.Zero))
           continue;
 
         // Only numeric columns ([ΚΑ], [ΦΠΑ], [ΜΑ]) reach here; the amount lands in the month of
