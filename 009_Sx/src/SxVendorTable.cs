@@ -41,7 +41,7 @@ namespace Sx
             fields.Add("APPISTVSH", "Πίστωση απογραφής", FieldType.Numeric, 15, 2);
             fields.Add("YTDSLSXR", "Αξία τιμολογίων", FieldType.Numeric, 15, 2);
             fields.Add("YTDSLSPI", "Αξία πιστωτικών", FieldType.Numeric, 15, 2);
-            // Invoice and credit counts are stored as Currency with zero decimals rather than as a
+            // Invoice and credit counts are stored as Numeric with zero decimals rather than as a
             // separate integer type.
             fields.Add("YTDARTIM", "Αρ. τιμολογίων", FieldType.Numeric, 10, 0);
             fields.Add("YTDARPIS", "Αρ. πιστωτικών", FieldType.Numeric, 10, 0);
