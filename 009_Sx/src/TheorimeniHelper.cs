@@ -122,14 +122,14 @@ namespace Sx
             this.notifyUserTextBoxes.Add(currentTextBox);
             this.notifyUserVariables["CAPTION"] = this.caption;
             // The popup shows the first page to print, which is the stored last page plus one;
-            // line 121 subtracts it again.
+            // the read-back below subtracts it again.
             this.notifyUserVariables["PAGE"] = (this.pageKeeper.PageNo + 1);
             for (int metaforaColumnIx = 0; (metaforaColumnIx < this.metaforaColumns.Count); metaforaColumnIx++)
             {
                 TheorimeniMetaforaColumn theorimeniMetaforaColumn = this.metaforaColumns[metaforaColumnIx];
                 notifyUserPopup.Say((6 + metaforaColumnIx), 1, theorimeniMetaforaColumn.Caption);
-                // Field names COL_0, COL_1 and so on match column indexes, so reading back at line
-                // 124 relies on the same order.
+                // Field names COL_0, COL_1 and so on match column indexes, so reading them back
+                // below relies on the same order.
                 currentTextBox = notifyUserPopup.Get((6 + metaforaColumnIx), 22, 15, "COL_" + metaforaColumnIx.ToString(), 2, System.Windows.Forms.HorizontalAlignment.Right, null);
                 currentTextBox.ReadOnly = true;
                 this.notifyUserTextBoxes.Add(currentTextBox);
