@@ -235,7 +235,7 @@ namespace Sx
 		private void printMainRec(IReportPaginator paginator, EntryBaseRec entryRec)
 		{
 			SxtablRec invCodeRec;
-			invCodeRecs.TryGetValue((string)entryRec.InvCode, out invCodeRec);
+			invCodeRecs.TryGetValue(entryRec.InvCode, out invCodeRec);
 			string invCodeDescr = invCodeRec == null ? string.Empty : invCodeRec.PaDescr;
 			int invCodeSign = invCodeRec == null ? 0 : QuarofenStr.Sign(invCodeRec.PaPar01);
 			for (int i = 0; i < bookColumns.Count; i++)
@@ -279,7 +279,7 @@ namespace Sx
 		private void calculateMetaforaForRecord(EntryBaseRec entryRec)
 		{
 			SxtablRec invCodeRec;
-			invCodeRecs.TryGetValue((string)entryRec.InvCode, out invCodeRec);
+			invCodeRecs.TryGetValue(entryRec.InvCode, out invCodeRec);
 			string invCodeDescr = invCodeRec == null ? string.Empty : invCodeRec.PaDescr;
 			int invCodeSign = invCodeRec == null ? 0 : QuarofenStr.Sign(invCodeRec.PaPar01);
 			for (int i = 0; i < bookColumns.Count; i++)
