@@ -64,7 +64,7 @@ namespace Management.Runnables
                     // 25%.
                     worker.ReportProgress(i*100/allItems.Count, itemCode);
 
-                    Em.ItemRec iRec = this.database.Items.LoadRec(itemCode) as Em.ItemRec;
+                    Em.ItemRec iRec = this.database.Items.LoadRec(itemCode);
                     // Identities whose record no longer loads are skipped, not treated as errors.
                     if (iRec == null) continue;
                     iRec.FixArapoxYpoloipa(paCode);
