@@ -136,7 +136,7 @@ namespace Management.Runnables
             decimal fpitem = Cv.ToDecimal(lineHash["FPITEM"]);
             string taxcode = Cv.ToString(lineHash["TAXCODE"]);
 
-            Em.ItemRec item = ((Em.EmDatabase)mastTable.Database).Items.LoadRec(itemCode) as Em.ItemRec;
+            Em.ItemRec item = ((Em.EmDatabase)mastTable.Database).Items.LoadRec(itemCode);
             if (item == null) return;
 
             decimal vatpc = ((Em.EmDatabase)mastTable.Database).VatCategories.GetPercentageOrZero(taxcode);
