@@ -46,7 +46,7 @@ namespace Management.Runnables
                     // over the whole job.
                     worker.ReportProgress(i++ * 100 / num, "Είδος " + itemCode);
 
-                    ItemRec item = this.database.Items.LoadRec(itemCode) as ItemRec;
+                    ItemRec item = this.database.Items.LoadRec(itemCode);
                     if (item == null) continue;
 
                     // Balance = opening in - opening out + year in - year out. For example, 10 - 2
@@ -62,7 +62,7 @@ namespace Management.Runnables
                     string custNo = (string)id["CUSTNO"];
                     worker.ReportProgress(i++ * 100 / num, "Πελάτης " + custNo);
 
-                    CustomerRec cust = this.database.Customers.LoadRec(custNo) as CustomerRec;
+                    CustomerRec cust = this.database.Customers.LoadRec(custNo);
                     if (cust == null) continue;
 
                     // Balance = opening debit - opening credit + year debit - year credit.
@@ -75,7 +75,7 @@ namespace Management.Runnables
                     string vendNo = (string)id["VENDNO"];
                     worker.ReportProgress(i++ * 100 / num, "Προμ. " + vendNo);
 
-                    VendorRec vend = this.database.Vendors.LoadRec(vendNo) as VendorRec;
+                    VendorRec vend = this.database.Vendors.LoadRec(vendNo);
                     if (vend == null) continue;
 
                     vend.Ypoloipo = vend.ApXrevsh - vend.ApPistvsh + vend.YtdXr - vend.YtdPi;
