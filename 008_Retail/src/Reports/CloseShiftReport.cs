@@ -27,7 +27,7 @@ namespace Retail.Reports {
 
         protected override void onRun(IReportPaginator paginator) {
             for (int i = 1; i <= 6; i++) {
-                string s = (register as RetailRegisterRec).GetReceiptHeader(i);
+                string s = register.GetReceiptHeader(i);
                 if (s != null && s.Length > 0) {
                     paginator.JustifiedLine(null, s, null);
                 }
