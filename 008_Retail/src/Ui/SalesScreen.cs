@@ -1069,7 +1069,7 @@ namespace Retail.Ui
                 // SearchWithoutPopup chooses.
                 if (search.SearchWithoutPopup(barcode, ref itemCode, ref dimColor, ref dimSize, ref dim3d))
                 {
-                    ItemRec item = (ItemRec)app.Environment.EmDatabase.Items.LoadRec(itemCode);
+                    ItemRec item = app.Environment.EmDatabase.Items.LoadRec(itemCode);
                     string report = item.Item + "\r\n" + item.Descrip + "\r\n";
                     if (dimColor.Length > 0)
                         report += "Χρώμα: " + dimColor + "   ";
