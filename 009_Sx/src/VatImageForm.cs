@@ -116,7 +116,7 @@ namespace Sx
 				string pacode = "0" + n.ToString();
 				// A missing category record falls back to an empty one, so its row still appears
 				// with zero amounts instead of the loop failing.
-				SxtablRec rec = (SxtablRec)database.Sxtabl.FpaCategories.LoadRec(pacode) ?? (SxtablRec)((ModelFactory)database.Sxtabl).Create();
+				SxtablRec rec = (SxtablRec)database.Sxtabl.FpaCategories.LoadRec(pacode) ?? (SxtablRec)database.Sxtabl.Create();
 
 				// PaPar01: Ποσοστό ΦΠΑ
 				// PaPar10: Καθαρή αξία πωλ.
