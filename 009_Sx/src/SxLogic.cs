@@ -210,7 +210,7 @@ namespace Sx
           {
           int theMonth = entryRec.InvDate.Month;
           decimal toPostPour = (decimal) value;
-          decimal currentValue = (decimal) a_rec.MonthGet (theMonth);
+          decimal currentValue = a_rec.MonthGet (theMonth);
           decimal newValue = forwards ? currentValue + toPostPour : currentValue - toPostPour;
           a_rec.MonthSet (theMonth, newValue);
           }
