@@ -61,7 +61,7 @@ namespace Kepyo
             name = "settings";
             caption = "Ρυθμίσεις";
             fields.Add("ID", "ID", FieldType.Numeric, 1, 0);
-            // The field is declared Int but with two decimals, and KepyoLimit reads it as a
+            // The field is declared Numeric with two decimals, and KepyoLimit reads it as a
             // decimal.
             fields.Add("KEPYO_LIMIT", "Οριο ΚΕΠΥΟ", FieldType.Numeric, 12, 2);
             fields.Add("THEOR_BLANK_LINES", "Κενές γραμμές σε θεωρημένες", FieldType.Numeric, 2, 0);
