@@ -11,7 +11,7 @@ namespace Management.Runnables
 {
     /// <summary>
     /// Recomputes ARINVT.TOTALCOSTFIFO for every plain item with positive stock, walking its
-    /// purchase, sales and correction lines from newest to oldest until the stock quantity is used
+    /// purchase, production and correction lines from newest to oldest until the stock quantity is used
     /// up.
     /// </summary>
     class EnhmTotalFifoCost : RunnableBase
@@ -100,7 +100,7 @@ namespace Management.Runnables
                     allEntries.Add(arTabl);
                 }
             );
-            //ΠΑΡΑΣΤΑΤΙΚΑ ΠΩΛΗΣΕΩΝ
+            //ΠΑΡΑΣΤΑΤΙΚΑ ΠΑΡΑΓΩΓΗΣ
             em.Driver.ExecuteQuery("SELECT PA_CODE, PA_PAR02 FROM ARTABL WHERE PIN_CODE='PAR'",
                 (reader) =>
                 {
@@ -109,7 +109,7 @@ namespace Management.Runnables
                     arTabl.PaCode = reader.GetString(0);
                     papar = reader.GetString(1);
 
-                    // Sales documents read the same settings from PA_PAR02, at sign position 2 and
+                    // Production documents read the same settings from PA_PAR02, at sign position 2 and
                     // flags 4 and 6.
                     if (QuarofenStr.Yes(papar, 4))
                     {
@@ -128,7 +128,7 @@ namespace Management.Runnables
                     {
                         arTabl.postingInfoPrice = 0;
                     }
-                    // A sales document enters the walk only when the first character of its
+                    // A production document enters the walk only when the first character of its
                     // setting is I, in Latin or Greek, upper or lower case.
                     arTabl.include = QuarofenStr.CharClass(papar, 0, "IiΙι");
 
