@@ -141,7 +141,7 @@ namespace Management.Runnables
 
             decimal vatpc = ((Em.EmDatabase)mastTable.Database).VatCategories.GetPercentageOrZero(taxcode);
 
-            // For DoseisPicking items the whole amount is moved into FPITEM and both prices are
+            // For FPA (VAT) items the whole amount is moved into FPITEM and both prices are
             // set to zero. This only happens once, while FPITEM is still zero.
             if (item.ItemType == Em.ItemType.FPA)
             {
