@@ -231,8 +231,8 @@ namespace Management
 			// Now do the upgrade
 			try
 			{
-				// Opened exclusively so no other connection uses the tables while the schema
-				// changes.
+				// Opened with a different scheme version allowed, so an older database opens for
+				// the migration.
 				database.OpenDatabase(allowDifferentVersion: true);
 				database.MigrateScheme(ownerForm);
 			}
