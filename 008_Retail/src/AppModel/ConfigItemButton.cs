@@ -63,8 +63,8 @@ namespace Retail.AppModel
             // optional and default to empty or false.
             Caption = node.Attributes["caption"].Value;
             ButtonColorClass cc = ButtonColorClass.LightGray;
-            // An unknown colour name falls back to LightGray, since cc keeps that value when
-            // TryParse fails.
+            // An unknown colour name gives Blue, the enum's zero value, since a failed TryParse
+            // overwrites cc.
             Enum.TryParse<ButtonColorClass>(node.Attributes["color"].Value, out cc);
             Color = cc;
             ItemCode = node.Attributes["item_code"] == null ? string.Empty : node.Attributes["item_code"].Value;
