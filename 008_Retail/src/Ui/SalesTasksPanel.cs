@@ -43,7 +43,7 @@ namespace Retail.Ui {
             this[1, 3] = new TouchButton("Εξοδος", ButtonColorClass.Blue, new Command(CommandType.ExitSales, null));
             this[1, 4] = new TouchButton("", ButtonColorClass.Blue, null);
             this[1, 5] = new TouchButton("", ButtonColorClass.Blue, null);
-            // Subtotal and payment sit in the last column, one above the other.
+            // Subtotal and payment take the last two columns of the second row, side by side.
             this[1, 6] = subtotal;
             this[1, 7] = payment;
         }
