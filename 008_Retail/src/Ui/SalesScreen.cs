@@ -1244,8 +1244,8 @@ namespace Retail.Ui
 
             // resume paint
             panel.ResumeLayout();
-            // The panel is laid out again after the buttons change, because ResumeLayout was
-            // called without forcing a layout.
+            // ResumeLayout only runs a layout that was requested while suspended. PerformLayout
+            // lays the buttons out again even when none was.
             panel.PerformLayout();
         }
 
@@ -1425,7 +1425,7 @@ namespace Retail.Ui
 
             try
             {
-                // If saving fails, the sale stays open and unchanged so it can be paid again.
+                // If saving fails, the sale stays open with its lines so it can be paid again.
                 app.SaveRetailSale(app.CurrentRegister, CurrentSale);
             }
             catch (Exception ex)
