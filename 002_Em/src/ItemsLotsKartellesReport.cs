@@ -218,6 +218,7 @@ namespace Em
 			totals.CopyFrom(kartella.PriorTotals);
 			
 			this.printTransfer(paginator, totals, lotRec.RelatedItem.Dekadika);
+			this.grandTotals.UpdateBeforePeriod(totals);
 			foreach(ItemKartellaEntry entry in kartella.Entries)
 			{
 				this.workOnKartellaEntry(paginator, lotRec, kartella, entry, totals);

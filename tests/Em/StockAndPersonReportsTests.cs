@@ -109,6 +109,10 @@ namespace Tests.Em
                 text = run(em, report("ItemsLotsKartellesReport", em.Db), dates);
                 Assert.Contains("Αρ. Παρτίδας: L001", text);
                 Assert.Matches(@"02-04-24 ΤΙΜ Α-1\s+Τιμολόγιο\s+4\s+0\s+4\s+-4", text);
+                // From 3 April the sale of the 2nd is the batch's transfer, and the grand totals carry it.
+                text = run(em, report("ItemsLotsKartellesReport", em.Db), c => { dates(c); c["DateValue1"] = c["DateFrom"] = new DateTime(2024, 4, 3); c["LotsWithoutTxns"] = true; });
+                Assert.Matches(@"Απο μεταφορά\s+0\s+4\s+-4", text);
+                Assert.Matches(@"Γενικά Σύνολα\s+0\s+0\s+0\s+0\s+4\s*\n\s+0\s+0\s+0\s+0\s+10", text);
 
                 text = run(em, report("ItemsSerialNumbersReport", em.Db));
                 Assert.Matches(@"A1\s+Βίδα γαλβανιζέ\s*\n-+\n\s*SN123", text);
