@@ -249,6 +249,7 @@ namespace Em
 			// column carries on from the transfer line.
 			totals.CopyFrom(kartella.PriorTotals);
 			printTransfer(paginator, totals, itemRec.Dekadika);
+			grandTotals.UpdateBeforePeriod(totals);
 
 			foreach( ItemKartellaEntry entry in kartella.Entries)
 				workOnKartellaEntry(paginator, dimRec, kartella, entry, totals);

@@ -122,6 +122,9 @@ namespace Tests.Em
                 text = run(em, report("ItemsDimensionsKartellesReport", em.Db), dates);
                 Assert.Contains("Χρώμα: ΚΟ    Μέγεθος: M8", text);
                 Assert.Matches(@"02-04-24 ΤΙΜ Α-1\s+Τιμολόγιο\s+4\s+0\s+4\s+-4", text);
+                text = run(em, report("ItemsDimensionsKartellesReport", em.Db), c => { dates(c); c["DateValue1"] = c["DateFrom"] = new DateTime(2024, 4, 3); c["DimensionsWithoutTxns"] = true; });
+                Assert.Matches(@"Απο μεταφορά\s+0\s+4\s+-4", text);
+                Assert.Matches(@"Γενικά Σύνολα\s+0\s+0\s+0\s+0\s+4\s*\n\s+0\s+0\s+0\s+0\s+10", text);
             }
         }
 
