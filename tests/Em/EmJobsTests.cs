@@ -193,7 +193,9 @@ namespace Tests.Em
             using (var main = host())
             using (var dialogs = MasterFilesTests.answering())
             {
-                em.Param(em.Db.Artabl.ParagogiTypes, "ΔΠ", "Δελτίο παραγωγής", "", "I + N N", "O + N N", "ΔΠ  O"); // converts into ΔΠ
+                // Parameter 7 with ΓΓΠΣ code 40 and series Α, parameter 8 "Μεταβολή εκτυπωμένου" Ν.
+                var parType = (global::Em.Artabl.Records.ParagogiTypeArtablRec)em.Param(em.Db.Artabl.ParagogiTypes, "ΔΠ", "Δελτίο παραγωγής", "", "I + N N", "O + N N", "ΔΠ  O", null, null, "ΔΠ   1  40   Α  ", "Ν"); // converts into ΔΠ
+                Assert.Equal(new[] { "40", "Α" }, new[] { parType.GsisInvCode, parType.GsisSeira });
                 em.Item("A1", "Αλεύρι");
                 em.Item("P1", "Ψωμί");
                 var recipe = (RecipeRec)em.Db.Recipes.Create();
