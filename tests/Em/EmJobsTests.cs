@@ -155,7 +155,9 @@ namespace Tests.Em
             {
                 em.Param(em.Db.Artabl.Warehouses, "02", "Υποκατάστημα");
                 // From the line's warehouse out, into the header's counterpart warehouse.
-                em.Param(em.Db.Artabl.DiakinisiTypes, "ΔΑ", "Δελτίο διακίνησης", "", "O + N N", "I + N N", "ΔΑ  O"); // converts into ΔΑ
+                // Parameter 7 as the type's screen stores it (abbreviation, series, ΓΓΠΣ code 40 and
+                // series Α), parameter 8 its "Μεταβολή εκτυπωμένου" choice Ν.
+                em.Param(em.Db.Artabl.DiakinisiTypes, "ΔΑ", "Δελτίο διακίνησης", "", "O + N N", "I + N N", "ΔΑ  O", null, null, "ΔΑ   1  40   Α  ", "Ν"); // converts into ΔΑ
                 em.Item("A1", "Βίδα", 2.5m);
 
                 var form = open(main, new DiakinisiForm(em.Db));
@@ -168,6 +170,8 @@ namespace Tests.Em
                 Assert.Equal(5m, em.Db.ItemStorages.LoadRec("01", "A1").YtdExQty);
                 Assert.Equal(5m, em.Db.ItemStorages.LoadRec("02", "A1").YtdEisQty);
                 Assert.Equal(5m, em.Db.Items.LoadRec("A1").YtdEisQty);
+                var eline = em.Db.Diakinisi.LoadMany("INVNO = 1").Cast<DiakinisiRec>().Single().GetElineData();
+                Assert.Equal(new[] { "40", "Α" }, new[] { eline.InvoiceType, eline.TheorisiSeries });
 
                 // Transfer 2 of A1 2 + 3, converted (Μετασχηματισμός) into one that takes only
                 // the first line: the source stays partly converted.

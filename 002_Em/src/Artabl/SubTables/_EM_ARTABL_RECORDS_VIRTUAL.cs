@@ -866,17 +866,19 @@ namespace Em.Artabl.Records
         //----------------------------------------------------------------------------------
         public string GsisInfo
         {
-            get { return strField("PA_PAR08"); }
+            // Parameter 7 as its abbreviation editor stores it: the GSIS code at offsets 6-9 and
+            // the series at 10-13. Parameter 8 holds the modification flag.
+            get { return strField("PA_PAR07"); }
         }
         //----------------------------------------------------------------------------------
         public string GsisInvCode
         {
-            get { return QuarofenStr.SubStr(GsisInfo, 0, 4).Trim(); }
+            get { return QuarofenStr.SubStr(GsisInfo, 6, 4).Trim(); }
         }
         //----------------------------------------------------------------------------------
         public string GsisSeira
         {
-            get { return QuarofenStr.SubStr(GsisInfo, 5, 4).Trim(); }
+            get { return QuarofenStr.SubStr(GsisInfo, 10, 4).Trim(); }
         }
         //----------------------------------------------------------------------------------
         public string ModificationAllowed
