@@ -29,7 +29,7 @@ namespace Em {
         /// Επιστρέφει το σχετικό είδος
         /// </summary>
         public ItemRec RelatedItem {
-            get { return (ItemRec)getRelatedModel("item"); }
+            get { return (ItemRec)getRelatedModel("itm"); }
         }
 
         public string InstNo {

@@ -247,12 +247,15 @@ namespace Tests.Em
                 em.Item("A1", "Κλιματιστικό");
                 var form = menu(em, main, "Αρχεία", "Εγκαταστάσεις");
                 create(form, "INSTNO=Ε1", "DESCRIP=Κλιματισμός γραφείων", "CUSTNO=Π001");
+                cell(form, 0, "A1");
                 save(form);
                 var note = menu(em, main, "Κινήσεις", "Δελτία εργασίας");
                 create(note, "INVCODE=ΔΕ", "INVNO=1", "CUSTNO=Π001", "INSTNO=Ε1", "ITEM=A1");
                 save(note);
                 noDialogs(dialogs);
-                Assert.Equal("Κλιματισμός γραφείων", reopen(form)["DESCRIP"]);
+                var installation = reopen(form);
+                Assert.Equal("Κλιματισμός γραφείων", installation["DESCRIP"]);
+                Assert.Equal("Κλιματιστικό", installation.RelatedModelList("Lines").Cast<InstallationItemRec>().Single().RelatedItem.Descrip);
                 var reopened = reopen(note);
                 Assert.Equal(new object[] { "Ε1", "Κλιματισμός γραφείων", "A1" }, new[] { reopened["INSTNO"], reopened["INSTNO-DESCR"], reopened["ITEM"] });
             }
