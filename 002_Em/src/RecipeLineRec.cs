@@ -52,11 +52,11 @@ namespace Em {
         public string Reference { get { return strField("REFERENCE"); } set { setField("REFERENCE", value); } }
 
         /// <summary>
-        /// Both are resolved through the related-model names "item" and "mast", which must match
+        /// Both are resolved through the related-model names "item" and "master", which must match
         /// how the relations are registered.
         /// </summary>
         public ItemRec RelatedItem { get { return (ItemRec)getRelatedModel("item"); } }
-        public RecipeRec RelatedMaster { get { return (RecipeRec)getRelatedModel("mast"); } }
+        public RecipeRec RelatedMaster { get { return (RecipeRec)getRelatedModel("master"); } }
     }
 
 }

@@ -208,7 +208,9 @@ namespace Tests.Em
                 noDialogs(dialogs);
                 var recipe = reopen(form);
                 Assert.Equal("P1", recipe["ITEM"]);
-                Assert.Equal(3m, ((IModel)recipe.RelatedModelList("Lines").Cast<object>().Single())["QTY"]);
+                var ingredient = recipe.RelatedModelList("Lines").Cast<RecipeLineRec>().Single();
+                Assert.Equal(3m, ingredient["QTY"]);
+                Assert.Equal("Ψωμί χωριάτικο", ingredient.RelatedMaster.Descrip);
             }
         }
 
