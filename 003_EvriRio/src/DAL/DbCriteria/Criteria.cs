@@ -127,6 +127,17 @@ namespace EvriRio.DAL.DbCriteria
 			result.Append(tableName);
 			result.Append("`");
 
+			// JOIN clauses, in the order they were added
+			foreach (Join join in joins)
+			{
+				result.Append(" " + join.JoinType + " JOIN `" + join.TableName + "`");
+				if (join.Alias != null && join.Alias.Length > 0)
+					result.Append(" " + join.Alias);
+				string on = join.Condition == null ? null : join.Condition.ToSqlExpression(formatter);
+				if (on != null && on.Length > 0)
+					result.Append(" ON " + on);
+			}
+
 			// WHERE clause
 			if (Condition != null)
 			{

@@ -145,6 +145,15 @@ namespace EvriRio.DAL.DbCriteria
 			// OR groups follow the same skipping rules as AND groups.
 			Assert.AreEqual(new OrCondition(vcEmpty, vc2, vcEmpty, null, vcEmpty).ToSqlExpression(this), 	"(Cond2)");
 			Assert.AreEqual(new OrCondition(new Condition[] { vc5, vc4, vc3, vc2, vc1 }).ToSqlExpression(this), 	"(Cond5 OR Cond4 OR Cond3 OR Cond2 OR Cond1)");
+
+			// Criteria - a join is written after the table, before WHERE
+			Criteria criteria = new Criteria("sales", "DOCNO", 7);
+			Join join = new Join();
+			join.TableName = "customers";
+			join.Alias = "c";
+			join.Condition = new VerbatimCondition("c.CUSTNO = sales.CUSTNO");
+			criteria.Joins.Add(join);
+			Assert.AreEqual(criteria.ToSelectQuery(this), "SELECT * FROM `sales` LEFT JOIN `customers` c ON c.CUSTNO = sales.CUSTNO WHERE `DOCNO` = 7");
 		}
 	}
 }
