@@ -321,7 +321,7 @@ namespace EvriRio.Controls2
             // 
             this.quarofenTextBox1.AllowEdit = true;
             this.quarofenTextBox1.BackColor = System.Drawing.SystemColors.Window;
-            this.quarofenTextBox1.DataBindings.Add(new System.Windows.Forms.Binding("Text", this.formBindingSource, "Name", true));
+            this.quarofenTextBox1.DataBindings.Add(new System.Windows.Forms.Binding("Text", this.formBindingSource, "Id", true));
             this.quarofenTextBox1.GridCellBehaviour = false;
             this.quarofenTextBox1.Location = new System.Drawing.Point(72, 0);
             this.quarofenTextBox1.MemoEditBehaviour = false;
@@ -485,7 +485,7 @@ namespace EvriRio.Controls2
 
         public void Bind(Company c)
         {
-            // Replacing the type-only DataSource with an instance keeps the "Name" binding of
+            // Replacing the type-only DataSource with an instance keeps the "Id" (code) binding of
             // quarofenTextBox1 and makes it show and edit that company. Passing another company
             // rebinds the same controls.
             this.formBindingSource.DataSource = c;
