@@ -16,9 +16,9 @@ namespace EvriRio
 			List.Add(item);
 		}
 
-		public new ModelMetaData this[int index]
+		public new ValueMetaData this[int index]
 		{
-			get { return (ModelMetaData)List[index]; }
+			get { return (ValueMetaData)List[index]; }
 		}
 
 		public ValueMetaData this[string name]
