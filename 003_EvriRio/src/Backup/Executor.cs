@@ -412,7 +412,8 @@ namespace EvriRio.Backup
 
             // Check if selection is ok
             if (options.BackupType == BackupType.OneCompanyFull || options.BackupType == BackupType.OneYearAccounting ||
-                options.BackupType == BackupType.OneYearBridge || options.BackupType == BackupType.OneYearFull)
+                options.BackupType == BackupType.OneYearEmproriki || options.BackupType == BackupType.OneYearBridge ||
+                options.BackupType == BackupType.OneYearFull)
             {
                 // Need to select a company
                 Company company = QuarofenUi.CompanySelection(rootTables, rootTables.Environment.User, 
@@ -497,7 +498,8 @@ namespace EvriRio.Backup
 
 
                 if (options.BackupType == BackupType.OneCompanyFull || options.BackupType == BackupType.OneYearAccounting ||
-                options.BackupType == BackupType.OneYearBridge || options.BackupType == BackupType.OneYearFull) 
+                options.BackupType == BackupType.OneYearEmproriki || options.BackupType == BackupType.OneYearBridge ||
+                options.BackupType == BackupType.OneYearFull) 
                 {
                     // We want to restore in a specific company
                     dbname.CompanyId = options.RestoreCompanyId;
