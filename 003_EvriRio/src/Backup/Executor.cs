@@ -478,7 +478,10 @@ namespace EvriRio.Backup
             {
                 QuarofenLog.Debug("Extracting \"" + ent.FileName + "\"");
                 // All entries are extracted, including the info file, which sits at the root and
-                // so is not picked up by GetDirectories.
+                // so is not picked up by GetDirectories. An entry whose path leads out of the temp
+                // folder stops the restore before anything is written outside it.
+                if (!Path.GetFullPath(Path.Combine(tempPath, ent.FileName)).StartsWith(Path.GetFullPath(tempPath) + Path.DirectorySeparatorChar))
+                    throw new Exception("Το αρχείο \"" + ent.FileName + "\" βρίσκεται έξω από τον φάκελο ανάκτησης");
                 ent.Extract(tempPath, ExtractExistingFileAction.OverwriteSilently);
             }
 
