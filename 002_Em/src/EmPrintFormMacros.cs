@@ -262,7 +262,7 @@ namespace Em
             macros.Set("Σχ.Παρ/κό κωδικός", "mpocode", rec, "PO_CODE");
             macros.Set("Σχ.Παρ/κό τίτλος", "mordname", s_mordname);
             macros.Set("Σχ.Παρ/κό σειρά (αριθμός)", "mposeira", rec, "PO_SEIRA");
-            macros.Set("Σχ.Παρ/κό σειρά (γραμμα)", "mpocode", s_morder2);
+            macros.Set("Σχ.Παρ/κό σειρά (γραμμα)", "mposeirastr", s_morder2);
             macros.Set("Σχ.Παρ/κό Α/Α", "mponum", rec, "PO_NUM");
             macros.Set("Σχ.Παρ/κό Ημ/νία", "morderdte", rec, "PO_DATE");
             string s_morder = string.Empty;
@@ -1200,7 +1200,7 @@ namespace Em
             macros.Set("Σχ.Παρ/κό κωδικός", "mpocode", rec, "PO_CODE");
             macros.Set("Σχ.Παρ/κό τίτλος", "mordname", mordname);
             macros.Set("Σχ.Παρ/κό σειρά (αριθμός)", "mposeira", rec, "PO_SEIRA");
-            macros.Set("Σχ.Παρ/κό σειρά (γραμμα)", "mpocode", morder2);
+            macros.Set("Σχ.Παρ/κό σειρά (γραμμα)", "mposeirastr", morder2);
             macros.Set("Σχ.Παρ/κό Α/Α", "mponum", rec, "PO_NUM");
             macros.Set("Σχ.Παρ/κό Ημ/νία", "morderdte", rec, "PO_DATE");
             string s_morder = string.Empty;
@@ -1340,7 +1340,7 @@ namespace Em
             macros.Set("Σχ.Παρ/κό κωδικός", "mpocode", rec, "PO_CODE");
             macros.Set("Σχ.Παρ/κό τίτλος", "mordname", mordname);
             macros.Set("Σχ.Παρ/κό σειρά (αριθμός)", "mposeira", rec, "PO_SEIRA");
-            macros.Set("Σχ.Παρ/κό σειρά (γραμμα)", "mpocode", morder2);
+            macros.Set("Σχ.Παρ/κό σειρά (γραμμα)", "mposeirastr", morder2);
             macros.Set("Σχ.Παρ/κό Α/Α", "mponum", rec, "PO_NUM");
             macros.Set("Σχ.Παρ/κό Ημ/νία", "morderdte", rec, "PO_DATE");
             string s_morder = string.Empty;

@@ -244,19 +244,21 @@ namespace Tests.Em
                 rec.Code = "ΦΤ2";
                 rec.Title = "Τιμολόγιο";
                 rec.IsDos = true;
-                rec.Content = "ΤΙΜΟΛΟΓΙΟ @minvno";
+                rec.Content = "ΤΙΜΟΛΟΓΙΟ @minvno ΑΠΟ @mpocode @mposeirastr @mponum";
                 rec.Insert();
                 em.Item("A1", "Βίδα", 2.5m);
                 em.Person(true, "Π001", "Πελάτης Α");
                 sale(em, 4712, new DateTime(2024, 4, 2), "A1", 4, 2.5m);
 
-                Assert.True(em.Db.Sales.LoadRec("ΤΙΜ", 1, 4712).Print(false));
+                var printedSale = em.Db.Sales.LoadRec("ΤΙΜ", 1, 4712);
+                printedSale.PoCode = "ΠΡΠ"; printedSale.PoSeira = 2; printedSale.PoNum = 35; // the order it came from
+                Assert.True(printedSale.Print(false));
                 var lpstat = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("lpstat", "-o RAW") { UseShellExecute = false, RedirectStandardOutput = true });
                 string printed = "";
                 foreach (System.Text.RegularExpressions.Match job in System.Text.RegularExpressions.Regex.Matches(lpstat.StandardOutput.ReadToEnd(), @"^RAW-(\d+)", System.Text.RegularExpressions.RegexOptions.Multiline))
                     printed = File.ReadAllText(string.Format("/var/spool/cups/d{0:00000}-001", int.Parse(job.Groups[1].Value)), Encoding.GetEncoding(737));
                 System.Diagnostics.Process.Start("cancel", "-a RAW").WaitForExit();
-                Assert.Contains("ΤΙΜΟΛΟΓΙΟ 4712\r\n", printed);
+                Assert.Matches("ΤΙΜΟΛΟΓΙΟ 4712 +ΑΠΟ ΠΡΠ +Β +35\r\n", printed); // each value padded to its macro's width
                 Assert.DoesNotMatch("(?<!\r)\n", printed);
             }
             finally { System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config); }
