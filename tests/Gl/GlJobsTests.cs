@@ -59,6 +59,19 @@ namespace Tests.Gl
                 Assert.True(gl.Db.Accounts.LoadRec("38.00").Active);
                 Assert.Equal("2", gl.Db.Accounts.LoadRec("38.00").Degree);
 
+                // Διόρθωση: in the lookup the user types a part from inside a title; the code
+                // column matches only at its start, the title anywhere.
+                string status = null;
+                dialogs.Fill = f =>
+                {
+                    f.Controls.OfType<QuarofenTextBox>().Single(t => t.AttributeName == "SearchText").Text = "00";
+                    typeof(LookupForm).GetMethod("timer_Tick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { null, EventArgs.Empty });
+                    status = f.Controls.OfType<StatusBar>().Single().Text;
+                };
+                choose(form, "Διόρθωση");
+                dialogs.Fill = null;
+                Assert.Equal("1 εγγραφές", status); // Ταμείο 38.00
+
                 // A parent with children is not deleted.
                 form.EditState(gl.Db.Accounts.LoadRec("38").GetPrimaryKey());
                 Assert.Throws<Exception>(() => form.DeleteRec());

@@ -280,6 +280,7 @@ namespace EvriRio.Strategies
                 else
                 {
                     string text;
+                    bool front = starFront, end = starEnd;
                     // A single star chosen by the user is kept; with no stars or with both, the
                     // search becomes a prefix match, or a contains match when the field allows
                     // matching anywhere.
@@ -290,14 +291,14 @@ namespace EvriRio.Strategies
                     }
                     else
                     {
-                        // Changing the flags alters this token's state, so later fields searched
-                        // with the same token see the adjusted stars.
-                        this.starFront = !searchAtStartOfFieldsOnly;
-                        this.starEnd = true;
+                        // The adjusted stars hold for this field only; the token keeps the stars
+                        // the user typed for the next fields.
+                        front = !searchAtStartOfFieldsOnly;
+                        end = true;
                         text = useKeyboardNeutral ? QuarofenStr.KeyboardNeutral(keyword) : keyword;
                     }
 
-                    return sql.GenerateLikeCondition(fieldName, text, starFront, starEnd);
+                    return sql.GenerateLikeCondition(fieldName, text, front, end);
                 }
             }
 
