@@ -1359,7 +1359,7 @@ namespace Em
 
 			if (asExport)
 			{
-				ReportQuestionCollection questions = ie.GetQuestions();
+				ReportQuestionCollection questions = ie.GetQuestions(this.environment.EmDatabase);
 				IModel mdl = new ModelBase();
 
 				if ((questions != null) && (questions.Count > 0))

@@ -290,13 +290,13 @@ namespace EvriRio
 	
         
         // ----------------------- EXPORT -------------------------------
-        public ReportQuestionCollection GetQuestions()
+        public ReportQuestionCollection GetQuestions(DatabaseWithTables database)
         {
             ReportQuestionCollection qc = new ReportQuestionCollection();
 
 			if (this.Filter.Length > 0)
 			{
-				Table table = runTimeDatabase.GetTable(this.TableName);
+				Table table = database.GetTable(this.TableName);
                 if (table != null)
                 {
                     FieldsExpression fe = new FieldsExpression(table);

@@ -1634,7 +1634,7 @@ namespace Gl
 			// Query variables
 			if (isExport)
 			{
-				var qs = ie.GetQuestions();
+				var qs = ie.GetQuestions(environment.GlTables);
 				var input = new ModelBase();
 				
 				// The variables dialog appears only when the design defines questions. Otherwise

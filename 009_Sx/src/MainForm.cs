@@ -1307,7 +1307,7 @@ namespace Sx
 		private void executeImportExport(string caption, UserImportsExportsRec ie, bool isExport) {
 			string fullfilename = string.Empty;
 			if (isExport) {
-				ReportQuestionCollection questions = ie.GetQuestions();
+				ReportQuestionCollection questions = ie.GetQuestions(environment.SxTables);
 				ModelBase variables = new ModelBase();
 				if (questions != null && questions.Count > 0) {
 					QuarofenForm parms = new QuarofenForm();
