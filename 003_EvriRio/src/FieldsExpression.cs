@@ -356,12 +356,13 @@ namespace EvriRio
 
             return sqlCriteria;
         }
-        public List<string> CreateFilterConditions(EvriRio.DAL.DatabaseDriver driver)
+        public List<string> CreateFilterConditions(EvriRio.DAL.DatabaseDriver driver, IModel answers = null)
         {
             List<string> fieldCompareStrings = new List<string>();
 
-            // Each field with a non-empty expression gives one condition; the caller decides how
-            // to combine them. A name not in table.Fields is skipped.
+            // Each field with a non-empty expression gives one condition, and a field answered at
+            // run time one for each end of its range; the caller decides how to combine them. A
+            // name not in table.Fields is skipped.
             foreach (string name in perName.Keys)
             {
                 string fieldName = name;
@@ -377,6 +378,16 @@ namespace EvriRio
                 if (filter == "''")
                 {
                     fieldCompareStrings.Add(createFilterCondition(driver, field, "=", string.Empty));
+                }
+                else if (filter == "@" && answers != null)
+                {
+                    // The range answered to GetFilterQuestions; an empty answer leaves its end
+                    // open.
+                    string from = Cv.ToString(answers["FROM_" + name]), to = Cv.ToString(answers["TO_" + name]);
+                    if (from.Length > 0)
+                        fieldCompareStrings.Add(createFilterCondition(driver, field, ">=", from));
+                    if (to.Length > 0)
+                        fieldCompareStrings.Add(createFilterCondition(driver, field, "<=", to));
                 }
                 else if (filter.StartsWith("<>") || filter.StartsWith("<=") || filter.StartsWith(">="))
                 {

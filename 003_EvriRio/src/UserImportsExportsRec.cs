@@ -361,7 +361,7 @@ namespace EvriRio
             FieldsExpression fe1 = new FieldsExpression(table);
             fe1.FromValuesCompactString(this.Filter);
             // An empty filter and order give empty strings, which LoadMany receives as they are.
-            string filter = SqlSyntax.And(fe1.CreateFilterConditions(table.Database.Driver));
+            string filter = SqlSyntax.And(fe1.CreateFilterConditions(table.Database.Driver, runTimeFilterAnswers));
 
             FieldsExpression fe2 = new FieldsExpression(table);
             fe2.FromSequenceCompactString(this.Order);

@@ -63,6 +63,23 @@ namespace Tests.EvriRio
                 using (new Dialogs(DialogResult.OK))
                     saved.PerformImport(root, file, null);
                 Assert.Equal("Ταμείο", root.Calendar.LoadRec(new System.DateTime(2024, 3, 7))?.NoteGet(9));
+
+                // A filter of "@" on the date: the export asks the range first, as the menus'
+                // executeImportExport do, and writes only the days in it.
+                ((ImportExportColumn)saved.Columns[0]).DateFormat = string.Empty;
+                saved.Filter = "DATE_KEY:@";
+                saved.Update();
+                saved = root.UserImportsExports.LoadRec(QuarofenProgram.Em, "ΕΤ");
+                var answers = new ModelBase();
+                saved.GetQuestions(root).PrepareVariables(answers);
+                answers["FROM_DATE_KEY"] = new System.DateTime(2024, 3, 6);
+                answers["TO_DATE_KEY"] = new System.DateTime(2024, 3, 6);
+                using (var dialogs = new Dialogs(DialogResult.OK))
+                {
+                    saved.PerformExport(root, file, null, answers);
+                    Assert.Contains("Εξάχθηκαν 1 εγγραφές", string.Join("\n", dialogs.Seen));
+                }
+                Assert.Equal(new[] { lines[0], "06-03-24  Τράπεζα             " }, File.ReadAllLines(file, Encoding.UTF8));
             }
         }
     }
