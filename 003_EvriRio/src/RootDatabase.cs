@@ -14,7 +14,7 @@ namespace EvriRio
       /// <summary>
       /// Raising this number makes existing root databases migrate through beforeSchemeMigration.
       /// </summary>
-      private static int staticSchemeVersion = 9;
+      private static int staticSchemeVersion = 10;
 
       // file components: -----------------------------
       protected SysdataTable sysdata;

@@ -176,7 +176,7 @@ namespace EvriRio
 
         #region Εμπορεύματα
         /// <summary>
-        /// Item report rights; codes run from 134 up, with later additions in the 270 to 310 range.
+        /// Item report rights; codes run from 134 up, with later additions in the 270 to 311 range.
         /// </summary>
         [UserRightMetadata(134, "Εμπορικό, Αποθήκη, Ευρετήρια")]
         Em_Items_Evretiria = 61,
@@ -236,9 +236,10 @@ namespace EvriRio
         Em_Items_EtikettesPartidon = 79,
         
         /// <summary>
-        /// The metadata code 153 here is the same code given to Em_Customers_Evertiria below.
+        /// Until root scheme version 10 this shared code 153 with Em_Customers_Evertiria below;
+        /// UserTable's migration gives its own code to the users who held 153.
         /// </summary>
-        [UserRightMetadata(153, "Εμπορικό, Αποθήκη, FIFO")]
+        [UserRightMetadata(311, "Εμπορικό, Αποθήκη, FIFO")]
         Em_Items_Fifo = 80,
         
         [UserRightMetadata(292, "Εμπορικό, Αποθήκη, Σειριακοί Αριθμοί")]

@@ -281,6 +281,25 @@ namespace EvriRio
 			return new UserRec(this);
 		}
 
+		protected override void onAfterStructureMigration(int existingVersion, int targetVersion)
+		{
+			base.onAfterStructureMigration(existingVersion, targetVersion);
+			// Before version 10 FIFO shared right 153 with the customer indexes, so a user holding
+			// 153 held both and keeps FIFO at its own code.
+			if (existingVersion < 10 && targetVersion >= 10)
+			{
+				foreach (UserRec user in LoadMany())
+				{
+					string rights = user.Rights;
+					if (!UserRightsMapper.HasRight(rights, 153))
+						continue;
+					UserRightsMapper.SetRight(ref rights, UserRight.Em_Items_Fifo, true);
+					user.Rights = rights;
+					user.Update(new string[] { "RIGHTS" });
+				}
+			}
+		}
+
 		public UserRec LoadRec(string username)
 		{
 			return LoadRec(new PrimaryKey("USERNAME", username)) as UserRec;

@@ -43,6 +43,28 @@ namespace Tests.Management
                 ma.Root.UserCmps.GetUserAccessibleCompanies(maria, ids, new List<string>());
                 Assert.Equal(new[] { "01" }, ids);
 
+                // FIFO ticked alone: opened again, the list shows FIFO ticked and the customer
+                // indexes not.
+                dialogs.Fill = f => { foreach (IModel row in Rows(f)) row["enabled"] = (string)row["caption"] == "Εμπορικό, Αποθήκη, FIFO"; };
+                Install.Call(form, "rightsClicked", (object)null);
+                var shown = new Dictionary<string, bool>();
+                dialogs.Fill = f => { foreach (IModel row in Rows(f)) shown[(string)row["caption"]] = Cv.ToBool(row["enabled"]); };
+                Install.Call(form, "rightsClicked", (object)null);
+                Assert.True(shown["Εμπορικό, Αποθήκη, FIFO"]);
+                Assert.False(shown["Εμπορικό, Πελάτες, Ευρετήρια"]);
+                Assert.True(UserRightsMapper.HasRight(ma.Root.Users.LoadRec("Μαρία").Rights, UserRight.Em_Items_Fifo));
+
+                // A root of version 9, where the two shared right 153, held by Μαρία: upgraded as
+                // Management's start does, she keeps both.
+                maria = ma.Root.Users.LoadRec("Μαρία");
+                maria.Rights = new string('0', 153) + "1";
+                maria.Update();
+                ma.Root.Driver.SetUserVersion(9);
+                ma.Root.MigrateScheme(null);
+                maria = ma.Root.Users.LoadRec("Μαρία");
+                Assert.True(UserRightsMapper.HasRight(maria.Rights, UserRight.Em_Items_Fifo));
+                Assert.True(UserRightsMapper.HasRight(maria.Rights, UserRight.Em_Customers_Evertiria));
+
                 dialogs.Fill = null;
                 Install.Call(form, "deleteUserClicked", (object)null);
                 Assert.Null(ma.Root.Users.LoadRec("Μαρία"));
@@ -60,6 +82,12 @@ namespace Tests.Management
         static void TickAll(Form form)
         {
             foreach (IModel row in ((IModel)((QuarofenForm)form).BoundModel).RelatedModelList("rows")) row["enabled"] = true;
+        }
+
+        /// <summary>Quest.SelectMany's rows, one a right.</summary>
+        static ModelList Rows(Form form)
+        {
+            return ((IModel)((QuarofenForm)form).BoundModel).RelatedModelList("rows");
         }
     }
 }
