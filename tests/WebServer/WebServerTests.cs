@@ -83,6 +83,7 @@ namespace Tests.WebServer
                 Set(settings, "SessionDurationMinutes", 60);
                 var listener = Type(Web, "WebServer.ServerListener");
                 Call(listener, "Start", settings);
+                System.Threading.SpinWait.SpinUntil(() => (Get(listener, "listener") as HttpListener)?.IsListening == true, 10000); // Start listens from its own thread
                 var client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() })
                 {
                     BaseAddress = new Uri("http://localhost:" + Get(settings, "Port") + "/"),
