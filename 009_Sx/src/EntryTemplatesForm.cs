@@ -546,24 +546,25 @@ namespace Sx
 
             // retrieve additional subtable descriptions
             SubTable table = this.revenues ? database.Sxtabl.RevenueTypes : database.Sxtabl.ExpenseTypes;
+            invCodeRec = (SxtablRec)table.LoadRec(Cv.ToString(templateRec["INVCODE"]));
             templateRec["INVCODE-DESCR"] = table.GetDescription(Cv.ToString(templateRec["INVCODE"]));
 
             // retrieve cashreg descr
             templateRec["CASHREG-DESCR"] = database.Sxtabl.CashRegisters.GetDescription(Cv.ToString(templateRec["CASHREG"]));
 
             // retrieve person record
-            if (Cv.ToString(templateRec[personCodeFieldName]).Trim().Length == 0)
+            if (Cv.ToString(templateRec["PERSNO"]).Trim().Length == 0)
             {
                 personRec.Clear();
                 personRec["COMPANY"] = Cv.ToString(templateRec["COMPANY"]);
             }
             else
             {
-                PrimaryKey pkey = new PrimaryKey(personCodeFieldName, templateRec[personCodeFieldName]);
+                PrimaryKey pkey = new PrimaryKey(personCodeFieldName, templateRec["PERSNO"]);
                 if (!personRec.LoadRec(pkey))
                 {
                     string person = revenues ? "πελάτης" : "προμηθευτής";
-                    Quest.Inform("Ο " + person + " \"" + Cv.ToString(templateRec[personCodeFieldName]) + "\" δεν βρέθηκε!", this, null);
+                    Quest.Inform("Ο " + person + " \"" + Cv.ToString(templateRec["PERSNO"]) + "\" δεν βρέθηκε!", this, null);
                     // A dangling person code is cleared after the warning, so the template loses
                     // its link to the missing person.
                     personRec.Clear();
@@ -697,7 +698,7 @@ namespace Sx
                 Get(6, 42, 12, "VPNUM", -1, HorizontalAlignment.Left, null);
             }
 
-            txtPersonCode = Get(7, 12, 10, personCodeFieldName, personCodeHandler);
+            txtPersonCode = Get(7, 12, 10, "PERSNO", personCodeHandler);
             Get(8, 12, 35, "COMPANY", companyHandler);
 
             // Must follow the creation of txtPersonCode; earlier calls see null and do nothing.
@@ -740,7 +741,7 @@ namespace Sx
 
             Show(5, 12, 2, "SEIRA");
             Show(6, 12, 16, "INVNO");
-            Show(7, 12, 10, personCodeFieldName);
+            Show(7, 12, 10, "PERSNO");
             Show(8, 12, 35, "COMPANY");
 
             if (!this.revenues)

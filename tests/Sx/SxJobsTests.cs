@@ -153,6 +153,14 @@ namespace Tests.Sx
                 Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
                 Assert.Equal(1, sx.Db.EntryTemplates.Count("DOMAIN = 'ESO'"));
 
+                // Μεταβολή of T1: the customer box shows Π1 and, by type 01, can be changed.
+                templates.EditState(new PrimaryKey("CODE", "T1"));
+                var customer = templates.Controls.OfType<QuarofenTextBox>().First(b => b.AttributeName == "PERSNO");
+                Assert.Equal("Π1", customer.Text.Trim());
+                Assert.True(customer.AllowEdit);
+                templates.PerformCommit();
+                Assert.True(dialogs.Seen.Count == 0, string.Join("\n", dialogs.Seen));
+
                 // Νέα εγγραφή T2, its document code typed and emptied, Esc (confirmed), Νέα εγγραφή again.
                 choose(templates, "Νέα εγγραφή");
                 global::Tests.Em.EmJobsTests.type(templates, "CODE", "T2");
