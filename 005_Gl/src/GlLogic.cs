@@ -549,13 +549,18 @@ namespace Gl {
 
                 if (entryRecords.Count == 0) { continue; }
 
+                int posted = 0;
                 try {
                     EntryRec entryRootRec = (EntryRec)entryRecords[0];
                     GltablRec txnCodeRec = (GltablRec)ht_glCodes[entryRootRec.Code];
                     if (txnCodeRec == null) { throw new Exception("Ο κωδικός εγγραφής \"" + (entryRootRec).Code + "\" δεν βρέθηκε"); }
 
-                    foreach (EntryRec entryLineRec in entryRecords) { PostEntryLine(entryLineRec, txnCodeRec, periods, true, recompWarnings); }
-                } catch (Exception ex) { recompResults += "\r\n" + caption + ": " + ex.Message; }
+                    foreach (EntryRec entryLineRec in entryRecords) { PostEntryLine(entryLineRec, txnCodeRec, periods, true, recompWarnings); posted++; }
+                } catch (Exception ex) {
+                    // The lines posted before the failing one are taken back, so the entry is posted whole or not at all.
+                    for (int i = 0; i < posted; i++) { PostEntryLine((EntryRec)entryRecords[i], (GltablRec)ht_glCodes[((EntryRec)entryRecords[0]).Code], periods, false, new List<string>()); }
+                    recompResults += "\r\n" + caption + ": " + ex.Message;
+                }
             }
         }
 

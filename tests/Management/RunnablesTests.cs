@@ -77,6 +77,10 @@ namespace Tests.Management
                 gl.Account("70.00.000", "Πωλήσεις");
                 gl.Entry(1, new System.DateTime(Year.Current.ToInteger(true), 2, 1), "38.00.000", 10m, 0m, "70.00.000", 0m, 10m);
                 decimal before = gl.Db.Accounts.LoadRec("38.00.000").CreditGetYear(true);
+                // An entry whose second account is missing is reported and not posted at all.
+                gl.Account("54.00.000", "ΦΠΑ");
+                gl.Entry(2, new System.DateTime(Year.Current.ToInteger(true), 2, 2), "38.00.000", 5m, 0m, "54.00.000", 0m, 5m);
+                gl.Db.Accounts.LoadRec("54.00.000").Delete();
                 gl.Db.Accounts.MassUpdate("credit2 = 0, debit2 = 0, credit3 = 0, debit3 = 0", string.Empty);
                 Assert.Equal(0m, gl.Db.Accounts.LoadRec("38.00.000").CreditGetYear(true));
                 var environment = new global::Em.EmEnvironment(gl.Environment);
