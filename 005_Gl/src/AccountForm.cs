@@ -266,7 +266,7 @@ namespace Gl {
             // The form counts as "empty" only when address line 1, zip and city are all blank
             // after trimming.
             bool empty = false;
-            if (txtAddr1.Text.Trim() == "" && txtZip.Text.Trim() == "" & txtCity.Text.Trim() == "")
+            if (Cv.ToString(accountRec["ADDR1"]).Trim() == "" && Cv.ToString(accountRec["ZIP"]).Trim() == "" & Cv.ToString(accountRec["CITY"]).Trim() == "")
                 empty = true;
             return empty;
         }

@@ -572,6 +572,17 @@ namespace Tests.Em
                         press(accounts, Keys.Alt | key);
                         accounts.PerformCommit();
                     }
+                    // Εμφάνιση of an account that has an address: Alt+V asks before it replaces it.
+                    gl.Account("30.00.003", "Πελάτης", "Α");
+                    var shown = gl.Db.Accounts.LoadRec("30.00.003");
+                    shown["AFMCNT"] = "GR"; shown["AFM"] = "123123128"; shown["ADDR1"] = "ΠΑΛΙΑ 1";
+                    shown.Update();
+                    var showing = open(main, new global::Gl.AccountForm(gl.Db));
+                    showing.PresentationMode(shown.GetPrimaryKey());
+                    int asked = dialogs.Seen.Count;
+                    press(showing, Keys.Alt | Keys.V);
+                    Assert.Contains(dialogs.Seen.Skip(asked), s => s.Contains("Αντικατάσταση δεδομένων"));
+                    Assert.Equal("ΕΡΜΟΥ 12", showing.Controls.OfType<QuarofenTextBox>().First(b => b.AttributeName == "ADDR1").Text.Trim());
                     var vies = gl.Db.Accounts.LoadRec("30.00.001");
                     var registry = gl.Db.Accounts.LoadRec("30.00.002");
                     Assert.Equal(new object[] { "ΑΛΦΑ ΕΜΠΟΡΙΚΗ Α.Ε.", "ΕΡΜΟΥ 12", "10563", "ΑΘΗΝΑ" }, new[] { vies.Description, vies["ADDR1"], vies["ZIP"], vies["CITY"] });
