@@ -386,6 +386,15 @@ namespace Retail.AppModel
             List<RetailSaleRec> list = new List<RetailSaleRec>();
             environment.EmDatabase.RetailSales.LoadMany(filter, order, null, list, 0);
 
+            // The totals of a batch loaded from the database start again from zero, as TxnCount
+            // does, so they are not added on top of the stored ones.
+            for (int i = 1; i <= 8; i++)
+            {
+                result.SetSub(i, 0);
+                result.SetTax(i, 0);
+                result.SetMixed(i, 0);
+            }
+
             for (int i = 0; i < list.Count; i++)
             {
                 RetailSaleRec saleRec = list[i];
