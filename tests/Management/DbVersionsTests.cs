@@ -61,6 +61,45 @@ namespace Tests.Management
             }
         }
 
+        /// <summary>
+        /// The upgrade of an Em database from before the OLAP facts had a line number (version 35
+        /// or lower): a facts table that already has TXN_LINENO keeps its gathered rows; one
+        /// without it is emptied, to be gathered again, and gets the column.
+        /// </summary>
+        [Fact]
+        public void AnOldEmDatabaseKeepsOrEmptiesItsOlapFacts()
+        {
+            using (var em = new Tests.Em.EmCompany())
+            {
+                var facts = em.Db.OlapFacts;
+                var row = (global::EvriRio.Record)facts.Create();
+                row["DOMAIN"] = "PVL";
+                row["TXN_COMP_ID"] = em.Company.Id;
+                row["TXN_YEAR_ID"] = "24";
+                row["TXN_INVCODE"] = "ΤΙΜ";
+                row["TXN_SEIRA"] = 1;
+                row["TXN_INVNO"] = 1;
+                row["TXN_LINENO"] = 1;
+                row["QTY"] = 4m;
+                row.Insert();
+
+                em.Db.Driver.SetUserVersion(34);
+                em.Db.MigrateScheme(null);
+                Assert.Equal(global::Em.EmDatabase.StaticSchemeVersion, em.Db.Driver.GetUserVersion());
+                Assert.Equal(1, facts.Count());
+
+                // The same table as it was before the line number.
+                var old = facts.GetStructure();
+                old.Fields.Remove(old.FindField("TXN_LINENO"));
+                old.FindIndex("pk").FieldNames.Remove("TXN_LINENO");
+                em.Db.Driver.MigrateStructure(facts.Name, em.Db.Driver.GetTableStructure(facts.Name), old);
+                em.Db.Driver.SetUserVersion(34);
+                em.Db.MigrateScheme(null);
+                Assert.True(em.Db.Driver.GetTableStructure(facts.Name).ContainsField("TXN_LINENO"));
+                Assert.Equal(0, facts.Count());
+            }
+        }
+
         static string[] Statuses(QuarofenForm form)
         {
             var lines = (IEnumerable<object>)((IModel)form.BoundModel)["Lines"];

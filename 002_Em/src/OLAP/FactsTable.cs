@@ -147,16 +147,16 @@ namespace Em.OLAP {
         }
 
         protected override void onBeforeStructureMigration(int existingVersion, int targetVersion) {
-            // Only migrations that target version 35 or lower act here, and only when the table
+            // Only migrations from version 35 or lower act here, and only when the table
             // already exists. On a fresh database there is nothing to empty or alter.
-            if (targetVersion <= 35 && database.Driver.TableExists(this.name)) {
-                // Every row is deleted before TXN_LINENO is added. Rows stored without a line
-                // number would give the new column no value, so the data has to be gathered again.
-                MassDelete();
-
+            if (existingVersion <= 35 && database.Driver.TableExists(this.name)) {
                 // The column is added only if it is missing, so running the migration a second
-                // time does not fail with a duplicate column.
+                // time does not fail with a duplicate column, nor empties the table again.
                 if (!database.Driver.GetTableStructure(this.name).ContainsField("TXN_LINENO")) {
+                    // Every row is deleted before TXN_LINENO is added. Rows stored without a line
+                    // number would give the new column no value, so the data has to be gathered again.
+                    MassDelete();
+
                     FieldStructure f = new FieldStructure("TXN_LINENO", FieldType.Numeric, 8, 0);
                     // TXN_LINENO goes right after TXN_INVNO, which keeps the physical column order
                     // the same as the key order.
