@@ -2346,7 +2346,7 @@ namespace Em
         /// <summary>
         /// Adds a line for each blank code found on the item lines, with the summed quantity. It
         /// then moves the separator and all blank lines to the end. A blank code that is already
-        /// present as a line is only marked as a blank, and its quantity is kept as entered.
+        /// present as a line is marked as a blank, and its quantity is set to the sum as well.
         /// </summary>
         private void recalculateBlanks()
         {
@@ -2368,6 +2368,7 @@ namespace Em
                     PurchLineRec blankLine = (PurchLineRec) purchLines.FindModelHaving( "ITEM", blankCode );
                     if( blankLine != null ) {
                         blankLine.IsKeno = true;
+                        blankLine.Qty = blanksCost[blankCode];
                         continue;
                     }
                     ItemRec itemRec = database.Items.LoadRec( blankCode );

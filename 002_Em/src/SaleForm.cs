@@ -3443,14 +3443,15 @@ namespace Em
             {
                 foreach (string code in blanksFound.Keys)
                 {
-                    // A blank item already on the document is only marked. Its quantity is not
-                    // changed to the summed amount; only a newly added blank line gets the sum.
+                    // A blank item already on the document is marked and gets the summed amount,
+                    // as a newly added blank line does.
                     SaleLineRec line = (SaleLineRec)lines.FindModelHaving("ITEM", code);
 
                     if (line != null)
                     {
                         // Mark it...
                         line.IsKeno = true;
+                        line.Qty = blanksFound[code];
                     }
                     else
                     {

@@ -445,7 +445,10 @@ namespace Tests.Em
             {
                 // Τ.Δ.: χονδρική "+ N N", εξαγωγή αποθήκης "+ N N", πελάτης χρέωση "+ N".
                 em.Param(em.Db.Artabl.SaleTypes, "ΤΙΜ", "Τιμολόγιο", null, null, null, null, null, "+ N N", "+ N N", "+ N");
-                em.Item("A1", "Βίδα", 2.5m);
+                var a1 = em.Item("A1", "Βίδα", 2.5m);
+                a1.BlankCode = "K1"; // each piece goes out with a blank (κενό) K1
+                a1.Update();
+                em.Item("K1", "Κενό", 0m);
                 em.Person(true, "Π001", "Πελάτης Α");
 
                 var form = open(main, new SaleForm(em.Db));
@@ -462,6 +465,7 @@ namespace Tests.Em
                 Assert.Equal(10m, em.Db.Items.LoadRec("A1").CXondrAj);
                 Assert.Equal(12.4m, em.Db.Customers.LoadRec("Π001").Ypoloipo);
                 Assert.Equal(4m, em.Db.ItemStorages.LoadRec("01", "A1").YtdExQty);
+                Assert.Equal(4m, em.Db.Items.LoadRec("K1").YtdExQty);
 
                 // Διόρθωση to 6 pieces: the first posting is reversed, the new one posted.
                 form.EditState(key("ΤΙΜ", 1));
@@ -471,6 +475,11 @@ namespace Tests.Em
                 Assert.Equal(1, em.Db.Sales.Count(null));
                 Assert.Equal(6m, em.Db.Items.LoadRec("A1").YtdExQty);
                 Assert.Equal(18.6m, em.Db.Customers.LoadRec("Π001").Ypoloipo);
+                // The blank line the first save added follows the 6 pieces.
+                form.EditState(key("ΤΙΜ", 1));
+                Assert.Equal(new[] { "A1 6", "K1 6" }, form.IModel.RelatedModelList("Lines").Cast<SaleLineRec>()
+                    .Select(l => l.Item + " " + l.Qty.ToString("0")));
+                Assert.Equal(6m, em.Db.Items.LoadRec("K1").YtdExQty);
             }
         }
 
@@ -482,7 +491,10 @@ namespace Tests.Em
             using (var dialogs = new Dialogs())
             {
                 em.Param(em.Db.Artabl.PurchTypes, "ΤΙΑ", "Τιμολόγιο αγοράς", null, null, null, null, null, "+ N N", "+ N N", "+ N");
-                em.Item("A1", "Βίδα", 2.5m);
+                var a1 = em.Item("A1", "Βίδα", 2.5m);
+                a1.BlankCode = "K1"; // each piece comes in with a blank (κενό) K1
+                a1.Update();
+                em.Item("K1", "Κενό", 0m);
                 em.Person(false, "Π100", "Προμηθευτής");
 
                 var form = open(main, new PurchForm(em.Db));
@@ -492,12 +504,19 @@ namespace Tests.Em
                 purch.InvNo = 7;
                 purch.InvDate = new DateTime(2024, 3, 1);
                 purch.VendNo = "Π100";
-                addLine(purch, em.Db.PurchaseLines, "A1", 10, 1m);
+                addLine(purch, em.Db.PurchaseLines, "A1", 8, 1m);
+                // Ctrl+E (Υπολογισμός κενών Κάβας) adds the blank line; the user then makes it 10
+                // pieces, and the blank line follows them at the save.
+                press(form, Keys.E | Keys.Control);
+                Assert.Equal(new[] { "A1 8", "K1 8" }, purch.RelatedModelList("Lines").Cast<PurchLineRec>()
+                    .Select(l => l.Item + " " + l.Qty.ToString("0")));
+                ((PurchLineRec)purch.RelatedModelList("Lines")[0]).Qty = 10;
                 commit(form);
                 noDialogs(dialogs);
                 var item = em.Db.Items.LoadRec("A1");
                 Assert.Equal(10m, item.YtdEisQty);
                 Assert.Equal(10m, item.VXondrAj);
+                Assert.Equal(10m, em.Db.Items.LoadRec("K1").YtdEisQty);
                 // The vendor is credited: balance = Χρέωση - Πίστωση.
                 Assert.Equal(12.4m, em.Db.Vendors.LoadRec("Π100").YtdPi);
                 Assert.Equal(-12.4m, em.Db.Vendors.LoadRec("Π100").Ypoloipo);
