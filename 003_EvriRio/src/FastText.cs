@@ -508,7 +508,7 @@ namespace EvriRio
                     }
                     else
                     {
-                        type = value.GetType().ToString();
+                        type = value == null ? "null" : value.GetType().ToString();
                     }
 
 	                // Full type names from GetType, such as "System.Double", lose their namespace

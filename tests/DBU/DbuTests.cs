@@ -329,7 +329,8 @@ namespace Tests.DBU
                 dialogs.Fill = f =>
                 {
                     var memo = (IModel)((QuarofenForm)f).BoundModel;
-                    if (shown == null) { memo["memo"] = ft.Serialize(); shown = ""; }
+                    // "Note=0x" is an entry that holds null.
+                    if (shown == null) { memo["memo"] = ft.Serialize() + "Note=0x"; shown = ""; }
                     else shown = Cv.ToString(memo["memo"]);
                 };
                 dbu.Call("analyzeFastText");
@@ -337,6 +338,7 @@ namespace Tests.DBU
             Assert.Contains("Code  = [str ] Α1", shown);
             Assert.Contains("Lines = Collection of 1", shown);
             Assert.Contains("\tItem = [str ] Βίδα", shown);
+            Assert.Contains("Note  = [null] \r\n", shown);
         }
     }
 }
