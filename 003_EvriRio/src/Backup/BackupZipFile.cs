@@ -70,11 +70,11 @@ namespace EvriRio.Backup
             var f = new ZipFile();
             f.AddDirectory(sourceDirectory, string.Empty);
 
-            // The zip is saved to a temp file first and then copied, so File.Copy throws if the
-            // target file already exists instead of replacing it.
+            // The zip is saved to a temp file first and then copied over the target, which
+            // replaces a file of the same name.
             string filename = Path.GetTempFileName();
             f.Save(filename);
-            File.Copy(filename, this.filename);
+            File.Copy(filename, this.filename, true);
             File.Delete(filename);
         }
 
