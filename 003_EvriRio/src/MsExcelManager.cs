@@ -44,7 +44,7 @@ namespace EvriRio
         /// <summary>
         /// This replaces any sheet of the same name. The column types are guessed from the single
         /// row at recordForGuessingTypes, which must be a valid index when rows is not empty. With
-        /// no rows, the definitions are empty, so CreateSheet builds its columns from null strings.
+        /// no rows, the columns are made as text columns.
         /// </summary>
         public void WriteExcelFile(string filename, bool withHeadersRows,
                                    string sheetName, ArrayList fieldsNames, ModelList rows, int recordForGuessingTypes)
@@ -62,9 +62,12 @@ namespace EvriRio
             if (rows.Count > 0)
             {
                 fieldsDefinitions = guessFieldsDefinitions(fieldsNames, rows[recordForGuessingTypes]);
+                CreateSheet(sheetName, fieldsNames, fieldsDefinitions);
             }
-            
-            CreateSheet(sheetName, fieldsNames, fieldsDefinitions);
+            else
+            {
+                CreateSheet(sheetName, fieldsNames);
+            }
             WriteSheet(sheetName, fieldsNames, rows);
 
             Close();

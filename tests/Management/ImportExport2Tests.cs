@@ -74,6 +74,13 @@ namespace Tests.Management
                 excel.WriteExcelFile(xls, true, "printForms", new ArrayList { "PREFIX", "CODE", "ΤΙΤΛΟΣ" }, rows, 0);
                 Install.Call(form, "run", design, false, xls);
                 Assert.Equal("Δελτίο", ma.Root.PrintForms.LoadRec("PVL", "ΦΤ2").Title);
+
+                // With no forms left the export still writes the sheet with its column names.
+                foreach (var code in new[] { "ΦΤ1", "ΦΤ2" }) ma.Root.PrintForms.LoadRec("PVL", code).Delete();
+                string empty = Path.Combine(ma.Folder.FilesPath, "empty.xls");
+                Install.Call(form, "run", design, true, empty);
+                var header = excel.ReadExcelFileSheet(empty, "printForms", false).Cast<IModel>().Single();
+                Assert.Equal(new object[] { "PREFIX", "CODE", "ΤΙΤΛΟΣ" }, new[] { header["F1"], header["F2"], header["F3"] });
             }
         }
     }
