@@ -26,9 +26,9 @@ namespace EvriRio.Api.BusinessLayer.Validation
         public string CustomErrorMessage { get { return customErrorMessage; } }
 
         /// <summary>
-        /// Rules are grouped by the operation being validated. Validating Save runs None, Update
-        /// and Save rules. Validating Update runs Update and Save rules. Validating None runs None
-        /// and Save rules. Delete runs only Delete rules. Any other scenario value matches nothing.
+        /// Rules are grouped by the operation being validated. Validating Save runs Insert, Update
+        /// and Save rules. Validating Update runs Update and Save rules. Validating Insert runs
+        /// Insert and Save rules. Delete runs only Delete rules. Any other scenario value matches nothing.
         /// </summary>
         public bool AppliesTo(ValidationScenario validation)
         {
