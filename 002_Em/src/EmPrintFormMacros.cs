@@ -1691,7 +1691,7 @@ namespace Em
             macros.Set("Περιγραφή", "descrip", rec, "DESCRIP");
             macros.Set("Πελάτης", "custno", rec, "CUSTNO");
             macros.Set("Επωνυμία", "cust_company", rec, "CUST_COMPANY");
-            macros.Set("Διεύθυνση 1", "cust_address1", rec, "ITEMCUST_ADDRESS1");
+            macros.Set("Διεύθυνση 1", "cust_address1", rec, "CUST_ADDRESS1");
             macros.Set("Διεύθυνση 2", "cust_address2", rec, "CUST_ADDRESS2");
             macros.Set("Πόλη", "cust_city", rec, "CUST_CITY");
             macros.Set("Τ.Κ.", "cust_zip", rec, "CUST_ZIP");

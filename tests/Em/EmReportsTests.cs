@@ -253,15 +253,22 @@ namespace Tests.Em
                 var printedSale = em.Db.Sales.LoadRec("ΤΙΜ", 1, 4712);
                 printedSale.PoCode = "ΠΡΠ"; printedSale.PoSeira = 2; printedSale.PoNum = 35; // the order it came from
                 Assert.True(printedSale.Print(false));
-                var lpstat = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("lpstat", "-o RAW") { UseShellExecute = false, RedirectStandardOutput = true });
-                string printed = "";
-                foreach (System.Text.RegularExpressions.Match job in System.Text.RegularExpressions.Regex.Matches(lpstat.StandardOutput.ReadToEnd(), @"^RAW-(\d+)", System.Text.RegularExpressions.RegexOptions.Multiline))
-                    printed = File.ReadAllText(string.Format("/var/spool/cups/d{0:00000}-001", int.Parse(job.Groups[1].Value)), Encoding.GetEncoding(737));
-                System.Diagnostics.Process.Start("cancel", "-a RAW").WaitForExit();
+                string printed = rawJob();
                 Assert.Matches("ΤΙΜΟΛΟΓΙΟ 4712 +ΑΠΟ ΠΡΠ +Β +35\r\n", printed); // each value padded to its macro's width
                 Assert.DoesNotMatch("(?<!\r)\n", printed);
             }
             finally { System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config); }
+        }
+
+        /// <summary>The text of the newest job in the stopped raw queue "RAW" (code page 737); the queue is emptied.</summary>
+        internal static string rawJob()
+        {
+            var lpstat = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("lpstat", "-o RAW") { UseShellExecute = false, RedirectStandardOutput = true });
+            string printed = "";
+            foreach (System.Text.RegularExpressions.Match job in System.Text.RegularExpressions.Regex.Matches(lpstat.StandardOutput.ReadToEnd(), @"^RAW-(\d+)", System.Text.RegularExpressions.RegexOptions.Multiline))
+                printed = File.ReadAllText(string.Format("/var/spool/cups/d{0:00000}-001", int.Parse(job.Groups[1].Value)), Encoding.GetEncoding(737));
+            System.Diagnostics.Process.Start("cancel", "-a RAW").WaitForExit();
+            return printed;
         }
     }
 }
