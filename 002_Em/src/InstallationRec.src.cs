@@ -273,7 +273,7 @@ namespace Em
 
             PrintFormMacros myMacros = new PrintFormMacros();
             // The header macros get the full line list, and each line below gets its own macros as
-            // well. Only the header macros are passed to the executor.
+            // well; both are passed to the executor.
             EmPrintFormMacros.GeneratePrintFormMacros(myMacros, table, this, null, RelatedModelList("Lines"), default(EvriRio.Gsis.TaxMachineType));
 
             List<PrintFormMacros> lineMacrosList = new List<PrintFormMacros>();
@@ -292,7 +292,7 @@ namespace Em
             jobParams.Copies = copies;
             jobParams.TrayNum = trayNum;
 
-            new Executor().PrintAsForm(jobParams, myCompanyData, myMacros, null);
+            new Executor().PrintAsForm(jobParams, myCompanyData, myMacros, lineMacrosList);
         }
 
         /// <summary>

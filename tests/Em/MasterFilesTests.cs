@@ -266,11 +266,11 @@ namespace Tests.Em
         /// <summary>
         /// An installation typed with its category and a line, then printed with Ctrl+P through
         /// the category's text print form on the raw queue "RAW" (as EmReportsTests.ALL13 uses
-        /// it): the page holds the customer's address from the header.
+        /// it): the page holds the customer's address from the header and the line's item.
         /// Without that queue the test returns at once.
         /// </summary>
         [Fact]
-        public void EM7_InstallationPrintedWithItsAddress()
+        public void EM7_InstallationPrintedWithItsAddressAndLines()
         {
             if (Array.IndexOf(PrinterManager.GetInstalledPrintersNames(), "RAW") < 0)
                 return;
@@ -305,7 +305,7 @@ namespace Tests.Em
                 typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new Message(), Keys.Control | Keys.P });
                 Assert.True(dialogs.Seen.Count == 1 && dialogs.Seen[0].EndsWith("Να εκτυπωθεί η εγκατάσταση;"), string.Join("\n", dialogs.Seen)); // only the question, answered OK
                 string printed = EmReportsTests.rawJob();
-                Assert.Matches("ΕΓΚΑΤΑΣΤΑΣΗ Ε1 +ΣΤΗ Ερμού 5 *\r\n", printed);
+                Assert.Matches("ΕΓΚΑΤΑΣΤΑΣΗ Ε1 +ΣΤΗ Ερμού 5 *\r\nΕΙΔΟΣ A1 *\r\n", printed);
             }
             finally { System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config); }
         }
