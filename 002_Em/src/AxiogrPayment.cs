@@ -78,7 +78,7 @@ namespace Em {
 			lookupColumns.Add(new QuarofenGridColumn("BANK_CODE", "Τράπεζα", 4));
 			lookupColumns.Add(new QuarofenGridColumn("NUMBER", "Αριθμός", 20));
 			lookupColumns.Add(new QuarofenGridColumn("DATE", "Ημ/νία", 10));
-			lookupColumns.Add(new QuarofenGridColumn("EXPIRATION", "Λήξη", 10));
+			lookupColumns.Add(new QuarofenGridColumn("AMOUNT", "Ποσό", 15, 2, HorizontalAlignment.Right));
 			lookupOrder = "DATE DESC";
 		}
 		public override object Create() {
