@@ -31,7 +31,8 @@ namespace Em.Kartelles
 			foreach (KartellaCompanyYearSource yearSource in this.companySource.YearSources)
 			{
 				// Years with no open database, or with no record for this account, are skipped;
-				// any exception inside a year drops that year silently.
+				// an exception inside a year goes on to the caller, since that year's entries are
+				// already merged but not yet filtered.
 				if (yearSource.Database == null) continue;
 				try
 				{
@@ -61,7 +62,10 @@ namespace Em.Kartelles
 					// own sub-table.
 					this.removeNonAppearingEntries(yearSource.Database, this.entries, behaviourCache);
 				}
-				catch {}
+				catch
+				{
+					throw;
+				}
 			}
 		}
  
