@@ -240,15 +240,20 @@ namespace Tests.Em
         [Fact]
         public void EM7_EM18_InstallationTypedThenAWorkNoteForIt()
         {
+            string config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             using (var em = new EmCompany(DateTime.Today.Year))
             using (var dialogs = answering())
             using (var main = DesignersTests.open(em))
+            try
             {
                 em.Param(em.Db.Artabl.WorkNoteTypes, "ΔΕ", "Δελτίο εργασίας");
-                em.Person(true, "Π001", "Πελάτης Α");
+                em.Param(em.Db.Artabl.InstallationCategories, "ΚΛ", "Κλιματισμός", "ΦΕ1  1RAW"); // form ΦΕ1, 1 copy, printer RAW
+                var customer = em.Person(true, "Π001", "Πελάτης Α");
+                customer.Address1 = "Ερμού 5";
+                customer.Update();
                 em.Item("A1", "Κλιματιστικό");
                 var form = menu(em, main, "Αρχεία", "Εγκαταστάσεις");
-                create(form, "INSTNO=Ε1", "DESCRIP=Κλιματισμός γραφείων", "CUSTNO=Π001");
+                create(form, "INSTNO=Ε1", "DESCRIP=Κλιματισμός γραφείων", "CUSTNO=Π001", "CATEGORY=ΚΛ");
                 cell(form, 0, "A1");
                 save(form);
                 var note = menu(em, main, "Κινήσεις", "Δελτία εργασίας");
@@ -260,31 +265,15 @@ namespace Tests.Em
                 Assert.Equal("Κλιματιστικό", installation.RelatedModelList("Lines").Cast<InstallationItemRec>().Single().RelatedItem.Descrip);
                 var reopened = reopen(note);
                 Assert.Equal(new object[] { "Ε1", "Κλιματισμός γραφείων", "A1" }, new[] { reopened["INSTNO"], reopened["INSTNO-DESCR"], reopened["ITEM"] });
-            }
-        }
 
-        /// <summary>
-        /// An installation typed with its category and a line, then printed with Ctrl+P through
-        /// the category's text print form on the raw queue "RAW" (as EmReportsTests.ALL13 uses
-        /// it): the page holds the customer's address from the header and the line's item.
-        /// Without that queue the test returns at once.
-        /// </summary>
-        [Fact]
-        public void EM7_InstallationPrintedWithItsAddressAndLines()
-        {
-            if (Array.IndexOf(PrinterManager.GetInstalledPrintersNames(), "RAW") < 0)
-                return;
-            string config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            using (var em = new EmCompany(DateTime.Today.Year))
-            using (var dialogs = answering())
-            using (var main = DesignersTests.open(em))
-            try
-            {
+                // Ctrl+P on the installation, through the category's text form on the raw queue
+                // "RAW" (as EmReportsTests.ALL13 uses it): the customer's address and the line's item.
+                if (Array.IndexOf(PrinterManager.GetInstalledPrintersNames(), "RAW") < 0)
+                    return;
                 System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", em.Folder.FilesPath);
                 var printers = PrinterManager.LoadPrintersInfos();
                 Array.Find(printers, p => p.PrinterName == "RAW").IsDotMatrix = true;
                 PrinterManager.SavePrintersInfos(printers);
-                em.Param(em.Db.Artabl.InstallationCategories, "ΚΛ", "Κλιματισμός", "ΦΕ1  1RAW"); // form ΦΕ1, 1 copy, printer RAW
                 var rec = (PrintFormRec)em.Environment.RootTables.PrintForms.Create();
                 rec.Prefix = "NST";
                 rec.Code = "ΦΕ1";
@@ -292,20 +281,9 @@ namespace Tests.Em
                 rec.IsDos = true;
                 rec.Content = "ΕΓΚΑΤΑΣΤΑΣΗ @instno ΣΤΗ @cust_address1\n@lines:2\nΕΙΔΟΣ @item\nΤΕΛΟΣ";
                 rec.Insert();
-                var customer = em.Person(true, "Π001", "Πελάτης Α");
-                customer.Address1 = "Ερμού 5";
-                customer.Update();
-                em.Item("A1", "Κλιματιστικό");
-                var form = menu(em, main, "Αρχεία", "Εγκαταστάσεις");
-                create(form, "INSTNO=Ε1", "DESCRIP=Κλιματισμός γραφείων", "CUSTNO=Π001", "CATEGORY=ΚΛ");
-                cell(form, 0, "A1");
-                save(form);
-                noDialogs(dialogs);
-                reopen(form);
                 typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new Message(), Keys.Control | Keys.P });
                 Assert.True(dialogs.Seen.Count == 1 && dialogs.Seen[0].EndsWith("Να εκτυπωθεί η εγκατάσταση;"), string.Join("\n", dialogs.Seen)); // only the question, answered OK
-                string printed = EmReportsTests.rawJob();
-                Assert.Matches("ΕΓΚΑΤΑΣΤΑΣΗ Ε1 +ΣΤΗ Ερμού 5 *\r\nΕΙΔΟΣ A1 *\r\n", printed);
+                Assert.Matches("ΕΓΚΑΤΑΣΤΑΣΗ Ε1 +ΣΤΗ Ερμού 5 *\r\nΕΙΔΟΣ A1 *\r\n", EmReportsTests.rawJob());
             }
             finally { System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config); }
         }
